@@ -1,0 +1,86 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace Zalnodor.Utility
+{
+    /// <summary>
+    /// Returns negative, zero or positive, in the usual comparison convention.
+    /// </summary>
+    public delegate int CompareDelegate<T>(T val1, T val2);
+
+    internal delegate bool EVENT_LISTENER();
+
+    internal enum EVENT_WAIT_RESULT : uint
+    {
+        EVENT_WAIT_TIMEOUT = 0,
+        EVENT_NORMAL = 1,
+    }
+
+    public delegate bool EqualsDelegate<T>(T val1, T val2);
+
+    public delegate void ExphireDelegate();
+
+    public delegate T FilterDelegate<T>(T src);
+
+    public delegate void ForEachDelegate<T>(T item);
+
+    public delegate R FunctionDelegate<R>();
+    public delegate R FunctionDelegate<R, P1>(P1 p1);
+    public delegate R FunctionDelegate<R, P1, P2>(P1 p1, P2 p2);
+    public delegate R FunctionDelegate<R, P1, P2, P3>(P1 p1, P2 p2, P3 p3);
+    public delegate R FunctionDelegate<R, P1, P2, P3, P4>(P1 p1, P2 p2, P3 p3, P4 p4);
+    public delegate R FunctionDelegate<R, P1, P2, P3, P4, P5>(P1 p1, P2 p2, P3 p3, P4 p4, P5 p5);
+    public delegate R FunctionDelegate<R, P1, P2, P3, P4, P5, P6>(P1 p1, P2 p2, P3 p3, P4 p4, P5 p5, P6 p6);
+
+    public interface IBackgroundTaskManager
+    {
+        event TaskStateChangeEventHandler TaskStateChangeEvent;
+        event TaskStateChangeEventHandler TaskStateChangeCallback;
+        event TaskThreadCallback TaskThreadCallback;
+
+        object LockObject { get; }
+        int MaxThreadCount { get; }
+        int ActiveThreadCount { get; }
+        int AvailableThreadCount { get; }
+        int FreeThreadCount { get; }
+        int PendingRequestCount { get; }
+
+        int AddRequest(TaskMethodHandler taskMethod, object userParams);
+        TaskState GetTaskState(int requestID);
+        void Cancel(int requestID);
+        void CalcelAll();
+    }
+
+    /// <summary>
+    /// COM interface; methods must stay in vtable order after IUnknown, since the runtime
+    /// dispatches by slot and not by name.
+    /// </summary>
+    [ComImport]
+    [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+    [Guid("3d73a659-e5d0-4d42-afc0-5121ba425c8d")]
+    internal interface ICDBurn
+    {
+        /// <summary>
+        /// cch is the buffer size in characters; a managed string passed as an Out buffer receives
+        /// nothing back, so StringBuilder is the usual type for such a parameter.
+        /// </summary>
+        void GetRecorderDriveLetter([MarshalAs(UnmanagedType.LPWStr), Out]string pszDrive, [In]UInt32 cch);
+
+        void Burn([In]IntPtr hwnd);
+
+        Boolean HasRecordableDrive
+        {
+            get;
+        }
+    }
+
+    public interface IDelayInvoker
+    {
+        /// <summary>
+        /// timeout is passed through unchanged; action runs once after it elapses unless Cancel is
+        /// called first.
+        /// </summary>
+        void Invoke(int timeout, ExphireDelegate action);
+        void Cancel();
+    }
+}
