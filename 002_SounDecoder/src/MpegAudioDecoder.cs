@@ -81,6 +81,77 @@ namespace SounDecoder
             base.Dispose(disposing);
         }
 
+        /// <summary>
+        /// Whence values of the native seek, as in C stdio.
+        /// </summary>
+        protected const int SEEK_SET = 0;
+        protected const int SEEK_CUR = 1;
+        protected const int SEEK_END = 2;
+
+        /// <summary>
+        /// Mpg123's encoding code for signed 16-bit samples, the only output Read handles.
+        /// </summary>
+        private const int EncodingSigned16 = 0xD0;
+
+        public override void Open()
+        {
+            lock(DecoderLock)
+            {
+                if(Opened)
+                {
+                    return;
+                }
+                if(Disposed)
+                {
+                    throw new ObjectDisposedException("this");
+                }
+                BaseStream.Position = 0;
+                Helper.Errors error;
+                if((Mpg123Handle = Helper.New(null, out error)) == IntPtr.Zero)
+                {
+                    throw new OutOfMemoryException();
+                }
+                DecoderHandle = GCHandle.Alloc(this);
+                try
+                {
+                    if(Helper.ReplaceReader(Mpg123Handle, readCallback = Helper.ReadCallback, seekCallback = Helper.SeekCallback) != Helper.Errors.OK
+                        || Helper.Open(Mpg123Handle, (IntPtr)DecoderHandle) != Helper.Errors.OK)
+                    {
+                        throw new InvalidDataException();
+                    }
+                    try
+                    {
+                        int rate, channels, encoding;
+                        if(Helper.GetFormat(Mpg123Handle, out rate, out channels, out encoding) != Helper.Errors.OK
+                            || encoding != EncodingSigned16 || Helper.Scan(Mpg123Handle) != Helper.Errors.OK)
+                        {
+                            throw new InvalidDataException();
+                        }
+                        int length = Helper.Length(Mpg123Handle);
+                        if(length <= 0)
+                        {
+                            throw new InvalidDataException();
+                        }
+                        Format = new SoundFormat { Channels = (short)channels, SamplesPerSecond = rate, BitsPerSample = 16 };
+                        Length = length;
+                        position = 0;
+                        Opened = true;
+                    }
+                    catch(Exception)
+                    {
+                        Helper.Close(Mpg123Handle);
+                        throw;
+                    }
+                }
+                catch(Exception)
+                {
+                    Helper.Delete(Mpg123Handle);
+                    DecoderHandle.Free();
+                    throw;
+                }
+            }
+        }
+
         private static void CurrentDomain_ProcessExit(object sender, EventArgs e)
         {
             Helper.Exit();

@@ -91,6 +91,64 @@ namespace SounDecoder
 
 
         /// <summary>
+        /// Opens the native vorbis file over the base stream and reads its format and length.
+        /// </summary>
+        public override void Open()
+        {
+            lock (this.DecoderLock)
+            {
+                if (this.Opened)
+                    return;
+                if (this.Disposed)   throw new ObjectDisposedException("this");
+
+                base.BaseStream.Position = 0;
+
+                if ((this.OggVorbisFile = Helper.NewOggVorbisFile()) == IntPtr.Zero)
+                    throw new OutOfMemoryException();
+                this.DecoderHandle = GCHandle.Alloc(this);
+
+                try
+                {
+                    var callbacks = new Helper.OggVorbisCallbacks
+                    {
+                        ReadCallback = this.readCallback = Helper.ReadCallback,
+                        SeekCallback = this.seekCallback = Helper.SeekCallback,
+                        TellCallback = this.tellCallback = Helper.TellCallback,
+                    };
+                    if (Helper.TestCallbacks((IntPtr)this.DecoderHandle, this.OggVorbisFile, IntPtr.Zero, 0, callbacks) != 0)
+                        throw new InvalidDataException();
+
+                    try
+                    {
+                        if (Helper.TestOpen(this.OggVorbisFile) != 0)
+                            throw new InvalidDataException();
+
+                        var info = (Helper.VorbisInfo)Marshal.PtrToStructure(Helper.Information(this.OggVorbisFile, -1), typeof(Helper.VorbisInfo));
+                        long total = Helper.PCMTotal(this.OggVorbisFile, -1);
+                        if (total <= 0)
+                            throw new InvalidDataException();
+
+                        this.Format = new SoundFormat { Channels = (short)info.Channels, SamplesPerSecond = info.Rate, BitsPerSample = BitsPerSample };
+                        this.Length = total;
+                        this.Opened = true;
+                    }
+                    catch (Exception)
+                    {
+                        Helper.Clear(this.OggVorbisFile);
+                        throw;
+                    }
+                }
+                catch (Exception)
+                {
+                    Helper.DeleteOggVorbisFile(this.OggVorbisFile);
+                    this.DecoderHandle.Free();
+                    throw;
+                }
+            }
+        }
+
+
+        /// <summary>
         /// Gets or sets the position in the audio data in the number of samples.
         /// </summary>
         public override long Position
