@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Zalnodor.Controls.IxdavoImgaeList;
+using static Zalnodor.Controls.IxdavoImgaeList;
 using System.Drawing;
 
 namespace Zalnodor

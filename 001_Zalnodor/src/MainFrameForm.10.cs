@@ -16,25 +16,14 @@ using Zalnodor.DataManager;
 using Zalnodor.DeviceManager;
 using Zalnodor.Music.Analyze;
 using Zalnodor.Music.Database;
-using Zalnodor.Music.Drag.Source;
 using Zalnodor.Music.File;
 using Zalnodor.Music.Types;
 using Zalnodor.Utility;
 using Zalnodor.Win32;
-using Zalnodor.Music.Sync;
-using Zalnodor.Music.SendTo;
 using Zalnodor.Music;
 using Zalnodor.Properties;
-using Zalnodor.Music.File.Devices;
-using Zalnodor.Music.Sync.iTunes;
 using System.Globalization;
 using System.Threading;
-using Zalnodor.Music.LogReader;
-using Zalnodor.Music.File.Wes;
-using Zalnodor.Music.File.Xml;
-using Zalnodor.Music.File.Registry;
-using Zalnodor.Music.Left;
-using Zalnodor.Music.File.RelocationTool;
 using System.Web;
 
 namespace Zalnodor

@@ -10,10 +10,6 @@ namespace Zalnodor
     // 同时实现一些主窗体上的事件操作
     public partial class MainFrameForm : Form, IMessageFilter
     {
-        private Music.Analyze.BackgroundAnalyze _backgroundAnalyzeModule;
-        private IContainer components;
-        private AppFileListBrowsePanel filelist;
-        private DataManager.UserSettingAccesser _userSettingAccesser;
 
         // 点击左下角进度条将会触发暂停/恢复后台分析的事件响应
         private void analysisProgressBar_MouseClick(object sender, MouseEventArgs e)

@@ -1,12 +1,8 @@
 using Zalnodor.Common;
 using Zalnodor.Controls;
-using Zalnodor.Dialogs;
-using Zalnodor.Logging;
 using Zalnodor.Music.Database;
 using Zalnodor.Music.File;
-using Lasso;
 using Zalnodor.Music.Types;
-using Zalnodor.Music.Utility;
 using Zalnodor.Properties;
 using Zalnodor.Utility;
 using Zalnodor.Win32;
@@ -17,22 +13,11 @@ using System.Drawing;
 using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
-using Zalnodor.Music.Management;
 using Microsoft.Win32;
 using Zalnodor.AppControls;
-using Zalnodor.Music.Database.UI;
 
 namespace Zalnodor
 {
-    using Zalnodor.MediaPlayer2.Helper;
-    using Zalnodor.MediaPlayer2.PresentationLayer.FileManagement;
-    using Zalnodor.MediaPlayer2.PresentationLayer.Playlist;
-    using Zalnodor.MediaPlayer2.PresentationLayer.SongList;
-    using Zalnodor.Music.Drawing;
-    using Zalnodor.MusicFileInformation;
-    using Zalnodor.MediaPlayer2.PresentationLayer.PlaylistFormat;
-    using Zalnodor.Music.Analyzer;
-    using Zalnodor.Music.Api;
     public partial class MainFrameForm : Form, IMessageFilter
     {
         /// <summary>

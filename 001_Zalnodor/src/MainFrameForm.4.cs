@@ -14,13 +14,10 @@ using Zalnodor.Lasso;
 using Zalnodor.Music.Database;
 using Zalnodor.Music.File;
 using Zalnodor.Music.Types;
-using Zalnodor.PingAndPong;
 using Zalnodor.Properties;
-using Zalnodor.RadioPresetBackup.GUI.Forms;
 using Zalnodor.Utility;
 using Zalnodor.Win32;
 using AxQTOControlLib;
-using MediaFoundation;
 using System.Xml;
 namespace Zalnodor
 {

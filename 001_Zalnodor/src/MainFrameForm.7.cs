@@ -9,8 +9,6 @@ using AMG.Lasso;
 
 using Zalnodor.AppControls;
 using Zalnodor.Controls;
-using Zalnodor.Copyright;
-using Zalnodor.Dialogs;
 using Zalnodor.Music.Database;
 using Zalnodor.Music.Player;
 using Zalnodor.Music.Types;

@@ -9,13 +9,11 @@ using System.Linq;
 using System.Windows.Forms;
 using System.Net.NetworkInformation;
 using System.Data;
-using System.Data.SQLite;
 
 using QTOControlLib;
 using AxQTOControlLib;
 using QTOLibrary;
 
-using AMGJapan.Lasso;
 
 using Microsoft.Win32;
 
@@ -23,12 +21,8 @@ using Zalnodor.Controls;
 using Zalnodor.Common;
 using Zalnodor.Music.File;
 using Zalnodor.Music.Database;
-using Zalnodor.Music.Database.SQLite;
-using Zalnodor.Music.Privacy;
 using Zalnodor.DataManager;
-using Zalnodor.Management.HistoryManager;
 using Zalnodor.Utility;
-using Zalnodor.Logging.ObjectLogger;
 
 
 

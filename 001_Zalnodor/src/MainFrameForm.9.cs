@@ -11,17 +11,13 @@ using Zalnodor.Utility;
 using AMG.Lasso;
 
 using Zalnodor.AppControls;
-using Zalnodor.AppLogic.MenuControl;
-using Zalnodor.AppUtil;
 using Zalnodor.Controls;
 using Zalnodor.DataManager;
 using Zalnodor.Music.Database;
 using Zalnodor.Music.File;
 using Zalnodor.Music.Player;
-using Zalnodor.Music.Transfer;
 using Zalnodor.Music.Analyze;
 using Zalnodor.Music.Types;
-using Zalnodor.Music.Query;
 using Zalnodor.Properties;
 
 namespace Zalnodor

@@ -11,20 +11,12 @@ using System.IO;
 
 using Zalnodor.Lasso;
 using Zalnodor.Music.Database;
-using Zalnodor.Music.Database.Media;
 using Zalnodor.Music.Database.DAP.WWN;
 using Zalnodor.Controls;
-using Zalnodor.Controls.VirtualListView;
 using Zalnodor.DataManager;
 using Zalnodor.AppControls;
-using Zalnodor.Enums;
-using Zalnodor.Music.Database.AccessControl;
 using System.Xml.XPath;
-using Zalnodor.Music.Database.Metadata;
-using Zalnodor.Music.Database.Metadata.Names;
 using Zalnodor.Utility;
-using Zalnodor.AppControls.FileList;
-using Zalnodor.Music.Database.Media.MediaStatistics;
 using System.Data;
 using System.Globalization;
 

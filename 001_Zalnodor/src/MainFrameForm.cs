@@ -9,28 +9,16 @@ using System.Collections.Generic;
 using System.Threading;
 using Zalnodor.AppControls;
 using Zalnodor.Controls;
-using Zalnodor.Devices;
 using Zalnodor.Music.Analyze;
 using Zalnodor.Music.Database;
-using Zalnodor.Music.Error;
 using Zalnodor.Music.File;
-using Zalnodor.Music.MergeLibMediadb;
-using Zalnodor.Music.Messages;
 using Zalnodor.Music.Player;
-using Zalnodor.Music.Sync;
 using Zalnodor.Music.Types;
-using Zalnodor.Music.WaitCursor;
 using Zalnodor.Properties;
 using Zalnodor.Utility;
-using CommonConst = Zalnodor.Common.Constans;
-using LassoConst = Zalnodor.Lasso.Constans;
-using Zalnodor.ToolUtility.AmazonWebService;
-using Zalnodor.ToolUtility.WikipediaWebService;
 using Zalnodor.Common;
 using Zalnodor.Lasso;
 using Zalnodor.DataManager;
-using Zalnodor.Music.Common;
-using Ixdavo = Zalnodor.DataManager.IxdavoAppSettings;
 
 namespace Zalnodor
 {
@@ -796,13 +784,8 @@ namespace Zalnodor
             filelist.AnalysisProgressBar.DisplayText = string.Format("{0} / {1}", now, max);
         }
 
-        private string analyzingSongID;
-        BackgroundFingerPrintAnalyzer backgroundFP;
-        private Zalnodor.Music.Database.ISongSelectParams _songSelectParams;
-        private Zalnodor.Music.Database.ISongFilterParams _songFilterParams;
 
         #region UserSetting
-        private UserSettingAccesser _userSettingAccesser;
         #endregion
     }
 }

@@ -10,7 +10,6 @@ using System.Text;
 using WMPLib;
 using Zalnodor.Utility;
 using Zalnodor.Common;
-using Zalnodor.Information;
 using Zalnodor.Controls;
 using Zalnodor.Win32;
 using Zalnodor.DataManager;
@@ -19,10 +18,6 @@ using Zalnodor.Music.Database;
 using Zalnodor.Music.Types;
 using Zalnodor.Music.File;
 using Zalnodor.Music.File.Sync;
-using Zalnodor.Music.File.AAC;
-using Zalnodor.Music.File.FileFilter;
-using Zalnodor.Music.File.PlaylistImporter;
-using Zalnodor.Music.Media;
 
 
 namespace Zalnodor

@@ -56,10 +56,10 @@ namespace Zalnodor.AppControls
             this.ButtonShowSong.TabStop = false;
             this.toolTip.SetToolTip(this.ButtonShowSong, resources.GetString("ButtonShowSong.ToolTip"));
             this.ButtonShowSong.TwoState = false;
-            this.ButtonShowSong.UncheckedHoverImage = global::CommonImageResource.listback02;
-            this.ButtonShowSong.UncheckedInactiveImage = global::CommonImageResource.listback04;
-            this.ButtonShowSong.UncheckedNormalImage = global::CommonImageResource.listback01;
-            this.ButtonShowSong.UncheckedPressImage = global::CommonImageResource.listback03;
+            this.ButtonShowSong.UncheckedHoverImage = global::Zalnodor.CommonImageResource.listback02;
+            this.ButtonShowSong.UncheckedInactiveImage = global::Zalnodor.CommonImageResource.listback04;
+            this.ButtonShowSong.UncheckedNormalImage = global::Zalnodor.CommonImageResource.listback01;
+            this.ButtonShowSong.UncheckedPressImage = global::Zalnodor.CommonImageResource.listback03;
             // 
             // ButtonZapPlaybackChange
             // 
@@ -67,10 +67,10 @@ namespace Zalnodor.AppControls
             this.ButtonZapPlaybackChange.AutoCheck = true;
             this.ButtonZapPlaybackChange.BackColor = System.Drawing.Color.Transparent;
             this.ButtonZapPlaybackChange.Checked = false;
-            this.ButtonZapPlaybackChange.CheckedHoverImage = global::CommonImageResource.sabi_02;
-            this.ButtonZapPlaybackChange.CheckedInactiveImage = global::CommonImageResource.sabi_play_04;
-            this.ButtonZapPlaybackChange.CheckedNormalImage = global::CommonImageResource.sabi_01;
-            this.ButtonZapPlaybackChange.CheckedPressImage = global::CommonImageResource.sabi_03;
+            this.ButtonZapPlaybackChange.CheckedHoverImage = global::Zalnodor.CommonImageResource.sabi_02;
+            this.ButtonZapPlaybackChange.CheckedInactiveImage = global::Zalnodor.CommonImageResource.sabi_play_04;
+            this.ButtonZapPlaybackChange.CheckedNormalImage = global::Zalnodor.CommonImageResource.sabi_01;
+            this.ButtonZapPlaybackChange.CheckedPressImage = global::Zalnodor.CommonImageResource.sabi_03;
             this.ButtonZapPlaybackChange.IconImage = null;
             resources.ApplyResources(this.ButtonZapPlaybackChange, "ButtonZapPlaybackChange");
             this.ButtonZapPlaybackChange.Name = "ButtonZapPlaybackChange";
@@ -78,30 +78,30 @@ namespace Zalnodor.AppControls
             this.ButtonZapPlaybackChange.TabStop = false;
             this.toolTip.SetToolTip(this.ButtonZapPlaybackChange, resources.GetString("ButtonZapPlaybackChange.ToolTip"));
             this.ButtonZapPlaybackChange.TwoState = true;
-            this.ButtonZapPlaybackChange.UncheckedHoverImage = global::CommonImageResource.sabi_play_02;
-            this.ButtonZapPlaybackChange.UncheckedInactiveImage = global::CommonImageResource.sabi_play_04;
-            this.ButtonZapPlaybackChange.UncheckedNormalImage = global::CommonImageResource.sabi_play_01;
-            this.ButtonZapPlaybackChange.UncheckedPressImage = global::CommonImageResource.sabi_play_03;
+            this.ButtonZapPlaybackChange.UncheckedHoverImage = global::Zalnodor.CommonImageResource.sabi_play_02;
+            this.ButtonZapPlaybackChange.UncheckedInactiveImage = global::Zalnodor.CommonImageResource.sabi_play_04;
+            this.ButtonZapPlaybackChange.UncheckedNormalImage = global::Zalnodor.CommonImageResource.sabi_play_01;
+            this.ButtonZapPlaybackChange.UncheckedPressImage = global::Zalnodor.CommonImageResource.sabi_play_03;
             // 
             // Volume
             // 
             this.Volume.BackColor = System.Drawing.Color.Transparent;
             resources.ApplyResources(this.Volume, "Volume");
-            this.Volume.HoverVolumeKnobImage = global::CommonImageResource.volbtn02;
-            this.Volume.InactiveVolumeKnobImage = global::CommonImageResource.volbtn05;
+            this.Volume.HoverVolumeKnobImage = global::Zalnodor.CommonImageResource.volbtn02;
+            this.Volume.InactiveVolumeKnobImage = global::Zalnodor.CommonImageResource.volbtn05;
             this.Volume.LeftSpeakerIconWidth = 6;
             this.Volume.MaxVolumeValue = 100;
             this.Volume.MinimumSize = new System.Drawing.Size(134, 0);
             this.Volume.MinVolumeValue = 0;
             this.Volume.Name = "Volume";
-            this.Volume.NormalVolumeKnobImage = global::CommonImageResource.volbtn01;
+            this.Volume.NormalVolumeKnobImage = global::Zalnodor.CommonImageResource.volbtn01;
             this.Volume.NowVolumeValue = 0;
-            this.Volume.PressedVolumeKnobImage = global::CommonImageResource.volbtn03;
+            this.Volume.PressedVolumeKnobImage = global::Zalnodor.CommonImageResource.volbtn03;
             this.Volume.RightSpeakerIconWidth = 15;
             this.Volume.TabStop = false;
             this.Volume.VolumeBarEndX = 143;
-            this.Volume.VolumeBarImage = global::CommonImageResource.volume;
-            this.Volume.VolumeBarMuteImage = global::CommonImageResource.volumeMute;
+            this.Volume.VolumeBarImage = global::Zalnodor.CommonImageResource.volume;
+            this.Volume.VolumeBarMuteImage = global::Zalnodor.CommonImageResource.volumeMute;
             this.Volume.VolumeBarStartX = 10;
             this.Volume.VolumeControlToolTipText = null;
             this.Volume.VolumeMute = false;
@@ -123,10 +123,10 @@ namespace Zalnodor.AppControls
             this.ButtonBackward.TabStop = false;
             this.toolTip.SetToolTip(this.ButtonBackward, resources.GetString("ButtonBackward.ToolTip"));
             this.ButtonBackward.TwoState = false;
-            this.ButtonBackward.UncheckedHoverImage = global::CommonImageResource.rew_02;
-            this.ButtonBackward.UncheckedInactiveImage = global::CommonImageResource.rew_04;
-            this.ButtonBackward.UncheckedNormalImage = global::CommonImageResource.rew_01;
-            this.ButtonBackward.UncheckedPressImage = global::CommonImageResource.rew_03;
+            this.ButtonBackward.UncheckedHoverImage = global::Zalnodor.CommonImageResource.rew_02;
+            this.ButtonBackward.UncheckedInactiveImage = global::Zalnodor.CommonImageResource.rew_04;
+            this.ButtonBackward.UncheckedNormalImage = global::Zalnodor.CommonImageResource.rew_01;
+            this.ButtonBackward.UncheckedPressImage = global::Zalnodor.CommonImageResource.rew_03;
             // 
             // ButtonForward
             // 
@@ -145,10 +145,10 @@ namespace Zalnodor.AppControls
             this.ButtonForward.TabStop = false;
             this.toolTip.SetToolTip(this.ButtonForward, resources.GetString("ButtonForward.ToolTip"));
             this.ButtonForward.TwoState = false;
-            this.ButtonForward.UncheckedHoverImage = global::CommonImageResource.ff_02;
-            this.ButtonForward.UncheckedInactiveImage = global::CommonImageResource.ff_04;
-            this.ButtonForward.UncheckedNormalImage = global::CommonImageResource.ff_01;
-            this.ButtonForward.UncheckedPressImage = global::CommonImageResource.ff_03;
+            this.ButtonForward.UncheckedHoverImage = global::Zalnodor.CommonImageResource.ff_02;
+            this.ButtonForward.UncheckedInactiveImage = global::Zalnodor.CommonImageResource.ff_04;
+            this.ButtonForward.UncheckedNormalImage = global::Zalnodor.CommonImageResource.ff_01;
+            this.ButtonForward.UncheckedPressImage = global::Zalnodor.CommonImageResource.ff_03;
             // 
             // ButtonPlayPause
             // 
@@ -156,10 +156,10 @@ namespace Zalnodor.AppControls
             this.ButtonPlayPause.AutoCheck = false;
             this.ButtonPlayPause.BackColor = System.Drawing.Color.Transparent;
             this.ButtonPlayPause.Checked = false;
-            this.ButtonPlayPause.CheckedHoverImage = global::CommonImageResource.pouse_02;
-            this.ButtonPlayPause.CheckedInactiveImage = global::CommonImageResource.pouse_04;
-            this.ButtonPlayPause.CheckedNormalImage = global::CommonImageResource.pouse_01;
-            this.ButtonPlayPause.CheckedPressImage = global::CommonImageResource.pouse_03;
+            this.ButtonPlayPause.CheckedHoverImage = global::Zalnodor.CommonImageResource.pouse_02;
+            this.ButtonPlayPause.CheckedInactiveImage = global::Zalnodor.CommonImageResource.pouse_04;
+            this.ButtonPlayPause.CheckedNormalImage = global::Zalnodor.CommonImageResource.pouse_01;
+            this.ButtonPlayPause.CheckedPressImage = global::Zalnodor.CommonImageResource.pouse_03;
             this.ButtonPlayPause.IconImage = null;
             resources.ApplyResources(this.ButtonPlayPause, "ButtonPlayPause");
             this.ButtonPlayPause.Name = "ButtonPlayPause";
@@ -167,10 +167,10 @@ namespace Zalnodor.AppControls
             this.ButtonPlayPause.TabStop = false;
             this.toolTip.SetToolTip(this.ButtonPlayPause, resources.GetString("ButtonPlayPause.ToolTip"));
             this.ButtonPlayPause.TwoState = true;
-            this.ButtonPlayPause.UncheckedHoverImage = global::CommonImageResource.play_02;
-            this.ButtonPlayPause.UncheckedInactiveImage = global::CommonImageResource.play_04;
-            this.ButtonPlayPause.UncheckedNormalImage = global::CommonImageResource.play_01;
-            this.ButtonPlayPause.UncheckedPressImage = global::CommonImageResource.play_03;
+            this.ButtonPlayPause.UncheckedHoverImage = global::Zalnodor.CommonImageResource.play_02;
+            this.ButtonPlayPause.UncheckedInactiveImage = global::Zalnodor.CommonImageResource.play_04;
+            this.ButtonPlayPause.UncheckedNormalImage = global::Zalnodor.CommonImageResource.play_01;
+            this.ButtonPlayPause.UncheckedPressImage = global::Zalnodor.CommonImageResource.play_03;
             // 
             // AppPlayerControlPanel
             // 

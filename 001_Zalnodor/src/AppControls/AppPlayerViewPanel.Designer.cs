@@ -1,4 +1,3 @@
-using Zalnodor.StaticResources;
 
 namespace Zalnodor.AppControls
 {

@@ -4,8 +4,6 @@ using System.ComponentModel;
 
 using Zalnodor.Controls;
 using Zalnodor.Properties;
-using Zalnodor.Music.PlayerEngine;
-using Zalnodor.StaticResources;
 
 
 namespace Zalnodor.AppControls

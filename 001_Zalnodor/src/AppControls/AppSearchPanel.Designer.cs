@@ -3,7 +3,6 @@ using System.Text;
 using System.Drawing;
 using System.Windows.Forms;
 using Zalnodor.Controls;
-using Zalnodor.StyleManager;
 
 namespace Zalnodor.AppControls
 {

@@ -4,7 +4,6 @@ namespace Zalnodor.AppControls
     using System.Drawing.Drawing2D;
 
     using Zalnodor.Controls;
-    using Zalnodor.StyleManager;
 
     /// <summary>
     /// 分類：Zalnodor.AppControls

@@ -6,7 +6,6 @@ using Zalnodor.Music.Database;
 using System.Xml;
 using System.Xml.XPath;
 using Zalnodor.Lasso;
-using Zalnodor.General;
 
 namespace Zalnodor.Lasso
 {

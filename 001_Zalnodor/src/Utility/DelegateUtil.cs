@@ -35,7 +35,7 @@ namespace Zalnodor.Utility
             }
 
             // PropertyInfoオブジェクトを取得
-            PropertyInfo pi = type.GetProperty(propName);
+            System.Reflection.PropertyInfo pi = type.GetProperty(propName);
             // Delegateの作成
             return (FunctionDelegate<T>)Delegate.CreateDelegate(typeof(FunctionDelegate<T>), target, pi.GetGetMethod());
         }
@@ -63,7 +63,7 @@ namespace Zalnodor.Utility
             }
 
             // PropertyInfoオブジェクトを取得
-            PropertyInfo pi = type.GetProperty(propName);
+            System.Reflection.PropertyInfo pi = type.GetProperty(propName);
             // Delegateの作成
             return (SubDelegate<T>)Delegate.CreateDelegate(typeof(SubDelegate<T>), target, pi.GetSetMethod());
         }

@@ -14,6 +14,10 @@ namespace Zalnodor.Utility
     {
         EVENT_WAIT_TIMEOUT = 0,
         EVENT_NORMAL = 1,
+        /// <summary>
+        /// The player thread's name for EVENT_WAIT_TIMEOUT: the wait ended by its timeout.
+        /// </summary>
+        EVENT_WAIT_RESULT_TIMEOUT = EVENT_WAIT_TIMEOUT,
     }
 
     public delegate bool EqualsDelegate<T>(T val1, T val2);
@@ -31,6 +35,24 @@ namespace Zalnodor.Utility
     public delegate R FunctionDelegate<R, P1, P2, P3, P4>(P1 p1, P2 p2, P3 p3, P4 p4);
     public delegate R FunctionDelegate<R, P1, P2, P3, P4, P5>(P1 p1, P2 p2, P3 p3, P4 p4, P5 p5);
     public delegate R FunctionDelegate<R, P1, P2, P3, P4, P5, P6>(P1 p1, P2 p2, P3 p3, P4 p4, P5 p5, P6 p6);
+
+    public delegate void SubDelegate();
+    public delegate void SubDelegate<P1>(P1 p1);
+    public delegate void SubDelegate<P1, P2>(P1 p1, P2 p2);
+    public delegate void SubDelegate<P1, P2, P3>(P1 p1, P2 p2, P3 p3);
+    public delegate void SubDelegate<P1, P2, P3, P4>(P1 p1, P2 p2, P3 p3, P4 p4);
+
+    /// <summary>
+    /// Work run by IBackgroundTaskManager on a worker thread; requestID is the value AddRequest returned.
+    /// </summary>
+    public delegate void TaskMethodHandler(int requestID, object userParams);
+
+    public delegate void TaskStateChangeEventHandler(ITaskStateChangeArgs args);
+
+    /// <summary>
+    /// Raised on a worker thread when it starts (started = true) and when it ends.
+    /// </summary>
+    public delegate void TaskThreadCallback(IBackgroundTaskManager sender, bool started);
 
     public interface IBackgroundTaskManager
     {

@@ -7,6 +7,7 @@ using System.Runtime.InteropServices;
 using System.Text.RegularExpressions;
 
 using Zalnodor.Utility.Win32;
+using Zalnodor.Win32;
 
 namespace Zalnodor.Utility
 {

@@ -8,11 +8,9 @@ using System.Drawing;
 using System.Data;
 using System.Data.Common;
 
-using AMG.Lasso;
 using Zalnodor.Music.File;
 using Zalnodor.Music.Types;
 using Zalnodor.Utility;
-using MusicEditor;
 using System.IO;
 
 namespace Zalnodor.Music.Database

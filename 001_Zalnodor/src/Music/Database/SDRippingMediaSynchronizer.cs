@@ -9,8 +9,7 @@ namespace Zalnodor.Music.Database
     using Zalnodor.Music.Database.DAP;
     using Zalnodor.Music.Types;
     using Zalnodor.Music.Database.DAP.DapBuilder;
-    using Zalnodor.Music.Database.MIA.Dependency;
-    using Zalnodor.Music.Analyze.SoundNavigator;
+    using static Zalnodor.Music.Analyze.SoundNavigator;
     using System.Collections;
     using Zalnodor.Music.File.Sync;
     using Zalnodor.Music.Database.SDRipping;

@@ -2,7 +2,6 @@ using System;
 using AxQTOControlLib;
 using System.Runtime.InteropServices;
 using Zalnodor.Music.Types;
-using Zalnodor.WinForms;
 using System.Windows.Forms;
 using System.IO;
 

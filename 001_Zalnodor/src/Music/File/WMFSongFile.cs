@@ -286,7 +286,7 @@ namespace Zalnodor.Music.File {
         /// <returns>楽曲情報</returns>
         public ISongInfo readSongInfo() {
             
-            if (!File.Exists(mFilePath) &&
+            if (!System.IO.File.Exists(mFilePath) &&
                 !Directory.Exists(Path.GetDirectoryName(mFilePath)) ) {
                 throw new MusicFileException(mFilePath,MusicFileException.ErrorType.FileNotFound);
             }
@@ -413,7 +413,7 @@ namespace Zalnodor.Music.File {
         /// </summary>
         /// <returns>操作オブジェクト</returns>
         private TagEditor getEditor() {
-            if (!File.Exists(this.mFilePath) &&
+            if (!System.IO.File.Exists(this.mFilePath) &&
                 !Directory.Exists(Path.GetDirectoryName(this.mFilePath)) ) {
                 throw new MusicFileException(this.mFilePath, MusicFileException.ErrorType.FileNotFound);
             }
@@ -477,7 +477,7 @@ namespace Zalnodor.Music.File {
         /// <returns>リーダ</returns>
         public BinaryReader getPCMReader() {
             
-            if (!File.Exists(this.mFilePath)) {
+            if (!System.IO.File.Exists(this.mFilePath)) {
                 if (!Directory.Exists(Path.GetDirectoryName(this.mFilePath)))
                     throw new MusicFileException(this.mFilePath, MusicFileException.ErrorType.DirectoryNotFound);
                 throw new MusicFileException(this.mFilePath, MusicFileException.ErrorType.FileNotFound);
@@ -490,7 +490,7 @@ namespace Zalnodor.Music.File {
         }
         public BinaryReader getPCMReaderEx(int outputSampleRate, int outputSampleBit, int outputSampleCh) {
 
-            if (!File.Exists(this.mFilePath)) {
+            if (!System.IO.File.Exists(this.mFilePath)) {
                 if (!Directory.Exists(Path.GetDirectoryName(this.mFilePath))) {
                     throw new MusicFileException(this.mFilePath, MusicFileException.ErrorType.DirectoryNotFound);
                 }
@@ -512,7 +512,7 @@ namespace Zalnodor.Music.File {
         /// </summary>
         /// <returns></returns>
         public double getFineDuration() {
-            if (!File.Exists(mFilePath) &&
+            if (!System.IO.File.Exists(mFilePath) &&
                 !Directory.Exists(Path.GetDirectoryName(mFilePath))) {
                 throw new MusicFileException(mFilePath, MusicFileException.ErrorType.FileNotFound);
             }
@@ -630,7 +630,8 @@ namespace Zalnodor.Music.File {
                         _edit.Flush();
                         _edit.Close();
                     } finally {
-                        Marshal.ReleaseComObject(_edit);
+                        if (Marshal.IsComObject(_edit))
+                            Marshal.ReleaseComObject(_edit);
                         _edit = null;
                     }
                 }

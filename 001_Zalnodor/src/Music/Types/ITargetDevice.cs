@@ -2,13 +2,8 @@ using System;
 
 using Microsoft.Win32;
 
-using Zalnodor.Music.Kernel;
-using Zalnodor.Music.Data;
 
-using WMPLib;
-using Zalnodor.Music.Utility;
 using System.Drawing;
-using Zalnodor.Utility.Utilities;
 using System.Drawing.Design;
 using System.Windows.Forms.Design;
 using System.Windows.Forms;

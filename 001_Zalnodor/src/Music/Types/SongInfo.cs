@@ -4,14 +4,8 @@ using System.IO;
 using System.Drawing;
 using System.Xml.Serialization;
 
-using Zalnodor.Music.Drm;
 using Zalnodor.Utility;
-using Zalnodor.Utility.Utilities;
 
-using WMF = Microsoft.WindowsMediaFormat;
-using AMG = AMG.Lasso;
-using TagLib;
-using Zalnodor.Music.Utility;
 
 namespace Zalnodor.Music.Types
 {

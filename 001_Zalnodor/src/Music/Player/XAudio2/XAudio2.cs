@@ -57,6 +57,8 @@ namespace Zalnodor.Music.Player.XAudio2
     {
         /// <summary> 初期化前 </summary>
         UNINITIALIZED = 0,
+        /// <summary> 状態なし（初期化前と同じ値） </summary>
+        NONE = UNINITIALIZED,
         /// <summary> 最初のファイル情報待ち </summary>
         WAIT_FIRST_FILE_INFO = 1,
         /// <summary> 再生準備完了 </summary>
@@ -74,6 +76,8 @@ namespace Zalnodor.Music.Player.XAudio2
     {
         /// <summary> ファイル変更 </summary>
         PREPARATION_TYPE_FILE_CHANGE = 0,
+        /// <summary> 準備完了・デコード可（ファイル変更直後と同じ値） </summary>
+        PREPARATION_TYPE_IDLE = PREPARATION_TYPE_FILE_CHANGE,
         /// <summary> 再生位置変更 </summary>
         PREPARATION_TYPE_POSITION_CHANGE = 1,
         /// <summary> ファイル変更エラー </summary>

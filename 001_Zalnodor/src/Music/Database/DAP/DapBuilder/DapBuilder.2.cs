@@ -4,16 +4,9 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.Drawing;
 using System.Drawing.Imaging;
-using AMG.Jpn.Lasso;
-using AMG.Lasso;
-using Zalnodor.Data.Custom;
 using Zalnodor.Music.Database.DAP.DapBuilder;
-using Zalnodor.Music.Database.Exception;
 using Zalnodor.Music.Types;
-using Zalnodor.Nav.AM;
 using Zalnodor.Utility;
-using MelodyIO;
-using TagIO;
 
 namespace Zalnodor.Music.Database.DAP.DapBuilder
 {
@@ -225,6 +218,7 @@ namespace Zalnodor.Music.Database.DAP
 			CopySongFile,
 			CreateAlbumArt,
 			CreateDatabase,
+			CopyFiles,
 		}
 		public void Clear()
 		{
@@ -276,6 +270,14 @@ namespace Zalnodor.Music.Database.DAP
 				}
 			}
 			return false;
+		}
+		/// <summary>
+		/// The same without the free space, which is left out of the change test.
+		/// </summary>
+		public bool GetProgress(ref Phase pPhase, ref int pIndex, ref int pCount, ref string pFileName)
+		{
+			long freeSpace = GetFreeSpace();
+			return GetProgress(ref pPhase, ref pIndex, ref pCount, ref pFileName, ref freeSpace);
 		}
 		private Object oLock = new Object();
 		private Phase phase = Phase.None;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Zalnodor.IO.MemoryAccess;
 using Zalnodor.Utility;
 using WORD = Zalnodor.Utility.WinDef.WORD;
 using DWORD = Zalnodor.Utility.WinDef.DWORD;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Runtime.InteropServices;
 using Zalnodor.Utility;
+using WinDef = Zalnodor.Utility.WinDef;
 
 namespace Zalnodor.Music.Database.DAP.DapBuilder
 {

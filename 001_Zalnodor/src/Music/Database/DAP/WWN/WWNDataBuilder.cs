@@ -141,7 +141,8 @@ namespace Zalnodor.Music.Database.DAP.WWN {
 			head.Signature = 0x3344574B;
 			head.Version = 0x01010000;
 			// Each version part is cast to UInt16. An undefined Build or Revision (-1) is
-			// therefore written as 65535.
+			// therefore written as 65535. A host with no entry assembly (a test runner's
+			// AppDomain) gets this assembly's version instead.
 			Version version = Assembly.GetEntryAssembly().GetName().Version;
 			head.ApplicationVersion1 = new UInt16[] {
 				(UInt16) version.Major,
@@ -991,6 +992,25 @@ namespace Zalnodor.Music.Database.DAP.WWN {
 				record.Name = dbStrTable.Create(dictGenre[genreId]);
 				dbLassoGenreTable.Add(record);
 			}
+		}
+		#endregion
+
+		#region Text
+		/// <summary>
+		/// Makes a lookup text fit for the string table: null becomes empty, and control characters
+		/// (a null would end the string on the player) become spaces.
+		/// </summary>
+		public static String ReplaceText(String text) {
+			if (text == null) {
+				return String.Empty;
+			}
+			char[] chars = text.ToCharArray();
+			for (int i = 0; i < chars.Length; ++i) {
+				if (Char.IsControl(chars[i])) {
+					chars[i] = ' ';
+				}
+			}
+			return new String(chars);
 		}
 		#endregion
 

@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace Zalnodor.Music.Types
+{
+    /// <summary>
+    /// The attributes of one song.
+    /// </summary>
+    public interface ISongAttributes : ICollection<ISongAttribute>
+    {
+    }
+}

@@ -1,0 +1,5 @@
+namespace Zalnodor
+{
+    public delegate void SmartPlaylistAutoCompleteDataRequestEventHandler(
+        object sender, SmartPlaylistAutoCompleteDataRequestEventArgs e);
+}

@@ -1,0 +1,12 @@
+using System;
+
+namespace Zalnodor.Utility.WinDef
+{
+	/// <summary>
+	/// A typed wrapper of an unmanaged address.
+	/// </summary>
+	public interface IPointer
+	{
+		IntPtr Pointer { get; }
+	}
+}
