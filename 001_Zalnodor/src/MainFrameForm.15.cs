@@ -6,7 +6,6 @@ using System.Globalization;
 using System.IO;
 using System.Threading;
 using System.Windows.Forms;
-using QTOLibrary;
 using Zalnodor.Controls;
 using Zalnodor.Music;
 using Zalnodor.Music.Database;

@@ -17,7 +17,6 @@ using Zalnodor.Music.Types;
 using Zalnodor.Properties;
 using Zalnodor.Utility;
 using Zalnodor.Win32;
-using AxQTOControlLib;
 using System.Xml;
 namespace Zalnodor
 {

@@ -10,9 +10,6 @@ using System.Windows.Forms;
 using System.Net.NetworkInformation;
 using System.Data;
 
-using QTOControlLib;
-using AxQTOControlLib;
-using QTOLibrary;
 
 
 using Microsoft.Win32;

@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Security;
 using System.Text;
-using WMPLib;
 using Zalnodor.Utility;
 using Zalnodor.Common;
 using Zalnodor.Controls;

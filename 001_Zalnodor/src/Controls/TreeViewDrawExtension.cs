@@ -13,7 +13,7 @@ namespace Zalnodor.Controls
         /// 項目の背景・文字・選択グラデーションのブラシ一式。
         /// Setup で色を決め、Refresh で項目1行の大きさに合わせてブラシを作り直す。
         /// </summary>
-        public class BrushSet : IDisposable
+        public class BrushSet
         {
             private Color _background = Color.White;
             private Color _foreground = Color.Black;
@@ -45,7 +45,7 @@ namespace Zalnodor.Controls
             /// </summary>
             public void Refresh(Size itemSize)
             {
-                Dispose();
+                DisposeBrushes();
                 Rectangle rect = new Rectangle(0, 0, Math.Max(1, itemSize.Width), Math.Max(1, itemSize.Height));
                 _backgroundBrush = new SolidBrush(_background);
                 _foregroundBrush = new SolidBrush(_foreground);
@@ -59,7 +59,7 @@ namespace Zalnodor.Controls
             /// <summary>選択項目のグラデーションブラシ</summary>
             public Brush Select { get { return _selectBrush; } }
 
-            public void Dispose()
+            private void DisposeBrushes()
             {
                 if (_backgroundBrush != null) _backgroundBrush.Dispose();
                 if (_foregroundBrush != null) _foregroundBrush.Dispose();

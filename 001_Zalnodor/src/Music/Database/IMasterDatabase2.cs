@@ -48,7 +48,7 @@ namespace Zalnodor.Music.Database
         void CopyPlaylist(uint toTarget, uint fromTarget, string playlistName);
         IList<string> ReadPlaylistSong(uint targetID, string playlistName);
         void ReplacePlaylistSong(uint targetID, string playlistName, IList<string> songIDs);
-        bool AddPlaylistSongs(uint toTargetID, string playlistName, uint fromTargetID, IList<string> songIDs, ProgressDelegate callback);
+        bool AddPlaylistSongs(uint toTargetID, string playlistName, uint fromTargetID, IList<string> songIDs, ProgressDelegate callback = null);
         void DeletePlaylistSong(uint targetID, string playlistName, IList<int> listSongIDs);
         void SetPlaylistAtt(uint targetID, string playlistID, int attID, int subID, IList<int> intValues, IList<string> strValues);
 

@@ -77,14 +77,7 @@ namespace Zalnodor.Music.File
 					info.SAMPLE_RATE = file.Properties.AudioSampleRate;
 					info.SAMPLE_BIT = file.Properties.BitsPerSample;
 					info.SAMPLE_CH = file.Properties.AudioChannels;
-					TagLib.Tag tag = file.Tag;
-					info.SONG_NAME = tag.Title ?? "";
-					info.ARTIST_NAME = tag.FirstPerformer ?? "";
-					info.ALBUM_NAME = tag.Album ?? "";
-					info.GENRE_NAME = tag.FirstGenre ?? "";
-					info.ALBUM_TRACK = (int)tag.Track;
-					info.YEAR = tag.Year == 0 ? "" : tag.Year.ToString();
-					info.DESCRIPTION = tag.Comment ?? "";
+					WaveSongFile.readTags(file, info);
 				}
 			}
 			catch (Exception e)

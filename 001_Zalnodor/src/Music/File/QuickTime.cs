@@ -1,5 +1,4 @@
 using System;
-using AxQTOControlLib;
 using System.Runtime.InteropServices;
 using Zalnodor.Music.Types;
 using System.Windows.Forms;

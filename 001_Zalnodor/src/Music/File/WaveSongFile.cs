@@ -89,6 +89,33 @@ namespace Zalnodor.Music.File
 				return readLayout(stream);
 		}
 
+		/// <summary>
+		/// Tags from the LIST INFO chunk under the ids Windows uses (INAM title, IART artist, IPRD
+		/// album, IGNR genre, ICRD year, ITRK or IPRT track), else from an "id3 " chunk.
+		/// </summary>
+		internal static void readTags(TagLib.File file, ISongInfo info)
+		{
+			TagLib.Riff.InfoTag infoTag = file.GetTag(TagLib.TagTypes.RiffInfo) as TagLib.Riff.InfoTag;
+			TagLib.Tag tag = file.Tag;
+			Func<string, string, string> value = (id, other) => {
+				string s = infoTag == null ? null : string.Join("; ", infoTag.GetValuesAsStrings(id));
+				return string.IsNullOrEmpty(s) ? (other ?? "") : s;
+			};
+			info.SONG_NAME = value("INAM", tag.Title);
+			info.ARTIST_NAME = value("IART", tag.FirstPerformer);
+			info.ALBUM_NAME = value("IPRD", tag.Album);
+			info.GENRE_NAME = value("IGNR", tag.FirstGenre);
+			info.YEAR = value("ICRD", tag.Year == 0 ? "" : tag.Year.ToString()).ParseYear();
+			info.DESCRIPTION = value("ICMT", tag.Comment);
+			int track;
+			info.ALBUM_TRACK = int.TryParse(value("ITRK", value("IPRT", tag.Track.ToString())), out track) ? track : 0;
+			if (0 < tag.Pictures.Length)
+			{
+				TagLib.IPicture pic = tag.Pictures[0];
+				info.PICT_ID = new PictureContents(pic.MimeType, pic.Data.Data, (int)pic.Type, pic.Description);
+			}
+		}
+
 		public ISongInfo readSongInfo()
 		{
 			Layout layout = readLayout();
@@ -118,21 +145,7 @@ namespace Zalnodor.Music.File
 			{
 				using (TagLib.File file = TagLib.File.Create(mFilePath, "audio/wav", TagLib.ReadStyle.None))
 				{
-					TagLib.Tag tag = file.Tag;
-					info.SONG_NAME = tag.Title ?? "";
-					info.ARTIST_NAME = tag.FirstPerformer ?? "";
-					info.ALBUM_ARTIST_NAME = tag.FirstAlbumArtist ?? "";
-					info.ALBUM_NAME = tag.Album ?? "";
-					info.GENRE_NAME = tag.FirstGenre ?? "";
-					info.ALBUM_TRACK = (int)tag.Track;
-					info.YEAR = tag.Year == 0 ? "" : tag.Year.ToString();
-					info.COMPOSER_NAME = tag.FirstComposer ?? "";
-					info.DESCRIPTION = tag.Comment ?? "";
-					if (0 < tag.Pictures.Length)
-					{
-						TagLib.IPicture pic = tag.Pictures[0];
-						info.PICT_ID = new PictureContents(pic.MimeType, pic.Data.Data, (int)pic.Type, pic.Description);
-					}
+					readTags(file, info);
 				}
 			}
 			catch (Exception e)
@@ -157,22 +170,22 @@ namespace Zalnodor.Music.File
 		}
 
 		/// <summary>
-		/// Writes the same fields as the other song files: title, artist, album, genre, track
-		/// number and year.
+		/// Writes the same fields as the other song files (title, artist, album, genre, track
+		/// number, year) to the LIST INFO chunk; an empty value removes its entry.
 		/// </summary>
 		public void writeSongInfo(ISongInfo info)
 		{
 			checkExists();
 			using (TagLib.File file = TagLib.File.Create(mFilePath, "audio/wav", TagLib.ReadStyle.None))
 			{
-				TagLib.Tag tag = file.Tag;
-				tag.Title = info.SONG_NAME;
-				tag.Performers = string.IsNullOrEmpty(info.ARTIST_NAME) ? new string[0] : new[] { info.ARTIST_NAME };
-				tag.Album = info.ALBUM_NAME;
-				tag.Genres = string.IsNullOrEmpty(info.GENRE_NAME) ? new string[0] : new[] { info.GENRE_NAME };
-				tag.Track = (uint)Math.Max(info.ALBUM_TRACK, 0);
-				uint year;
-				tag.Year = uint.TryParse(info.YEAR, out year) ? year : 0;
+				TagLib.Riff.InfoTag tag = (TagLib.Riff.InfoTag)file.GetTag(TagLib.TagTypes.RiffInfo, true);
+				tag.SetValue("INAM", info.SONG_NAME);
+				tag.SetValue("IART", info.ARTIST_NAME);
+				tag.SetValue("IPRD", info.ALBUM_NAME);
+				tag.SetValue("IGNR", info.GENRE_NAME);
+				tag.SetValue("ICRD", info.YEAR);
+				tag.RemoveValue("IPRT");
+				tag.SetValue("ITRK", info.ALBUM_TRACK == 0 ? "" : info.ALBUM_TRACK.ToString());
 				file.Save();
 			}
 		}
