@@ -155,6 +155,8 @@ namespace Zalnodor
         private SerialCheckForm()
         {
             InitializeComponent();
+            // OK closes the form itself once certified; under Mono a DialogResult set by the button would close it at once.
+            this.buttonOk.DialogResult = DialogResult.None;
 
             // ウィンドウのキャプションを変更
             this.Text = Application.ProductName;

@@ -68,7 +68,7 @@ namespace Zalnodor.Tests
 				if (passed) lookup.Start(CultureInfo.CurrentUICulture);
 
 				Assert.False(passed);
-				Assert.True(answered);
+				Assert.True(answered, "no answer shown");
 				Assert.Equal(1, server.RequestCount);
 			}
 			Assert.NotEqual(11, (int)Settings["SerialCertificateDone"] % 13);

@@ -24,16 +24,16 @@ namespace Zalnodor.Utility
 		/// </summary>
 		public override int Read(byte[] buffer, int offset, int count)
 		{
-			if (posEnd <= this.Position)
+			if (posEnd <= base.Position)
 			{
 				return 0;
 			}
-			int nSize = Math.Min(count, (int)(posEnd - this.Position));
+			int nSize = Math.Min(count, (int)(posEnd - base.Position));
 			return base.Read(buffer, offset, nSize);
 		}
 		public override int ReadByte()
 		{
-			if(posEnd <= this.Position)
+			if(posEnd <= base.Position)
 			{
 				return -1;
 			}

@@ -8,6 +8,7 @@ using System.Drawing;
 using System.Data;
 using System.Data.Common;
 
+using AMG.Lasso;
 using Zalnodor.Music.File;
 using Zalnodor.Music.Types;
 using Zalnodor.Utility;

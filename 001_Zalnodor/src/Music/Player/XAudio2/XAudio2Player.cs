@@ -74,15 +74,13 @@ namespace Zalnodor.Music.Player.XAudio2
 			{
 				raisePositionChanged();
 			}
-			if (status == last)
-			{
-				return;
-			}
-			if (status == PLAY_STATUS.END)
+			// Only a change seen after playback began counts: a new file starts from INVALID.
+			bool wasPlaying = (last == PLAY_STATUS.PLAY || last == PLAY_STATUS.SABI_PLAY);
+			if (status == PLAY_STATUS.END && wasPlaying)
 			{
 				raiseStop(PlaybackStopState.MediaEnded);
 			}
-			else if (status == PLAY_STATUS.STOP)
+			else if (status == PLAY_STATUS.STOP && (wasPlaying || last == PLAY_STATUS.PAUSE))
 			{
 				raiseStop(PlaybackStopState.UserStop);
 			}
