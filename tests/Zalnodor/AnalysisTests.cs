@@ -2,11 +2,13 @@ using System;
 using System.Configuration;
 using System.Data;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using System.Xml;
 using Xunit;
 using Zalnodor.Lasso;
+using Zalnodor.Utility;
 using ZalnodorStubs;
 
 namespace Zalnodor.Tests
@@ -32,6 +34,8 @@ namespace Zalnodor.Tests
 			Assert.True(site.IsLoopback);
 			Settings["SerialCertificateSite"] = site.ToString();
 			Settings["SerialCertificateDone"] = 0;
+			string log = Path.GetTempFileName(), oldLog = ExceptionLog.FilePath;
+			ExceptionLog.FilePath = log;	// an answer that fails to parse would be logged there
 
 			// a lookup that would start: one song not looked up yet
 			var songs = new DataTable();
@@ -71,6 +75,9 @@ namespace Zalnodor.Tests
 				Assert.True(answered, "no answer shown");
 				Assert.Equal(1, server.RequestCount);
 			}
+			ExceptionLog.FilePath = oldLog;
+			Assert.Equal("", File.ReadAllText(log));
+			File.Delete(log);
 			Assert.NotEqual(11, (int)Settings["SerialCertificateDone"] % 13);
 			Assert.True(lookup.IsStopped);
 		}
