@@ -1,7 +1,8 @@
 /* Stand-in for jksne.dll, the SoundNavigator analysis engine (Music/Analyze/SoundNavigator.cs).
    It measures the 16-bit PCM it is fed: loudness, brightness (zero-crossing rate) and dynamics
    choose a mood category 1..13 (SoundNavigator.CategoryID), and the climax is the start, in
-   milliseconds, of the loudest 5-second stretch. One analysis at a time, as the callers do. */
+   milliseconds, of the loudest stretch (the loudest 5 seconds, moved back to where that loud
+   part begins). One analysis at a time, as the callers do. */
 #include <math.h>
 #include <stdlib.h>
 #include <string.h>
@@ -113,6 +114,8 @@ int finalizeAnalysis(void)
 		if (i >= window) sum -= blocks[i - window];
 		if (i >= window - 1 && sum > best * (1 + 1e-9)) { best = sum; bestStart = i - window + 1; }
 	}
+	/* back to where that stretch begins: preceding blocks at least half as loud, for up to one window */
+	for (i = 0; i < window && bestStart > 0 && blocks[bestStart - 1] >= best / window / 2; i++) bestStart--;
 	result1 = cat;
 	result2 = bestStart * BLOCK_MS;
 	return 1;

@@ -388,7 +388,7 @@ namespace Zalnodor
 					return;
 				}
 				// Only the first selected row is used.
-				tocContext.owner.requestWikipediaWithName((string)frmSelect.dataGridView.SelectedRows[0].Cells["Column_ArtistName"].Value);
+				MainFrameForm.requestWikipediaWithName((string)frmSelect.dataGridView.SelectedRows[0].Cells["Column_ArtistName"].Value);
 			}
 
 			public void OnSearchAmazon(object sender, EventArgs args)
@@ -397,7 +397,7 @@ namespace Zalnodor
 				{
 					return;
 				}
-				tocContext.owner.requestAmazonWithName(
+				MainFrameForm.requestAmazonWithName(
 					(string)frmSelect.dataGridView.SelectedRows[0].Cells["Column_ArtistName"].Value,
 					(string)frmSelect.dataGridView.SelectedRows[0].Cells["Column_Title"].Value);
 			}

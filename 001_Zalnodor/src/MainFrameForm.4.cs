@@ -277,7 +277,7 @@ namespace Zalnodor
                 }
             }
             //NewDatabaseシステムエリアより、DatabaseUpdate.tocを読み込む
-            TocRequest tocs = this.ReadTocRequest(drive[0]);
+            TocRequest tocs = ReadTocRequest(drive[0]);
             // No pending update request file means there is nothing to confirm, so the method
             // reports true without showing a dialog.
             if (tocs == null)
@@ -286,7 +286,7 @@ namespace Zalnodor
             }
 
             //更新リクエストファイルのパスを作成する
-            string fileName = this.MakeUpdateRequestFilePath(drive[0]);
+            string fileName = MakeUpdateRequestFilePath(drive[0]);
 
             //確認ウィンドウ表示
             bool ret = false;

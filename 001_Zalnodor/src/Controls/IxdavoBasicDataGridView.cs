@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Linq;
 using System.Drawing;
 using System.Drawing.Text;
 using System.Windows.Forms;
@@ -107,9 +108,9 @@ namespace Zalnodor.Controls
 			// The width spans only the visible columns minus the horizontal scroll offset, so the
 			// gradient stops at the last column instead of filling the empty area to the right;
 			// the left edge is shifted by one pixel.
-			inRect = new Rectangle(inRect.Left + 1, e.RowBounds.Top, this.Columns.GetColumnsWidth(DataGridViewElementStates.Visible) - this.HorizontalScrollingOffset, e.RowBounds.Height);
+			inRect = new Rectangle(inRect.Left + 1, e.RowBounds.Top, this.Columns.Cast<DataGridViewColumn>().Where(c => c.Visible).Sum(c => c.Width) - this.HorizontalScrollingOffset, e.RowBounds.Height);
 			
-            if ((e.State & DataGridViewElementStates.Selected) == DataGridViewElementStates.Selected)
+            if ((e.State & DataGridViewElementStates.Selected) == DataGridViewElementStates.Selected && inRect.Width > 0 && inRect.Height > 0)
 			{
                 // Background and selection background are turned off so the base painting does not
                 // cover the gradient filled below.

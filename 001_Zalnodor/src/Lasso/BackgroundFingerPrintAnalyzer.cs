@@ -80,7 +80,8 @@ namespace Zalnodor.Lasso
 
         readonly EventWaitHandle evRunning = new EventWaitHandle(true, EventResetMode.ManualReset);
         volatile bool isStopped = true;
-        volatile bool stopRequested;
+        // bumped by Start and Stop: a lookup thread whose run is no longer current ends
+        volatile int runId;
         volatile bool isSuspended;
         volatile bool cancelRequested;
         SynchronizationContext context;
@@ -138,10 +139,10 @@ namespace Zalnodor.Lasso
                     knownInfo.Add(row["ATT_SUB_ID"] + ":" + row["KEY"]);
                 }
             }
-            stopRequested = false;
+            int run = ++runId;
             isStopped = false;
             Resume();
-            Thread thread = new Thread(() => LookupThread(songIDs));
+            Thread thread = new Thread(() => LookupThread(run, songIDs));
             thread.IsBackground = true;
             thread.Name = "BackgroundFingerPrintAnalyzer";
             thread.Start();
@@ -151,7 +152,7 @@ namespace Zalnodor.Lasso
         /// <summary>ルックアップを止めます (終了通知はしません)。</summary>
         public void Stop()
         {
-            stopRequested = true;
+            runId++;
             isStopped = true;
             isSuspended = false;
             evRunning.Set();
@@ -284,13 +285,13 @@ namespace Zalnodor.Lasso
         #region Private
 
         // Runs on the lookup thread: one song after another until done, stopped or the service fails.
-        void LookupThread(List<string> songIDs)
+        void LookupThread(int run, List<string> songIDs)
         {
             AnalysisResut result = AnalysisResut.OK;
             foreach (string songID in songIDs)
             {
                 evRunning.WaitOne();
-                if (stopRequested) return;
+                if (run != runId) return;
                 try
                 {
                     List<TableUpdateData> rows = LookupSong(songID);
@@ -299,7 +300,7 @@ namespace Zalnodor.Lasso
                         result = AnalysisResut.FingerprintError;
                         rows = new List<TableUpdateData> { SongRow(songID, STS_ERROR, 0, 0, "", "", "", "") };
                     }
-                    if (stopRequested) return;
+                    if (run != runId) return;
                     if (updateLookupData != null) Post(() => updateLookupData(rows));
                 }
                 catch (Exception e)
@@ -311,7 +312,7 @@ namespace Zalnodor.Lasso
                     break;
                 }
             }
-            if (stopRequested) return;
+            if (run != runId) return;
             isStopped = true;
             Post(() => Notify(NotifyCompletedEvent, result));
         }

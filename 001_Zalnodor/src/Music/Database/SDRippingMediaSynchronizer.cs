@@ -326,8 +326,8 @@ namespace Zalnodor.Music.Database
         /// </summary>
         private bool syncToTargetCore(bool bDeleteOnly)
         {
-            FunctionDelegate<string, string> getPath = f => string.Format("{0}:\\zalnodor.dap\\{1}", _targetDrive, f);
-            var dapContext = new DapPathContext(string.Format("{0}:\\", _targetDrive));
+            FunctionDelegate<string, string> getPath = f => string.Format("{0}\\zalnodor.dap\\{1}", SDRippingUtil.DriveRoot(_targetDrive), f);
+            var dapContext = new DapPathContext(SDRippingUtil.DriveRoot(_targetDrive) + "\\");
             var dapDirInfo = new DirectoryInfo(getPath(""));
             var dapFileInfo = new FileInfo(getPath("music.dap"));
             // The old database is removed before anything else, so a cancelled or failed run never
@@ -412,7 +412,7 @@ namespace Zalnodor.Music.Database
                                 break;
                             default:
                                 song.ImpressX = (uint)impress;
-                                song.ImpressY = (uint)impress.Conv13To4();
+                                song.ImpressY = (uint)Conv13To4(impress);
                                 break;
                         }
                         dictSongs.Add(fileName, song);
@@ -485,8 +485,8 @@ namespace Zalnodor.Music.Database
                     throw new UserCancelException();
                 }
             };
-            var syncArt = Path.Combine(_targetDrive + ":\\zalnodor.dap", "art");
-            var syncArtXML = Path.Combine(_targetDrive + ":\\zalnodor.dap", "art.sync");
+            var syncArt = Path.Combine(SDRippingUtil.DriveRoot(_targetDrive) + "\\zalnodor.dap", "art");
+            var syncArtXML = Path.Combine(SDRippingUtil.DriveRoot(_targetDrive) + "\\zalnodor.dap", "art.sync");
             var copiedArtFiles = FileSynchronizer.LoadSyncXML(syncArtXML, syncArt);
             try
             {

@@ -961,7 +961,7 @@ namespace Zalnodor.Music.Database
         /// </summary>
         private void listupPlaylistSlidShow(IDictionary<string, SyncPictureContents> dictPicts)
         {
-            IDictionary<uint, string> playlists = _dbMaster.GetAllPlaylistNames(_dev.TargetID, PlaylistContentsKind.Song);
+            IDictionary<string, string> playlists = _dbMaster.GetAllPlaylistNames(_dev.TargetID, PlaylistContentsKind.Song);
 
             foreach (string playlist in playlists.Values)
             {
@@ -1232,7 +1232,7 @@ namespace Zalnodor.Music.Database
 
             Dictionary<string, DapPlaylist> ret = new Dictionary<string, DapPlaylist>();
 
-            IDictionary<uint, string> playlists = _dbMaster.GetAllPlaylistNames(_dev.TargetID, kind);
+            IDictionary<string, string> playlists = _dbMaster.GetAllPlaylistNames(_dev.TargetID, kind);
             foreach (string playlist in playlists.Values)
             {
                 using (DataView view = _dbMaster.CreateCustomFilteredView(_dev.TargetID, playlist, null, null))

@@ -132,7 +132,7 @@ namespace Zalnodor.Music.File
 				// input; for example the first uses now and the second uses now plus 10 ms.
 				DateTime now = DateTime.Now;
 
-				foreach(DriveInfo d in System.IO.DriveInfo.GetDrives())
+				foreach(DriveInfo d in DriveInfo.GetDrives())
 				{
 					char l = d.RootDirectory.Name[0];
 					// Drive A is always skipped, whatever its type.
@@ -176,7 +176,7 @@ namespace Zalnodor.Music.File
 							this._letterSerialMap[l] = FileUtil.GenVolumeSerial(now);
 							now = now.AddMilliseconds(10);
 
-							string strTargetFile = string.Format(@"{0}:\zalnodor.dap\config.settings", l);
+							string strTargetFile = Path.Combine(d.RootDirectory.FullName, @"zalnodor.dap\config.settings");
 							try
 							{
 								if(System.IO.File.Exists(strTargetFile))
@@ -270,7 +270,7 @@ namespace Zalnodor.Music.File
 
 				// The letter is upper-cased because the map keys come from DriveInfo root names,
 				// which are upper case.
-				char cl = char.ToUpper(realPath.ToCharArray()[0]);
+				char cl = char.ToUpper(new DriveInfo(realPath).Name[0]);
 
 				// チェック1.ドライブレターがLetterSerialMapに含まれていなければDriveNotFoundExceptionを送出
 				if(!this._letterSerialMap.ContainsKey(cl))
@@ -305,6 +305,14 @@ namespace Zalnodor.Music.File
 			if(nTarget == 0) new FileNotFoundException("実ファイル名はフォルダでもファイルでもありません。");
 
 			int pos = realPath.IndexOf(':');
+			int posDrive = 1;
+			// A target drive's root can be a folder whose name ends in the colon (".../E:"); its colon ends the drive part.
+			foreach(DriveInfo td in this._targetDrives)
+			{
+				string root = td.RootDirectory.FullName.TrimEnd('\\', '/');
+				if(realPath.StartsWith(root, StringComparison.OrdinalIgnoreCase) && (realPath.Length == root.Length || realPath[root.Length] == '\\' || realPath[root.Length] == '/'))
+					pos = posDrive = root.Length - 1;
+			}
 			string strResult = "";
 
 			if(pos >= 0)
@@ -312,9 +320,9 @@ namespace Zalnodor.Music.File
 				// The core only rewrites rooted paths whose colon is at index 1, as in "E:\x".
 				// Paths with a colon elsewhere yield an empty result, and paths without a colon
 				// pass through as they are.
-				if(pos == 1)			// ドライブだけ
+				if(pos == posDrive)			// ドライブだけ
 				{
-					string strDriveName = realPath.Substring(0, 1);
+					string strDriveName = realPath.Substring(0, pos + 1);
 					DriveInfo di = new DriveInfo(strDriveName);		// 情報を採れるかー
 					if(nSerial != 0)		// 明示的に指定された場合のみ ボリュームシリアル版
 					{
@@ -415,7 +423,7 @@ namespace Zalnodor.Music.File
 								// passed over.
 								if(this._targetDrivesMap.ContainsKey(kd.Key))
 								{
-									s = string.Format("{0}:{1}", kd.Key, m.Groups[3].Value);
+									s = this._targetDrivesMap[kd.Key].RootDirectory.FullName.TrimEnd('\\', '/') + m.Groups[3].Value;
 									break;
 								}
 							}

@@ -2,6 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 
 using Zalnodor.Utility.Com;
+using Zalnodor.Music.Player.XAudio2;
 
 namespace Zalnodor.Utility.MediaFoundation
 {

@@ -22,7 +22,7 @@ namespace Zalnodor.Music.Database.SDRipping
 		{
 			List<SDRippingAlbumInfo> jti = new List<SDRippingAlbumInfo>();
 
-			string jdbfile = string.Format(@"{0}:\zalnodor.direct.rec\memory13\db\MemoryAlbumList.jdb2", drive);
+			string jdbfile = DriveRoot(drive) + @"\zalnodor.direct.rec\memory13\db\MemoryAlbumList.jdb2";
 			using (BinaryReader br = new BinaryReader(System.IO.File.OpenRead(jdbfile),Encoding.UTF8))
 			{
 				// Both database files open with a 4-character signature and have their records
@@ -63,7 +63,7 @@ namespace Zalnodor.Music.Database.SDRipping
 							case "TOCD": albumInfo.Toc = path; break;
 							// Device paths are rebased from the card mount point onto the given
 							// drive letter with Windows separators.
-							case "FOLD": albumInfo.Directory = string.Format(@"{0}:\", drive)+path.Replace("/mnt/sdcard/", "").Replace('/','\\') ; break;
+							case "FOLD": albumInfo.Directory = DriveRoot(drive) + "\\" + path.Replace("/mnt/sdcard/", "").Replace('/','\\') ; break;
 							default: break;
 							}
 						}
@@ -171,6 +171,14 @@ namespace Zalnodor.Music.Database.SDRipping
 		/// Clips a field length to the bytes left so a truncated last field yields a short array;
 		/// negative lengths pass through and make ReadBytes throw.
 		/// </summary>
+		/// <summary>
+		/// The drive's root folder without the closing separator ("E:" on Windows).
+		/// </summary>
+		public static string DriveRoot(char drive)
+		{
+			return new DriveInfo(drive.ToString()).RootDirectory.FullName.TrimEnd('\\', '/');
+		}
+
 		private static byte[] ReadField(BinaryReader reader, int length)
 		{
 			long remaining = Math.Max(0, reader.BaseStream.Length - reader.BaseStream.Position);
@@ -216,7 +224,7 @@ namespace Zalnodor.Music.Database.SDRipping
 
 		private string GetFilePath()
 		{
-			return string.Format(@"{0}:\zalnodor.dap\sdrippinginfo.xml", chDrive);
+			return SDRippingUtil.DriveRoot(chDrive) + @"\zalnodor.dap\sdrippinginfo.xml";
 		}
 
 		public bool Exists()
@@ -263,7 +271,7 @@ namespace Zalnodor.Music.Database.SDRipping
 			syncXml.Load(GetFilePath());
 			XmlDocument artSyncXml=new XmlDocument();
 			artSyncXml.XmlResolver = null;
-			string artSyncPath = string.Format(@"{0}:\zalnodor.dap/art.sync", chDrive);
+			string artSyncPath = SDRippingUtil.DriveRoot(chDrive) + @"\zalnodor.dap/art.sync";
 			if (System.IO.File.Exists(artSyncPath))
 			{
 				artSyncXml.Load(artSyncPath);
@@ -305,7 +313,7 @@ namespace Zalnodor.Music.Database.SDRipping
 								string path = XmlUtility.GetNodeValueIndirect(fe, "../@path");
 								string name = XmlUtility.GetNodeValueIndirect(fe, "@name");
 
-								string artPath = string.Format(@"{0}:\zalnodor.dap\art", chDrive) + (path + name).Replace("/", @"\");
+								string artPath = SDRippingUtil.DriveRoot(chDrive) + @"\zalnodor.dap\art" + (path + name).Replace("/", @"\");
 								if (System.IO.File.Exists(artPath))
 								{
 									IPictureContents pic = PictureContents.FromFile(artPath);

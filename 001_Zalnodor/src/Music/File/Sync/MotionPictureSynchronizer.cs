@@ -11,6 +11,7 @@ using Zalnodor.Music.Database.DAP;
 using Zalnodor.Music.Database.DAP.DapBuilder;
 using Zalnodor.Music.Types;
 using Zalnodor.Utility;
+using WinDef = Zalnodor.Utility.WinDef;
 
 namespace Zalnodor.Music.File.Sync {
     public class MotionPictureSynchronizer {
