@@ -63,13 +63,14 @@ namespace Zalnodor
             this.Column_AlbumArt.Visible = true;
         }
 
-        private void dataGridView_RowsAdded(object sender, DataGridViewRowsAddedEventArgs e)
+        private void dataGridView_DataBindingComplete(object sender, DataGridViewBindingCompleteEventArgs e)
         {
-            for (int i = e.RowIndex; i < e.RowIndex + e.RowCount && i < this.dataGridView.Rows.Count; i++)
+            // Every row carries its own ItemInfo, also rows made again when the table changes.
+            foreach (DataGridViewRow row in this.dataGridView.Rows)
             {
-                if (this.dataGridView.Rows[i].Tag == null)
+                if (row.Tag == null)
                 {
-                    this.dataGridView.Rows[i].Tag = new ItemInfo();
+                    row.Tag = new ItemInfo();
                 }
             }
         }

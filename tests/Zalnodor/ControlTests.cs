@@ -138,7 +138,7 @@ namespace Zalnodor.Tests
                 object icon = null;
                 grid.CellFormatting += (s, e) =>
                 {
-                    if (grid.Columns[e.ColumnIndex].Name == "PLAY_STATUS_IMAGE" && e.RowIndex == playRow) icon = e.Value;
+                    if (grid.Columns[e.ColumnIndex].Name == "PLAY_STATUS_IMAGE") icon = e.Value;
                 };
                 grid.SetPlayBackStatus(0u, "S3", 3, playRow, IxdavoDataGridView.PlayStatus.Play);
                 object formatted = grid.Rows[playRow].Cells["PLAY_STATUS_IMAGE"].FormattedValue;
@@ -149,6 +149,8 @@ namespace Zalnodor.Tests
                 Assert.Equal(-1, grid.GetPreviousPlaybackSongRowIndex(0u, "S1", 1, 1));
                 grid.ClearPlayBackStatus();
                 formatted = grid.Rows[playRow].Cells["PLAY_STATUS_IMAGE"].FormattedValue;
+                Assert.Same(grid.PlayStateIconCantPlay, icon);      // S3's own status again
+                formatted = grid.Rows[1].Cells["PLAY_STATUS_IMAGE"].FormattedValue;
                 Assert.Same(grid.PlayStateIconDefault, icon);
             }
         }

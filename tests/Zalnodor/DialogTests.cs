@@ -257,9 +257,11 @@ namespace Zalnodor.Tests
 					{
 						Find<ListBox>(browse, "listBoxModels").SelectedItem = "08TOS";
 						Click(browse, "buttonOk");
-						dialog.BeginInvoke(new MethodInvoker(() => Click(dialog, "buttonOk")));
 					});
+					// returns once the model dialog has closed
 					Click(dialog, "buttonBrowseModel");
+					Assert.Equal("08TOS", Find<TextBox>(dialog, "textBoxModel").Text);
+					Click(dialog, "buttonOk");
 				});
 				Assert.Equal(DialogResult.OK, result);
 				TargetSettingInfo info = dialog.TargetSettingInfo;
@@ -300,8 +302,9 @@ namespace Zalnodor.Tests
 					Assert.Equal("Second", frmSelect.albumNameTextBox.Text);
 					Assert.Equal("Artist Two", frmSelect.artistNameTextBox.Text);
 					grid.CurrentCell = grid.Rows[0].Cells["Column_Enable"];
+					// what a click on the box does: the editing value flips and the cell turns dirty
 					grid.BeginEdit(false);
-					grid.CurrentCell.Value = false;
+					((IDataGridViewEditingCell)grid.CurrentCell).EditingCellFormattedValue = false;
 					grid.NotifyCurrentCellDirty(true);
 					Click(frmSelect, "buttonOk");
 				});

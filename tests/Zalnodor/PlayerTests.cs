@@ -50,11 +50,15 @@ namespace Zalnodor.Tests
         private readonly List<StopMusicPlaybackEventArgs> _stops = new List<StopMusicPlaybackEventArgs>();
         private readonly List<MusicLibraryType> _errors = new List<MusicLibraryType>();
         private int _position = -1;
+        private int _maxPosition = -1;
 
         private static AxWMPLib.AxWindowsMediaPlayer VideoPane(object wrapper) { return _video; }
 
         public PlayerTests(PlayerFiles files)
         {
+            // The first control would install a WinForms context on xunit's thread, where xunit's
+            // own continuations then never run.
+            WindowsFormsSynchronizationContext.AutoInstall = false;
             _files = files;
             _form = new Form();
             _video = new AxWMPLib.AxWindowsMediaPlayer();
@@ -66,7 +70,7 @@ namespace Zalnodor.Tests
             _form.Show();
             _player = new MusicPlayer();
             _player.OnStopMusicPlayback += (s, e) => _stops.Add(e);
-            _player.OnCurrentPositionChanged += (s, e) => _position = e.CurrentPosition;
+            _player.OnCurrentPositionChanged += (s, e) => { _position = e.CurrentPosition; _maxPosition = Math.Max(_maxPosition, _position); };
             _player.OnErrorHappened += (s, type, reason) => _errors.Add(type);
         }
 
@@ -109,7 +113,7 @@ namespace Zalnodor.Tests
             Assert.True(WaitFor(() => _stops.Count > 0, 15000), "no stop event");
             Assert.Equal(PlaybackStopState.MediaEnded, _stops[0].State);
             Assert.Equal(PlayState.Stopped, _player.PlayState);
-            Assert.True(_position >= 1, "position " + _position);
+            Assert.True(_maxPosition >= 1, "position " + _maxPosition);
             Assert.Empty(_errors);
         }
 

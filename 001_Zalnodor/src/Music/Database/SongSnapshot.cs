@@ -11,14 +11,8 @@ namespace Zalnodor.Music.Database
     public class SongSnapshot : ISongSnapshot
     {
         private readonly SongSnapshotTable _table = new SongSnapshotTable();
-        private readonly DataView _filteredView;
         private List<string> _artistNames = new List<string>();
         private List<string> _albumNames = new List<string>();
-
-        public SongSnapshot()
-        {
-            _filteredView = new DataView(_table);
-        }
 
         /// <summary>
         /// The selection the snapshot was last filled with.
@@ -32,7 +26,7 @@ namespace Zalnodor.Music.Database
 
         public DataView FilteredView
         {
-            get { return _filteredView; }
+            get { return _table.DefaultView; }
         }
 
         public IList<string> ArtistNames
@@ -55,7 +49,7 @@ namespace Zalnodor.Music.Database
             string albumCond = nameCondition("ALBUM_NAME", filter.AlbumNames);
             _artistNames = distinctNames(_table.Select(), "ARTIST_NAME");
             _albumNames = distinctNames(_table.Select(artistCond), "ALBUM_NAME");
-            _filteredView.RowFilter = TableUtilitiy.JoinConditions("and", artistCond, albumCond);
+            _table.DefaultView.RowFilter = TableUtilitiy.JoinConditions("and", artistCond, albumCond);
         }
 
         private static string nameCondition(string column, IList<string> names)
