@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 using Zalnodor.Music.Player;
@@ -39,141 +40,190 @@ namespace Zalnodor.Tests
 
     /// <summary>
     /// MusicPlayer as MainFrameForm.6.cs creates it: the video pane's Windows Media Player control is
-    /// handed to the WMP engine, the XAudio2 engine plays FLAC. Events come on this thread's message loop.
+    /// handed to the WMP engine, the XAudio2 engine plays FLAC. Each test runs on a thread of its own
+    /// that owns the window and pumps its messages, as the program's UI thread does.
     /// </summary>
-    public class PlayerTests : IClassFixture<PlayerFiles>, IDisposable
+    public class PlayerTests : IClassFixture<PlayerFiles>
     {
-        private static AxWMPLib.AxWindowsMediaPlayer _video;
         private readonly PlayerFiles _files;
-        private readonly Form _form;
-        private readonly MusicPlayer _player;
-        private readonly List<StopMusicPlaybackEventArgs> _stops = new List<StopMusicPlaybackEventArgs>();
-        private readonly List<MusicLibraryType> _errors = new List<MusicLibraryType>();
-        private int _position = -1;
-        private int _maxPosition = -1;
 
-        private static AxWMPLib.AxWindowsMediaPlayer VideoPane(object wrapper) { return _video; }
+        public PlayerTests(PlayerFiles files) { _files = files; }
 
-        public PlayerTests(PlayerFiles files)
+        private sealed class Session : IDisposable
         {
-            // The first control would install a WinForms context on xunit's thread, where xunit's
-            // own continuations then never run.
-            WindowsFormsSynchronizationContext.AutoInstall = false;
-            _files = files;
-            _form = new Form();
-            _video = new AxWMPLib.AxWindowsMediaPlayer();
-            ((System.ComponentModel.ISupportInitialize)_video).BeginInit();
-            _video.Visible = false;
-            _form.Controls.Add(_video);
-            ((System.ComponentModel.ISupportInitialize)_video).EndInit();
-            SetInjection(typeof(PlayerTests).GetMethod("VideoPane", BindingFlags.Static | BindingFlags.NonPublic));
-            _form.Show();
-            _player = new MusicPlayer();
-            _player.OnStopMusicPlayback += (s, e) => _stops.Add(e);
-            _player.OnCurrentPositionChanged += (s, e) => { _position = e.CurrentPosition; _maxPosition = Math.Max(_maxPosition, _position); };
-            _player.OnErrorHappened += (s, type, reason) => _errors.Add(type);
-        }
+            private static AxWMPLib.AxWindowsMediaPlayer _video;
+            private readonly Form _form;
+            public readonly MusicPlayer Player;
+            public readonly List<StopMusicPlaybackEventArgs> Stops = new List<StopMusicPlaybackEventArgs>();
+            public readonly List<MusicLibraryType> Errors = new List<MusicLibraryType>();
+            public int Position = -1;
+            public int MaxPosition = -1;
 
-        /// <summary>WMPWrapper.ControlBuilderInjection (internal to the program).</summary>
-        private static void SetInjection(MethodInfo builder)
-        {
-            Type wrapper = typeof(MusicPlayer).Assembly.GetType("Zalnodor.Music.Player.WMPWrapper");
-            FieldInfo field = wrapper.GetField("ControlBuilderInjection");
-            field.SetValue(null, builder == null ? null : Delegate.CreateDelegate(field.FieldType, builder));
-        }
+            private static AxWMPLib.AxWindowsMediaPlayer VideoPane(object wrapper) { return _video; }
 
-        public void Dispose()
-        {
-            _player.Dispose();
-            _form.Dispose();
-            SetInjection(null);
-        }
-
-        private static bool WaitFor(Func<bool> condition, int milliseconds)
-        {
-            Stopwatch clock = Stopwatch.StartNew();
-            while (!condition())
+            public Session()
             {
-                if (clock.ElapsedMilliseconds > milliseconds) return false;
-                Application.DoEvents();
-                System.Threading.Thread.Sleep(10);
+                _form = new Form();
+                _video = new AxWMPLib.AxWindowsMediaPlayer();
+                ((System.ComponentModel.ISupportInitialize)_video).BeginInit();
+                _video.Visible = false;
+                _form.Controls.Add(_video);
+                ((System.ComponentModel.ISupportInitialize)_video).EndInit();
+                SetInjection(typeof(Session).GetMethod("VideoPane", BindingFlags.Static | BindingFlags.NonPublic));
+                _form.Show();
+                Player = new MusicPlayer();
+                Player.OnStopMusicPlayback += (s, e) => Stops.Add(e);
+                Player.OnCurrentPositionChanged += (s, e) => { Position = e.CurrentPosition; MaxPosition = Math.Max(MaxPosition, Position); };
+                Player.OnErrorHappened += (s, type, reason) => Errors.Add(type);
             }
-            return true;
+
+            /// <summary>WMPWrapper.ControlBuilderInjection (internal to the program).</summary>
+            private static void SetInjection(MethodInfo builder)
+            {
+                Type wrapper = typeof(MusicPlayer).Assembly.GetType("Zalnodor.Music.Player.WMPWrapper");
+                FieldInfo field = wrapper.GetField("ControlBuilderInjection");
+                field.SetValue(null, builder == null ? null : Delegate.CreateDelegate(field.FieldType, builder));
+            }
+
+            public bool WaitFor(Func<bool> condition, int milliseconds)
+            {
+                Stopwatch clock = Stopwatch.StartNew();
+                while (!condition())
+                {
+                    if (clock.ElapsedMilliseconds > milliseconds) return false;
+                    Application.DoEvents();
+                    Thread.Sleep(10);
+                }
+                return true;
+            }
+
+            public void Pump(int milliseconds) { WaitFor(() => false, milliseconds); }
+
+            public void Dispose()
+            {
+                Player.Dispose();
+                _form.Dispose();
+                SetInjection(null);
+            }
         }
 
-        private static void Pump(int milliseconds) { WaitFor(() => false, milliseconds); }
+        /// <summary>Runs the test body on a UI thread of its own; its failure fails the test.</summary>
+        private static void Run(Action<Session> body)
+        {
+            Exception failure = null;
+            Thread thread = new Thread(() =>
+            {
+                try
+                {
+                    using (Session session = new Session())
+                    {
+                        body(session);
+                    }
+                }
+                catch (Exception e)
+                {
+                    failure = e;
+                }
+            });
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.IsBackground = true;
+            thread.Start();
+            Assert.True(thread.Join(60000), "test thread did not end");
+            if (failure != null)
+            {
+                throw new Exception(failure.Message, failure);
+            }
+        }
 
         [Fact]
         public void FlacPlaysToItsEndThroughXAudio2()
         {
-            string flac = _files.Get("short.flac");
-            Assert.Equal(MusicLibraryType.StreamingPlayer, _player.CheckMediaType(flac));
-            Assert.True(_player.SetPlayFileInfo(flac, 0, 30, 2, 50));
-            _player.Play();
-            Assert.True(WaitFor(() => _stops.Count > 0, 15000), "no stop event");
-            Assert.Equal(PlaybackStopState.MediaEnded, _stops[0].State);
-            Assert.Equal(PlayState.Stopped, _player.PlayState);
-            Assert.True(_maxPosition >= 1, "position " + _maxPosition);
-            Assert.Empty(_errors);
+            Run(s =>
+            {
+                string flac = _files.Get("short.flac");
+                Assert.Equal(MusicLibraryType.StreamingPlayer, s.Player.CheckMediaType(flac));
+                Assert.True(s.Player.SetPlayFileInfo(flac, 0, 30, 2, 50));
+                s.Player.Play();
+                Assert.True(s.WaitFor(() => s.Stops.Count > 0, 15000), "no stop event");
+                Assert.Equal(PlaybackStopState.MediaEnded, s.Stops[0].State);
+                Assert.Equal(PlayState.Stopped, s.Player.PlayState);
+                Assert.True(s.MaxPosition >= 1, "position " + s.MaxPosition);
+                Assert.Empty(s.Errors);
+            });
         }
 
         [Fact]
         public void PauseHoldsThePositionAndSeekMovesIt()
         {
-            Assert.True(_player.SetPlayFileInfo(_files.Get("long.flac"), 0, 30, 6, 50));
-            _player.Play();
-            Assert.True(WaitFor(() => _position >= 1, 10000), "not playing");
-            _player.Pause();
-            Pump(500);
-            int paused = _position;
-            Pump(1500);
-            Assert.Equal(paused, _position);
-            Assert.Equal(PlayState.Paused, _player.PlayState);
+            Run(s =>
+            {
+                Assert.True(s.Player.SetPlayFileInfo(_files.Get("long.flac"), 0, 30, 6, 50));
+                s.Player.Play();
+                Assert.True(s.WaitFor(() => s.Position >= 1, 10000), "not playing");
+                s.Player.Pause();
+                s.Pump(500);
+                int paused = s.Position;
+                s.Pump(1500);
+                Assert.Equal(paused, s.Position);
+                Assert.Equal(PlayState.Paused, s.Player.PlayState);
 
-            _player.Play();
-            Assert.True(WaitFor(() => _position > paused, 5000), "not resumed");
-            Assert.True(_position <= paused + 2, "resumed at " + _position + " after " + paused);
+                s.Player.Play();
+                Assert.True(s.WaitFor(() => s.Position > paused, 5000), "not resumed");
+                Assert.True(s.Position <= paused + 2, "resumed at " + s.Position + " after " + paused);
 
-            _player.SeekPosition = 4;
-            Assert.True(WaitFor(() => _position >= 4, 5000), "seek not done, at " + _position);
-            Assert.DoesNotContain(_stops, e => e.State == PlaybackStopState.MediaEnded);
+                s.Player.SeekPosition = 4;
+                Assert.True(s.WaitFor(() => s.Position >= 4, 5000), "seek not done, at " + s.Position);
+                Assert.DoesNotContain(s.Stops, e => e.State == PlaybackStopState.MediaEnded);
+            });
         }
 
         [Fact]
         public void ZapPlayPlaysTheClimaxWindow()
         {
-            Assert.True(_player.SetPlayFileInfo(_files.Get("long.flac"), 2, 2, 6, 50));
-            _player.ZapPlay(2, 2);
-            Assert.Equal(PlayState.ZapPlaying, _player.PlayState);
-            Assert.True(WaitFor(() => _position >= 2, 10000), "not at the climax");
-            Assert.True(WaitFor(() => _stops.Count > 0, 10000), "zap play did not end");
-            Assert.Equal(PlaybackStopState.MediaEnded, _stops[0].State);
+            Run(s =>
+            {
+                Assert.True(s.Player.SetPlayFileInfo(_files.Get("long.flac"), 2, 2, 6, 50));
+                s.Player.ZapPlay(2, 2);
+                Assert.Equal(PlayState.ZapPlaying, s.Player.PlayState);
+                Assert.True(s.WaitFor(() => s.Position >= 2, 10000), "not at the climax");
+                Assert.True(s.WaitFor(() => s.Stops.Count > 0, 10000), "zap play did not end");
+                Assert.Equal(PlaybackStopState.MediaEnded, s.Stops[0].State);
+            });
         }
 
         [Fact]
         public void Mp3GoesToWmpAndEndsAtTheFilesDuration()
         {
-            string mp3 = _files.Get("song.mp3");
-            Assert.Equal(MusicLibraryType.WindowsMediaPlayer, _player.CheckMediaType(mp3));
-            // The duration given is not the file's: the engine plays the file's own 1.5 s.
-            Assert.True(_player.SetPlayFileInfo(mp3, 0, 30, 99, 50));
-            Stopwatch clock = Stopwatch.StartNew();
-            _player.Play();
-            Assert.True(WaitFor(() => _stops.Count > 0, 10000), "no stop event");
-            Assert.Equal(PlaybackStopState.MediaEnded, _stops[0].State);
-            Assert.InRange(clock.ElapsedMilliseconds, 1200, 4000);
-            Assert.False(_player.IsQuickTimeUsed);
+            Run(s =>
+            {
+                string mp3 = _files.Get("song.mp3");
+                Assert.Equal(MusicLibraryType.WindowsMediaPlayer, s.Player.CheckMediaType(mp3));
+                // The duration given is not the file's: the engine plays the file's own 1.5 s.
+                Assert.True(s.Player.SetPlayFileInfo(mp3, 0, 30, 99, 50));
+                Stopwatch clock = Stopwatch.StartNew();
+                s.Player.Play();
+                Assert.True(s.WaitFor(() => s.Stops.Count > 0, 10000), "no stop event");
+                Assert.Equal(PlaybackStopState.MediaEnded, s.Stops[0].State);
+                Assert.InRange(clock.ElapsedMilliseconds, 1200, 4000);
+                Assert.False(s.Player.IsQuickTimeUsed);
+            });
         }
 
-        [Theory]
-        [InlineData("missing.mp3", MusicLibraryType.WindowsMediaPlayer)]
-        [InlineData("missing.flac", MusicLibraryType.StreamingPlayer)]
-        public void AMissingFileRaisesTheErrorEvent(string name, MusicLibraryType engine)
+        [Fact]
+        public void AMissingFileRaisesTheErrorEvent()
         {
-            _player.SetPlayFileInfo(_files.Get(name), 0, 30, 10, 50);
-            _player.Play();
-            Assert.True(WaitFor(() => _errors.Count > 0, 5000), "no error event");
-            Assert.Equal(engine, _errors[0]);
+            Run(s =>
+            {
+                s.Player.SetPlayFileInfo(_files.Get("missing.mp3"), 0, 30, 10, 50);
+                s.Player.Play();
+                Assert.True(s.WaitFor(() => s.Errors.Count > 0, 5000), "no error event from WMP");
+                Assert.Equal(MusicLibraryType.WindowsMediaPlayer, s.Errors[0]);
+
+                s.Player.SetPlayFileInfo(_files.Get("missing.flac"), 0, 30, 10, 50);
+                s.Player.Play();
+                Assert.True(s.WaitFor(() => s.Errors.Count > 1, 5000), "no error event from XAudio2");
+                Assert.Equal(MusicLibraryType.StreamingPlayer, s.Errors[1]);
+            });
         }
     }
 }

@@ -250,5 +250,13 @@ namespace Zalnodor.Music.Types
         /// identifier.
         /// </summary>
         ForReCreate = ~SONG_ID,
+        /// <summary>
+        /// Names the import uses: the file's date, the record's registration (CREATED) and its
+        /// picture; the table keeps no separate picture URI, so PictUri masks nothing.
+        /// </summary>
+        FileDate = FILE_DATE,
+        RegisterDate = SearchColumn.CREATED,
+        PictId = PICT_ID,
+        PictUri = None,
     }
 }
