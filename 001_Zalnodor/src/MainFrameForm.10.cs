@@ -245,7 +245,7 @@ namespace Zalnodor
                 case 0x0219: // WM_DEVICECHANGE
                     DeviceChangeWindowMessageHandler(m.WParam, m.LParam);
                     break;
-                case 0x0401: // WM_USER + 1
+                case Win32API.WM.WM_KMM_UPDATELIBRARY:
                     UpUpdateLibraryUserMessaheHandler(m.WParam.ToInt32());
                     break;
             }

@@ -33,7 +33,7 @@ namespace Zalnodor
             if( System.IO.File.Exists( helpPath ) )
             {
                 executeProcess.StartInfo.FileName = helpPath;
-                executeProcess.Start();
+                ShellExecute.Start( executeProcess );
             }
             else
             {
@@ -45,7 +45,7 @@ namespace Zalnodor
         private void mainMenu_HelpMenu_UpdateInfomation_Click( object sender, EventArgs e )
         {
             executeProcess.StartInfo.FileName = Properties.Resources.String_UpdaInfoZalnodorURL;
-            executeProcess.Start();
+            ShellExecute.Start( executeProcess );
         }
 
         // バージョン情報

@@ -90,6 +90,14 @@ namespace Zalnodor
             get { ready(); return "FAT32"; }
         }
 
+        /// <summary>
+        /// The label the volume calls give the drive (winvolume.c: the folder's name).
+        /// </summary>
+        public string VolumeLabel
+        {
+            get { ready(); return Zalnodor.Utility.FileUtil.GetVolumeInfo(Name).volumeName; }
+        }
+
         public long TotalSize
         {
             get

@@ -44,6 +44,14 @@ namespace AxWMPLib
 			ForeColor = Color.Gainsboro;
 			_timer.Interval = 50;
 			_timer.Tick += onTick;
+		}
+
+		/// <summary>
+		/// (Re)starts the timer from the thread using the control, once that thread has its message queue.
+		/// </summary>
+		private void wake()
+		{
+			_timer.Stop();
 			_timer.Start();
 		}
 
@@ -80,6 +88,7 @@ namespace AxWMPLib
 					Invalidate();
 					return;
 				}
+				wake();
 				Media media = new Media(_url);
 				_duration = media.duration;
 				if (!media.IsOpenable)
@@ -211,10 +220,12 @@ namespace AxWMPLib
 					if (_owner._url.Length > 0)
 					{
 						_owner._pendingError = true;
+						_owner.wake();
 					}
 					return;
 				}
 				_owner._clock.Start();
+				_owner.wake();
 				_owner.setState(WMPPlayState.wmppsPlaying, true);
 			}
 

@@ -4,10 +4,14 @@ using System.Data;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using System.Xml;
 using Xunit;
 using Zalnodor.Lasso;
+using Zalnodor.Music.Analyze;
+using Zalnodor.Music.Database;
+using Zalnodor.Music.Types;
 using Zalnodor.Utility;
 using ZalnodorStubs;
 
@@ -22,6 +26,112 @@ namespace Zalnodor.Tests
 		static ApplicationSettingsBase Settings
 		{
 			get { return (ApplicationSettingsBase)typeof(SerialCheckForm).Assembly.GetType("Zalnodor.Properties.Settings").GetProperty("Default").GetValue(null); }
+		}
+
+		// 40 s, 44.1 kHz 16-bit stereo: a level (amplitude) for every second and the sound made of it
+		static string Wav(string dir, string name, Func<int, double> level, Func<int, double> wave)
+		{
+			string path = Path.Combine(dir, name);
+			const int rate = 44100, seconds = 40;
+			using (var w = new BinaryWriter(File.Create(path)))
+			{
+				int bytes = rate * seconds * 4;
+				w.Write("RIFF".ToCharArray()); w.Write(36 + bytes); w.Write("WAVEfmt ".ToCharArray());
+				w.Write(16); w.Write((short)1); w.Write((short)2); w.Write(rate); w.Write(rate * 4); w.Write((short)4); w.Write((short)16);
+				w.Write("data".ToCharArray()); w.Write(bytes);
+				for (int i = 0; i < rate * seconds; i++)
+				{
+					short v = (short)(32767 * level(i / rate) * wave(i));
+					w.Write(v); w.Write(v);
+				}
+			}
+			return path;
+		}
+
+		// A: a quiet low tone, loud from 20 s to 30 s. B: bright noise, loud from 5 s to 15 s.
+		static string[] Songs(string dir)
+		{
+			var random = new Random(7);
+			return new[] {
+				Wav(dir, "tone.wav", s => s >= 20 && s < 30 ? 0.6 : 0.03, i => Math.Sin(2 * Math.PI * 220 * i / 44100)),
+				Wav(dir, "noise.wav", s => s >= 5 && s < 15 ? 0.9 : 0.3, i => random.NextDouble() * 2 - 1) };
+		}
+		static readonly int[] Climax = { 20, 5 };
+
+		[Fact]
+		public void SongAnalyze_GivesCategoryAndClimaxFromTheSound()
+		{
+			string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "zal-ana-" + Guid.NewGuid().ToString("N"))).FullName;
+			try
+			{
+				string[] songs = Songs(dir);
+				var results = new SongAnalyze.AnalyzedData[2];
+				for (int n = 0; n < 2; n++)
+				{
+					Assert.True(new SongAnalyze().AnalyzeOnePath(false, songs[n], 0, 40000, 44100, 2, "", ref results[n], null));
+					Assert.InRange(results[n].CategoryID, 1, 13);
+					Assert.Equal(Climax[n], results[n].ZapPos);
+				}
+				Assert.NotEqual(results[0].CategoryID, results[1].CategoryID);
+			}
+			finally { Directory.Delete(dir, true); }
+		}
+
+		[Fact]
+		public void BackgroundAnalyze_StoresResultsForTheSongsOfALibrary()
+		{
+			string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "zal-ana-" + Guid.NewGuid().ToString("N"))).FullName;
+			string dbPath = Path.Combine(dir, "zalnodor.db");
+			DatabaseUpdater.CreateDatabase(dbPath);
+			var db = DatabaseObjectBuilder.CreateMasterDBObject2();
+			db.OpenDatabase(dbPath);
+			var form = new Form();
+			string cwd = Environment.CurrentDirectory;
+			// The library keeps the songs by name in the working folder: it turns '/' into '\', which Mono
+			// resolves only with MONO_IOMAP=all.
+			Environment.CurrentDirectory = dir;
+			try
+			{
+				string[] songs = Songs(dir);
+				var ids = new string[2];
+				for (int n = 0; n < 2; n++)
+				{
+					var s = new SongInfo();
+					s.SONG_ID = Guid.NewGuid().ToString(); s.SONG_NAME = Path.GetFileNameWithoutExtension(songs[n]);
+					s.FILE_DIR = new ManagedFilePath(""); s.FILE_NAME = Path.GetFileName(songs[n]); s.FILE_EXT = "wav"; s.ENC_TYPE = "WAV";
+					s.DURATION = 40; s.SAMPLE_RATE = 44100; s.SAMPLE_BIT = 16; s.SAMPLE_CH = 2; s.FILE_SIZE = (int)new FileInfo(songs[n]).Length;
+					var pending = new SongAttribute { ATT_ID = 1001, ATT_SUB_ID = 0 };	// not analysed yet
+					foreach (int v in new[] { 0, 0, 0, 0, 0 }) pending.INT_VALUE.Add(v);
+					s.SONGATT.Add(pending);
+					ids[n] = db.AddSong_NoEvent(0, s, (o, x) => true);
+				}
+				var handle = form.Handle;
+				var analyzer = new BackgroundAnalyze(form, db);
+				int finished = 0;
+				analyzer.OnAnalizeFinishedFilesNotify += (sender, e) => { if (e.Result == BackAnalyisResult.Successed) finished++; };
+				analyzer.Start(true);
+				for (DateTime end = DateTime.Now.AddSeconds(60); finished < 2 && DateTime.Now < end; Thread.Sleep(10)) Application.DoEvents();
+				analyzer.Stop();
+
+				var categories = new int[2];
+				for (int n = 0; n < 2; n++)
+				{
+					ISongAttribute att = db.FindSongByID(0, ids[n]).SONGATT.Cast<ISongAttribute>().Single(a => a.ATT_ID == 1001 && a.ATT_SUB_ID == 0);
+					Assert.InRange(att.INT_VALUE[0], 1, 13);
+					Assert.Equal(Climax[n], att.INT_VALUE[2]);
+					Assert.Equal(2, att.INT_VALUE[3]);	// analysed
+					categories[n] = att.INT_VALUE[0];
+				}
+				Assert.NotEqual(categories[0], categories[1]);
+			}
+			finally
+			{
+				Environment.CurrentDirectory = cwd;
+				form.Dispose();
+				db.CloseDatabase();
+				((IDisposable)db).Dispose();
+				Directory.Delete(dir, true);
+			}
 		}
 
 		[Fact]
@@ -47,7 +157,7 @@ namespace Zalnodor.Tests
 			lookup.SetupForFingerPrint("http://127.0.0.1:1", "", null, null, null, songs, null);
 
 			using (var server = new SerialPatternServer(site.GetLeftPart(UriPartial.Authority) + "/"))
-			using (var timer = new Timer { Interval = 100 })
+			using (var timer = new System.Windows.Forms.Timer { Interval = 100 })
 			{
 				bool clicked = false, answered = false;
 				timer.Tick += delegate

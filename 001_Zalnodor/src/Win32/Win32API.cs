@@ -21,9 +21,10 @@ namespace Zalnodor.Win32
 		/// </summary>
 		public static class WM
 		{
-			private const int WM_USER = 0x0400;
-			/// <summary>Asks the main window to update the library from the watch folders; wParam 1 at start-up.</summary>
-			public const int WM_KMM_UPDATELIBRARY = WM_USER + 1;
+			private const int WM_APP = 0x8000;
+			/// <summary>Asks the main window to update the library from the watch folders; wParam 1 at start-up.
+			/// WM_APP + 1, not WM_USER + 1: Mono's WinForms sends a window WM_USER + 1 as its own WM_MOUSE_ENTER.</summary>
+			public const int WM_KMM_UPDATELIBRARY = WM_APP + 1;
 		}
 
 		public enum PeekMsgOption : uint

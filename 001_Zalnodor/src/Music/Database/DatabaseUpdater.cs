@@ -1,5 +1,8 @@
+using System.Collections.Generic;
+using System.Data;
 using System.Data.Common;
 using System.IO;
+using Zalnodor.Music.Types;
 
 namespace Zalnodor.Music.Database
 {
@@ -64,6 +67,58 @@ namespace Zalnodor.Music.Database
                     trans.Commit();
                 }
                 conn.Close();
+            }
+        }
+    
+
+        /// <summary>
+        /// Deletes the targets whose model type is set but is none of models (a library taken over from an
+        /// older version can hold such targets), and lists each deleted target with its playlists in deleted.
+        /// </summary>
+        public static void DeleteUnavailableTarget(IMasterDatabase2 db, IList<string> models, IList<TargetModel> deleted)
+        {
+            foreach (ITargetDevice device in new List<ITargetDevice>(db.ReadDevices().Values))
+            {
+                string modelType = TargetExtendInfo.GetTargetExtendInfo(device).ModelType;
+                if (string.IsNullOrEmpty(modelType) || models.Contains(modelType))
+                {
+                    continue;
+                }
+                TargetModel target = new TargetModel();
+                target.ID = device.TargetID;
+                target.Name = device.TargetName;
+                target.Icon = device.Icon;
+                foreach (DataRow row in db.GetTable("T_PLAYLIST").Select(string.Format("TARGET_ID = {0}", (int)device.TargetID)))
+                {
+                    PlaylistModel playlist = new PlaylistModel();
+                    playlist.Name = (string)row["PLAYLIST_NAME"];
+                    playlist.Kind = row.IsNull("_DYN_MOD") ? PlaylistModel.EnumKind.Static : PlaylistModel.EnumKind.Dynamic;
+                    target.Playlists.Add(playlist);
+                }
+                db.DeleteDevice(device);
+                deleted.Add(target);
+            }
+        }
+
+        /// <summary>
+        /// Deletes the smart (dynamic) playlists still held for the given targets, which no longer exist.
+        /// </summary>
+        public static void DeleteUnavailableDynamicPlaylist(IMasterDatabase2 db, IList<TargetModel> targets)
+        {
+            foreach (TargetModel target in targets)
+            {
+                List<string> names = new List<string>();
+                foreach (DataRow row in db.GetTable("T_PLAYLIST").Select(string.Format("TARGET_ID = {0}", (int)target.ID)))
+                {
+                    if (!row.IsNull("_DYN_MOD"))
+                    {
+                        names.Add((string)row["PLAYLIST_NAME"]);
+                    }
+                }
+                foreach (string name in names)
+                {
+                    db.DeletePlaylist(target.ID, name);
+                }
             }
         }
     }

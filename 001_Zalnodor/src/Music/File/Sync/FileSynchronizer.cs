@@ -34,7 +34,8 @@ namespace Zalnodor.Music.File.Sync
         }
 
         /// <summary>
-        /// A file; every property looks at the disk when read.
+        /// A file; every property looks at the disk when read. FullName is the full path, as
+        /// FileInfo.FullName gives it.
         /// </summary>
         public class FileDstInfo : IDestInfo, ISourceInfo
         {
@@ -57,7 +58,7 @@ namespace Zalnodor.Music.File.Sync
 
             public string FullName
             {
-                get { return _path; }
+                get { return Path.GetFullPath(_path); }
             }
 
             public string DirectoryName

@@ -573,7 +573,7 @@ namespace Zalnodor.Music.File.Sync {
                             if (_writeImage(bmp2, path) == FileSyncAnswer.Skip) {
                                 continue;
                             }
-                            bmp2.Save(path);
+                            bmp2.Save(Path.GetFullPath(path));
 
                             _fileSyncInfo.Add(path, category);
                         }
@@ -772,7 +772,7 @@ namespace Zalnodor.Music.File.Sync {
         private FileSyncAnswer _writeImage(Bitmap bmp, string pathTo) {
             while (true) {
                 try {
-                    bmp.Save(pathTo);
+                    bmp.Save(Path.GetFullPath(pathTo));
                     return FileSyncAnswer.Do;
                 }
                 catch (Exception ex) {

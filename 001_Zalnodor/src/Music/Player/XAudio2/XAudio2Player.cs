@@ -158,6 +158,12 @@ namespace Zalnodor.Music.Player.XAudio2
 		{
 			_isFileSet = false;
 			_lastStatus = PLAY_STATUS.INVALID;
+			if (_isAvailable)
+			{
+				// Started again from the thread that plays, which by now has its message loop.
+				_updateTimer.Stop();
+				_updateTimer.Start();
+			}
 			if (string.IsNullOrEmpty(path) || !System.IO.File.Exists(path))
 			{
 				_isFileMissing = true;
