@@ -188,6 +188,7 @@ namespace Zalnodor
 
                     this.contextMenu_ArtistAlbum_SearchAlbum.Visible = false;
                     this.webSearchAmazonToolStripMenuItem.Visible = false;
+                    DefaultVideoCategoryList = new List<string> { Resources.String_VideoCategory_Movie, Resources.String_VideoCategory_Drama, Resources.String_VideoCategory_Music };
 
                     this.initializeImageList();
                     this.InitializeSplitContainer();

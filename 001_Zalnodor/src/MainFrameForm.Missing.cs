@@ -761,7 +761,7 @@ namespace Zalnodor
                     MsgBoxUtility.Alert(Resources.String_Message_ErrorHasOccurred);
                     return;
                 }
-                Process.Start(detailPage.InnerText);
+                Zalnodor.Win32.ShellExecute.Start(new Process { StartInfo = { FileName = detailPage.InnerText } });
             }
             catch (Exception ex)
             {
@@ -779,7 +779,7 @@ namespace Zalnodor
                 Thread.CurrentThread.CurrentUICulture.TwoLetterISOLanguageName, AmazonUrlEncode(artistName));
             try
             {
-                Process.Start(url);
+                Zalnodor.Win32.ShellExecute.Start(new Process { StartInfo = { FileName = url } });
             }
             catch (Exception ex)
             {

@@ -827,6 +827,10 @@ namespace Zalnodor
 			{
 				GC.Collect();
 			}
+			catch (NotImplementedException)
+			{
+				// Mono has no MemoryFailPoint: no reservation to try.
+			}
 		}
 
 		void fileAccessBackgroundWorker_ProgressChanged(object sender, ProgressChangedEventArgs e)

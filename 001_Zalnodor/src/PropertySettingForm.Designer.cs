@@ -45,6 +45,8 @@ namespace Zalnodor
             this.textBoxComposer = new System.Windows.Forms.TextBox();
             this.labelRating = new System.Windows.Forms.Label();
             this.starRatingButton = new Zalnodor.Controls.IxdavoStarRatingButton();
+            this.labelComment = new System.Windows.Forms.Label();
+            this.textBoxComment = new System.Windows.Forms.TextBox();
             this.groupBoxAlbumArt = new System.Windows.Forms.GroupBox();
             this.albumArtPictureBox = new Zalnodor.Controls.IxdavoAlbumArtPictureBox();
             this.buttonReference = new System.Windows.Forms.Button();
@@ -205,6 +207,20 @@ namespace Zalnodor
             this.starRatingButton.Size = new System.Drawing.Size(110, 20);
             this.starRatingButton.TabStop = false;
             // 
+            // labelComment
+            // 
+            this.labelComment.Location = new System.Drawing.Point(12, 211);
+            this.labelComment.Name = "labelComment";
+            this.labelComment.Size = new System.Drawing.Size(80, 20);
+            this.labelComment.Text = "Comment:";
+            // 
+            // textBoxComment
+            // 
+            this.textBoxComment.Location = new System.Drawing.Point(96, 208);
+            this.textBoxComment.Name = "textBoxComment";
+            this.textBoxComment.Size = new System.Drawing.Size(352, 20);
+            this.textBoxComment.TabIndex = 14;
+            // 
             // groupBoxAlbumArt
             // 
             this.groupBoxAlbumArt.Controls.Add(this.buttonDelete);
@@ -257,7 +273,7 @@ namespace Zalnodor
             this.groupBoxFileInfo.Controls.Add(this.labelSize);
             this.groupBoxFileInfo.Controls.Add(this.textBoxFilePathValue);
             this.groupBoxFileInfo.Controls.Add(this.labelFilePath);
-            this.groupBoxFileInfo.Location = new System.Drawing.Point(12, 210);
+            this.groupBoxFileInfo.Location = new System.Drawing.Point(12, 238);
             this.groupBoxFileInfo.Name = "groupBoxFileInfo";
             this.groupBoxFileInfo.Size = new System.Drawing.Size(436, 128);
             this.groupBoxFileInfo.TabStop = false;
@@ -359,7 +375,7 @@ namespace Zalnodor
             // 
             // buttonEditExtensionInfo
             // 
-            this.buttonEditExtensionInfo.Location = new System.Drawing.Point(12, 348);
+            this.buttonEditExtensionInfo.Location = new System.Drawing.Point(12, 376);
             this.buttonEditExtensionInfo.Name = "buttonEditExtensionInfo";
             this.buttonEditExtensionInfo.Size = new System.Drawing.Size(120, 25);
             this.buttonEditExtensionInfo.TabIndex = 27;
@@ -369,7 +385,7 @@ namespace Zalnodor
             // 
             // buttonOk
             // 
-            this.buttonOk.Location = new System.Drawing.Point(292, 348);
+            this.buttonOk.Location = new System.Drawing.Point(292, 376);
             this.buttonOk.Name = "buttonOk";
             this.buttonOk.Size = new System.Drawing.Size(75, 25);
             this.buttonOk.TabIndex = 28;
@@ -380,7 +396,7 @@ namespace Zalnodor
             // buttonCancel
             // 
             this.buttonCancel.DialogResult = System.Windows.Forms.DialogResult.Cancel;
-            this.buttonCancel.Location = new System.Drawing.Point(373, 348);
+            this.buttonCancel.Location = new System.Drawing.Point(373, 376);
             this.buttonCancel.Name = "buttonCancel";
             this.buttonCancel.Size = new System.Drawing.Size(75, 25);
             this.buttonCancel.TabIndex = 29;
@@ -393,7 +409,7 @@ namespace Zalnodor
             this.AllowDrop = true;
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Inherit;
             this.CancelButton = this.buttonCancel;
-            this.ClientSize = new System.Drawing.Size(460, 385);
+            this.ClientSize = new System.Drawing.Size(460, 413);
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedSingle;
             this.MaximizeBox = false;
             this.MinimizeBox = false;
@@ -405,6 +421,8 @@ namespace Zalnodor
             this.Controls.Add(this.buttonEditExtensionInfo);
             this.Controls.Add(this.groupBoxFileInfo);
             this.Controls.Add(this.groupBoxAlbumArt);
+            this.Controls.Add(this.textBoxComment);
+            this.Controls.Add(this.labelComment);
             this.Controls.Add(this.starRatingButton);
             this.Controls.Add(this.labelRating);
             this.Controls.Add(this.textBoxComposer);
@@ -453,6 +471,8 @@ namespace Zalnodor
         private System.Windows.Forms.TextBox textBoxComposer;
         private System.Windows.Forms.Label labelRating;
         private Zalnodor.Controls.IxdavoStarRatingButton starRatingButton;
+        private System.Windows.Forms.Label labelComment;
+        private System.Windows.Forms.TextBox textBoxComment;
         private System.Windows.Forms.GroupBox groupBoxAlbumArt;
         private Zalnodor.Controls.IxdavoAlbumArtPictureBox albumArtPictureBox;
         private System.Windows.Forms.Button buttonReference;

@@ -54,6 +54,10 @@ namespace Zalnodor
             this.labelFilePath.Text = Resources.String_FilePath;
             this.labelSize.Text = Resources.String_Size;
             this.buttonEditExtensionInfo.Visible = false;
+            // Mono gives a TextBox its own edit menu, shown before ContextMenuStrip; without it the
+            // web search menu opens on the artist and album boxes as on Windows.
+            this.textBoxArtist.ContextMenu = null;
+            this.textBoxAlbum.ContextMenu = null;
 
             // The blank entries let the user clear the track number or year.
             this.comboBoxTrackNumber.Items.Add("");
@@ -75,6 +79,7 @@ namespace Zalnodor
             this.textBoxArtist.Text = this._song.ARTIST_NAME;
             this.textBoxAlbum.Text = this._song.ALBUM_NAME;
             this.textBoxComposer.Text = this._song.COMPOSER_NAME;
+            this.textBoxComment.Text = this._song.DESCRIPTION;
             this.comboBoxGenre.Text = this._song.GENRE_NAME;
             this.comboBoxYear.Text = this._song.YEAR;
             this.comboBoxTrackNumber.Text = this._song.ALBUM_TRACK > 0 ? this._song.ALBUM_TRACK.ToString() : string.Empty;
@@ -176,6 +181,11 @@ namespace Zalnodor
             {
                 info.COMPOSER_NAME = this.textBoxComposer.Text;
                 mask |= UpdateSongsMask.COMPOSER_NAME;
+            }
+            if (this.textBoxComment.Text != (this._song.DESCRIPTION ?? string.Empty))
+            {
+                info.DESCRIPTION = this.textBoxComment.Text;
+                mask |= UpdateSongsMask.DESCRIPTION;
             }
 
             // As in MultiPropertySettingForm: a blank box clears the value, text that gives no

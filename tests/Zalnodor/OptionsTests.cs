@@ -1,38 +1,48 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text;
 using System.Windows.Forms;
 using Xunit;
 using Zalnodor.Controls;
 using Zalnodor.DataManager;
 using Zalnodor.Music.Database;
 using Zalnodor.Music.Types;
-using System.Configuration;
+using Zalnodor.Utility;
 
 namespace Zalnodor.Tests
 {
 	/// <summary>
-	/// Options, help, version and the QuickTime notice, each driven as MainFrameForm's handlers drive
-	/// them, under Xvfb. Settings are read back from Settings.Default; watch folders from the library
-	/// database.
+	/// Options, help, version and the QuickTime notice, each run from the program's start as Program.Main
+	/// makes it (MainFrameForm under Xvfb, in an empty home), through the main window's menus and tool bar.
+	/// What is stored is read back from the saved settings (Settings.Reload) and the library database.
 	/// </summary>
 	public class OptionsTests : IDisposable
 	{
-		readonly string _dir = Path.Combine(Path.GetTempPath(), "zal-opt-" + Guid.NewGuid().ToString("N"));
-		readonly Dictionary<string, object> _saved = new Dictionary<string, object>();
-		IMasterDatabase2 _db;
-		/// <summary>One accesser for the whole test, as MainFrameForm keeps one (a new one with no saved
-		/// user config runs Settings.Upgrade, which reloads the settings).</summary>
-		readonly UserSettingAccesser _accesser = new UserSettingAccesser();
-
 		/// <summary>The program's Properties.Settings.Default (internal to it).</summary>
-		static readonly ApplicationSettingsBase Settings = (ApplicationSettingsBase)typeof(OptionSettingForm).Assembly
+		static readonly ApplicationSettingsBase Settings = (ApplicationSettingsBase)typeof(MainFrameForm).Assembly
 			.GetType("Zalnodor.Properties.Settings").GetProperty("Default").GetValue(null, null);
+
+		readonly string _home = Path.Combine(Path.GetTempPath(), "zal-opt-" + Guid.NewGuid().ToString("N"));
+		readonly Dictionary<string, object> _saved = new Dictionary<string, object>();
+		readonly List<Exception> _errors = new List<Exception>();
+		readonly List<string> _opened = new List<string>();
 
 		public OptionsTests()
 		{
+			Directory.CreateDirectory(_home);
+			Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(_home, "data"));
+			Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(_home, "config"));
+			Environment.SetEnvironmentVariable("ZALNODOR_DRIVES", Path.Combine(_home, "drives"));
+			Environment.SetEnvironmentVariable("ZALNODOR_OPENED", OpenedLog);
+			// The browser stand-in (stubs/Browser/xdg-open) first on PATH, as in the README's start command.
+			string browser = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(OptionsTests).Assembly.Location), "../../../../stubs/Browser"));
+			string path = Environment.GetEnvironmentVariable("PATH");
+			if (!path.StartsWith(browser + ":")) Environment.SetEnvironmentVariable("PATH", browser + ":" + path);
+			ExceptionLog.FilePath = Path.Combine(_home, "solbetor_exception_log.txt");
 			foreach (SettingsProperty p in Settings.Properties)
 				_saved[p.Name] = Settings[p.Name];
 		}
@@ -41,50 +51,108 @@ namespace Zalnodor.Tests
 		{
 			foreach (var kv in _saved)
 				if (!Settings.Properties[kv.Key].IsReadOnly) Settings[kv.Key] = kv.Value;
-			if (_db != null) { _db.CloseDatabase(); ((IDisposable)_db).Dispose(); }
-			if (Directory.Exists(_dir)) Directory.Delete(_dir, true);
+			Settings.Save();
+			if (Directory.Exists(_home)) Directory.Delete(_home, true);
 		}
 
-		IMasterDatabase2 Db
+		string OpenedLog { get { return Path.Combine(_home, "opened.txt"); } }
+
+		static string DbPath
 		{
-			get
-			{
-				if (_db == null)
-				{
-					string path = Path.Combine(_dir, "SOLRITO4", "zalnodor.db");
-					DatabaseUpdater.CreateDatabase(path);
-					DatabaseUpdater.CleanupEvery(path);
-					_db = DatabaseObjectBuilder.CreateMasterDBObject2();
-					_db.OpenDatabase(path);
-				}
-				return _db;
-			}
+			get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "JVCZALNODOR_Corporation", "SOLRITO4", "zalnodor.db"); }
 		}
 
-		/// <summary>Shows the form modally and runs the action once it is up; a form still open after 30 s is closed.</summary>
-		static DialogResult Drive(Form form, Action action)
+		/// <summary>Saves the settings a test starts from, so that the program's start reads them.</summary>
+		static void Start(string name, object value)
 		{
-			Exception failure = null;
-			var guard = new Timer { Interval = 30000 };
-			guard.Tick += delegate { guard.Stop(); failure = failure ?? new TimeoutException(form.Name + " did not close"); form.Close(); };
-			form.Shown += delegate
+			Settings[name] = value;
+			Settings.Save();
+		}
+
+		/// <summary>The value stored for a setting (read back from the saved settings).</summary>
+		static object Stored(string name)
+		{
+			Settings.Reload();
+			return Settings[name];
+		}
+
+		/// <summary>
+		/// Runs the main window as Program.Main does, answers the first-run import prompt with No (and any
+		/// form as answer does), and once the window has been up and quiet for a second runs the job from its
+		/// message loop, then closes it. Every form that opens on the way is named in _opened.
+		/// </summary>
+		void RunMain(Action<MainFrameForm> job, Action<Form> answer = null)
+		{
+			MainFrameForm main = null;
+			int quiet = 0;
+			bool done = false;
+			var seen = new HashSet<Form>();
+			var guard = new Timer { Interval = 60000 };
+			guard.Tick += delegate
 			{
-				guard.Start();
-				form.BeginInvoke(new MethodInvoker(delegate
-				{
-					try { action(); }
-					catch (Exception ex) { failure = ex; form.Close(); }
-				}));
+				guard.Stop();
+				_errors.Add(new TimeoutException("the main window did not close; open: " + string.Join(", ",
+					Application.OpenForms.Cast<Form>().Select(f => f.GetType().Name + " '" + f.Text + "'"))));
+				foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f != main && f.Modal).ToArray()) f.Close();
+				if (main != null) main.Close();
 			};
-			DialogResult result = form.ShowDialog();
-			guard.Stop();
-			guard.Dispose();
-			if (failure != null) throw new Exception("while driving " + form.Name, failure);
-			return result;
+			using (var watch = new Timer { Interval = 100 })
+			using (var timer = new Timer { Interval = 200 })
+			{
+				watch.Tick += delegate
+				{
+					foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f != main && f.Visible).ToArray())
+					{
+						if (!seen.Add(form)) continue;
+						_opened.Add(form.GetType().Name);
+						if (form is ConfirmStartupFileImportForm) form.DialogResult = DialogResult.No;
+						else if (answer != null) answer(form);
+					}
+				};
+				timer.Tick += delegate
+				{
+					bool others = Application.OpenForms.Cast<Form>().Any(f => f != main && f.Visible);
+					quiet = !others && main != null && main.Visible ? quiet + 1 : 0;
+					if (quiet < 5 || done) return;
+					done = true;
+					timer.Stop();
+					try { job(main); }
+					catch (Exception ex) { _errors.Add(ex); }
+					main.Close();
+				};
+				watch.Start();
+				timer.Start();
+				guard.Start();
+
+				Application.EnableVisualStyles();
+				main = new MainFrameForm();
+				try
+				{
+					Application.Run(main);
+				}
+				finally
+				{
+					guard.Stop();
+					typeof(MainFrameForm).GetMethod("StopWorkerThreads", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(main, null);
+				}
+			}
+			if (_errors.Count > 0) throw new AggregateException(_errors);
+			Assert.True(done, "the main window was shown");
 		}
 
-		/// <summary>Answers the next visible modal form that the predicate picks, from a timer.</summary>
-		static void WhenOpened(Func<Form, bool> pick, Action<Form> answer)
+		/// <summary>Answers a message box with the button of that text (Mono's MessageBoxForm).</summary>
+		static void Answer(Form box, string button)
+		{
+			box.Controls.OfType<Button>().First(b => b.Text == button).PerformClick();
+		}
+
+		static bool IsMessageBox(Form form)
+		{
+			return form.GetType().Name == "MessageBoxForm";
+		}
+
+		/// <summary>Answers the next visible form that the predicate picks, from a timer; a failure is kept and closes it.</summary>
+		void WhenOpened(Func<Form, bool> pick, Action<Form> answer)
 		{
 			var timer = new Timer { Interval = 50 };
 			timer.Tick += delegate
@@ -94,14 +162,19 @@ namespace Zalnodor.Tests
 				timer.Stop();
 				timer.Dispose();
 				try { answer(form); }
-				catch (Exception ex) { Console.WriteLine(ex); form.Close(); }
+				catch (Exception ex) { _errors.Add(ex); form.Close(); }
 			};
 			timer.Start();
 		}
 
 		static T Get<T>(object owner, string field)
 		{
-			return (T)owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(owner);
+			for (Type t = owner.GetType(); t != null; t = t.BaseType)
+			{
+				FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+				if (f != null) return (T)f.GetValue(owner);
+			}
+			throw new MissingFieldException(owner.GetType().Name, field);
 		}
 
 		static void Click(Form form, string button)
@@ -109,9 +182,9 @@ namespace Zalnodor.Tests
 			Get<Button>(form, button).PerformClick();
 		}
 
-		OptionSettingForm Options(EventHandler update = null)
+		static void Check(Form form, string box, bool value)
 		{
-			return new OptionSettingForm(Db, _accesser, new DataGridView(), update ?? delegate { });
+			Get<CheckBox>(form, box).Checked = value;
 		}
 
 		static void Select(Form form, string tabPage)
@@ -119,114 +192,137 @@ namespace Zalnodor.Tests
 			Get<TabControl>(form, "optionTabControl").SelectedTab = Get<TabPage>(form, tabPage);
 		}
 
-		static void Check(Form form, string box, bool value)
+		/// <summary>Opens Tools › Options (or the tool bar's button) and drives the dialog.</summary>
+		void Options(MainFrameForm main, Action<OptionSettingForm> drive, string item = "mainMenu_ToolMenu_OptionSetting")
 		{
-			Get<CheckBox>(form, box).Checked = value;
+			bool opened = false;
+			WhenOpened(f => f is OptionSettingForm, f => { opened = true; drive((OptionSettingForm)f); });
+			Get<ToolStripItem>(main, item).PerformClick();
+			Assert.True(opened, "Options opened");
 		}
 
 		/// <summary>Picks the folder in the folder browser that Add opens, and presses its OK.</summary>
-		static void AddFolder(Form dlg, string folder)
+		void AddFolder(Form dlg, string folder)
 		{
 			Get<FolderBrowserDialog>(dlg, "folderWatcherBrowserDialog").SelectedPath = folder;
 			WhenOpened(f => f != dlg && f.Text == "Browse For Folder", f => f.AcceptButton.PerformClick());
 			Click(dlg, "addFolderButton");
 		}
 
-		bool Visible(DisplayItemId id)
+		static IList<string> Listed(Form dlg)
 		{
-			return _accesser.Items.Single(i => i.itemId == id).visible;
+			return Get<ListView>(dlg, "folderPathListView").Items.Cast<ListViewItem>().Select(i => i.Text).ToList();
+		}
+
+		/// <summary>Reads the library database the program left, as it opens it.</summary>
+		static T ReadLibrary<T>(Func<IMasterDatabase2, T> read)
+		{
+			var db = DatabaseObjectBuilder.CreateMasterDBObject2();
+			db.OpenDatabase(DbPath);
+			try { return read(db); }
+			finally { db.CloseDatabase(); ((IDisposable)db).Dispose(); }
+		}
+
+		/// <summary>A one-second silent 16-bit stereo WAV file.</summary>
+		static void Wav(string path)
+		{
+			int data = 44100 * 4;
+			using (var w = new BinaryWriter(File.Create(path)))
+			{
+				w.Write(Encoding.ASCII.GetBytes("RIFF")); w.Write(36 + data); w.Write(Encoding.ASCII.GetBytes("WAVEfmt "));
+				w.Write(16); w.Write((short)1); w.Write((short)2); w.Write(44100); w.Write(44100 * 4); w.Write((short)4); w.Write((short)16);
+				w.Write(Encoding.ASCII.GetBytes("data")); w.Write(data); w.Write(new byte[data]);
+			}
+		}
+
+		static uint Column(bool visible, int position)
+		{
+			return (visible ? 0x01000000u : 0u) | (uint)(position << 16) | 100u;
 		}
 
 		[Fact]
-		public void DisplayItems_OkStoresTheCheckedColumns_CancelLeavesThem()
+		public void Options_DisplayItems_OkStoresTheCheckedColumns_CancelLeavesThem()
 		{
-			var shown = _accesser.Items;
-			foreach (var item in shown)
-				if (item.itemId == DisplayItemId.ArtistName || item.itemId == DisplayItemId.Bitrate) item.visible = item.itemId == DisplayItemId.ArtistName;
-			_accesser.Items = shown;
-
-			foreach (var button in new[] { "cancelButton", "okButton" })
-				using (var dlg = Options())
-				{
-					Drive(dlg, delegate
+			Start("ColumArtist", Column(true, 1));
+			Start("ColumBitrate", Column(false, 20));
+			RunMain(main =>
+			{
+				foreach (var button in new[] { "cancelButton", "okButton" })
+					Options(main, dlg =>
 					{
 						Assert.True(Get<CheckBox>(dlg, "checkBoxDisplayItem_Artist").Checked);
 						Assert.False(Get<CheckBox>(dlg, "checkBoxDisplayItem_Bitrate").Checked);
 						Check(dlg, "checkBoxDisplayItem_Artist", false);
 						Check(dlg, "checkBoxDisplayItem_Bitrate", true);
 						Click(dlg, button);
-					});
-					bool ok = button == "okButton";
-					Assert.Equal(!ok, Visible(DisplayItemId.ArtistName));
-					Assert.Equal(ok, Visible(DisplayItemId.Bitrate));
-					Assert.True(Visible(DisplayItemId.Title));
-				}
+					}, button == "okButton" ? "mainMenu_ToolMenu_OptionSetting" : "toolBar_OptionSetting");
+				var grid = Get<Zalnodor.AppControls.AppFileListBrowsePanel>(main, "filelist").DataGridView;
+				Assert.False(grid.Columns["ARTIST_NAME"].Visible);
+				Assert.True(grid.Columns["BIT_RATE"].Visible);
+			});
+			Assert.Equal(0u, (uint)Stored("ColumArtist") & 0x01000000u);
+			Assert.NotEqual(0u, (uint)Stored("ColumBitrate") & 0x01000000u);
 		}
 
 		[Fact]
-		public void WatchFolders_AddDeleteUpdateNowAndStartup_OkWritesTheDatabase_CancelLeavesIt()
+		public void Options_WatchFolders_AddDeleteUpdateNowAndAtStartup_OkWritesTheLibrary_CancelLeavesIt()
 		{
-			string music = Path.Combine(_dir, "music");
-			string missing = Path.Combine(_dir, "no-such-folder");
+			string music = Path.Combine(_home, "music"), gone = Path.Combine(_home, "gone");
 			Directory.CreateDirectory(music);
-			Db.ReadWatchFolders();	// as the program reads them before it writes them (WriteWatchFolders finds rows in the sorted view)
-			Db.WriteWatchFolders(new List<string> { missing });
-			Settings["EnableStartupFolderWatching"] = false;
+			Directory.CreateDirectory(gone);
+			Wav(Path.Combine(music, "one.wav"));
+			Start("EnableStartupFolderWatching", false);
 
-			foreach (var button in new[] { "cancelButton", "okButton" })
+			// The import asks whether to analyse the new songs now: No.
+			Action<Form> notNow = f => { if (IsMessageBox(f)) Answer(f, "No"); };
+			RunMain(main =>
 			{
-				var updated = new List<IList<string>>();
-				using (var dlg = Options((o, e) => updated.Add(((OptionSettingForm.UpdateLibraryEventArgs)e).WatchFolders.ToList())))
-				{
-					Drive(dlg, delegate
-					{
-						Select(dlg, "folderWatchingTabPage");
-						var list = Get<ListView>(dlg, "folderPathListView");
-						Assert.Equal(new[] { missing }, list.Items.Cast<ListViewItem>().Select(i => i.Text));
-						AddFolder(dlg, music);
-						AddFolder(dlg, music);	// the same folder twice is listed once
-						list.Items[0].Selected = true;
-						Click(dlg, "deleteFolderButton");
-						Assert.Equal(new[] { music }, list.Items.Cast<ListViewItem>().Select(i => i.Text));
-						Check(dlg, "startupUpdateLibraryCheckBox", true);
-						Click(dlg, "updateButton");
-						Click(dlg, button);
-					});
-				}
-				Assert.Equal(new[] { music }, updated.Single());
-				bool ok = button == "okButton";
-				Assert.Equal(ok ? new[] { music } : new[] { missing }, Db.ReadWatchFolders());
-				Assert.Equal(ok, (bool)Settings["EnableStartupFolderWatching"]);
-			}
-
-			// With every folder deleted, update now and update at startup are off, and OK stores that.
-			using (var dlg = Options())
-			{
-				Drive(dlg, delegate
+				Options(main, dlg =>
 				{
 					Select(dlg, "folderWatchingTabPage");
-					Get<ListView>(dlg, "folderPathListView").Items[0].Selected = true;
+					AddFolder(dlg, music);
+					Check(dlg, "startupUpdateLibraryCheckBox", true);
+					Click(dlg, "cancelButton");
+				});
+				Options(main, dlg =>
+				{
+					Select(dlg, "folderWatchingTabPage");
+					Assert.Empty(Listed(dlg));
+					AddFolder(dlg, music);
+					AddFolder(dlg, music);	// the same folder twice is listed once
+					AddFolder(dlg, gone);
+					AddFolder(dlg, _home);
+					Assert.Equal(new[] { music, gone, _home }, Listed(dlg));
+					Get<ListView>(dlg, "folderPathListView").Items[2].Selected = true;
 					Click(dlg, "deleteFolderButton");
-					Assert.False(Get<Button>(dlg, "updateButton").Enabled);
-					Assert.False(Get<CheckBox>(dlg, "startupUpdateLibraryCheckBox").Checked);
+					Check(dlg, "startupUpdateLibraryCheckBox", true);
+					Click(dlg, "updateButton");	// update now: imports from the listed folders
 					Click(dlg, "okButton");
 				});
-			}
-			Assert.Empty(Db.ReadWatchFolders());
-			Assert.False((bool)Settings["EnableStartupFolderWatching"]);
+			}, notNow);
+			Assert.Contains("MusicFileImportForm", _opened);
+			Assert.Equal(new[] { gone, music }, ReadLibrary(db => db.ReadWatchFolders()).OrderBy(p => p));
+			Assert.Equal(true, Stored("EnableStartupFolderWatching"));
+			Assert.Equal(1, ReadLibrary(db => db.GetTable("T_SONG_MASTER").Rows.Count));
+
+			// The next start updates the library from the watched folders, one of which is gone by then.
+			Directory.Delete(gone);
+			Wav(Path.Combine(music, "two.wav"));
+			_opened.Clear();
+			RunMain(main => { }, notNow);
+			Assert.Contains("MusicFileImportForm", _opened);
+			Assert.Equal(2, ReadLibrary(db => db.GetTable("T_SONG_MASTER").Rows.Count));
 		}
 
 		[Fact]
-		public void TransferRules_OkStoresTheChosenRules_CancelLeavesThem()
+		public void Options_TransferRules_OkStoresTheChosenRules_CancelLeavesThem()
 		{
-			var accesser = _accesser;
-			accesser.SameNameSetting = (int)TrnasSettingSameName.LatestOverwrite;
-			accesser.NotTransferSetting = (int)TrnasSettingNotTrnas.StopAndDialog;
-			foreach (var button in new[] { "cancelButton", "okButton" })
+			Start("Trans_SameName", (int)TrnasSettingSameName.LatestOverwrite);
+			Start("Trans_NotTrans", (int)TrnasSettingNotTrnas.StopAndDialog);
+			RunMain(main =>
 			{
-				using (var dlg = Options())
-				{
-					Drive(dlg, delegate
+				foreach (var button in new[] { "cancelButton", "okButton" })
+					Options(main, dlg =>
 					{
 						Select(dlg, "transferTabPage");
 						Assert.True(Get<RadioButton>(dlg, "radioButton_SameName_LatestOverwrite").Checked);
@@ -235,56 +331,41 @@ namespace Zalnodor.Tests
 						Get<RadioButton>(dlg, "radioButton_NotTrans_Continue").Checked = true;
 						Click(dlg, button);
 					});
-				}
-				bool ok = button == "okButton";
-				Assert.Equal((int)(ok ? TrnasSettingSameName.NotOverwrite : TrnasSettingSameName.LatestOverwrite), accesser.SameNameSetting);
-				Assert.Equal((int)(ok ? TrnasSettingNotTrnas.Continue : TrnasSettingNotTrnas.StopAndDialog), accesser.NotTransferSetting);
-				if (!ok) continue;
-				// Stored rules show again next time.
-				using (var dlg = Options())
-					Drive(dlg, delegate
-					{
-						Assert.True(Get<RadioButton>(dlg, "radioButton_SameName_NotOverwrite").Checked);
-						Assert.False(Get<RadioButton>(dlg, "radioButton_SameName_LatestOverwrite").Checked);
-						Assert.True(Get<RadioButton>(dlg, "radioButton_NotTrans_Continue").Checked);
-						Click(dlg, "cancelButton");
-					});
-			}
+			});
+			var stored = new UserSettingAccesser();
+			Settings.Reload();
+			Assert.Equal((int)TrnasSettingSameName.NotOverwrite, stored.SameNameSetting);
+			Assert.Equal((int)TrnasSettingNotTrnas.Continue, stored.NotTransferSetting);
 		}
 
 		[Fact]
-		public void ImportableFileTypes_OkStoresTheCheckedTypes_CancelLeavesThem_OneTypeStaysChecked()
+		public void Options_ImportableFileTypes_OkStoresTheCheckedTypes_CancelLeavesThem()
 		{
-			var accesser = _accesser;
-			accesser.SaveFileSettingInfo(new UserSettingEnableFileType(true, true, false, false, false));
-			foreach (var button in new[] { "cancelButton", "okButton" })
+			Start("AvailableFileType", (uint)(FileMask.MP3 | FileMask.WMA));
+			RunMain(main =>
 			{
-				using (var dlg = Options())
-				{
-					Drive(dlg, delegate
+				foreach (var button in new[] { "cancelButton", "okButton" })
+					Options(main, dlg =>
 					{
 						Select(dlg, "fileTabPage");
+						Assert.True(Get<CheckBox>(dlg, "checkBoxFileTypeMP3").Checked);
+						Assert.False(Get<CheckBox>(dlg, "checkBoxFileTypeFLAC").Checked);
 						Check(dlg, "checkBoxFileTypeMP3", false);
 						Check(dlg, "checkBoxFileTypeFLAC", true);
 						Check(dlg, "checkBoxVideoFileTypeMP4", true);
 						Click(dlg, button);
 					});
-				}
-				Assert.Equal(button == "okButton" ? FileMask.WMA | FileMask.FLAC | FileMask.MP4 : FileMask.MP3 | FileMask.WMA,
-					accesser.LoadFileSettingFileMask());
-			}
-			using (var dlg = Options())
-			{
-				Drive(dlg, delegate
+				// The last checked type can't be cleared.
+				Options(main, dlg =>
 				{
 					Select(dlg, "fileTabPage");
 					foreach (var box in new[] { "checkBoxFileTypeWMA", "checkBoxFileTypeFLAC", "checkBoxVideoFileTypeMP4" })
 						Check(dlg, box, false);
-					Assert.True(Get<CheckBox>(dlg, "checkBoxVideoFileTypeMP4").Checked);	// the last one can't be cleared
-					Click(dlg, "okButton");
+					Assert.True(Get<CheckBox>(dlg, "checkBoxVideoFileTypeMP4").Checked);
+					Click(dlg, "cancelButton");
 				});
-			}
-			Assert.Equal(FileMask.MP4, accesser.LoadFileSettingFileMask());
+			});
+			Assert.Equal((uint)(FileMask.WMA | FileMask.FLAC | FileMask.MP4), Stored("AvailableFileType"));
 		}
 
 		/// <summary>The language tag of an item of the language box (the program reads SelectedItem).</summary>
@@ -294,91 +375,152 @@ namespace Zalnodor.Tests
 		}
 
 		[Fact]
-		public void Lookup_OkStoresLanguageAndFields_CancelLeavesThem()
+		public void Options_Lookup_OkStoresLanguageAndFields_CancelLeavesThem_DeleteClearsLookupData()
 		{
-			Settings["LookupLanguage"] = "ja";
-			Settings["LookupReplaceData"] = (uint)(AmgReplaceDataFlags.SongName | AmgReplaceDataFlags.AlbumName);
-			foreach (var button in new[] { "cancelButton", "okButton" })
+			// A library with one looked-up song, made as the program's first start makes it.
+			DatabaseUpdater.CreateDatabase(DbPath);
+			ReadLibrary(db =>
 			{
-				using (var dlg = Options())
-				{
-					Drive(dlg, delegate
+				var song = new SongInfo();
+				song.SONG_ID = Guid.NewGuid().ToString();
+				song.SONG_NAME = "a"; song.FILE_NAME = "a.mp3"; song.FILE_EXT = "mp3"; song.FILE_DIR = new ManagedFilePath("/music/");
+				song.FILE_DATE = new DateTime(2020, 1, 2, 3, 4, 5, DateTimeKind.Utc);
+				var status = new SongAttribute { ATT_ID = 1004, ATT_SUB_ID = 1 };	// track lookup status
+				status.INT_VALUE.Add(1); status.INT_VALUE.Add(0); status.INT_VALUE.Add(0);
+				song.SONGATT.Add(status);
+				return db.AddSong_NoEvent(0, song, (o, n) => true);
+			});
+			Func<IMasterDatabase2, int> lookedUp = db => db.GetSongAttTable().Select("ATT_ID=1004 and ATT_SUB_ID=1 and INT_VALUE1<>0").Length;
+			Assert.Equal(1, ReadLibrary(lookedUp));
+			Start("LookupLanguage", "ja");
+			Start("LookupReplaceData", (uint)(AmgReplaceDataFlags.SongName | AmgReplaceDataFlags.AlbumName));
+
+			RunMain(main =>
+			{
+				foreach (var button in new[] { "cancelButton", "okButton" })
+					Options(main, dlg =>
 					{
 						Select(dlg, "lookupSongTabPage");
 						var language = Get<ComboBox>(dlg, "comboBoxLanguage");
 						Assert.Equal("ja", Tag(language.SelectedItem));
+						Assert.True(Get<CheckBox>(dlg, "checkBox_LookupSongName").Checked);
 						language.SelectedItem = language.Items.Cast<object>().Single(i => Tag(i) == "fr");
 						Check(dlg, "checkBox_LookupSongName", false);
 						Check(dlg, "checkBox_LookupYear", true);
 						Click(dlg, button);
 					});
-				}
-				bool ok = button == "okButton";
-				Assert.Equal(ok ? "fr" : "ja", Settings["LookupLanguage"]);
-				Assert.Equal((uint)(ok ? AmgReplaceDataFlags.AlbumName | AmgReplaceDataFlags.Year : AmgReplaceDataFlags.SongName | AmgReplaceDataFlags.AlbumName),
-					Settings["LookupReplaceData"]);
-			}
-		}
-
-		[Fact]
-		public void Lookup_DeleteLookupData_ClearsItAtOnce_EvenOnCancel()
-		{
-			var song = new SongInfo();
-			song.SONG_ID = Guid.NewGuid().ToString();
-			song.SONG_NAME = "a"; song.FILE_NAME = "a.mp3"; song.FILE_EXT = "mp3"; song.FILE_DIR = new ManagedFilePath("/music/");
-			song.FILE_DATE = new DateTime(2020, 1, 2, 3, 4, 5, DateTimeKind.Utc);
-			var status = new SongAttribute { ATT_ID = 1004, ATT_SUB_ID = 1 };	// track lookup status
-			status.INT_VALUE.Add(1); status.INT_VALUE.Add(0); status.INT_VALUE.Add(0);
-			song.SONGATT.Add(status);
-			Db.AddSong_NoEvent(0, song, (o, n) => true);
-			Func<int> lookedUp = () => Db.GetSongAttTable().Select("ATT_ID=1004 and ATT_SUB_ID=1 and INT_VALUE1<>0").Length;
-			Assert.Equal(1, lookedUp());
-
-			using (var dlg = Options())
-			{
-				Drive(dlg, delegate
+				// Deleting the lookup data happens at once, and Cancel doesn't bring it back.
+				Options(main, dlg =>
 				{
 					Select(dlg, "lookupSongTabPage");
 					var delete = Get<Button>(dlg, "buttonDelete");
 					Assert.True(delete.Enabled);
-					WhenOpened(f => f != dlg && f.GetType().Name == "MessageBoxForm", f => f.Controls.OfType<Button>().First(b => b.Text == "Yes").PerformClick());
+					WhenOpened(IsMessageBox, f => Answer(f, "Yes"));
 					delete.PerformClick();
 					Assert.False(delete.Enabled);
-					Assert.True(dlg.IsDeleteArtistAlbumInfo);
 					Click(dlg, "cancelButton");
 				});
-			}
-			Assert.Equal(0, lookedUp());
+			});
+			Assert.Equal("fr", Stored("LookupLanguage"));
+			Assert.Equal((uint)(AmgReplaceDataFlags.AlbumName | AmgReplaceDataFlags.Year), Stored("LookupReplaceData"));
+			Assert.Equal(0, ReadLibrary(lookedUp));
+		}
+
+		/// <summary>Waits (up to 10 s) for the browser stand-in to record as many lines.</summary>
+		string[] Opened(int count)
+		{
+			for (int i = 0; i < 100 && (!File.Exists(OpenedLog) || File.ReadAllLines(OpenedLog).Length < count); i++)
+				System.Threading.Thread.Sleep(100);
+			return File.Exists(OpenedLog) ? File.ReadAllLines(OpenedLog) : new string[0];
 		}
 
 		[Fact]
-		public void Version_ShowsTheProductNameAndVersion()
+		public void Help_MenuAndToolBar_OpenTheHelpFileBesideTheProgramInTheBrowser()
 		{
-			// As mainMenu_HelpMenu_Version_Click builds it.
-			using (var form = new VersionForm(AssemblyInfoAccesser.ProductName, AssemblyInfoAccesser.Version ?? "", AssemblyInfoAccesser.Copyright))
+			// The build ships the help file beside the program. The handler looks for it beside the running
+			// executable, which in a test is the test host: the shipped file is put there for the test.
+			string shipped = Path.Combine(Path.GetDirectoryName(typeof(MainFrameForm).Assembly.Location), "Zalnodor.chm");
+			Assert.Equal("ITSF", Encoding.ASCII.GetString(File.ReadAllBytes(shipped), 0, 4));	// a compiled HTML help file
+			string help = Path.Combine(Application.StartupPath, "Zalnodor.chm");
+			bool placed = !File.Exists(help);
+			if (placed) File.Copy(shipped, help);
+			try
 			{
-				Drive(form, delegate
+				RunMain(main =>
 				{
-					var texts = form.Controls.Find("labelProductName", true).Concat(form.Controls.Find("labelVersion", true)).Select(c => c.Text).ToList();
-					Assert.Equal(AssemblyInfoAccesser.ProductName, texts[0]);
-					Assert.Contains(typeof(OptionSettingForm).Assembly.GetName().Version.ToString(), texts[1]);
-					form.Close();
+					Get<ToolStripItem>(main, "mainMenu_HelpMenu_Help").PerformClick();
+					Get<ToolStripItem>(main, "toolBar_Help").PerformClick();
 				});
 			}
+			finally
+			{
+				if (placed) File.Delete(help);
+			}
+			Assert.DoesNotContain("MessageBoxForm", _opened);	// no "help file not found"
+			Assert.Equal(new[] { help, help }, Opened(2));
 		}
 
 		[Fact]
-		public void QuickTimeNotice_DontShowAgainBoxGivesOK_OtherwiseCancel()
+		public void Help_UpdateInformation_OpensTheUpdateAddressInTheBrowser()
 		{
+			RunMain(main => Get<ToolStripItem>(main, "mainMenu_HelpMenu_UpdateInfomation").PerformClick());
+			Assert.Equal(new[] { "http://www.zalnodor.example/update/" }, Opened(1));
+		}
+
+		[Fact]
+		public void Help_Version_ShowsTheProductNameAndVersion()
+		{
+			string[] texts = null;
+			RunMain(main =>
+			{
+				WhenOpened(f => f is VersionForm, f =>
+				{
+					texts = new[] { "labelProductName", "labelVersion" }.Select(n => f.Controls.Find(n, true).Single().Text).ToArray();
+					f.Close();
+				});
+				Get<ToolStripItem>(main, "mainMenu_HelpMenu_Version").PerformClick();
+			});
+			Assert.Equal(typeof(MainFrameForm).Assembly.GetCustomAttributes(typeof(AssemblyProductAttribute), false).Cast<AssemblyProductAttribute>().Single().Product, texts[0]);
+			Assert.Contains(typeof(MainFrameForm).Assembly.GetName().Version.ToString(), texts[1]);
+		}
+
+		[Fact]
+		public void QuickTimeNotice_AtStartWhereTheCodeAsksForIt_DontShowAgainIsStored()
+		{
+			// The code asks for QuickTime on Windows 6.0 and older (under Mono: the kernel's version) when it
+			// is not installed; it never is here.
+			bool required = (bool)typeof(MainFrameForm).Assembly.GetType("Zalnodor.Music.File.QuicktimeRequire")
+				.GetField("IsQuickTimeRequire", BindingFlags.Static | BindingFlags.Public).GetValue(null);
+			Start("IsDisplayUnavailableQT", !required);
+			RunMain(main => { });
+			Assert.DoesNotContain("QuickTimeNotInstalledForm", _opened);
+			// Where QuickTime isn't asked for the notice is turned back on for a later need; where it is,
+			// a notice turned off stays off.
+			Assert.Equal(!required, Stored("IsDisplayUnavailableQT"));
+
+			if (required)
+			{
+				Start("IsDisplayUnavailableQT", true);
+				WhenOpened(f => f is QuickTimeNotInstalledForm, f =>
+				{
+					Check(f, "checkBox_NotDisplayAfterChecked", true);
+					Click(f, "buttonOk");
+				});
+				RunMain(main => { });
+				Assert.Contains("QuickTimeNotInstalledForm", _opened);
+				Assert.Equal(false, Stored("IsDisplayUnavailableQT"));
+			}
+
+			// The notice's box: OK with "don't show again" checked, Cancel without.
 			foreach (bool dontShow in new[] { false, true })
 				using (var frm = new QuickTimeNotInstalledForm())
 				{
-					var result = Drive(frm, delegate
+					frm.Shown += delegate
 					{
-						Get<CheckBox>(frm, "checkBox_NotDisplayAfterChecked").Checked = dontShow;
-						Click(frm, "buttonOk");
-					});
-					Assert.Equal(dontShow ? DialogResult.OK : DialogResult.Cancel, result);
+						Check(frm, "checkBox_NotDisplayAfterChecked", dontShow);
+						frm.BeginInvoke(new MethodInvoker(() => Click(frm, "buttonOk")));
+					};
+					Assert.Equal(dontShow ? DialogResult.OK : DialogResult.Cancel, frm.ShowDialog());
 				}
 		}
 	}

@@ -45,22 +45,31 @@ namespace Zalnodor.Tests
             var others = new List<string>();
             using (var timer = new Timer { Interval = 200 })
             {
+                int quietTicks = 0;
                 timer.Tick += delegate
                 {
+                    bool dialog = false;
                     foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
                     {
                         if (form is ConfirmStartupFileImportForm)
                         {
-                            prompted = true;
+                            prompted = dialog = true;
                             form.DialogResult = DialogResult.No;
                         }
                         else if (form.Modal)
                         {
-                            others.Add(form.GetType().Name);
+                            // QuickTime is asked for where Environment.OSVersion (here the kernel's) is below 6.1.
+                            dialog = true;
+                            if (!(form is QuickTimeNotInstalledForm))
+                            {
+                                others.Add(form.GetType().Name);
+                            }
                             form.Close();
                         }
                     }
-                    if (main != null && main.Visible && prompted && !shown)
+                    // The window is closed a second after the last dialog, once Shown has run to its end.
+                    quietTicks = dialog ? 0 : quietTicks + 1;
+                    if (main != null && main.Visible && prompted && !shown && quietTicks > 5)
                     {
                         shown = true;
                         var names = new HashSet<string>(All(main).Select(c => c.Name));

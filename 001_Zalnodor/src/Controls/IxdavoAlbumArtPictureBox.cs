@@ -183,7 +183,7 @@ namespace Zalnodor.Controls
             }
             if (image == null)
             {
-                MessageBox.Show(this.FindForm(), errorMessage, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show(this.FindForm(), string.Format(errorMessage, fileName), Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
             }
             SetAlbumArt(image);

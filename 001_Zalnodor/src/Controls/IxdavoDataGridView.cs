@@ -398,6 +398,8 @@ namespace Zalnodor.Controls
             column.HeaderText = string.Empty;
             column.Width = width;
             column.ImageLayout = DataGridViewImageCellLayout.Normal;
+            // MainFrameForm_Load makes a DataColumn of this type for every column not bound to data.
+            column.ValueType = typeof(Image);
             column.SortMode = DataGridViewColumnSortMode.Programmatic;
             column.DefaultCellStyle.NullValue = null;
             column.DefaultCellStyle.Alignment = DataGridViewContentAlignment.MiddleCenter;

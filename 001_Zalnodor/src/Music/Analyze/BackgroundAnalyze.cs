@@ -292,6 +292,10 @@ namespace Zalnodor.Music.Analyze
                                     {
                                         GC.Collect();
                                     }
+                                    catch (NotImplementedException)
+                                    {
+                                        // Mono has no MemoryFailPoint: no reservation to try.
+                                    }
                                     // With nothing left, the thread parks itself until Resume or
                                     // PinpointAnalyze.PostAnalyzeRequest sets _ewhRunning again.
                                     Suspend();

@@ -45,8 +45,8 @@ namespace Zalnodor.Music.Types
         }
 
         /// <summary>
-        /// Same managed path (ignoring case) gives the same ID: the MD5 of the lower-cased path as
-        /// 32 hex digits.
+        /// Same managed path (ignoring case) gives the same ID: the MD5 of the lower-cased path in
+        /// the 36-character GUID form that T_SONG_MASTER splits into _SONG_ID_01..36.
         /// </summary>
         public string UniqueID
         {
@@ -55,7 +55,7 @@ namespace Zalnodor.Music.Types
                 using (MD5 md5 = MD5.Create())
                 {
                     byte[] hash = md5.ComputeHash(Encoding.UTF8.GetBytes(_managedPath.ToLowerInvariant()));
-                    return BitConverter.ToString(hash).Replace("-", "").ToLowerInvariant();
+                    return new Guid(hash).ToString();
                 }
             }
         }

@@ -1,0 +1,403 @@
+using System;
+using System.Collections.Generic;
+using System.Configuration;
+using System.Data.SQLite;
+using System.Diagnostics;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using System.Xml;
+using Xunit;
+using Zalnodor.AppControls;
+using Zalnodor.Controls;
+using Zalnodor.Utility;
+using ZalnodorStubs;
+
+namespace Zalnodor.Tests
+{
+	/// <summary>
+	/// Song properties, star rating, album art, web search and song lookup (issue 17), each run from the
+	/// program's start as Program.Main makes it (MainFrameForm under Xvfb, in an empty home) on songs it
+	/// imported, through the menus and forms the main window opens; what is stored is read back from the
+	/// library database, what the browser is handed from the browser stand-in's record.
+	/// </summary>
+	public class PropertyJobTests : IDisposable
+	{
+		static readonly string Songs = MakeSongs();
+
+		readonly string _home = Path.Combine(Path.GetTempPath(), "zal-prop-" + Guid.NewGuid().ToString("N"));
+		readonly List<Exception> _errors = new List<Exception>();
+		readonly List<string> _opened = new List<string>();
+
+		public PropertyJobTests()
+		{
+			Directory.CreateDirectory(_home);
+			Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(_home, "data"));
+			Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(_home, "config"));
+			Environment.SetEnvironmentVariable("ZALNODOR_DRIVES", Path.Combine(_home, "drives"));
+			Environment.SetEnvironmentVariable("ZALNODOR_OPENED", Path.Combine(_home, "opened.txt"));
+			// The browser stand-in (stubs/Browser/xdg-open) first on PATH, as in the README's start command.
+			string browser = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(PropertyJobTests).Assembly.Location), "../../../../stubs/Browser"));
+			string path = Environment.GetEnvironmentVariable("PATH");
+			if (Directory.Exists(browser) && !path.StartsWith(browser + ":")) Environment.SetEnvironmentVariable("PATH", browser + ":" + path);
+			ExceptionLog.FilePath = Path.Combine(_home, "solbetor_exception_log.txt");
+		}
+
+		public void Dispose()
+		{
+			if (Directory.Exists(_home)) Directory.Delete(_home, true);
+		}
+
+		/// <summary>Three 20 s MP3 songs (a1, a2: Alpha / First, 2001; b1: Beta / Blue, 1999), a PNG and a "JPEG" that is text.</summary>
+		static string MakeSongs()
+		{
+			string dir = Path.Combine(Path.GetTempPath(), "zal-prop-songs-" + Process.GetCurrentProcess().Id);
+			Directory.CreateDirectory(dir);
+			Run(dir, "sox", "-n -r 44100 -c 2 -b 16 tone.wav synth 20 sine 440");
+			foreach (var s in new[] { "a1 Alpha First Morning 1 2001", "a2 Alpha First Noon 2 2001", "b1 Beta Blue Ocean 1 1999" })
+			{
+				Run(dir, "lame", string.Format("--quiet --add-id3v2 --tt {3} --ta {1} --tl {2} --tn {4} --ty {5} --tg Rock tone.wav {0}.mp3", s.Split(' ')));
+			}
+			File.Delete(Path.Combine(dir, "tone.wav"));
+			using (var art = new Bitmap(32, 32))
+			{
+				using (Graphics g = Graphics.FromImage(art)) g.Clear(Color.Red);
+				art.Save(Path.Combine(dir, "art.png"), ImageFormat.Png);
+			}
+			File.WriteAllText(Path.Combine(dir, "bad.jpg"), "not an image");
+			return dir;
+		}
+
+		static void Run(string dir, string file, string args)
+		{
+			var p = Process.Start(new ProcessStartInfo(file, args) { WorkingDirectory = dir, UseShellExecute = false });
+			p.WaitForExit();
+			Assert.Equal(0, p.ExitCode);
+		}
+
+		static string DbPath
+		{
+			get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "JVCZALNODOR_Corporation", "SOLRITO4", "zalnodor.db"); }
+		}
+
+		/// <summary>
+		/// Runs the main window as Program.Main does, answers the first-run prompt with No, imports the songs
+		/// (File › import, as FileImportExecute runs it, not analysing them); then runs the job from the message
+		/// loop and closes the window.
+		/// </summary>
+		void RunMain(Action<MainFrameForm> job)
+		{
+			MainFrameForm main = null;
+			int quiet = 0;
+			bool done = false;
+			var guard = new Timer { Interval = 90000 };
+			guard.Tick += delegate
+			{
+				guard.Stop();
+				_errors.Add(new TimeoutException("the main window did not close"));
+				foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f != main && f.Modal).ToArray()) f.Close();
+				if (main != null) main.Close();
+			};
+			using (var timer = new Timer { Interval = 200 })
+			{
+				timer.Tick += delegate
+				{
+					var others = Application.OpenForms.Cast<Form>().Where(f => f != main && f.Visible).ToArray();
+					foreach (Form form in others)
+						if (form is ConfirmStartupFileImportForm) form.DialogResult = DialogResult.No;
+					quiet = others.Length == 0 && main != null && main.Visible ? quiet + 1 : 0;
+					if (quiet < 3 || done) return;
+					done = true;
+					timer.Stop();
+					try
+					{
+						Answer("No");	// "analyze the imported songs now?"
+						Call(main, "FileImportExecute", new[] { "a1.mp3", "a2.mp3", "b1.mp3" }.Select(n => Path.Combine(Songs, n)).ToArray(), false, 0u, "");
+						Assert.Equal(3, Grid(main).Rows.Count);
+						job(main);
+					}
+					catch (Exception ex) { _errors.Add(ex); }
+					main.Close();
+				};
+				timer.Start();
+				guard.Start();
+
+				Application.EnableVisualStyles();
+				main = new MainFrameForm();
+				try
+				{
+					Application.Run(main);
+				}
+				finally
+				{
+					guard.Stop();
+					typeof(MainFrameForm).GetMethod("StopWorkerThreads", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(main, null);
+				}
+			}
+			if (_errors.Count > 0) throw new AggregateException(_errors);
+			Assert.True(done, "the main window was shown");
+		}
+
+		/// <summary>Answers the next visible form that the predicate picks, from a timer; a failure is kept and closes it.</summary>
+		void WhenOpened(Func<Form, bool> pick, Action<Form> answer)
+		{
+			var timer = new Timer { Interval = 50 };
+			timer.Tick += delegate
+			{
+				Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && pick(f));
+				if (form == null) return;
+				timer.Stop();
+				timer.Dispose();
+				_opened.Add(form.GetType().Name);
+				try { answer(form); }
+				catch (Exception ex) { _errors.Add(ex); form.Close(); }
+			};
+			timer.Start();
+		}
+
+		/// <summary>Presses the button of that text on the next message box.</summary>
+		void Answer(string button)
+		{
+			WhenOpened(f => f.GetType().Name == "MessageBoxForm", f => f.Controls.OfType<Button>().First(b => b.Text == button).PerformClick());
+		}
+
+		static T Get<T>(object owner, string field)
+		{
+			for (Type t = owner.GetType(); t != null; t = t.BaseType)
+			{
+				FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+				if (f != null) return (T)f.GetValue(owner);
+			}
+			throw new MissingFieldException(owner.GetType().Name, field);
+		}
+
+		static object Call(object owner, string method, params object[] args)
+		{
+			MethodInfo m = null;
+			for (Type t = owner.GetType(); m == null && t != null; t = t.BaseType)
+				m = t.GetMethods(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly)
+					.SingleOrDefault(x => x.Name == method && x.GetParameters().Length == args.Length);
+			try { return m.Invoke(owner, args); }
+			catch (TargetInvocationException ex) { throw ex.InnerException; }
+		}
+
+		static IxdavoDataGridView Grid(MainFrameForm main)
+		{
+			return Get<AppFileListBrowsePanel>(main, "filelist").DataGridView;
+		}
+
+		static void Select(MainFrameForm main, params int[] rows)
+		{
+			IxdavoDataGridView grid = Grid(main);
+			grid.ClearSelection();
+			grid.CurrentCell = grid.Rows[rows[0]].Cells["SONG_NAME"];
+			foreach (int row in rows) grid.Rows[row].Selected = true;
+		}
+
+		static void Click(MainFrameForm main, string item)
+		{
+			Get<ToolStripItem>(main, item).PerformClick();
+		}
+
+		/// <summary>An image file dropped from the desktop onto a control (DragEnter, then DragDrop).</summary>
+		static void Drop(Control control, string file)
+		{
+			var data = new DataObject(DataFormats.FileDrop, new[] { file });
+			var e = new DragEventArgs(data, 0, 0, 0, DragDropEffects.Copy | DragDropEffects.Link, DragDropEffects.None);
+			Call(control, "OnDragEnter", e);
+			Assert.Equal(DragDropEffects.Copy, e.Effect);
+			Call(control, "OnDragDrop", e);
+		}
+
+		/// <summary>The songs of the library by title (file name without extension): column values in the order asked.</summary>
+		static Dictionary<string, object[]> Library(string columns)
+		{
+			var rows = new Dictionary<string, object[]>();
+			using (var con = new SQLiteConnection("data source=" + DbPath))
+			{
+				con.Open();
+				using (var cmd = new SQLiteCommand("select FILE_NAME, " + columns + " from T_SONG_MASTER", con))
+				using (var r = cmd.ExecuteReader())
+					while (r.Read())
+					{
+						var row = new object[r.FieldCount - 1];
+						for (int i = 1; i < r.FieldCount; i++) row[i - 1] = r.IsDBNull(i) ? "" : r.GetValue(i);
+						rows.Add(Path.GetFileNameWithoutExtension(r.GetString(0)), row);
+					}
+			}
+			return rows;
+		}
+
+		static long PictureCount(string pictId)
+		{
+			using (var con = new SQLiteConnection("data source=" + DbPath))
+			{
+				con.Open();
+				using (var cmd = new SQLiteCommand("select count(*) from T_PICT where PICT_ID=@id", con))
+				{
+					cmd.Parameters.AddWithValue("@id", pictId);
+					return (long)cmd.ExecuteScalar();
+				}
+			}
+		}
+
+		[Fact]
+		public void PropertiesOfOneSong_SaveTheEditedFields_AYearThatIsNoNumberLeavesTheYear()
+		{
+			RunMain(main =>
+			{
+				Select(main, 0);	// a1
+				WhenOpened(f => f is PropertySettingForm, f =>
+				{
+					Assert.Equal("Morning", Get<TextBox>(f, "textBoxSongName").Text);
+					Get<TextBox>(f, "textBoxSongName").Text = "Morning Light";
+					Get<TextBox>(f, "textBoxComment").Text = "live take";
+					Get<TextBox>(f, "textBoxComposer").Text = "Carla";
+					Get<IxdavoNumericComboBox>(f, "comboBoxYear").Text = "19x5";
+					Get<IxdavoStarRatingButton>(f, "starRatingButton").SelectedStars = 4;
+					Get<Button>(f, "buttonOk").PerformClick();
+				});
+				Click(main, "fileListContext_Property");
+			});
+			Assert.Equal(new[] { "PropertySettingForm" }, _opened.Where(n => n != "MessageBoxForm"));
+			var songs = Library("SONG_NAME, DESCRIPTION, COMPOSER_NAME, YEAR, USER_RATING");
+			Assert.Equal(new object[] { "Morning Light", "live take", "Carla", "2001", 4L }, songs["a1"]);
+			Assert.Equal(new object[] { "Noon", "", "", "2001", 0L }, songs["a2"]);
+		}
+
+		[Fact]
+		public void PropertiesOfSeveralSongs_ChangeOnlyTheTickedFields_AlbumArtByDrop_ANonImageIsRefused()
+		{
+			var boxes = new List<string>();
+			RunMain(main =>
+			{
+				// Artist list › Property: every song of the list, as the artist/album context menu does it
+				WhenOpened(f => f is MultiPropertySettingForm, f =>
+				{
+					Get<TextBox>(f, "textBoxComposer").Text = "Band";	// ticks its box
+					Get<TextBox>(f, "textBoxAlbum").Text = "Other";
+					Get<CheckBox>(f, "checkBoxAlbum").Checked = false;
+					WhenOpened(b => b.GetType().Name == "MessageBoxForm", b => { boxes.Add(b.Controls.OfType<Button>().Count().ToString()); b.Controls.OfType<Button>().First().PerformClick(); });
+					Drop(f, Path.Combine(Songs, "bad.jpg"));
+					Assert.False(Get<CheckBox>(f, "checkBoxAlbumArt").Checked);
+					Drop(f, Path.Combine(Songs, "art.png"));
+					Assert.True(Get<CheckBox>(f, "checkBoxAlbumArt").Checked);
+					Get<Button>(f, "buttonOk").PerformClick();
+				});
+				Click(main, "contextMenu_ArtistAlbum_Property");
+			});
+			Assert.Single(boxes);	// the non-image was refused with a message
+			var songs = Library("ALBUM_NAME, COMPOSER_NAME, PICT_ID");
+			string pict = (string)songs["a1"][2];
+			Assert.NotEqual("", pict);
+			Assert.Equal(1L, PictureCount(pict));
+			Assert.Equal(new object[] { "First", "Band", pict }, songs["a1"]);
+			Assert.Equal(new object[] { "First", "Band", pict }, songs["a2"]);
+			Assert.Equal(new object[] { "Blue", "Band", pict }, songs["b1"]);
+		}
+
+		[Fact]
+		public void StarRating_FromTheGridMenu_SetsTheSelectedSongs_NoneClearsIt()
+		{
+			RunMain(main =>
+			{
+				Select(main, 0, 1);
+				Click(main, "fileListContext_Favarite_5");
+				Select(main, 1);
+				Click(main, "fileListContext_Favarite_None");
+				Select(main, 2);
+				Click(main, "fileListContext_Favarite_2");
+			});
+			var songs = Library("USER_RATING");
+			Assert.Equal(new object[] { 5L }, songs["a1"]);
+			Assert.Equal(new object[] { 0L }, songs["a2"]);
+			Assert.Equal(new object[] { 2L }, songs["b1"]);
+		}
+
+		[Fact]
+		public void AlbumArt_DroppedOnThePlayerPane_IsStoredForTheSongInThePane()
+		{
+			RunMain(main =>
+			{
+				Call(main, "ClearPlayerPanelInfo");	// no song left in the pane by an earlier run
+				Select(main, 2);	// b1
+				Click(main, "mainMenu_PlayMenu_Play");
+				Drop(Get<AppPlayerViewPanel>(main, "playerView").AlbumArt, Path.Combine(Songs, "art.png"));
+				Call(main, "ClearPlayerPanelInfo");
+			});
+			var songs = Library("PICT_ID");
+			Assert.NotEqual("", songs["b1"][0]);
+			Assert.Equal(1L, PictureCount((string)songs["b1"][0]));
+			Assert.Equal("", songs["a1"][0]);
+			Assert.Equal("", songs["a2"][0]);
+		}
+
+		[Fact]
+		public void WebSearch_Wikipedia_FromTheGrid_TheArtistList_AndThePropertyForm_OpensTheArtistSearchInTheBrowser()
+		{
+			bool amazonHidden = false;
+			RunMain(main =>
+			{
+				amazonHidden = !Get<ToolStripItem>(main, "webSearchAmazonToolStripMenuItem").Available
+					&& !Get<ToolStripItem>(main, "contextMenu_ArtistAlbum_SearchAlbum").Available;
+				Select(main, 0);	// Alpha
+				Click(main, "webSearchWikipediaToolStripMenuItem");
+
+				var artists = Get<AppFileListBrowsePanel>(main, "filelist").ArtistListBox;
+				artists.ClearSelected();
+				artists.SetSelected(artists.Items.Cast<IxdavoMultiSelectableListBoxItemData>().ToList().FindIndex(i => i.Text == "Beta"), true);
+				Click(main, "contextMenu_ArtistAlbum_SearchArtist");
+
+				Select(main, 0);
+				WhenOpened(f => f is PropertySettingForm, f =>
+				{
+					Get<TextBox>(f, "textBoxArtist").Text = "Gamma & Co";
+					((PropertySettingForm)f).contextMenuWebSearch_Artist.PerformClick();
+					Get<Button>(f, "buttonCancel").PerformClick();
+				});
+				Click(main, "fileListContext_Property");
+			});
+			Assert.True(amazonHidden, "the Amazon items are hidden");
+			string[] opened = File.ReadAllLines(Path.Combine(_home, "opened.txt"));
+			Assert.Equal(new[] { "Alpha", "Beta", "Gamma%20%26%20Co" }.Select(a => "http://ja.wikipedia.org/wiki/Special:Search?search=" + a), opened);
+		}
+
+		[Fact]
+		public void LookupSong_StopsAtTheLicenceCheck_WhichRefuses()
+		{
+			var settings = (ApplicationSettingsBase)typeof(MainFrameForm).Assembly.GetType("Zalnodor.Properties.Settings").GetProperty("Default").GetValue(null);
+			var config = new XmlDocument();
+			config.Load(typeof(MainFrameForm).Assembly.Location + ".config");
+			var site = new Uri(config.SelectSingleNode("//setting[@name='SerialCertificateSite']/value").InnerText);
+			settings["SerialCertificateSite"] = site.ToString();
+			settings["SerialCertificateDone"] = 0;
+			int requests = 0;
+			using (var server = new SerialPatternServer(site.GetLeftPart(UriPartial.Authority) + "/"))
+			{
+				RunMain(main =>
+				{
+					Select(main, 0, 1);
+					WhenOpened(f => f is SerialCheckForm, f =>
+					{
+						f.Controls["txtModel"].Text = "SOLBETOR-VX4";
+						f.Controls["txtSerial"].Text = "1234-5678-9012";
+						WhenOpened(b => b.GetType().Name == "MessageBoxForm", b =>
+						{
+							b.Controls.OfType<Button>().First().PerformClick();
+							((Button)f.Controls["buttonCancel"]).PerformClick();
+						});
+						((Button)f.Controls["buttonOk"]).PerformClick();
+					});
+					Click(main, "fileListContext_LookupSong");
+				});
+				requests = server.RequestCount;
+			}
+			Assert.Equal(1, requests);
+			Assert.Equal(new[] { "SerialCheckForm", "MessageBoxForm" }, _opened.Skip(1));	// after the analysis question; no LookupSongsForm
+			Assert.NotEqual(11, (int)settings["SerialCertificateDone"] % 13);
+		}
+	}
+}
