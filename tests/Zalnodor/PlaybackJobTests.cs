@@ -10,6 +10,7 @@ using System.Windows.Forms;
 using Xunit;
 using Zalnodor.AppControls;
 using Zalnodor.Controls;
+using Zalnodor.Music.Database;
 using Zalnodor.Music.Player;
 using Zalnodor.Utility;
 
@@ -220,54 +221,160 @@ namespace Zalnodor.Tests
             return rows;
         }
 
-        [Fact]
-        public void Debug2()
+        private static IxdavoPlayTimeBar TimeBar(MainFrameForm main) { return Get<AppPlayerViewPanel>(main, "playerView").TimeBar; }
+
+        private static object Cell(IxdavoDataGridView grid, int row, string column) { return grid.Rows[row].Cells[column].Value; }
+
+        /// <summary>Selects a row of the grid as a click on it does.</summary>
+        private static void Select(IxdavoDataGridView grid, int row)
         {
-            Directory.CreateDirectory(Path.GetDirectoryName(DbPath));
-            File.Copy("/tmp/zh19b/.local/share/JVCZALNODOR_Corporation/SOLRITO4/zalnodor.db", DbPath);
-            var log = new List<string>();
-            RunMain(null, null, main =>
-            {
-                IxdavoDataGridView grid = Grid(main);
-                log.Add("rows " + grid.Rows.Count + " mode " + grid.DisplayMode);
-                object p = Get<object>(main, "_songSelectParams");
-                foreach (var pr in p.GetType().GetProperties()) log.Add(pr.Name + "=" + pr.GetValue(p));
-                var dv = grid.DataSource as System.Data.DataTable;
-                log.Add("ds " + grid.DataSource);
-                object db = Get<object>(main, "_dbMaster");
-                var t = (System.Data.DataTable)typeof(MainFrameForm).Assembly.GetType("Zalnodor.Music.Database._MasterDatabaseAccessor2").GetMethod("GetTable").Invoke(null, new object[] { db, "T_SONG_MASTER" });
-                log.Add("master rows " + t.Rows.Count);
-            });
-            File.WriteAllLines("/tmp/z19debug2.txt", log);
+            grid.ClearSelection();
+            grid.CurrentCell = grid.Rows[row].Cells["SONG_NAME"];
+            grid.Rows[row].Selected = true;
         }
 
-        [Fact]
-        public void Debug()
+        /// <summary>The point of the time bar at a time, on its bar (x from the progress track, as the control maps it).</summary>
+        private static System.Drawing.Point At(IxdavoPlayTimeBar bar, int seconds)
         {
-            var log = new List<string>();
-            RunMain(new[] { Path.Combine(Songs, "3.flac"), Path.Combine(Songs, "2.mp3") }, "No", main =>
+            bar.Refresh();
+            var barRect = Get<System.Drawing.Rectangle>(bar, "_drawTimeBarRect");
+            var track = (System.Drawing.Rectangle)Call(bar, "GetProgressTimeAllRect", barRect);
+            return new System.Drawing.Point(track.X + (int)Math.Ceiling(track.Width * (seconds + 0.5) / bar.TimeEnd), barRect.Y + barRect.Height / 2);
+        }
+
+        /// <summary>A left-button drag on a control, as the mouse gives it.</summary>
+        private static void Drag(Control control, System.Drawing.Point from, System.Drawing.Point to)
+        {
+            Call(control, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, from.X, from.Y, 0));
+            Call(control, "OnMouseMove", new MouseEventArgs(MouseButtons.Left, 0, (from.X + to.X) / 2, to.Y, 0));
+            Call(control, "OnMouseMove", new MouseEventArgs(MouseButtons.Left, 0, to.X, to.Y, 0));
+            Call(control, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, to.X, to.Y, 0));
+        }
+
+        private static string Song(string name) { return Path.Combine(Songs, name); }
+
+        /// <summary>The Play button on the player panel starts the selected song; at its end the next row plays, and the grid marks it.</summary>
+        [Fact]
+        public void AtTheEndOfASongTheNextOneStarts()
+        {
+            RunMain(new[] { Song("1.flac"), Song("2.mp3") }, "No", main =>
+            {
+                IxdavoDataGridView grid = Grid(main);
+                MusicPlayer player = Player(main);
+                Assert.Equal(2, grid.Rows.Count);
+                Select(grid, 0);
+                Click(Panel(main).ButtonPlayPause, 5, 5);
+                Assert.EndsWith("1.flac", Playing(main));
+                Assert.Equal(PlayState.Playing, player.PlayState);
+                Assert.Equal(IxdavoDataGridView.PlayStatus.Play, Cell(grid, 0, "PLAY_STATUS_IMAGE"));
+
+                Assert.True(WaitFor(() => Playing(main).EndsWith("2.mp3") && player.PlayState == PlayState.Playing, 10000), "the next song did not start");
+                Assert.Equal(IxdavoDataGridView.PlayStatus.Play, Cell(grid, 1, "PLAY_STATUS_IMAGE"));
+                Assert.Equal(IxdavoDataGridView.PlayStatus.Min, Cell(grid, 0, "PLAY_STATUS_IMAGE"));
+                // after the last song the player panel is cleared
+                Assert.True(WaitFor(() => Playing(main) == null || player.PlayState == PlayState.NotReady, 10000), "playback did not end");
+            });
+        }
+
+        /// <summary>Dragging the time bar's knob moves playback there.</summary>
+        [Fact]
+        public void DraggingTheTimeBarSeeks()
+        {
+            RunMain(new[] { Song("3.flac") }, "No", main =>
             {
                 MusicPlayer player = Player(main);
-                player.OnPlayStateChanged += (s, e) => log.Add("state " + e.State);
-                player.OnStopMusicPlayback += (s, e) => log.Add("stop " + e.State);
-                player.OnErrorHappened += (s, t, r) => log.Add("error " + t + " " + r);
-                IxdavoDataGridView grid = Grid(main);
-                log.Add("rows " + grid.Rows.Count);
-                grid.CurrentCell = grid.Rows[1].Cells["SONG_NAME"];
-                grid.Rows[1].Selected = true;
-                log.Add("allow " + Panel(main).ButtonPlayPause.AllowClick + " enabled " + Panel(main).ButtonPlayPause.Enabled + " row " + grid.GetPlayBackSongRowIndex());
+                IxdavoPlayTimeBar bar = TimeBar(main);
+                int position = -1;
+                player.OnCurrentPositionChanged += (s, e) => position = e.CurrentPosition;
+                Select(Grid(main), 0);
                 Click(Panel(main).ButtonPlayPause, 5, 5);
-                log.Add("playing " + Playing(main));
+                Assert.True(WaitFor(() => position >= 1, 5000), "not playing");
+                Assert.Equal(6, bar.TimeEnd);
 
-                Pump(2000);
-                Click(Panel(main).ButtonPlayPause, 5, 5);
-                log.Add("paused " + player.PlayState);
-                Pump(2000);
-                Click(Panel(main).ButtonPlayPause, 5, 5);
-                log.Add("resumed " + player.PlayState);
-                for (int i = 0; i < 10; i++) { Pump(1000); log.Add(i + " " + player.PlayState + " " + Playing(main)); }
+                Drag(bar, At(bar, position + 1), At(bar, 4));
+                Assert.True(WaitFor(() => position >= 4, 1500), "not moved to 4 s, at " + position);
+                Assert.Equal(PlayState.Playing, player.PlayState);
             });
-            File.WriteAllLines("/tmp/z19debug.txt", log);
+        }
+
+        /// <summary>Volume up, down and mute from the Play menu reach the player; the level comes back after a restart.</summary>
+        [Fact]
+        public void TheVolumeIsKeptAfterARestart()
+        {
+            var settings = (System.Configuration.ApplicationSettingsBase)typeof(MainFrameForm).Assembly.GetType("Zalnodor.Properties.Settings").GetProperty("Default").GetValue(null);
+            int start = 0;
+            RunMain(null, null, main =>
+            {
+                start = Panel(main).Volume.NowVolumeValue;
+                Get<ToolStripMenuItem>(main, "mainMenu_PlayMenu_VolumeDown").PerformClick();
+                Get<ToolStripMenuItem>(main, "mainMenu_PlayMenu_VolumeDown").PerformClick();
+                Get<ToolStripMenuItem>(main, "mainMenu_PlayMenu_VolumeDown").PerformClick();
+                Get<ToolStripMenuItem>(main, "mainMenu_PlayMenu_VolumeUp").PerformClick();
+                Assert.Equal(start - 10, Panel(main).Volume.NowVolumeValue);
+                Assert.Equal(start - 10, Player(main).Volume);
+                Get<ToolStripMenuItem>(main, "mainMenu_PlayMenu_VolumeMute").PerformClick();
+                Assert.True(Player(main).VolumeMute);
+            });
+            settings.Reload();	// as the next start reads them
+            RunMain(null, null, main =>
+            {
+                Assert.Equal(start - 10, Panel(main).Volume.NowVolumeValue);
+                Assert.Equal(start - 10, Player(main).Volume);
+            });
+        }
+
+        /// <summary>The climax mark dragged on the time bar is stored for the song; its context menu's Undo removes it.</summary>
+        [Fact]
+        public void TheMovedClimaxIsStoredAndUndone()
+        {
+            RunMain(new[] { Song("3.flac") }, "No", main =>
+            {
+                IxdavoPlayTimeBar bar = TimeBar(main);
+                Select(Grid(main), 0);
+                Click(Panel(main).ButtonPlayPause, 5, 5);
+                string songId = (string)Cell(Grid(main), 0, "SONG_ID");
+                Assert.Equal(0, bar.TimeClimax);
+
+                bar.Refresh();
+                var arrow = Get<System.Drawing.Rectangle>(bar, "_drawClimaxPointArrowRect");
+                Drag(bar, new System.Drawing.Point(arrow.X + arrow.Width / 2, arrow.Y + arrow.Height / 2), At(bar, 3));
+                Assert.Equal(3, bar.TimeClimax);
+                var stored = Query("SELECT INT_VALUE3 FROM T_SONGATT WHERE SONG_ID=@p0 AND ATT_ID=1001 AND ATT_SUB_ID=1", songId);
+                Assert.Equal(3L, Assert.Single(stored)[0]);
+                Assert.True(WaitFor(() => Player(main).PlayState == PlayState.Playing, 2000), "playback did not go on");
+
+                Get<ToolStripMenuItem>(main, "contextMenu_ClimaxTime_Undo").PerformClick();
+                Assert.Equal(0, bar.TimeClimax);
+                Assert.Empty(Query("SELECT * FROM T_SONGATT WHERE SONG_ID=@p0 AND ATT_ID=1001 AND ATT_SUB_ID=1", songId));
+            });
+        }
+
+        /// <summary>
+        /// Background analysis runs from the start: it stores the category and climax of an imported song and the grid
+        /// shows it analysed; the player takes the climax; "analyze again" redoes it.
+        /// </summary>
+        [Fact]
+        public void BackgroundAnalysisStoresTheResultAndAnalyzeAgainRedoesIt()
+        {
+            const string Result = "SELECT INT_VALUE1, INT_VALUE3, INT_VALUE4, MODIFIED FROM T_SONGATT WHERE ATT_ID=1001 AND ATT_SUB_ID=0";
+            RunMain(new[] { Song("4.flac") }, "Yes", main =>
+            {
+                IxdavoDataGridView grid = Grid(main);
+                Assert.True(WaitFor(() => Query(Result).Count == 1 && (long)Query(Result)[0][2] == 2, 20000), "not analysed");
+                object[] first = Query(Result)[0];
+                Assert.InRange((long)first[0], 1, 13);
+                Assert.Equal(15L, first[1]);
+                Assert.True(WaitFor(() => AnalzeStatus.Analyzed.Equals(Cell(grid, 0, "ANALYZE_STATUS_IMAGE")), 3000), "grid not updated");
+
+                Select(grid, 0);
+                Click(Panel(main).ButtonPlayPause, 5, 5);
+                Assert.Equal(15, TimeBar(main).TimeClimax);
+
+                Pump(1100);
+                Get<ToolStripMenuItem>(main, "fileListContext_AnalyzeRequest").PerformClick();
+                Assert.True(WaitFor(() => !Equals(Query(Result)[0][3], first[3]), 20000), "not analysed again");
+                Assert.Equal(15L, Query(Result)[0][1]);
+            });
         }
     }
 }

@@ -70,7 +70,7 @@ namespace Zalnodor.Tests
 
 		static string DbPath
 		{
-			get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "JVCZALNODOR_Corporation", "SOLRITO4", "zalnodor.db"); }
+			get { return Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + @"\JVCZALNODOR_Corporation\SOLRITO4\zalnodor.db"; }
 		}
 
 		/// <summary>
@@ -83,12 +83,12 @@ namespace Zalnodor.Tests
 			MainFrameForm main = null;
 			int quiet = 0;
 			bool done = false;
-			var guard = new Timer { Interval = 90000 };
+			var guard = new Timer { Interval = 60000 };
 			guard.Tick += delegate
 			{
-				guard.Stop();
-				_errors.Add(new TimeoutException("the main window did not close"));
-				foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f != main && f.Modal).ToArray()) f.Close();
+				guard.Interval = 2000;
+				if (!_errors.OfType<TimeoutException>().Any()) _errors.Add(new TimeoutException("the main window did not close"));
+				foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f != main && f.Visible).ToArray()) f.Close();
 				if (main != null) main.Close();
 			};
 			using (var timer = new Timer { Interval = 200 })

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Configuration;
 using System.Data.SQLite;
 using System.Diagnostics;
@@ -31,6 +32,7 @@ namespace Zalnodor.Tests
 		readonly string _home = Path.Combine(Path.GetTempPath(), "zal-prop-" + Guid.NewGuid().ToString("N"));
 		readonly List<Exception> _errors = new List<Exception>();
 		readonly List<string> _opened = new List<string>();
+		readonly List<string> _messages = new List<string>();
 
 		public PropertyJobTests()
 		{
@@ -152,6 +154,7 @@ namespace Zalnodor.Tests
 				timer.Stop();
 				timer.Dispose();
 				_opened.Add(form.GetType().Name);
+				if (form.GetType().Name == "MessageBoxForm") _messages.Add(Get<string>(form, "msgbox_text"));
 				try { answer(form); }
 				catch (Exception ex) { _errors.Add(ex); form.Close(); }
 			};
@@ -202,6 +205,15 @@ namespace Zalnodor.Tests
 			Get<ToolStripItem>(main, item).PerformClick();
 		}
 
+		/// <summary>An item of the song grid's context menu, after the menu's Opening has set which items are enabled.</summary>
+		static void GridMenu(MainFrameForm main, string item)
+		{
+			var opening = new CancelEventArgs();
+			Call(main, "fileListContext_Opening", Get<ContextMenuStrip>(main, "fileListContext"), opening);
+			Assert.False(opening.Cancel, "the grid menu opens");
+			Click(main, item);
+		}
+
 		/// <summary>An image file dropped from the desktop onto a control (DragEnter, then DragDrop).</summary>
 		static void Drop(Control control, string file)
 		{
@@ -229,6 +241,12 @@ namespace Zalnodor.Tests
 					}
 			}
 			return rows;
+		}
+
+		static string Text(string resource)
+		{
+			return (string)typeof(MainFrameForm).Assembly.GetType("Zalnodor.Properties.Resources")
+				.GetProperty(resource, BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).GetValue(null);
 		}
 
 		static long PictureCount(string pictId)
@@ -260,7 +278,7 @@ namespace Zalnodor.Tests
 					Get<IxdavoStarRatingButton>(f, "starRatingButton").SelectedStars = 4;
 					Get<Button>(f, "buttonOk").PerformClick();
 				});
-				Click(main, "fileListContext_Property");
+				GridMenu(main, "fileListContext_Property");
 			});
 			Assert.Equal(new[] { "PropertySettingForm" }, _opened.Where(n => n != "MessageBoxForm"));
 			var songs = Library("SONG_NAME, DESCRIPTION, COMPOSER_NAME, YEAR, USER_RATING");
@@ -271,7 +289,6 @@ namespace Zalnodor.Tests
 		[Fact]
 		public void PropertiesOfSeveralSongs_ChangeOnlyTheTickedFields_AlbumArtByDrop_ANonImageIsRefused()
 		{
-			var boxes = new List<string>();
 			RunMain(main =>
 			{
 				// Artist list › Property: every song of the list, as the artist/album context menu does it
@@ -280,7 +297,7 @@ namespace Zalnodor.Tests
 					Get<TextBox>(f, "textBoxComposer").Text = "Band";	// ticks its box
 					Get<TextBox>(f, "textBoxAlbum").Text = "Other";
 					Get<CheckBox>(f, "checkBoxAlbum").Checked = false;
-					WhenOpened(b => b.GetType().Name == "MessageBoxForm", b => { boxes.Add(b.Controls.OfType<Button>().Count().ToString()); b.Controls.OfType<Button>().First().PerformClick(); });
+					Answer("OK");
 					Drop(f, Path.Combine(Songs, "bad.jpg"));
 					Assert.False(Get<CheckBox>(f, "checkBoxAlbumArt").Checked);
 					Drop(f, Path.Combine(Songs, "art.png"));
@@ -289,7 +306,8 @@ namespace Zalnodor.Tests
 				});
 				Click(main, "contextMenu_ArtistAlbum_Property");
 			});
-			Assert.Single(boxes);	// the non-image was refused with a message
+			// the non-image was refused with a message that names it
+			Assert.Equal(string.Format(Text("String_MsgBox_NotSupportedFile"), Path.Combine(Songs, "bad.jpg")), _messages.Last());
 			var songs = Library("ALBUM_NAME, COMPOSER_NAME, PICT_ID");
 			string pict = (string)songs["a1"][2];
 			Assert.NotEqual("", pict);
@@ -305,11 +323,11 @@ namespace Zalnodor.Tests
 			RunMain(main =>
 			{
 				Select(main, 0, 1);
-				Click(main, "fileListContext_Favarite_5");
+				GridMenu(main, "fileListContext_Favarite_5");
 				Select(main, 1);
-				Click(main, "fileListContext_Favarite_None");
+				GridMenu(main, "fileListContext_Favarite_None");
 				Select(main, 2);
-				Click(main, "fileListContext_Favarite_2");
+				GridMenu(main, "fileListContext_Favarite_2");
 			});
 			var songs = Library("USER_RATING");
 			Assert.Equal(new object[] { 5L }, songs["a1"]);
@@ -344,7 +362,7 @@ namespace Zalnodor.Tests
 				amazonHidden = !Get<ToolStripItem>(main, "webSearchAmazonToolStripMenuItem").Available
 					&& !Get<ToolStripItem>(main, "contextMenu_ArtistAlbum_SearchAlbum").Available;
 				Select(main, 0);	// Alpha
-				Click(main, "webSearchWikipediaToolStripMenuItem");
+				GridMenu(main, "webSearchWikipediaToolStripMenuItem");
 
 				var artists = Get<AppFileListBrowsePanel>(main, "filelist").ArtistListBox;
 				artists.ClearSelected();
@@ -358,7 +376,7 @@ namespace Zalnodor.Tests
 					((PropertySettingForm)f).contextMenuWebSearch_Artist.PerformClick();
 					Get<Button>(f, "buttonCancel").PerformClick();
 				});
-				Click(main, "fileListContext_Property");
+				GridMenu(main, "fileListContext_Property");
 			});
 			Assert.True(amazonHidden, "the Amazon items are hidden");
 			string[] opened = File.ReadAllLines(Path.Combine(_home, "opened.txt"));
@@ -372,13 +390,14 @@ namespace Zalnodor.Tests
 			var config = new XmlDocument();
 			config.Load(typeof(MainFrameForm).Assembly.Location + ".config");
 			var site = new Uri(config.SelectSingleNode("//setting[@name='SerialCertificateSite']/value").InnerText);
-			settings["SerialCertificateSite"] = site.ToString();
-			settings["SerialCertificateDone"] = 0;
 			int requests = 0;
 			using (var server = new SerialPatternServer(site.GetLeftPart(UriPartial.Authority) + "/"))
 			{
 				RunMain(main =>
 				{
+					// the settings as the program's config (MusicEditorVx4.exe.config) gives them, after the start read its own
+					settings["SerialCertificateSite"] = site.ToString();
+					settings["SerialCertificateDone"] = 0;
 					Select(main, 0, 1);
 					WhenOpened(f => f is SerialCheckForm, f =>
 					{
@@ -391,12 +410,13 @@ namespace Zalnodor.Tests
 						});
 						((Button)f.Controls["buttonOk"]).PerformClick();
 					});
-					Click(main, "fileListContext_LookupSong");
+					GridMenu(main, "fileListContext_LookupSong");
 				});
 				requests = server.RequestCount;
 			}
-			Assert.Equal(1, requests);
 			Assert.Equal(new[] { "SerialCheckForm", "MessageBoxForm" }, _opened.Skip(1));	// after the analysis question; no LookupSongsForm
+			Assert.Equal(Text("String_Message_SerialCertification_NG"), _messages.Last());
+			Assert.Equal(1, requests);
 			Assert.NotEqual(11, (int)settings["SerialCertificateDone"] % 13);
 		}
 	}

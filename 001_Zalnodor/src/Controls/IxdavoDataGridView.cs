@@ -245,6 +245,8 @@ namespace Zalnodor.Controls
             DataRowView row = GetRowView(e.RowIndex);
             if (row == null)
             {
+                // A row left over after the view shrank (a new search or filter before the grid is refreshed) has no value.
+                e.Value = null;
                 return;
             }
             DataGridViewColumn column = this.Columns[e.ColumnIndex];

@@ -1,0 +1,170 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Runtime.Serialization;
+using System.Threading;
+using Xunit;
+using Zalnodor.Music.Database;
+using Zalnodor.Music.File;
+using Zalnodor.Music.File.Sync;
+using Zalnodor.Music.Types;
+
+namespace Zalnodor.Tests
+{
+	/// <summary>
+	/// Sync to a player as MainFrameForm does it (SOLRITOSynchronizer.SyncToTarget), onto a stand-in drive E:
+	/// (stubs/PlayerDrive) in a temp folder, registered the way the registration wizard does it.
+	/// </summary>
+	public class SyncTests : IDisposable
+	{
+		readonly string _dir = Path.Combine(Path.GetTempPath(), "zal-sync-" + Guid.NewGuid().ToString("N"));
+		readonly List<string> _songs = new List<string>();
+		readonly IMasterDatabase2 _db;
+		readonly ITargetDevice _dev;
+
+		string Drive { get { return Path.Combine(_dir, "drives", "E:"); } }
+		string MyMusic { get { return Path.Combine(Drive, "MyMusic"); } }
+		string SystemDir { get { return Path.Combine(Drive, "zalnodor.dap"); } }
+
+		public SyncTests()
+		{
+			Environment.SetEnvironmentVariable("ZALNODOR_DRIVES", Path.Combine(_dir, "drives"));
+			Directory.CreateDirectory(Drive);
+			string music = Path.Combine(_dir, "music");
+			Directory.CreateDirectory(music);
+			string dbPath = Path.Combine(_dir, "zalnodor.db");
+			DatabaseUpdater.CreateDatabase(dbPath);
+			DatabaseUpdater.CleanupEvery(dbPath);
+			_db = DatabaseObjectBuilder.CreateMasterDBObject2();
+			_db.OpenDatabase(dbPath);
+
+			var ctx = ManagedPathContext.Create();
+			for (int i = 1; i <= 3; i++)
+			{
+				File.WriteAllBytes(Path.Combine(music, "Song" + i + ".mp3"), new byte[1000 * i]);
+				var s = new SongInfo();
+				s.SONG_ID = Guid.NewGuid().ToString();
+				s.SONG_NAME = "Song" + i; s.ARTIST_NAME = "Artist"; s.ALBUM_NAME = "Album"; s.ALBUM_TRACK = i;
+				s.FILE_NAME = "Song" + i + ".mp3"; s.FILE_EXT = "mp3"; s.FILE_DIR = ctx.GetManagedPath(music);
+				s.FILE_SIZE = 1000 * i; s.DURATION = 180; s.SAMPLE_RATE = 44100; s.SAMPLE_BIT = 16; s.SAMPLE_CH = 2;
+				s.BIT_RATE = 128000; s.ENC_TYPE = "MP3"; s.FILE_DATE = DateTime.UtcNow;
+				_songs.Add(_db.AddSong_NoEvent(0, s, (o, n) => true));
+			}
+			_dev = Register();
+			_db.AddNewPlaylist(_dev.TargetID, "Mix", PlaylistContentsKind.Song);
+			_db.ReplacePlaylistSong(_dev.TargetID, "Mix", _songs);
+		}
+
+		public void Dispose()
+		{
+			_db.CloseDatabase();
+			((IDisposable)_db).Dispose();
+			Environment.SetEnvironmentVariable("ZALNODOR_DRIVES", null);
+			ManagedPathContext.Create().Refresh();
+			Directory.Delete(_dir, true);
+		}
+
+		static IFormatter Formatter()
+		{
+			return (IFormatter)Activator.CreateInstance(typeof(ManagedPathContext).Assembly.GetType("Zalnodor.Music.File.ConfigSettingsFormatter"));
+		}
+
+		/// <summary>
+		/// As MainFrameForm's makeUSBTargetInfo and WriteTargetDeviceConfigSetting do.
+		/// </summary>
+		ITargetDevice Register()
+		{
+			var ctx = ManagedPathContext.Create();
+			ctx.Refresh();
+			var drive = new DriveInfo("E");
+			Assert.True(ctx.CanUseForTarget('E'));
+			var dev = StandardTargetDevice.CreateUSBDevice("Player", ctx.GetManagedPathForRemovableTarget(drive.RootDirectory.FullName),
+				(uint)(drive.TotalSize >> 20), PictureContents.FromImage(new Bitmap(16, 16)), FileMask.All);
+			var ext = new TargetExtendInfo { RegisterdProduct = "SOLBETOR-VX4", ModelType = "11JJN", ModelName = "M824", EnableAlbumArt = true, EnableSabiIntroScan = true };
+			ext.AvailableAreaSize = (ulong)drive.AvailableFreeSpace;
+			TargetExtendInfo.SetTargetExtendInfo(dev, ext);
+			string basePath = ctx.GetRealPath(dev.TargetFolder);
+			Directory.CreateDirectory(basePath + "\\zalnodor.dap");
+			using (Stream fs = File.Create(basePath + "\\zalnodor.dap\\config.settings"))
+				Formatter().Serialize(fs, dev);
+			_db.AddDevice(dev);
+			return dev;
+		}
+
+		/// <summary>
+		/// As on MainFrameForm's BackgroundWorker thread, with no synchronization context; deletes and overwrites are allowed,
+		/// errors stop.
+		/// </summary>
+		bool Sync(ProgressDelegate progress = null, int waitMs = 0)
+		{
+			var sync = new SOLRITOSynchronizer(_db, _db.TargetDevices[_dev.TargetID], progress ?? ((n, m) => true),
+				(problem, read, write, exception) => exception == null ? FileSyncAnswer.Do : FileSyncAnswer.Stop);
+			Thread.Sleep(waitMs);
+			var context = SynchronizationContext.Current;
+			SynchronizationContext.SetSynchronizationContext(null);	// a worker thread has none
+			try { return sync.SyncToTarget(); }
+			finally { SynchronizationContext.SetSynchronizationContext(context); }
+		}
+
+		[Fact]
+		public void RegistrationIsReadBackFromTheDrive()
+		{
+			var ctx = ManagedPathContext.Create();
+			ctx.Refresh();
+			Assert.Equal(_dev.TargetID, ctx.GetLetterSerialMap()['E']);
+			Assert.Equal(Drive, ctx.GetRealPath(_dev.TargetFolder).Replace('\\', '/').TrimEnd('/'));
+			ITargetDevice read;
+			using (Stream fs = File.OpenRead(Path.Combine(SystemDir, "config.settings")))
+				read = (ITargetDevice)Formatter().Deserialize(fs);
+			Assert.IsAssignableFrom<IUSBDevice>(read);
+			Assert.Equal("Player", read.TargetName);
+			Assert.Equal(_dev.TargetFolder.ManagedPath, read.TargetFolder.ManagedPath);
+			Assert.Equal("11JJN", TargetExtendInfo.GetTargetExtendInfo(read).ModelType);
+		}
+
+		[Fact]
+		public void SyncCopiesThePlaylistThenDeletesWhatLeftIt()
+		{
+			Assert.True(Sync());
+			Assert.Equal(new[] { "Song1.mp3", "Song2.mp3", "Song3.mp3" }, Names(MyMusic));
+			Assert.True(new FileInfo(Path.Combine(SystemDir, "music.dap")).Length > 0);
+			Assert.Equal(3, FileSynchronizer.LoadSyncXML(Path.Combine(SystemDir, "music.sync"), MyMusic).Count);
+			var ext = TargetExtendInfo.GetTargetExtendInfo(_db.TargetDevices[_dev.TargetID]);
+			Assert.Equal(3, ext.TotalSongCount);
+			Assert.Equal(6000UL, ext.TotalSongFileSize);
+
+			_db.ReplacePlaylistSong(_dev.TargetID, "Mix", _songs.GetRange(0, 2));
+			Assert.True(Sync());
+			Assert.Equal(new[] { "Song1.mp3", "Song2.mp3" }, Names(MyMusic));
+			Assert.Equal(2, FileSynchronizer.LoadSyncXML(Path.Combine(SystemDir, "music.sync"), MyMusic).Count);
+		}
+
+		[Fact]
+		public void FullDriveStopsWithDiskFull()
+		{
+			long used = 0;
+			foreach (var f in new DirectoryInfo(Drive).GetFiles("*", SearchOption.AllDirectories)) used += f.Length;
+			File.WriteAllText(Drive + ".size", (used + 2500).ToString());
+			Assert.Throws<DiskFullException>(() => Sync());
+			Assert.Equal(new[] { "Song1.mp3" }, Names(MyMusic));
+		}
+
+		[Fact]
+		public void CancelStopsBeforeCopying()
+		{
+			// Past the synchronizer's 100 ms throttle, the first progress report reaches the callback at once.
+			Assert.False(Sync((n, m) => false, 200));
+			Assert.Empty(Names(MyMusic));
+			Assert.False(File.Exists(Path.Combine(SystemDir, "music.dap")));
+		}
+
+		static string[] Names(string dir)
+		{
+			if (!Directory.Exists(dir)) return new string[0];
+			var names = Array.ConvertAll(Directory.GetFiles(dir), Path.GetFileName);
+			Array.Sort(names, StringComparer.Ordinal);
+			return names;
+		}
+	}
+}
