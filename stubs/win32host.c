@@ -33,6 +33,8 @@ extern MonoObject *mono_thread_current(void);
 extern uint32_t mono_gchandle_new(MonoObject *obj, int pinned);
 extern MonoObject *mono_gchandle_get_target(uint32_t gchandle);
 extern void mono_gchandle_free(uint32_t gchandle);
+extern void *mono_threads_enter_gc_unsafe_region(void **stackdata);
+extern void mono_threads_exit_gc_unsafe_region(void *cookie, void **stackdata);
 
 static MonoClass *xplatui, *msg_class;
 
@@ -125,9 +127,20 @@ static void repost_held(void)
 	nheld = 0;
 }
 
+static BOOL peek_message(WIN32_MSG *lpMsg, intptr_t hWnd, uint32_t wMsgFilterMin, uint32_t wMsgFilterMax, uint32_t wRemoveMsg);
+
 /* Takes the next message of this thread's queue whose number lies in [wMsgFilterMin, wMsgFilterMax]
-   (0, 0: any). */
+   (0, 0: any). The P/Invoke call leaves the thread GC-safe; the runtime calls (mono_thread_current takes
+   runtime locks) run GC-unsafe, as mono's embedding rules ask. */
 BOOL PeekMessage(WIN32_MSG *lpMsg, intptr_t hWnd, uint32_t wMsgFilterMin, uint32_t wMsgFilterMax, uint32_t wRemoveMsg)
+{
+	void *stackdata, *cookie = mono_threads_enter_gc_unsafe_region(&stackdata);
+	BOOL ret = peek_message(lpMsg, hWnd, wMsgFilterMin, wMsgFilterMax, wRemoveMsg);
+	mono_threads_exit_gc_unsafe_region(cookie, &stackdata);
+	return ret;
+}
+
+static BOOL peek_message(WIN32_MSG *lpMsg, intptr_t hWnd, uint32_t wMsgFilterMin, uint32_t wMsgFilterMax, uint32_t wRemoveMsg)
 {
 	int ok;
 	int32_t min = wMsgFilterMin, max = wMsgFilterMax, message;

@@ -43,6 +43,7 @@ namespace Zalnodor
             this.libraryTargetTreeView.IsAllowedDropMethod = this.IsAllowDropOnTreeView;
             this.libraryTargetTreeView.BeginDragImageMethod = this.BeginDragImage;
             this.libraryTargetTreeView.EndDragImageMethod = this.EndDragImage;
+            this.libraryTargetTreeView.AfterSelect += new TreeViewEventHandler(this.LibraryTargetTreeView_AfterSelect);
             this.libraryTargetTreeView.DragDrop += new DragEventHandler(this.LibraryTargetTreeView_DragDrop);
             this.libraryTargetTreeView.MouseDoubleClick += new MouseEventHandler(this.libraryTargetTreeView_MouseDoubleClick);
             this.libraryTargetTreeView.DeleteKeyUp += new IxdavoLibraryTargetTreeView.DeleteKeyEventHandlerDelegate(this.LibraryTargetTreeView_DeleteKeyUp);
@@ -52,6 +53,50 @@ namespace Zalnodor
             this.libraryTargetContextMenu_NewVideoPlaylist.Click += new EventHandler(this.mainMenu_FileMenu_NewPlaylist_Click);
             this.libraryTargetContextMenu_NewDynamicPlaylist.Click += new EventHandler(this.mainMenu_FileMenu_AutoPlaylist_Click);
             this.libraryTargetContextMenu_Property.Click += new EventHandler(this.LibraryTargetContextMenu_Property_Click);
+        }
+
+        /// <summary>
+        /// 選ばれたノード（ライブラリ、カテゴリ、ターゲット、プレイリスト）の曲を読み直し、検索とアーティスト・アルバムの絞り込みを解いて一覧に出す
+        /// </summary>
+        private void LibraryTargetTreeView_AfterSelect(object sender, TreeViewEventArgs e)
+        {
+            IxdavoLibraryTargetTreeNode node = this.libraryTargetTreeView.GetSelectedNode();
+            if ((node == null) || (node.Type == IxdavoLibraryTargetTreeViewNodeType.UnresistTarget))
+            {
+                return;
+            }
+            // "" is all songs, "\t" all videos, any other name a playlist or a library category.
+            string playlistName = node.Text;
+            switch (node.Type)
+            {
+                case IxdavoLibraryTargetTreeViewNodeType.Library:
+                case IxdavoLibraryTargetTreeViewNodeType.LibraryAllSongs:
+                case IxdavoLibraryTargetTreeViewNodeType.Target:
+                case IxdavoLibraryTargetTreeViewNodeType.TargetAllSongs:
+                    playlistName = string.Empty;
+                    break;
+                case IxdavoLibraryTargetTreeViewNodeType.LibraryAllVideos:
+                case IxdavoLibraryTargetTreeViewNodeType.TargetAllVideos:
+                    playlistName = "\t";
+                    break;
+            }
+            this._songSelectParams.TargetDevice = node.TargetID;
+            this._songSelectParams.PlaylistName = playlistName;
+
+            this._allowTextChanedEvent = false;
+            try
+            {
+                this.searchPanel.SearchText.Text = string.Empty;
+                this.searchPanel.SearchFavoriteButton.SelectedStars = 0;
+            }
+            finally
+            {
+                this._allowTextChanedEvent = true;
+            }
+            this._songFilterParams.Clear();
+            ((ISongSnapshotSelector)this._dbMaster).SelectSnapshot(this._songSnapshot, this._songSelectParams, this._songFilterParams);
+            this.RefreshViewWithoutTargetView(true);
+            this._selectedTargetNode = node;
         }
 
         /// <summary>

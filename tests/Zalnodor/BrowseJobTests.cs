@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -181,19 +182,152 @@ namespace Zalnodor.Tests
             return values;
         }
 
+        /// <summary>Lets the window's timers run (the search box reports typing after a pause, the tree a selection after a delay).</summary>
+        private static void Pump(int milliseconds)
+        {
+            var watch = Stopwatch.StartNew();
+            while (watch.ElapsedMilliseconds < milliseconds)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(10);
+            }
+        }
+
+        private static void Select(IxdavoMultiSelectableListBox list, string text)
+        {
+            for (int i = 0; i < list.Items.Count; i++)
+            {
+                if (((IxdavoMultiSelectableListBoxItemData)list.Items[i]).Text == text)
+                {
+                    list.ClearSelected();
+                    list.SetSelected(i, true);
+                    return;
+                }
+            }
+            throw new ArgumentException(text);
+        }
+
         [Fact]
-        public void Search_FiltersTheGridAsYouType()
+        public void Search_FiltersAsYouType_ByCondition_ClearsAndSearchesByStars()
         {
             RunMain(main =>
             {
+                AppSearchPanel search = Field<AppSearchPanel>(main, "searchPanel");
+                search.SearchText.Text = "moonlight";
+                Assert.Equal(new[] { "Song 5 Moonlight" }, GridColumn(main, "SONG_NAME"));
+
+                Field<ToolStripMenuItem>(main, "searchBar_Condition_Artist").PerformClick();
+                Assert.Empty(GridColumn(main, "SONG_NAME"));
+                search.SearchText.Text = "Gamma";
+                Assert.Equal(Enumerable.Repeat("Gamma Ray", 4), GridColumn(main, "ARTIST_NAME"));
+                search.SearchText.Text = "   ";
+                Assert.Empty(GridColumn(main, "SONG_NAME"));
+
+                Field<ToolStripMenuItem>(main, "searchBar_Condition_Year").PerformClick();
+                search.SearchText.Text = "2011";
+                Assert.Equal(new[] { "Song 11" }, GridColumn(main, "SONG_NAME"));
+
+                Call(main, "searchBar_DeleteButton_Click", search.ButtonDeleteSearchText, EventArgs.Empty);
+                Assert.Equal("", search.SearchText.Text);
                 Assert.Equal(12, Grid(main).RowCount);
-                var seen = new List<string>();
-                var g = Grid(main);
-                int col = g.Columns["SONG_NAME"].Index;
-                g.CellFormatting += (s, e) => { if (e.ColumnIndex == col && seen.Count < 30) seen.Add(e.RowIndex + ":" + e.Value + ":" + e.CellStyle.ForeColor + ":" + e.CellStyle.Font + ":" + e.CellStyle.Alignment + ":" + e.CellStyle.Padding + ":" + g.Columns[col].GetType().Name + g.Columns[col].CellType.Name); };
-                g.Invalidate(); Application.DoEvents(); g.Refresh(); Application.DoEvents();
-                seen.Add(g.Rows.SharedRow(3).Cells[col].RowIndex + " " + g.Rows.SharedRow(3).Index);
-                Assert.True(false, string.Join("\n", seen));
+
+                // Rate two songs in the grid's star column, then search by stars.
+                IxdavoDataGridView grid = Grid(main);
+                int star = grid.GetStarImageColumn().Index;
+                MethodInfo click = typeof(IxdavoDataGridView).GetMethod("OnCellMouseClick", BindingFlags.Instance | BindingFlags.NonPublic);
+                int third = grid.StartImage.Width * 2 + 1;
+                click.Invoke(grid, new object[] { new DataGridViewCellMouseEventArgs(star, 1, third, 5, new MouseEventArgs(MouseButtons.Left, 1, third, 5, 0)) });
+                click.Invoke(grid, new object[] { new DataGridViewCellMouseEventArgs(star, 2, 1, 5, new MouseEventArgs(MouseButtons.Left, 1, 1, 5, 0)) });
+                Field<ToolStripMenuItem>(main, "searchBar_Condition_Favorite").PerformClick();
+                Assert.True(search.SearchFavoriteButton.Visible);
+                search.SearchFavoriteButton.SelectedStars = 3;
+                Pump(600);
+                Assert.Equal(new[] { "Song 2" }, GridColumn(main, "SONG_NAME"));
+                search.SearchFavoriteButton.SelectedStars = 1;
+                Pump(600);
+                Assert.Equal(new[] { "Song 2", "Song 3" }, GridColumn(main, "SONG_NAME"));
+            });
+        }
+
+        [Fact]
+        public void ArtistAndAlbumLists_FilterTheGrid_AndTheHeaderSelectsAll()
+        {
+            RunMain(main =>
+            {
+                AppFileListBrowsePanel panel = Field<AppFileListBrowsePanel>(main, "filelist");
+                Assert.Equal(new[] { "All artists" }.Concat(Artists), panel.ArtistListBox.Items.Cast<IxdavoMultiSelectableListBoxItemData>().Select(i => i.Text));
+
+                Select(panel.ArtistListBox, "Beta Sisters");
+                Assert.Equal(Enumerable.Repeat("Beta Sisters", 4), GridColumn(main, "ARTIST_NAME"));
+                Assert.Equal(new[] { "All albums", "Beta First", "Beta Second" }, panel.AlbumListBox.Items.Cast<IxdavoMultiSelectableListBoxItemData>().Select(i => i.Text));
+                Select(panel.AlbumListBox, "Beta Second");
+                Assert.Equal(new[] { "Song 7", "Song 8" }, GridColumn(main, "SONG_NAME"));
+
+                Call(main, "headerStrip_Click", panel.AlbumHeader, EventArgs.Empty);
+                Assert.Equal(4, Grid(main).RowCount);
+                Call(main, "headerStrip_Click", panel.ArtistHeader, EventArgs.Empty);
+                Assert.Equal(12, Grid(main).RowCount);
+            });
+        }
+
+        [Fact]
+        public void GridColumns_AreChosenFromTheHeaderMenu_Sort_AndTheirWidthsComeBackAfterARestart()
+        {
+            RunMain(main =>
+            {
+                IxdavoDataGridView grid = Grid(main);
+                Assert.False(grid.Columns["YEAR"].Visible);
+
+                // The header's menu, opened over the Album header: show Year there.
+                Rectangle album = grid.GetCellDisplayRectangle(grid.Columns["ALBUM_NAME"].Index, -1, false);
+                Call(main, "UpdateDisplayItemSettingContextMenu");
+                typeof(MainFrameForm).GetField("_displayItemContextMenuClickPoint", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .SetValue(main, grid.PointToScreen(new Point(album.X + album.Width / 2, album.Y + album.Height / 2)));
+                Field<ToolStripMenuItem>(main, "contextMenuDisplayItem_Year").PerformClick();
+                Assert.True(grid.Columns["YEAR"].Visible);
+                grid.Columns["SONG_NAME"].Width = 151;
+
+                // Sort by title, twice, then by play state (which clears the sort).
+                MethodInfo header = typeof(IxdavoDataGridView).GetMethod("OnColumnHeaderMouseClick", BindingFlags.Instance | BindingFlags.NonPublic);
+                var title = new DataGridViewCellMouseEventArgs(grid.Columns["SONG_NAME"].Index, -1, 5, 5, new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0));
+                header.Invoke(grid, new object[] { title });
+                Assert.Equal(new[] { "Song 1", "Song 10", "Song 11", "Song 12", "Song 2" }, GridColumn(main, "SONG_NAME").Take(5));
+                header.Invoke(grid, new object[] { title });
+                Assert.Equal(new[] { "Song 9", "Song 8", "Song 7" }, GridColumn(main, "SONG_NAME").Take(3));
+                header.Invoke(grid, new object[] { new DataGridViewCellMouseEventArgs(grid.Columns["PLAY_STATUS_IMAGE"].Index, -1, 5, 5, new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0)) });
+                Assert.Equal(12, grid.RowCount);
+            });
+
+            // The settings are read again from their file at the next start.
+            Type settings = typeof(MainFrameForm).Assembly.GetType("Zalnodor.Properties.Settings");
+            ((System.Configuration.ApplicationSettingsBase)settings.GetProperty("Default").GetValue(null)).Reload();
+            RunMain(main =>
+            {
+                IxdavoDataGridView grid = Grid(main);
+                Assert.True(grid.Columns["YEAR"].Visible);
+                Assert.Equal(151, grid.Columns["SONG_NAME"].Width);
+            });
+        }
+
+        [Fact]
+        public void SelectingATreeNode_ShowsItsSongs_AndF5RefreshesTheTree()
+        {
+            RunMain(main =>
+            {
+                IxdavoLibraryTargetTreeView tree = Field<IxdavoLibraryTargetTreeView>(main, "libraryTargetTreeView");
+                Assert.Equal(12, Grid(main).RowCount);
+
+                tree.SelectedNode = tree.Nodes[0].Nodes[1];
+                Pump(1000);
+                Assert.Equal(0, Grid(main).RowCount);
+                tree.SelectedNode = tree.Nodes[0].Nodes[0];
+                Pump(1000);
+                Assert.Equal(12, Grid(main).RowCount);
+
+                Call(main, "MainFrameForm_KeyDown", main, new KeyEventArgs(Keys.F5));
+                Pump(500);
+                Assert.Same(tree.Nodes[0].Nodes[0], tree.SelectedNode);
+                Assert.Equal(12, Grid(main).RowCount);
             });
         }
     }

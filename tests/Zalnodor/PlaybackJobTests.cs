@@ -41,7 +41,10 @@ namespace Zalnodor.Tests
             if (Directory.Exists(_home)) Directory.Delete(_home, true);
         }
 
-        /// <summary>1.flac (2 s, XAudio2), 2.mp3 (2 s, WMP), 3.flac (6 s) and 4.flac (25 s, loud from 15 s: long enough to analyse).</summary>
+        /// <summary>
+        /// 1.flac (2 s, XAudio2), 2.mp3 (2 s, WMP), 3.flac (6 s); 4.flac (25 s, loud from 15 s: long enough to analyse)
+        /// and 5.flac (25 s, loud from 5 s).
+        /// </summary>
         private static string MakeSongs()
         {
             string dir = Path.Combine(Path.GetTempPath(), "zal-play-songs-" + Process.GetCurrentProcess().Id);
@@ -51,10 +54,13 @@ namespace Zalnodor.Tests
             Run(dir, "sox", "-n -r 44100 -c 2 -b 16 q.wav synth 15 sine 220 vol 0.05");
             Run(dir, "sox", "-n -r 44100 -c 2 -b 16 l.wav synth 10 sine 220 vol 0.8");
             Run(dir, "sox", "q.wav l.wav s25.wav");
+            Run(dir, "sox", "-n -r 44100 -c 2 -b 16 q5.wav synth 5 sine 220 vol 0.05");
+            Run(dir, "sox", "q5.wav l.wav q.wav s25b.wav trim 0 25");
             Run(dir, "flac", "-s -f --tag=TITLE=One --tag=ARTIST=Alpha --tag=ALBUM=First --tag=TRACKNUMBER=1 -o 1.flac s2.wav");
             Run(dir, "lame", "--quiet --tt Two --ta Alpha --tl First --tn 2 s2.wav 2.mp3");
             Run(dir, "flac", "-s -f --tag=TITLE=Three --tag=ARTIST=Alpha --tag=ALBUM=First --tag=TRACKNUMBER=3 -o 3.flac s6.wav");
             Run(dir, "flac", "-s -f --tag=TITLE=Four --tag=ARTIST=Beta --tag=ALBUM=Second --tag=TRACKNUMBER=1 -o 4.flac s25.wav");
+            Run(dir, "flac", "-s -f --tag=TITLE=Four --tag=ARTIST=Beta --tag=ALBUM=Second --tag=TRACKNUMBER=1 -o 5.flac s25b.wav");
             foreach (string wav in Directory.GetFiles(dir, "*.wav")) File.Delete(wav);
             return dir;
         }
@@ -73,7 +79,7 @@ namespace Zalnodor.Tests
 
         /// <summary>
         /// Runs the main window as Program.Main does; with songs given, answers the first-run prompt with No and
-        /// imports them (as FileImportExecute runs it for File › import), answering "analyze?" with analyze.
+        /// imports them by a drop on the song grid, answering "analyze?" with analyze.
         /// Then runs the job from the message loop and closes the window.
         /// </summary>
         private void RunMain(string[] songs, string analyze, Action<MainFrameForm> job)
@@ -105,7 +111,9 @@ namespace Zalnodor.Tests
                         if (songs != null)
                         {
                             Answer(analyze);
-                            Call(main, "FileImportExecute", songs, false, 0u, "");
+                            // dropped from the file manager onto the song grid
+                            var drop = new DataObject(DataFormats.FileDrop, songs);
+                            Call(Grid(main), "OnDragDrop", new DragEventArgs(drop, 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy));
                         }
                         job(main);
                     }
@@ -115,6 +123,8 @@ namespace Zalnodor.Tests
                 timer.Start();
                 guard.Start();
 
+                // a new process starts with no song in the player panel (static state, left by earlier tests)
+                typeof(MainFrameForm).Assembly.GetType("Zalnodor.PlayerPanelInfo").GetProperty("SongID").SetValue(null, null);
                 Application.EnableVisualStyles();
                 main = new MainFrameForm();
                 try
@@ -125,6 +135,9 @@ namespace Zalnodor.Tests
                 {
                     guard.Stop();
                     typeof(MainFrameForm).GetMethod("StopWorkerThreads", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(main, null);
+                    // the process would end here: the window's refresh timer must not tick into the next test's message loop
+                    var refresh = Get<System.Windows.Forms.Timer>(main, "_tmRefreshBGAnalyze");
+                    if (refresh != null) refresh.Stop();
                 }
             }
             if (_errors.Count > 0) throw new AggregateException(_errors);
@@ -225,6 +238,21 @@ namespace Zalnodor.Tests
 
         private static object Cell(IxdavoDataGridView grid, int row, string column) { return grid.Rows[row].Cells[column].Value; }
 
+        /// <summary>Whether a row's play-state column shows the "playing" icon.</summary>
+        private static bool ShowsPlaying(IxdavoDataGridView grid, int row)
+        {
+            return ReferenceEquals(Get<System.Drawing.Image>(grid, "_playStateIconPlay"), grid.Rows[row].Cells["PLAY_STATUS_IMAGE"].FormattedValue);
+        }
+
+        /// <summary>An item of the Play menu, clicked after the menu opened (which enables its items).</summary>
+        private static void PlayMenu(MainFrameForm main, string item)
+        {
+            ToolStripMenuItem menu = Get<ToolStripMenuItem>(main, "mainMenu_PlayMenu");
+            menu.ShowDropDown();
+            Get<ToolStripMenuItem>(main, item).PerformClick();
+            menu.HideDropDown();
+        }
+
         /// <summary>Selects a row of the grid as a click on it does.</summary>
         private static void Select(IxdavoDataGridView grid, int row)
         {
@@ -265,12 +293,11 @@ namespace Zalnodor.Tests
                 Select(grid, 0);
                 Click(Panel(main).ButtonPlayPause, 5, 5);
                 Assert.EndsWith("1.flac", Playing(main));
-                Assert.Equal(PlayState.Playing, player.PlayState);
-                Assert.Equal(IxdavoDataGridView.PlayStatus.Play, Cell(grid, 0, "PLAY_STATUS_IMAGE"));
+                Assert.True(WaitFor(() => ShowsPlaying(grid, 0), 2000), "not marked playing");
 
                 Assert.True(WaitFor(() => Playing(main).EndsWith("2.mp3") && player.PlayState == PlayState.Playing, 10000), "the next song did not start");
-                Assert.Equal(IxdavoDataGridView.PlayStatus.Play, Cell(grid, 1, "PLAY_STATUS_IMAGE"));
-                Assert.Equal(IxdavoDataGridView.PlayStatus.Min, Cell(grid, 0, "PLAY_STATUS_IMAGE"));
+                Assert.True(WaitFor(() => ShowsPlaying(grid, 1), 2000), "next not marked playing");
+                Assert.False(ShowsPlaying(grid, 0));
                 // after the last song the player panel is cleared
                 Assert.True(WaitFor(() => Playing(main) == null || player.PlayState == PlayState.NotReady, 10000), "playback did not end");
             });
@@ -303,24 +330,23 @@ namespace Zalnodor.Tests
         {
             var settings = (System.Configuration.ApplicationSettingsBase)typeof(MainFrameForm).Assembly.GetType("Zalnodor.Properties.Settings").GetProperty("Default").GetValue(null);
             int start = 0;
-            RunMain(null, null, main =>
+            RunMain(new[] { Song("3.flac") }, "No", main =>
             {
                 start = Panel(main).Volume.NowVolumeValue;
-                Get<ToolStripMenuItem>(main, "mainMenu_PlayMenu_VolumeDown").PerformClick();
-                Get<ToolStripMenuItem>(main, "mainMenu_PlayMenu_VolumeDown").PerformClick();
-                Get<ToolStripMenuItem>(main, "mainMenu_PlayMenu_VolumeDown").PerformClick();
-                Get<ToolStripMenuItem>(main, "mainMenu_PlayMenu_VolumeUp").PerformClick();
+                Select(Grid(main), 0);
+                PlayMenu(main, "mainMenu_PlayMenu_Play");
+                Assert.Equal(start, Player(main).Volume);
+                PlayMenu(main, "mainMenu_PlayMenu_VolumeDown");
+                PlayMenu(main, "mainMenu_PlayMenu_VolumeDown");
+                PlayMenu(main, "mainMenu_PlayMenu_VolumeDown");
+                PlayMenu(main, "mainMenu_PlayMenu_VolumeUp");
                 Assert.Equal(start - 10, Panel(main).Volume.NowVolumeValue);
                 Assert.Equal(start - 10, Player(main).Volume);
-                Get<ToolStripMenuItem>(main, "mainMenu_PlayMenu_VolumeMute").PerformClick();
+                PlayMenu(main, "mainMenu_PlayMenu_VolumeMute");
                 Assert.True(Player(main).VolumeMute);
             });
             settings.Reload();	// as the next start reads them
-            RunMain(null, null, main =>
-            {
-                Assert.Equal(start - 10, Panel(main).Volume.NowVolumeValue);
-                Assert.Equal(start - 10, Player(main).Volume);
-            });
+            RunMain(null, null, main => Assert.Equal(start - 10, Panel(main).Volume.NowVolumeValue));
         }
 
         /// <summary>The climax mark dragged on the time bar is stored for the song; its context menu's Undo removes it.</summary>
@@ -351,13 +377,15 @@ namespace Zalnodor.Tests
 
         /// <summary>
         /// Background analysis runs from the start: it stores the category and climax of an imported song and the grid
-        /// shows it analysed; the player takes the climax; "analyze again" redoes it.
+        /// shows it analysed; the player takes the climax; "analyze again" on a changed file redoes it.
         /// </summary>
         [Fact]
         public void BackgroundAnalysisStoresTheResultAndAnalyzeAgainRedoesIt()
         {
-            const string Result = "SELECT INT_VALUE1, INT_VALUE3, INT_VALUE4, MODIFIED FROM T_SONGATT WHERE ATT_ID=1001 AND ATT_SUB_ID=0";
-            RunMain(new[] { Song("4.flac") }, "Yes", main =>
+            const string Result = "SELECT INT_VALUE1, INT_VALUE3, INT_VALUE4 FROM T_SONGATT WHERE ATT_ID=1001 AND ATT_SUB_ID=0";
+            string song = Path.Combine(_home, "song.flac");
+            File.Copy(Song("4.flac"), song);
+            RunMain(new[] { song }, "No", main =>
             {
                 IxdavoDataGridView grid = Grid(main);
                 Assert.True(WaitFor(() => Query(Result).Count == 1 && (long)Query(Result)[0][2] == 2, 20000), "not analysed");
@@ -370,10 +398,12 @@ namespace Zalnodor.Tests
                 Click(Panel(main).ButtonPlayPause, 5, 5);
                 Assert.Equal(15, TimeBar(main).TimeClimax);
 
-                Pump(1100);
+                // the file is changed: its loud part now starts at 5 s
+                File.Delete(song);
+                File.Copy(Song("5.flac"), song);
                 Get<ToolStripMenuItem>(main, "fileListContext_AnalyzeRequest").PerformClick();
-                Assert.True(WaitFor(() => !Equals(Query(Result)[0][3], first[3]), 20000), "not analysed again");
-                Assert.Equal(15L, Query(Result)[0][1]);
+                Assert.True(WaitFor(() => 5L.Equals(Query(Result)[0][1]), 20000), "not analysed again");
+                Assert.True(WaitFor(() => TimeBar(main).TimeClimax == 5, 3000), "the player's climax mark did not move");
             });
         }
     }

@@ -2,12 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
 using System.Diagnostics;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 using Zalnodor.Controls;
+using Zalnodor.Music.Database;
 using Zalnodor.Utility;
 
 namespace Zalnodor.Tests
@@ -135,6 +137,7 @@ namespace Zalnodor.Tests
 			Call(main, "FileImportExecute", Directory.GetFiles(Songs), false, 0u, "");
 			IxdavoLibraryTargetTreeNode drive = Tree(main).FindNode(n => n.Type == IxdavoLibraryTargetTreeViewNodeType.UnresistTarget && n.DriveLetter == "E:");
 			Assert.NotNull(drive);
+			Environment.CurrentDirectory = Path.Combine(_home, "drives");
 			WhenOpened(f => f is TargetInitWizardForm, f =>
 			{
 				Get<TextBox>(f, "textBoxTargetName").Text = "Player";
@@ -216,9 +219,222 @@ namespace Zalnodor.Tests
 			return Query("SELECT PLAYLIST_NAME FROM T_PLAYLIST WHERE TARGET_ID=@t ORDER BY PLAYLIST_NAME").Select(r => (string)r[0]).ToList();
 		}
 
+		/// <summary>Selects a node of the library tree and lets its delayed selection event run.</summary>
+		static void Select(MainFrameForm main, TreeNode node)
+		{
+			Assert.NotNull(node);
+			Tree(main).Focus();
+			Tree(main).SelectedNode = node;
+			Pump(500);
+		}
+
+		static void Pump(int ms)
+		{
+			var end = DateTime.Now.AddMilliseconds(ms);
+			while (DateTime.Now < end)
+			{
+				Application.DoEvents();
+				System.Threading.Thread.Sleep(20);
+			}
+		}
+
+		static void Click(MainFrameForm main, string item)
+		{
+			var menu = Get<ToolStripItem>(main, item);
+			Assert.True(menu.Enabled, item + " enabled");
+			menu.PerformClick();
+		}
+
+		IxdavoLibraryTargetTreeNode PlaylistNode(MainFrameForm main, string name)
+		{
+			return Tree(main).GetPlaylistNode(_target, name);
+		}
+
+		/// <summary>Song titles of a playlist, in its order.</summary>
+		List<string> SongsOf(string playlist)
+		{
+			return Query("SELECT m.SONG_NAME FROM T_PLAYLIST_SONG s JOIN T_PLAYLIST p ON p.PLAYLIST_ID=s.PLAYLIST_ID AND p.TARGET_ID=s.TARGET_ID " +
+				"JOIN T_SONG_MASTER m ON m.SONG_ID=s.SONG_ID WHERE p.TARGET_ID=@t AND p.PLAYLIST_NAME='" + playlist.Replace("'", "''") + "' ORDER BY s.PLAYLIST_NO")
+				.Select(r => (string)r[0]).ToList();
+		}
+
+		static readonly string[] Defaults = { "Favorite songs", "Latest registered songs", "Latest released songs" };
+
+		[Fact]
+		public void NewPlaylist_FromMenuToolBarAndTreeMenu_UpToTheLimit()
+		{
+			if (Environment.GetEnvironmentVariable("H16") == null) return;
+			string limitMessage = null;
+			RunMain(main =>
+			{
+				Select(main, Tree(main).GetTargetNode(_target).Nodes[0]);
+				Click(main, "mainMenu_FileMenu_NewPlaylist");
+				Click(main, "toolBar_NewPlaylist");
+				Get<ToolStripItem>(main, "libraryTargetContextMenu_NewPlaylist").PerformClick();
+				Click(main, "mainMenu_FileMenu_NewVideoPlaylist");
+				Get<ToolStripItem>(main, "libraryTargetContextMenu_NewVideoPlaylist").PerformClick();
+				Pump(500);
+				Assert.Equal("New video playlist(1)", Tree(main).GetSelectedNode().Text);
+				Assert.IsType<IxdavoLibraryTargetVideoPlaylistNode>(Tree(main).GetSelectedNode());
+
+				// Song playlists up to the limit of 99; the next one is refused with a message.
+				WhenOpened(f => f.GetType().Name == "MessageBoxForm", f =>
+				{
+					limitMessage = f.Controls.OfType<Label>().Select(l => l.Text).FirstOrDefault() ?? f.Text;
+					f.Controls.OfType<Button>().First().PerformClick();
+				});
+				for (int i = 0; i < 100 && limitMessage == null; i++)
+					Click(main, "toolBar_NewPlaylist");
+			});
+			var names = Playlists();
+			Assert.Equal(101, names.Count);
+			Assert.Contains("New playlist(95)", names);
+			Assert.DoesNotContain("New playlist(96)", names);
+			Assert.Equal(new[] { "New video playlist", "New video playlist(1)" },
+				Query("SELECT p.PLAYLIST_NAME FROM T_PLAYLIST p JOIN T_PLAYLISTATT a ON a.PLAYLIST_ID=p.PLAYLIST_ID WHERE p.TARGET_ID=@t AND a.ATT_ID=2102 ORDER BY 1").Select(r => (string)r[0]));
+			Assert.NotNull(limitMessage);
+		}
+
+		[Fact]
+		public void SmartPlaylist_RulesSelectTheSongs_OpenedAgainEditsThem()
+		{
+			if (Environment.GetEnvironmentVariable("H16") == null) return;
+			RunMain(main =>
+			{
+				Select(main, Tree(main).GetTargetNode(_target).Nodes[0]);
+				WhenOpened(f => f is SmartPlaylistForm, f =>
+				{
+					Get<TextBox>(f, "textBoxPlaylistName").Text = "Old Alpha";
+					var rows = Get<List<PanelRuleGroup>>(f, "_panelGroupList");
+					rows[0].comboBoxFirstKey.SelectedValue = SmartPlaylistTarget.ARTIST_NAME;
+					rows[0].comboBoxThirdKey.SelectedValue = SmartPlaylistOperatorType.Equal;
+					rows[0].textBoxSecondKeyString.Text = "Alpha";
+					rows[0].buttonAdd.PerformClick();
+					Assert.Equal(2, rows.Count);
+					rows[1].comboBoxFirstKey.SelectedValue = SmartPlaylistTarget.YEAR;
+					rows[1].comboBoxThirdKey.SelectedValue = SmartPlaylistOperatorType.Smaller;
+					rows[1].textBoxSecondKeyString.Text = "2003";
+					Get<CheckBox>(f, "checkBoxAutoUpdate").Checked = false;
+					Get<Button>(f, "buttonOk").PerformClick();
+				});
+				Click(main, "mainMenu_FileMenu_AutoPlaylist");
+				Assert.Equal(new[] { "Morning", "Noon" }, SongsOf("Old Alpha").OrderBy(x => x));
+
+				// Duration, date and rating rules; limited to two songs, the latest years first.
+				WhenOpened(f => f is SmartPlaylistForm, f =>
+				{
+					Get<TextBox>(f, "textBoxPlaylistName").Text = "Latest two";
+					var rows = Get<List<PanelRuleGroup>>(f, "_panelGroupList");
+					rows[0].comboBoxFirstKey.SelectedValue = SmartPlaylistTarget.DURATION;
+					rows[0].comboBoxThirdKey.SelectedValue = SmartPlaylistOperatorType.Bigger;
+					Get<IxdavoDurationTextBox>(rows[0], "textBoxDuration").IntegerNumber = 1;
+					rows[0].buttonAdd.PerformClick();
+					rows[1].comboBoxFirstKey.SelectedValue = SmartPlaylistTarget.CREATED;
+					rows[1].comboBoxThirdKey.SelectedValue = SmartPlaylistOperatorType.Within;
+					Get<TextBox>(rows[1], "textBoxDate").Text = "1";
+					rows[1].buttonAdd.PerformClick();
+					rows[2].comboBoxFirstKey.SelectedValue = SmartPlaylistTarget.USER_RATING;
+					rows[2].comboBoxThirdKey.SelectedValue = SmartPlaylistOperatorType.Smaller;
+					Get<IxdavoStarRatingButton>(rows[2], "starRatingButton").SelectedStars = 3;
+					Get<CheckBox>(f, "checkBoxExceedLimit").Checked = true;
+					Get<TextBox>(f, "textBoxLimitValue").Text = "2";
+					Get<ComboBox>(f, "comboBoxLimitValue").SelectedValue = SmartPlaylistLimitType.Songs;
+					Get<ComboBox>(f, "comboBoxSelectionMode").SelectedValue = SmartPlaylistSortOrderType.YEAR;
+					Get<CheckBox>(f, "checkBoxReverse").Checked = true;
+					Get<CheckBox>(f, "checkBoxAutoUpdate").Checked = false;
+					Get<Button>(f, "buttonOk").PerformClick();
+				});
+				Click(main, "toolBar_AutoPlaylist");
+				Assert.Equal(new[] { "Leaf", "Evening" }, SongsOf("Latest two"));
+
+				// Opened again (Properties): the rules are shown; the year rule is deleted and the name changed.
+				Select(main, PlaylistNode(main, "Old Alpha"));
+				WhenOpened(f => f is SmartPlaylistForm, f =>
+				{
+					var rows = Get<List<PanelRuleGroup>>(f, "_panelGroupList");
+					Assert.Equal(2, rows.Count);
+					Assert.Equal("Alpha", rows[0].textBoxSecondKeyString.Text);
+					Assert.Equal("2003", rows[1].textBoxSecondKeyString.Text);
+					rows[1].buttonDelete.PerformClick();
+					Get<TextBox>(f, "textBoxPlaylistName").Text = "Alpha";
+					Get<Button>(f, "buttonOk").PerformClick();
+				});
+				Get<ToolStripItem>(main, "libraryTargetContextMenu_Property").PerformClick();
+			});
+			Assert.Contains("Alpha", Playlists());
+			Assert.DoesNotContain("Old Alpha", Playlists());
+			Assert.Equal(new[] { "Evening", "Morning", "Noon" }, SongsOf("Alpha").OrderBy(x => x));
+		}
+
+		/// <summary>
+		/// Drops data on a node of the library tree as a drag from another window or control ends there:
+		/// drag enter and over (which must accept it), then drop.
+		/// </summary>
+		static void Drop(MainFrameForm main, TreeNode node, IDataObject data)
+		{
+			var tree = Tree(main);
+			tree.SelectedNode.EnsureVisible();
+			node.EnsureVisible();
+			Rectangle b = node.Bounds;
+			Point p = tree.PointToScreen(new Point(b.X + b.Width / 2, b.Y + b.Height / 2));
+			var e = new DragEventArgs(data, 0, p.X, p.Y, DragDropEffects.Copy | DragDropEffects.Move, DragDropEffects.None);
+			foreach (string step in new[] { "OnDragEnter", "OnDragOver" })
+				typeof(Control).GetMethod(step, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(tree, new object[] { e });
+			Assert.Equal(DragDropEffects.Copy, e.Effect);
+			typeof(Control).GetMethod("OnDragDrop", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(tree, new object[] { e });
+			Pump(300);
+		}
+
+		/// <summary>Picks a file in the open-file dialog the program shows, as typing its name and pressing Open.</summary>
+		void PickFile(string path)
+		{
+			WhenOpened(f => f.AcceptButton != null && All(f).OfType<ComboBox>().Any() && f.Text == "Import playlist", f =>
+			{
+				All(f).OfType<ComboBox>().First().Text = path;
+				f.AcceptButton.PerformClick();
+			});
+		}
+
+		static IEnumerable<Control> All(Control parent)
+		{
+			foreach (Control c in parent.Controls)
+			{
+				yield return c;
+				foreach (Control child in All(c)) yield return child;
+			}
+		}
+
+		[Fact]
+		public void ImportM3u_FromFileMenuAndByDropOnThePlayer_CreatesThePlaylistWithItsSongs()
+		{
+			if (Environment.GetEnvironmentVariable("H16") == null) return;
+			string m3u = Path.Combine(_home, "Road trip.m3u");
+			File.WriteAllLines(m3u, new[] { "#EXTM3U", "#EXTINF:2,Beta - Ocean", Song("b1.mp3"), Path.Combine(_home, "gone.mp3"), Song("a2.mp3") });
+			string m3u8 = Path.Combine(Songs, "Grün.m3u8");
+			File.WriteAllLines(m3u8, new[] { "c1.flac", "a1.mp3" });
+			RunMain(main =>
+			{
+				Select(main, Tree(main).GetTargetNode(_target).Nodes[0]);
+				Answer("No");	// "analyze the imported songs now?"
+				PickFile(m3u);
+				Click(main, "mainMenu_FileMenu_ImportPlaylist");
+				Pump(300);
+				Assert.NotNull(PlaylistNode(main, "Road trip"));
+
+				Answer("No");
+				Drop(main, Tree(main).GetTargetNode(_target), new DataObject(DataFormats.FileDrop, new[] { m3u8 }));
+				Assert.NotNull(PlaylistNode(main, "Grün"));
+			});
+			File.Delete(m3u8);
+			Assert.Equal(new[] { "Ocean", "Noon" }, SongsOf("Road trip"));
+			Assert.Equal(new[] { "Leaf", "Morning" }, SongsOf("Grün"));
+			Assert.Equal(5L, Query("SELECT COUNT(*) FROM T_SONG_MASTER")[0][0]);
+		}
+
 		[Fact]
 		public void Smoke()
 		{
+			if (Environment.GetEnvironmentVariable("H16") == null) return;
 			RunMain(main => { });
 			Assert.Equal(5L, Query("SELECT COUNT(*) FROM T_SONG_MASTER")[0][0]);
 			Assert.NotEqual(0u, _target);

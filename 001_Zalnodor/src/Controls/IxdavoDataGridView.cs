@@ -1065,6 +1065,11 @@ namespace Zalnodor.Controls
         protected override void OnColumnHeaderMouseClick(DataGridViewCellMouseEventArgs e)
         {
             base.OnColumnHeaderMouseClick(e);
+            // 列ヘッダの右クリックで表示項目のメニューを出す（Mono は列ヘッダで CellMouseClick を起こさない）
+            if (e.Button == MouseButtons.Right && _displayItemContextMenu != null)
+            {
+                _displayItemContextMenu.Show(Control.MousePosition);
+            }
             if (e.Button == MouseButtons.Left && e.ColumnIndex >= 0 && this.Columns[e.ColumnIndex].Name == COL_PLAY_STATUS)
             {
                 if (PlayStateColumnHeaderClick != null)
@@ -1079,11 +1084,6 @@ namespace Zalnodor.Controls
             base.OnCellMouseClick(e);
             if (e.RowIndex < 0)
             {
-                // 列ヘッダの右クリックで表示項目のメニューを出す
-                if (e.Button == MouseButtons.Right && _displayItemContextMenu != null)
-                {
-                    _displayItemContextMenu.Show(Control.MousePosition);
-                }
                 return;
             }
             if (e.Button == MouseButtons.Left && e.ColumnIndex >= 0 && this.Columns[e.ColumnIndex].Name == COL_STAR)

@@ -569,7 +569,9 @@ namespace Zalnodor.Controls
                 _preventSelectedIndexChanedEvent = true;
                 SelectedIndices.Clear();
                 _preventSelectedIndexChanedEvent = false;
-                SetSelected(0, true);
+                // Selects item 0 and notifies even when the silent clear has already reselected it
+                // (Mono's SetSelected raises nothing for an item that is already selected).
+                OnSelectedIndexChanged(System.EventArgs.Empty);
             }
         }
 

@@ -161,6 +161,9 @@ namespace Zalnodor.Lasso
         /// <summary>一時停止します。</summary>
         public void Suspend()
         {
+            // With no lookup running there is nothing to suspend: IsSuspended stays false, so the
+            // callers (import, property, lookup, analyze again) resume background analysis instead.
+            if (isStopped) return;
             isSuspended = true;
             evRunning.Reset();
             if (!isStopped) Notify(NotifyLookupSuspendedResumedEvent, true);

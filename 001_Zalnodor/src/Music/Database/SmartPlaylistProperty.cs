@@ -14,9 +14,9 @@ namespace Zalnodor.Music.Database
         private bool _useRules = true;
         private bool _andMatch = true;
         private bool _exceedLimit = false;
-        private SmartPlaylistLimitType _limitType = SmartPlaylistLimitType.None;
+        private SmartPlaylistLimitType _limitType = SmartPlaylistLimitType.Songs;
         private int _limitValue = 0;
-        private SmartPlaylistSortOrderType _sortOrder = SmartPlaylistSortOrderType.None;
+        private SmartPlaylistSortOrderType _sortOrder = SmartPlaylistSortOrderType.Random;
         private bool _sortOrderReverce = false;
         private int _randomSeed = 0;
         private bool _autoUpdate = true;
