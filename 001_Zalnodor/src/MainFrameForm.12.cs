@@ -148,7 +148,7 @@ namespace Zalnodor
                 clipBoardData.SetData( DragDropDataFormats.TargetPlaylist, playlistId );
                 // A null entry is stored under LibraryTargetDragNode, so the format is present on
                 // the clipboard with no node attached.
-                clipBoardData.SetData( DragDropDataFormats.LibraryTargetDragNode, null );
+                clipBoardData.SetData( DragDropDataFormats.LibraryTargetDragNode, string.Empty );
                 clipBoardData.SetData( DragDropDataFormats.IsVideo, isVideo );
                 // copy=false keeps the data only while the application runs and does not leave it
                 // on the clipboard after exit.
@@ -360,7 +360,7 @@ namespace Zalnodor
                     }
 
                     IDataObject clipBoardDataObject = Clipboard.GetDataObject();
-                    if( !clipBoardDataObject.GetDataPresent( DragDropDataFormats.TargetId ) )
+                    if( clipBoardDataObject == null || !clipBoardDataObject.GetDataPresent( DragDropDataFormats.TargetId ) )
                     {
                         return false;
                     }

@@ -62,7 +62,7 @@ namespace Zalnodor
             else if (dropDataObject.GetDataPresent(DragDropDataFormats.LibraryTargetDragNode))
             {
                 // from IxdavoLibraryTargetTreeView
-                IxdavoLibraryTargetTreeNode dragNode = (IxdavoLibraryTargetTreeNode)dropDataObject.GetData(DragDropDataFormats.LibraryTargetDragNode);
+                IxdavoLibraryTargetTreeNode dragNode = dropDataObject.GetData(DragDropDataFormats.LibraryTargetDragNode) as IxdavoLibraryTargetTreeNode;
                 uint targetId = (uint)dropDataObject.GetData(DragDropDataFormats.TargetId);
                 string dragPlaylistName;
                 if (dragNode != null

@@ -47,8 +47,11 @@ namespace Zalnodor
             this.libraryTargetTreeView.DragDrop += new DragEventHandler(this.LibraryTargetTreeView_DragDrop);
             this.libraryTargetTreeView.MouseDoubleClick += new MouseEventHandler(this.libraryTargetTreeView_MouseDoubleClick);
             this.libraryTargetTreeView.DeleteKeyUp += new IxdavoLibraryTargetTreeView.DeleteKeyEventHandlerDelegate(this.LibraryTargetTreeView_DeleteKeyUp);
+            this.libraryTargetTreeView.BeforeLabelEdit += new NodeLabelEditEventHandler(this.LibraryTargetTreeView_BeforeLabelEdit);
+            this.libraryTargetTreeView.AfterLabelEdit += new NodeLabelEditEventHandler(this.LibraryTargetTreeView_AfterLabelEdit);
 
             this.libraryTargetContextMenu_Delete.Click += new EventHandler(this.LibraryTargetContextMenu_Delete_Click);
+            this.libraryTargetContextMenu_Rename.Click += new EventHandler(this.libraryTargetContextMenu_Rename_Click);
             this.libraryTargetContextMenu_NewPlaylist.Click += new EventHandler(this.mainMenu_FileMenu_NewPlaylist_Click);
             this.libraryTargetContextMenu_NewVideoPlaylist.Click += new EventHandler(this.mainMenu_FileMenu_NewPlaylist_Click);
             this.libraryTargetContextMenu_NewDynamicPlaylist.Click += new EventHandler(this.mainMenu_FileMenu_AutoPlaylist_Click);
@@ -97,6 +100,7 @@ namespace Zalnodor
             ((ISongSnapshotSelector)this._dbMaster).SelectSnapshot(this._songSnapshot, this._songSelectParams, this._songFilterParams);
             this.RefreshViewWithoutTargetView(true);
             this._selectedTargetNode = node;
+            this.UpdateCreatePlaylistMenuEnabled();
         }
 
         /// <summary>
@@ -195,7 +199,15 @@ namespace Zalnodor
                 foreach (ITargetDevice device in this._dbDevices.Values)
                 {
                     string realPath = this._managedPathContext.GetRealPath(device.TargetFolder);
-                    string driveLetter = string.IsNullOrEmpty(realPath) ? null : realPath.Substring(0, Math.Min(2, realPath.Length));
+                    string driveLetter = null;
+                    try
+                    {
+                        driveLetter = string.IsNullOrEmpty(realPath) ? null : new DriveInfo(realPath).Name.Substring(0, 2);
+                    }
+                    catch (ArgumentException)
+                    {
+                        // The device's drive is not attached.
+                    }
                     if (driveLetter != null)
                     {
                         registeredDrives.Add(driveLetter);

@@ -377,7 +377,7 @@ namespace Zalnodor
                 }
                 this.listSlideShow.SelectedIndices.Add(this.listSlideShow.Items.IndexOf(pictFile));
                 // Each following file goes after the one just inserted.
-                InsertPos++;
+                if (0 <= InsertPos) InsertPos++;
 
                 registeredPict.Add(uniqueId, pictFile);
             }

@@ -138,6 +138,7 @@ namespace Zalnodor.Tests
                     // the process would end here: the window's refresh timer must not tick into the next test's message loop
                     var refresh = Get<System.Windows.Forms.Timer>(main, "_tmRefreshBGAnalyze");
                     if (refresh != null) refresh.Stop();
+                    typeof(MainFrameForm).Assembly.GetType("Zalnodor.PlayerPanelInfo").GetProperty("SongID").SetValue(null, null);
                 }
             }
             if (_errors.Count > 0) throw new AggregateException(_errors);

@@ -9,7 +9,9 @@ using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 using Zalnodor.Controls;
+using Zalnodor.Common;
 using Zalnodor.Music.Database;
+using Zalnodor.Music.Types;
 using Zalnodor.Utility;
 
 namespace Zalnodor.Tests
@@ -26,19 +28,33 @@ namespace Zalnodor.Tests
 
 		readonly string _home = Path.Combine(Path.GetTempPath(), "zal-pl-" + Guid.NewGuid().ToString("N"));
 		readonly List<Exception> _errors = new List<Exception>();
+		readonly Dictionary<Timer, string> _waiting = new Dictionary<Timer, string>();
 		uint _target;
 
 		public PlaylistJobTests()
 		{
-			Directory.CreateDirectory(Path.Combine(_home, "drives", "E:"));
+			Directory.CreateDirectory(Path.Combine(_home, "drives"));
 			Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(_home, "data"));
 			Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(_home, "config"));
 			Environment.SetEnvironmentVariable("ZALNODOR_DRIVES", Path.Combine(_home, "drives"));
 			ExceptionLog.FilePath = Path.Combine(_home, "solbetor_exception_log.txt");
+			_analysis = Settings["BackAnalysisSetting"];
+			_cwd = Environment.CurrentDirectory;
 		}
+
+		/// <summary>The program's Properties.Settings.Default (internal to it).</summary>
+		static readonly System.Configuration.ApplicationSettingsBase Settings = (System.Configuration.ApplicationSettingsBase)typeof(MainFrameForm).Assembly
+			.GetType("Zalnodor.Properties.Settings").GetProperty("Default").GetValue(null, null);
+
+		/// <summary>The background analysis setting, which Prepare switches off, as it was before.</summary>
+		readonly object _analysis;
+		readonly string _cwd;
 
 		public void Dispose()
 		{
+			Settings["BackAnalysisSetting"] = _analysis;
+			Settings.Save();
+			Environment.CurrentDirectory = _cwd;
 			if (Directory.Exists(_home)) Directory.Delete(_home, true);
 		}
 
@@ -47,12 +63,14 @@ namespace Zalnodor.Tests
 		{
 			string dir = Path.Combine(Path.GetTempPath(), "zal-pl-songs-" + Process.GetCurrentProcess().Id);
 			Directory.CreateDirectory(dir);
-			Run(dir, "sox", "-n -r 44100 -c 2 -b 16 tone.wav synth 2 sine 440");
+			int hz = 300;
 			foreach (var s in new[] { "a1 Alpha First Morning 1 2001", "a2 Alpha First Noon 2 2001", "a3 Alpha Second Evening 1 2005", "b1 Beta Blue Ocean 1 1999" })
 			{
 				string[] t = s.Split(' ');
+				Run(dir, "sox", "-n -r 44100 -c 2 -b 16 tone.wav synth 2 sine " + (hz += 110));
 				Run(dir, "lame", string.Format("--quiet --add-id3v2 --tt {3} --ta {1} --tl {2} --tn {4} --ty {5} --tg Rock tone.wav {0}.mp3", t));
 			}
+			Run(dir, "sox", "-n -r 44100 -c 2 -b 16 tone.wav synth 2 square 220");
 			Run(dir, "flac", "-s -f --tag=ARTIST=Gamma --tag=ALBUM=Green --tag=TITLE=Leaf --tag=TRACKNUMBER=1 --tag=DATE=2010 tone.wav -o c1.flac");
 			File.Delete(Path.Combine(dir, "tone.wav"));
 			return dir;
@@ -115,6 +133,8 @@ namespace Zalnodor.Tests
 				timer.Start();
 				guard.Start();
 
+				System.Threading.ThreadExceptionEventHandler failed = (sender, e) => _errors.Add(e.Exception);
+				Application.ThreadException += failed;
 				Application.EnableVisualStyles();
 				main = new MainFrameForm();
 				try
@@ -123,38 +143,63 @@ namespace Zalnodor.Tests
 				}
 				finally
 				{
+					Application.ThreadException -= failed;
 					guard.Stop();
 					typeof(MainFrameForm).GetMethod("StopWorkerThreads", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(main, null);
+					// The song list's refresh timer outlives the window (the process ends there); it must not tick into the next test.
+					var refresh = Get<Timer>(main, "_tmRefreshBGAnalyze");
+					if (refresh != null) refresh.Dispose();
 				}
 			}
+			foreach (var w in _waiting)
+			{
+				w.Key.Dispose();
+				_errors.Add(new Exception("not opened: " + w.Value));
+			}
+			_waiting.Clear();
 			if (_errors.Count > 0) throw new AggregateException(_errors);
 			Assert.True(done, "the main window was shown");
 		}
 
 		void Prepare(MainFrameForm main)
 		{
+			// Background analysis switched off by its button (these jobs don't need it, and it would change the songs
+			// at random moments).
+			var analysis = Get<Zalnodor.AppControls.AppFileListBrowsePanel>(main, "filelist").ButtonBackgroundAnalysisSetting;
+			if (!Get<Zalnodor.Music.Analyze.BackgroundAnalyze>(main, "_backgroundAnalyzeModule").IsSusspend)
+				typeof(Control).GetMethod("OnMouseUp", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(analysis, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0) });
 			Answer("No");	// "analyze the imported songs now?"
 			Call(main, "FileImportExecute", Directory.GetFiles(Songs), false, 0u, "");
-			IxdavoLibraryTargetTreeNode drive = Tree(main).FindNode(n => n.Type == IxdavoLibraryTargetTreeViewNodeType.UnresistTarget && n.DriveLetter == "E:");
-			Assert.NotNull(drive);
+			_target = Register(main, "E:", "Player");
+		}
+
+		/// <summary>Attaches a player's drive and registers it through the program's registration wizard.</summary>
+		uint Register(MainFrameForm main, string letter, string name)
+		{
+			Directory.CreateDirectory(Path.Combine(_home, "drives", letter));
 			Environment.CurrentDirectory = Path.Combine(_home, "drives");
+			Call(main, "RefreshLibraryTargetViewForTargetDevice");
+			IxdavoLibraryTargetTreeNode drive = Tree(main).FindNode(n => n.Type == IxdavoLibraryTargetTreeViewNodeType.UnresistTarget && n.DriveLetter == letter);
+			Assert.NotNull(drive);
 			WhenOpened(f => f is TargetInitWizardForm, f =>
 			{
-				Get<TextBox>(f, "textBoxTargetName").Text = "Player";
+				Get<TextBox>(f, "textBoxTargetName").Text = name;
 				Get<Button>(f, "buttonOk").PerformClick();
-			});
-			Call(main, "execTargetRegistWidzerd_USB", "E:", drive.TargetID.ToString(), "E:", ConfirmNewTargetOperationMode.ResisterTarget);
-			_target = Tree(main).FindNode(n => n.Type == IxdavoLibraryTargetTreeViewNodeType.Target && n.Text == "Player").TargetID;
+			}, "the registration wizard");
+			Call(main, "execTargetRegistWidzerd_USB", letter, drive.TargetID.ToString(), letter, ConfirmNewTargetOperationMode.ResisterTarget);
+			return Tree(main).FindNode(n => n.Type == IxdavoLibraryTargetTreeViewNodeType.Target && n.Text == name).TargetID;
 		}
 
 		/// <summary>Answers the next visible form that the predicate picks, from a timer; a failure is kept and closes it.</summary>
-		void WhenOpened(Func<Form, bool> pick, Action<Form> answer)
+		void WhenOpened(Func<Form, bool> pick, Action<Form> answer, string what = "a dialog")
 		{
 			var timer = new Timer { Interval = 50 };
+			_waiting.Add(timer, what);
 			timer.Tick += delegate
 			{
 				Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && pick(f));
 				if (form == null) return;
+				_waiting.Remove(timer);
 				timer.Stop();
 				timer.Dispose();
 				try { answer(form); }
@@ -166,7 +211,7 @@ namespace Zalnodor.Tests
 		/// <summary>Presses the button of that text on the next message box.</summary>
 		void Answer(string button)
 		{
-			WhenOpened(f => f.GetType().Name == "MessageBoxForm", f => f.Controls.OfType<Button>().First(b => b.Text == button).PerformClick());
+			WhenOpened(f => f.GetType().Name == "MessageBoxForm", f => f.Controls.OfType<Button>().First(b => b.Text == button).PerformClick(), "a message box");
 		}
 
 		static T Get<T>(object owner, string field)
@@ -222,21 +267,25 @@ namespace Zalnodor.Tests
 		/// <summary>Selects a node of the library tree and lets its delayed selection event run.</summary>
 		static void Select(MainFrameForm main, TreeNode node)
 		{
-			Assert.NotNull(node);
+			if (node == null) throw new Exception("no node; tree: " + string.Join(", ", All(Tree(main))));
 			Tree(main).Focus();
 			Tree(main).SelectedNode = node;
 			Pump(500);
 		}
 
+		/// <summary>Runs the message loop for a while, with the idle time that Mono's DoEvents leaves out.</summary>
 		static void Pump(int ms)
 		{
 			var end = DateTime.Now.AddMilliseconds(ms);
 			while (DateTime.Now < end)
 			{
 				Application.DoEvents();
+				RaiseIdle.Invoke(null, new object[] { EventArgs.Empty });
 				System.Threading.Thread.Sleep(20);
 			}
 		}
+
+		static readonly MethodInfo RaiseIdle = typeof(Application).GetMethod("RaiseIdle", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
 
 		static void Click(MainFrameForm main, string item)
 		{
@@ -263,15 +312,14 @@ namespace Zalnodor.Tests
 		[Fact]
 		public void NewPlaylist_FromMenuToolBarAndTreeMenu_UpToTheLimit()
 		{
-			if (Environment.GetEnvironmentVariable("H16") == null) return;
 			string limitMessage = null;
 			RunMain(main =>
 			{
 				Select(main, Tree(main).GetTargetNode(_target).Nodes[0]);
-				Click(main, "mainMenu_FileMenu_NewPlaylist");
+				Menu(main, "mainMenu_FileMenu", "mainMenu_FileMenu_NewPlaylist");
 				Click(main, "toolBar_NewPlaylist");
 				Get<ToolStripItem>(main, "libraryTargetContextMenu_NewPlaylist").PerformClick();
-				Click(main, "mainMenu_FileMenu_NewVideoPlaylist");
+				Menu(main, "mainMenu_FileMenu", "mainMenu_FileMenu_NewVideoPlaylist");
 				Get<ToolStripItem>(main, "libraryTargetContextMenu_NewVideoPlaylist").PerformClick();
 				Pump(500);
 				Assert.Equal("New video playlist(1)", Tree(main).GetSelectedNode().Text);
@@ -283,13 +331,17 @@ namespace Zalnodor.Tests
 					limitMessage = f.Controls.OfType<Label>().Select(l => l.Text).FirstOrDefault() ?? f.Text;
 					f.Controls.OfType<Button>().First().PerformClick();
 				});
-				for (int i = 0; i < 100 && limitMessage == null; i++)
-					Click(main, "toolBar_NewPlaylist");
+				var db = Get<IMasterDatabase2>(main, "_dbMaster");
+				for (int i = 0; i < 92; i++)
+					db.AddNewPlaylist(_target, "Filler " + i, PlaylistContentsKind.Song);
+				Click(main, "toolBar_NewPlaylist");
+				Assert.Null(limitMessage);
+				Click(main, "toolBar_NewPlaylist");
 			});
 			var names = Playlists();
 			Assert.Equal(101, names.Count);
-			Assert.Contains("New playlist(95)", names);
-			Assert.DoesNotContain("New playlist(96)", names);
+			Assert.Contains("New playlist(3)", names);
+			Assert.DoesNotContain("New playlist(4)", names);
 			Assert.Equal(new[] { "New video playlist", "New video playlist(1)" },
 				Query("SELECT p.PLAYLIST_NAME FROM T_PLAYLIST p JOIN T_PLAYLISTATT a ON a.PLAYLIST_ID=p.PLAYLIST_ID WHERE p.TARGET_ID=@t AND a.ATT_ID=2102 ORDER BY 1").Select(r => (string)r[0]));
 			Assert.NotNull(limitMessage);
@@ -298,7 +350,6 @@ namespace Zalnodor.Tests
 		[Fact]
 		public void SmartPlaylist_RulesSelectTheSongs_OpenedAgainEditsThem()
 		{
-			if (Environment.GetEnvironmentVariable("H16") == null) return;
 			RunMain(main =>
 			{
 				Select(main, Tree(main).GetTargetNode(_target).Nodes[0]);
@@ -317,7 +368,7 @@ namespace Zalnodor.Tests
 					Get<CheckBox>(f, "checkBoxAutoUpdate").Checked = false;
 					Get<Button>(f, "buttonOk").PerformClick();
 				});
-				Click(main, "mainMenu_FileMenu_AutoPlaylist");
+				Menu(main, "mainMenu_FileMenu", "mainMenu_FileMenu_AutoPlaylist");
 				Assert.Equal(new[] { "Morning", "Noon" }, SongsOf("Old Alpha").OrderBy(x => x));
 
 				// Duration, date and rating rules; limited to two songs, the latest years first.
@@ -385,14 +436,26 @@ namespace Zalnodor.Tests
 			Pump(300);
 		}
 
-		/// <summary>Picks a file in the open-file dialog the program shows, as typing its name and pressing Open.</summary>
-		void PickFile(string path)
+		/// <summary>Picks files in the next open-file dialog, as typing their names and pressing Open.</summary>
+		void PickFiles(params string[] paths)
 		{
-			WhenOpened(f => f.AcceptButton != null && All(f).OfType<ComboBox>().Any() && f.Text == "Import playlist", f =>
+			WhenOpened(f => f.GetType().Name == "DialogForm" && Get<CommonDialog>(f, "owner") is FileDialog, f =>
 			{
-				All(f).OfType<ComboBox>().First().Text = path;
-				f.AcceptButton.PerformClick();
-			});
+				var dialog = Get<CommonDialog>(f, "owner");
+				Get<ComboBox>(dialog, "fileNameComboBox").Text = paths.Length == 1 ? paths[0] : string.Join(" ", paths.Select(p => "\"" + p + "\""));
+				Get<Button>(dialog, "openSaveButton").PerformClick();
+			}, "a file dialog");
+		}
+
+		static IEnumerable<string> All(TreeView tree)
+		{
+			var stack = new Stack<TreeNode>(tree.Nodes.Cast<TreeNode>().Reverse());
+			while (stack.Count > 0)
+			{
+				TreeNode n = stack.Pop();
+				yield return new string(' ', n.Level) + n.Text;
+				foreach (TreeNode c in n.Nodes.Cast<TreeNode>().Reverse()) stack.Push(c);
+			}
 		}
 
 		static IEnumerable<Control> All(Control parent)
@@ -407,7 +470,6 @@ namespace Zalnodor.Tests
 		[Fact]
 		public void ImportM3u_FromFileMenuAndByDropOnThePlayer_CreatesThePlaylistWithItsSongs()
 		{
-			if (Environment.GetEnvironmentVariable("H16") == null) return;
 			string m3u = Path.Combine(_home, "Road trip.m3u");
 			File.WriteAllLines(m3u, new[] { "#EXTM3U", "#EXTINF:2,Beta - Ocean", Song("b1.mp3"), Path.Combine(_home, "gone.mp3"), Song("a2.mp3") });
 			string m3u8 = Path.Combine(Songs, "Grün.m3u8");
@@ -416,8 +478,8 @@ namespace Zalnodor.Tests
 			{
 				Select(main, Tree(main).GetTargetNode(_target).Nodes[0]);
 				Answer("No");	// "analyze the imported songs now?"
-				PickFile(m3u);
-				Click(main, "mainMenu_FileMenu_ImportPlaylist");
+				PickFiles(m3u);
+				Menu(main, "mainMenu_FileMenu", "mainMenu_FileMenu_ImportPlaylist");
 				Pump(300);
 				Assert.NotNull(PlaylistNode(main, "Road trip"));
 
@@ -431,14 +493,319 @@ namespace Zalnodor.Tests
 			Assert.Equal(5L, Query("SELECT COUNT(*) FROM T_SONG_MASTER")[0][0]);
 		}
 
-		[Fact]
-		public void Smoke()
+		/// <summary>The drag data of the selected rows of the song grid (as IxdavoDataGridView starts its drag).</summary>
+		static DataObject GridDrag(MainFrameForm main, params string[] titles)
 		{
-			if (Environment.GetEnvironmentVariable("H16") == null) return;
-			RunMain(main => { });
-			Assert.Equal(5L, Query("SELECT COUNT(*) FROM T_SONG_MASTER")[0][0]);
-			Assert.NotEqual(0u, _target);
-			Assert.Equal(new[] { "x" }, Playlists());
+			var grid = Get<Zalnodor.AppControls.AppFileListBrowsePanel>(main, "filelist").DataGridView;
+			grid.ClearSelection();
+			foreach (DataGridViewRow row in grid.Rows)
+				row.Selected = titles.Contains((string)row.Cells["SONG_NAME"].Value);
+			var data = new DataObject();
+			data.SetData(DragDropDataFormats.SongID, grid.GetSelectedRowList().ToArray());
+			data.SetData(DragDropDataFormats.TargetId, grid.NowTargetID);
+			data.SetData(DragDropDataFormats.IsVideo, false);
+			return data;
+		}
+
+		/// <summary>The drag data of a name of the artist or album list (as artistAlbumListBox_ItemDrag makes it).</summary>
+		static DataObject ListDrag(string format, string name)
+		{
+			var item = new DragDropDataArtistAlbum(0, "");
+			if (format == DragDropDataFormats.ArtistName) item.ArtistName = new[] { name }; else item.AlbumName = new[] { name };
+			var data = new DataObject();
+			data.SetData(DragDropDataFormats.TargetId, 0u);
+			data.SetData(format, item);
+			return data;
+		}
+
+		static DataObject NodeDrag(MainFrameForm main, TreeNode node)
+		{
+			return (DataObject)Call(main, "CreateDragDataForTreeView", new ItemDragEventArgs(MouseButtons.Left, node));
+		}
+
+		[Fact]
+		public void DragAndDrop_SongsArtistAlbumAllSongsAndPlaylists_AddToPlaylists_AndReorder()
+		{
+			uint second = 0;
+			RunMain(main =>
+			{
+				Select(main, Tree(main).GetTargetNode(_target).Nodes[0]);
+				Click(main, "toolBar_NewPlaylist");
+				Click(main, "toolBar_NewPlaylist");
+				Select(main, Tree(main).GetLibraryAllSongsNode());
+
+				Drop(main, PlaylistNode(main, "New playlist"), GridDrag(main, "Ocean", "Morning"));
+				Drop(main, PlaylistNode(main, "New playlist"), ListDrag(DragDropDataFormats.ArtistName, "Gamma"));
+				Drop(main, PlaylistNode(main, "New playlist"), ListDrag(DragDropDataFormats.AlbumName, "Second"));
+				Assert.Equal(new[] { "Morning", "Ocean", "Leaf", "Evening" }, SongsOf("New playlist"));
+
+				Answer("Yes");	// "copy all songs?"
+				Drop(main, PlaylistNode(main, "New playlist(1)"), NodeDrag(main, Tree(main).GetLibraryAllSongsNode()));
+				Assert.Equal(5, SongsOf("New playlist(1)").Count);
+
+				// Reorder: "Leaf" dragged above "Morning" in the shown playlist.
+				Select(main, PlaylistNode(main, "New playlist"));
+				var grid = Get<Zalnodor.AppControls.AppFileListBrowsePanel>(main, "filelist").DataGridView;
+				var data = GridDrag(main, "Leaf");
+				Rectangle r = grid.GetRowDisplayRectangle(0, false);
+				Point p = grid.PointToScreen(new Point(r.X + 20, r.Y + 2));
+				var e = new DragEventArgs(data, 0, p.X, p.Y, DragDropEffects.Copy | DragDropEffects.Move, DragDropEffects.None);
+				typeof(IxdavoDataGridView).GetField("_isDraggingFromThis", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(grid, true);
+				foreach (string step in new[] { "OnDragEnter", "OnDragOver", "OnDragDrop" })
+					typeof(Control).GetMethod(step, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(grid, new object[] { e });
+				typeof(IxdavoDataGridView).GetField("_isDraggingFromThis", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(grid, false);
+				Assert.Equal(new[] { "Leaf", "Morning", "Ocean", "Evening" }, SongsOf("New playlist"));
+
+				// A playlist dragged onto another player's songs is copied there.
+				second = Register(main, "F:", "Other");
+				Drop(main, Tree(main).GetTargetNode(second).Nodes[0], NodeDrag(main, PlaylistNode(main, "New playlist")));
+			});
+			_target = second;
+			Assert.Equal(new[] { "Leaf", "Morning", "Ocean", "Evening" }, SongsOf("New playlist"));
+		}
+
+		/// <summary>Opens a menu of the main menu (which sets what it offers) and clicks an item of it.</summary>
+		static void Menu(MainFrameForm main, string menuName, string item)
+		{
+			var menu = Get<ToolStripMenuItem>(main, menuName);
+			menu.ShowDropDown();
+			Pump(100);
+			try { Click(main, item); }
+			finally { menu.HideDropDown(); }
+			Pump(100);
+		}
+
+		/// <summary>Focuses a control and clicks an item of the Edit menu, which acts on the focused control.</summary>
+		static void Edit(MainFrameForm main, Control focus, string item)
+		{
+			focus.Focus();
+			Pump(100);
+			Assert.True(focus.Focused, focus.Name + " focused");
+			Menu(main, "mainMenu_EditMenu", item);
+		}
+
+		[Fact]
+		public void CopyAndPaste_SongsPlaylistAndArtistName_FromTheEditMenu()
+		{
+			uint second = 0;
+			RunMain(main =>
+			{
+				var files = Get<Zalnodor.AppControls.AppFileListBrowsePanel>(main, "filelist");
+				Select(main, Tree(main).GetTargetNode(_target).Nodes[0]);
+				Click(main, "toolBar_NewPlaylist");
+
+				Select(main, Tree(main).GetLibraryAllSongsNode());
+				GridDrag(main, "Ocean", "Leaf");
+				Edit(main, files.DataGridView, "mainMenu_EditMenu_Copy");
+				Select(main, PlaylistNode(main, "New playlist"));
+				Edit(main, Tree(main), "mainMenu_EditMenu_Paste");
+				Assert.Equal(new[] { "Ocean", "Leaf" }, SongsOf("New playlist"));
+
+				Edit(main, Tree(main), "mainMenu_EditMenu_Copy");
+				second = Register(main, "F:", "Other");
+				Select(main, Tree(main).GetTargetNode(second).Nodes[0]);
+				Edit(main, Tree(main), "mainMenu_EditMenu_Paste");
+				Assert.NotNull(Tree(main).GetPlaylistNode(second, "New playlist"));
+
+				Select(main, Tree(main).GetLibraryAllSongsNode());
+				var artists = files.ArtistListBox;
+				artists.Focus();
+				artists.SelectedIndices.Clear();
+				artists.SelectedIndex = Enumerable.Range(0, artists.Items.Count).First(n => artists.Items[n].ToString() == "Alpha");
+				Edit(main, artists, "mainMenu_EditMenu_Copy");
+				Select(main, PlaylistNode(main, "New playlist"));
+				Edit(main, Tree(main), "mainMenu_EditMenu_Paste");
+			});
+			Assert.Equal(new[] { "Ocean", "Leaf", "Morning", "Noon", "Evening" }, SongsOf("New playlist"));
+			_target = second;
+			Assert.Equal(new[] { "Ocean", "Leaf" }, SongsOf("New playlist"));
+		}
+
+		static void Key(Control control, Keys key)
+		{
+			typeof(Control).GetMethod("OnKeyUp", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { new KeyEventArgs(key) });
+			Pump(300);
+		}
+
+		[Fact]
+		public void DeletePlaylist_ByTreeMenuDeleteKeyAndEditMenu_AfterConfirming()
+		{
+			RunMain(main =>
+			{
+				Select(main, Tree(main).GetTargetNode(_target).Nodes[0]);
+				for (int i = 0; i < 4; i++) Click(main, "toolBar_NewPlaylist");
+
+				Select(main, PlaylistNode(main, "New playlist"));
+				Answer("No");
+				Get<ToolStripItem>(main, "libraryTargetContextMenu_Delete").PerformClick();
+				Answer("Yes");
+				Get<ToolStripItem>(main, "libraryTargetContextMenu_Delete").PerformClick();
+
+				Select(main, PlaylistNode(main, "New playlist(1)"));
+				Answer("Yes");
+				Key(Tree(main), Keys.Delete);
+
+				Select(main, PlaylistNode(main, "New playlist(2)"));
+				Answer("Yes");
+				Edit(main, Tree(main), "mainMenu_EditMenu_Delete");
+				Pump(300);
+				Assert.Equal("New playlist(3)", Tree(main).GetSelectedNode().Text);
+			});
+			Assert.Equal(Defaults.Concat(new[] { "New playlist(3)" }), Playlists());
+		}
+
+		/// <summary>Types a new label into the tree's edit box (open by F2 or Rename) and ends the edit as Enter does.</summary>
+		static void TypeLabel(MainFrameForm main, string text)
+		{
+			Pump(100);
+			TextBox box = Get<TextBox>(Tree(main), "edit_text_box");
+			Assert.True(box != null && box.Visible, "label edit box shown");
+			box.Text = text;
+			Get<TreeNode>(Tree(main), "edit_node").EndEdit(false);
+			Pump(300);
+		}
+
+		[Fact]
+		public void RenamePlaylist_ByLabelEditAndProperties_StoresTheName()
+		{
+			RunMain(main =>
+			{
+				Select(main, Tree(main).GetTargetNode(_target).Nodes[0]);
+				Click(main, "toolBar_NewPlaylist");
+				Click(main, "toolBar_NewPlaylist");
+
+				Select(main, PlaylistNode(main, "New playlist"));
+				Key(Tree(main), Keys.F2);
+				TypeLabel(main, "Drive");
+				Assert.Equal("Drive", Get<SongSelectParams>(main, "_songSelectParams").PlaylistName);
+
+				// An empty name and a name in use are refused.
+				Select(main, PlaylistNode(main, "New playlist(1)"));
+				Get<ToolStripItem>(main, "libraryTargetContextMenu_Rename").PerformClick();
+				TypeLabel(main, "  ");
+				Answer("OK");
+				Get<ToolStripItem>(main, "libraryTargetContextMenu_Rename").PerformClick();
+				TypeLabel(main, "Drive");
+				Assert.NotNull(PlaylistNode(main, "New playlist(1)"));
+
+				WhenOpened(f => f is PlaylistPropertyForm, f =>
+				{
+					Answer("OK");	// "enter a playlist name"
+					Get<TextBox>(f, "textBoxPlaylistName").Text = "";
+					Get<Button>(f, "buttonOk").PerformClick();
+					Pump(300);
+					Get<TextBox>(f, "textBoxPlaylistName").Text = "Walk";
+					Get<Button>(f, "buttonOk").PerformClick();
+				});
+				Edit(main, Tree(main), "mainMenu_EditMenu_Property");
+				Assert.NotNull(PlaylistNode(main, "Walk"));
+			});
+			Assert.Equal(new[] { "Drive", "Walk" }, Playlists().Except(Defaults));
+		}
+
+
+		/// <summary>A plain image of the given width (the width tells the pictures apart in the library).</summary>
+		string Image(string name, int width)
+		{
+			string path = Path.Combine(_home, name);
+			using (var bmp = new Bitmap(width, 10))
+			{
+				using (var g = Graphics.FromImage(bmp)) g.Clear(Color.FromArgb(width * 5 % 256, 80, 160));
+				bmp.Save(path, name.EndsWith(".png") ? System.Drawing.Imaging.ImageFormat.Png : System.Drawing.Imaging.ImageFormat.Jpeg);
+			}
+			return path;
+		}
+
+		/// <summary>Widths of the slide show pictures stored for an album (target 0) or a playlist, in their order.</summary>
+		List<long> Slides(uint target, string name)
+		{
+			return Query("SELECT p.PICT_WIDTH FROM T_PICT_LIST l JOIN T_PICT p ON p.PICT_ID=l.PICT_ID WHERE l.TARGET_ID=" + target +
+				" AND l.PICT_LIST_ID='" + name + "' ORDER BY l.PICT_SEQ").Select(r => (long)r[0]).ToList();
+		}
+
+		/// <summary>Opens the slide show dialog from a context menu item (after its menu's Opening) and drives it.</summary>
+		void SlideShow(MainFrameForm main, ContextMenuStrip menu, string item, Action<Form, IxdavoFullCustomListBox> drive)
+		{
+			bool opened = false;
+			WhenOpened(f => f is SlideshowForm, f =>
+			{
+				opened = true;
+				drive(f, Get<IxdavoFullCustomListBox>(f, "listSlideShow"));
+				Get<Button>(f, "btnOK").PerformClick();
+			}, "the slide show dialog");
+			if (menu != null)
+			{
+				var e = new System.ComponentModel.CancelEventArgs();
+				typeof(ToolStripDropDown).GetMethod("OnOpening", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(menu, new object[] { e });
+				Assert.False(e.Cancel);
+			}
+			Click(main, item);
+			Pump(200);
+			Assert.True(opened);
+		}
+
+		static int[] Widths(ListBox list)
+		{
+			return list.Items.Cast<IPictureContents>().Select(p => { using (var b = p.CreateBitmap()) return b.Width; }).ToArray();
+		}
+
+		static void DragOn(Control list, Point client, object data)
+		{
+			Point p = list.PointToScreen(client);
+			var e = new DragEventArgs(data as IDataObject ?? new DataObject(data), 0, p.X, p.Y, DragDropEffects.Copy | DragDropEffects.Move, DragDropEffects.None);
+			foreach (string step in new[] { "OnDragEnter", "OnDragOver", "OnDragDrop" })
+				typeof(Control).GetMethod(step, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(list, new object[] { e });
+			Pump(200);
+		}
+
+		[Fact]
+		public void SlideShow_ForAPlaylistAndAnAlbum_AddByFileAndDrop_Reorder_Remove()
+		{
+			string[] images = { Image("a.png", 10), Image("b.jpg", 20), Image("c.png", 30), Image("d.png", 40) };
+			RunMain(main =>
+			{
+				var files = Get<Zalnodor.AppControls.AppFileListBrowsePanel>(main, "filelist");
+				Select(main, Tree(main).GetTargetNode(_target).Nodes[0]);
+				Click(main, "toolBar_NewPlaylist");
+				Select(main, PlaylistNode(main, "New playlist"));
+				SlideShow(main, null, "libraryTargetContextMenu_SlidShow", (f, list) =>
+				{
+					PickFiles(images[0], images[1]);
+					Get<Button>(f, "btnOpenFile").PerformClick();
+					Assert.Equal(new[] { 10, 20 }, Widths(list));
+					// c dropped from the file manager on the top of the list, then a dragged below b.
+					DragOn(list, new Point(5, 5), new DataObject(DataFormats.FileDrop, new[] { images[2] }));
+					Assert.Equal(new[] { 30, 10, 20 }, Widths(list));
+					var moved = new SetList<IPictureContents> { (IPictureContents)list.Items[1] };
+					DragOn(list, new Point(5, list.ItemHeight * 3 - 5), moved);
+					Assert.Equal(new[] { 30, 20, 10 }, Widths(list));
+					// b removed.
+					list.SelectedIndices.Clear();
+					list.SelectedIndices.Add(1);
+					Get<Button>(f, "btnDelete").PerformClick();
+				});
+
+				// An album's slide show, from the album list and again from the song list (which shows what is stored).
+				Select(main, Tree(main).GetLibraryAllSongsNode());
+				var albums = files.AlbumListBox;
+				albums.Focus();
+				albums.SelectedIndices.Clear();
+				albums.SelectedIndex = Enumerable.Range(0, albums.Items.Count).First(n => albums.Items[n].ToString() == "Blue");
+				Pump(200);
+				SlideShow(main, Get<ContextMenuStrip>(main, "contextMenu_ArtistAlbum"), "contextMenu_ArtistAlbum_SlideShow", (f, list) =>
+				{
+					PickFiles(images[3]);
+					Get<Button>(f, "btnOpenFile").PerformClick();
+				});
+				GridDrag(main, "Ocean");
+				files.DataGridView.Focus();
+				SlideShow(main, Get<ContextMenuStrip>(main, "fileListContext"), "fileListContext_SlidShow", (f, list) =>
+				{
+					Assert.Equal(1, list.Items.Count);
+				});
+			});
+			Assert.Equal(new long[] { 30, 10 }, Slides(_target, "New playlist"));
+			Assert.Equal(new long[] { 40 }, Slides(0, "Blue"));
 		}
 	}
 }

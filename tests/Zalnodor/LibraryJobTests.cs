@@ -1,0 +1,479 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.SQLite;
+using System.Diagnostics;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Xunit;
+using Zalnodor.Controls;
+using Zalnodor.DataManager;
+using Zalnodor.Utility;
+
+namespace Zalnodor.Tests
+{
+	/// <summary>
+	/// Building the library: import files and folders, drops, watch folders, the first-run scan, clean up and
+	/// delete, each run in the main window as Program.Main makes it (Xvfb, an empty home) on songs made with
+	/// lame, flac, ffmpeg and sox. The dialogs are answered from a timer; the library database and the song
+	/// grid are read back.
+	/// </summary>
+	public class LibraryJobTests : IDisposable
+	{
+		/// <summary>rock/one.mp3 (with rock/Folder.jpg), rock/sub/two.flac, jazz/three.m4a, jazz/five.wav, junk/fake.mp3 (text).</summary>
+		static readonly string Songs = MakeSongs();
+
+		readonly string _home = Path.Combine(Path.GetTempPath(), "zal-lib-" + Guid.NewGuid().ToString("N"));
+		readonly List<Exception> _errors = new List<Exception>();
+		readonly List<Timer> _timers = new List<Timer>();
+
+		public LibraryJobTests()
+		{
+			Directory.CreateDirectory(_home);
+			Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(_home, "data"));
+			Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(_home, "config"));
+			Environment.SetEnvironmentVariable("ZALNODOR_DRIVES", Path.Combine(_home, "drives"));
+			ExceptionLog.FilePath = Path.Combine(_home, "solbetor_exception_log.txt");
+		}
+
+		public void Dispose()
+		{
+			if (Directory.Exists(_home) && Environment.GetEnvironmentVariable("H15_KEEP") == null) Directory.Delete(_home, true);
+		}
+
+		static string MakeSongs()
+		{
+			string dir = Path.Combine(Path.GetTempPath(), "zal-lib-songs-" + Process.GetCurrentProcess().Id);
+			foreach (string d in new[] { "rock/sub", "jazz", "junk" }) Directory.CreateDirectory(Path.Combine(dir, d));
+			Run(dir, "sox", "-n -r 44100 -c 2 -b 16 jazz/five.wav synth 3 sine 440");
+			Run(dir, "lame", "--quiet --tt \"Rock One\" --ta \"Band A\" --tl \"Album R\" --tn 1 --tg Rock jazz/five.wav rock/one.mp3");
+			Run(dir, "flac", "-s -f -T TITLE=\"Rock Two\" -T ARTIST=\"Band A\" -T ALBUM=\"Album R\" -T TRACKNUMBER=2 -o rock/sub/two.flac jazz/five.wav");
+			Run(dir, "ffmpeg", "-loglevel error -y -i jazz/five.wav -metadata title=\"Jazz Three\" -metadata artist=\"Trio J\" -c:a aac jazz/three.m4a");
+			using (var bmp = new Bitmap(8, 8)) bmp.Save(Path.Combine(dir, "rock", "Folder.jpg"), System.Drawing.Imaging.ImageFormat.Jpeg);
+			File.WriteAllText(Path.Combine(dir, "junk", "fake.mp3"), "not audio");
+			return dir;
+		}
+
+		static void Run(string dir, string file, string args)
+		{
+			var p = Process.Start(new ProcessStartInfo(file, args) { WorkingDirectory = dir, UseShellExecute = false });
+			p.WaitForExit();
+			Assert.Equal(0, p.ExitCode);
+		}
+
+		static string Song(string name)
+		{
+			return Path.Combine(Songs, name);
+		}
+
+		static string DbPath
+		{
+			get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "JVCZALNODOR_Corporation", "SOLRITO4", "zalnodor.db"); }
+		}
+
+		/// <summary>
+		/// Runs the main window as Program.Main does; the first-run prompt is answered by firstRun (No if null);
+		/// once the window is idle the job runs from the message loop, then the window closes.
+		/// </summary>
+		void RunMain(Action<MainFrameForm> job, Action<ConfirmStartupFileImportForm> firstRun = null)
+		{
+			MainFrameForm main = null;
+			Form quit = null;
+			int quiet = 0;
+			bool done = false, prompted = false;
+			var guard = new Timer { Interval = 90000 };
+			guard.Tick += delegate
+			{
+				guard.Stop();
+				_errors.Add(new TimeoutException("the main window did not close"));
+				foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f != main && f.Modal).ToArray()) f.Close();
+				if (main != null) main.Close();
+			};
+			using (var timer = new Timer { Interval = 200 })
+			{
+				timer.Tick += delegate
+				{
+					var others = Application.OpenForms.Cast<Form>().Where(f => f != main && f.Visible).ToArray();
+					foreach (var form in others.OfType<ConfirmStartupFileImportForm>())
+					{
+						if (prompted) continue;
+						prompted = true;
+						if (firstRun == null) form.DialogResult = DialogResult.No;
+						else firstRun(form);
+					}
+					quiet = others.Length == 0 && main != null && main.Visible ? quiet + 1 : 0;
+					if (quiet < 3 || done) return;
+					done = true;
+					timer.Stop();
+					try { job(main); }
+					catch (Exception ex) { _errors.Add(ex); }
+					main.Close();
+					// Mono posts the loop's quit message to the main window, which may be gone by then, and
+					// the message can get lost: post it to a window of this thread until the loop ends.
+					quit = new Form();
+					var again = new Timer { Interval = 100 };
+					_timers.Add(again);
+					again.Tick += delegate { Zalnodor.Win32.Win32API.PostMessage(quit.Handle, 0x12 /* WM_QUIT */, 0, 0); };
+					again.Start();
+				};
+				timer.Start();
+				guard.Start();
+
+				System.Threading.ThreadExceptionEventHandler failed = (s, e) => _errors.Add(e.Exception);
+				Application.ThreadException += failed;
+				Application.EnableVisualStyles();
+				main = new MainFrameForm();
+				try
+				{
+					Application.Run(main);
+				}
+				finally
+				{
+					Application.ThreadException -= failed;
+					if (quit != null) quit.Dispose();
+					// This window's refresh timer would otherwise tick in the next test's message loop.
+					var refresh = Get<Timer>(main, "_tmRefreshBGAnalyze");
+					if (refresh != null) refresh.Dispose();
+					if (!main.IsDisposed) main.Dispose();
+					foreach (Timer t in _timers) t.Dispose();
+					_timers.Clear();
+					guard.Stop();
+					typeof(MainFrameForm).GetMethod("StopWorkerThreads", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(main, null);
+				}
+			}
+			if (_errors.Count > 0) throw new AggregateException(_errors);
+			Assert.True(done, "the main window was shown");
+		}
+
+		/// <summary>Answers the next visible form that the predicate picks, from a timer; a failure is kept and closes it.</summary>
+		void WhenOpened(Func<Form, bool> pick, Action<Form> answer)
+		{
+			var timer = new Timer { Interval = 50 };
+			_timers.Add(timer);
+			timer.Tick += delegate
+			{
+				Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && pick(f));
+				if (form == null) return;
+				timer.Stop();
+				timer.Dispose();
+				try { answer(form); }
+				catch (Exception ex) { _errors.Add(ex); form.Close(); }
+			};
+			timer.Start();
+		}
+
+		/// <summary>Presses the button of that text on the next message box and keeps the box's text in said.</summary>
+		void Answer(string button, List<string> said = null)
+		{
+			WhenOpened(f => f.GetType().Name == "MessageBoxForm", f =>
+			{
+				if (said != null) said.Add(Get<string>(f, "msgbox_text"));
+				All(f).OfType<Button>().First(b => b.Text == button).PerformClick();
+			});
+		}
+
+		static IEnumerable<Control> All(Control parent)
+		{
+			foreach (Control c in parent.Controls)
+			{
+				yield return c;
+				foreach (Control child in All(c)) yield return child;
+			}
+		}
+
+		static T Get<T>(object owner, string field)
+		{
+			for (Type t = owner.GetType(); t != null; t = t.BaseType)
+			{
+				FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+				if (f != null) return (T)f.GetValue(owner);
+			}
+			throw new MissingFieldException(owner.GetType().Name, field);
+		}
+
+		static object Call(object owner, string method, params object[] args)
+		{
+			MethodInfo m = owner.GetType().GetMethods(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
+				.Single(x => x.Name == method && x.GetParameters().Length == args.Length);
+			try { return m.Invoke(owner, args); }
+			catch (TargetInvocationException ex) { throw ex.InnerException; }
+		}
+
+		/// <summary>A static property of an internal class of the program (its settings and resources).</summary>
+		static object Internal(string type, string property)
+		{
+			return typeof(MainFrameForm).Assembly.GetType(type).GetProperty(property, BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).GetValue(null, null);
+		}
+
+		static System.Configuration.ApplicationSettingsBase Settings
+		{
+			get { return (System.Configuration.ApplicationSettingsBase)Internal("Zalnodor.Properties.Settings", "Default"); }
+		}
+
+		static ToolStripItem Item(MainFrameForm main, string name)
+		{
+			return Get<ToolStripItem>(main, name);
+		}
+
+		static IxdavoDataGridView Grid(MainFrameForm main)
+		{
+			return Get<AppControls.AppFileListBrowsePanel>(main, "filelist").DataGridView;
+		}
+
+		/// <summary>Song titles in the grid, in its row order.</summary>
+		static List<string> GridTitles(MainFrameForm main)
+		{
+			IxdavoDataGridView grid = Grid(main);
+			DataView view = grid.DataSource as DataView ?? ((DataTable)grid.DataSource).DefaultView;
+			Assert.Equal(view.Count, grid.RowCount);
+			return Enumerable.Range(0, grid.RowCount).Select(i => grid.Rows[i].Cells["SONG_NAME"].Value as string).ToList();
+		}
+
+		static void TurnOffWav(MainFrameForm main)
+		{
+			var settings = Get<UserSettingAccesser>(main, "_userSettingAccesser");
+			UserSettingEnableFileType types = settings.LoadFileSettingInfo();
+			types.EnableWAV = false;
+			settings.SaveFileSettingInfo(types);
+		}
+
+		/// <summary>Rows of a query on the library database the program left.</summary>
+		static List<object[]> Query(string sql)
+		{
+			var rows = new List<object[]>();
+			using (var con = new SQLiteConnection("data source=" + DbPath))
+			{
+				con.Open();
+				using (var cmd = new SQLiteCommand(sql, con))
+				using (var r = cmd.ExecuteReader())
+					while (r.Read())
+					{
+						var row = new object[r.FieldCount];
+						r.GetValues(row);
+						rows.Add(row);
+					}
+			}
+			return rows;
+		}
+
+		static List<string> Files()
+		{
+			return Query("SELECT FILE_NAME FROM T_SONG_MASTER ORDER BY FILE_NAME").Select(r => (string)r[0]).ToList();
+		}
+
+		[Fact]
+		public void ImportFiles_FilterHasTheEnabledTypes_AndSongsComeWithTagsDurationAndPicture()
+		{
+			string filter = null;
+			List<string> grid = null;
+			RunMain(main =>
+			{
+				TurnOffWav(main);
+				WhenOpened(f => f.GetType().Name == "DialogForm", f =>
+				{
+					var dialog = Get<OpenFileDialog>(main, "openFileImportDialog");
+					filter = dialog.Filter;
+					Get<ComboBox>(dialog, "fileNameComboBox").Text = string.Join(" ",
+						new[] { "rock/one.mp3", "rock/sub/two.flac", "jazz/three.m4a", "junk/fake.mp3" }.Select(s => "\"" + Song(s) + "\""));
+					Get<Button>(dialog, "openSaveButton").PerformClick();
+				});
+				Answer("No");	// "analyze the imported songs now?"
+				((ToolStripMenuItem)Item(main, "mainMenu_FileMenu_FileImport")).PerformClick();
+				grid = GridTitles(main);
+			});
+
+			string first = filter.Split('|')[1];
+			Assert.Contains("mp3", first);
+			Assert.Contains("flac", first);
+			Assert.DoesNotContain("wav", first);
+			var songs = Query("SELECT FILE_NAME, SONG_NAME, ARTIST_NAME, DURATION, PICT_ID FROM T_SONG_MASTER ORDER BY FILE_NAME");
+			Assert.Equal(new[] { "one.mp3", "three.m4a", "two.flac" }, songs.Select(r => (string)r[0]));
+			Assert.Equal(new[] { "Rock One", "Jazz Three", "Rock Two" }, songs.Select(r => (string)r[1]));
+			Assert.Equal(new[] { "Band A", "Trio J", "Band A" }, songs.Select(r => (string)r[2]));
+			Assert.All(songs, r => Assert.InRange(Convert.ToInt32(r[3]), 2, 4));
+			Assert.False(string.IsNullOrEmpty(songs[0][4] as string), "one.mp3 takes Folder.jpg as its picture");
+			Assert.Equal(new[] { "Jazz Three", "Rock One", "Rock Two" }, grid.OrderBy(s => s));
+		}
+
+		[Fact]
+		public void ImportFolder_TakesSubfolders_AndSkipsTypesTurnedOff()
+		{
+			List<string> grid = null;
+			RunMain(main =>
+			{
+				TurnOffWav(main);
+				ImportFolder(main, Songs);
+				grid = GridTitles(main);
+			});
+
+			Assert.Equal(new[] { "one.mp3", "three.m4a", "two.flac" }, Files());
+			Assert.Equal(3, grid.Count);
+		}
+
+		[Fact]
+		public void DropFiles_OnTheSongGrid_AndAFolderOnAllSongs_ImportsThem()
+		{
+			List<string> grid = null;
+			RunMain(main =>
+			{
+				IxdavoDataGridView list = Grid(main);
+				Answer("No");
+				Call(list, "OnDragDrop", Drop(new[] { Song("rock/one.mp3"), Song("junk/fake.mp3") }, list.PointToScreen(new Point(20, 30))));
+
+				var tree = Get<IxdavoLibraryTargetTreeView>(main, "libraryTargetTreeView");
+				TreeNode all = tree.FindNode(n => n.Type == IxdavoLibraryTargetTreeViewNodeType.Library).Nodes.Cast<IxdavoLibraryTargetTreeNode>()
+					.Single(n => n.Type == IxdavoLibraryTargetTreeViewNodeType.LibraryAllSongs);
+				Rectangle b = all.Bounds;
+				Answer("No");
+				Call(tree, "OnDragDrop", Drop(new[] { Song("jazz") }, tree.PointToScreen(new Point(b.X + b.Width / 2, b.Y + b.Height / 2))));
+				grid = GridTitles(main);
+			});
+
+			Assert.Equal(new[] { "five.wav", "one.mp3", "three.m4a" }, Files());
+			Assert.Equal(3, grid.Count);
+		}
+
+		/// <summary>Tool bar › import folder, with the folder dialog answered and no analysis.</summary>
+		void ImportFolder(MainFrameForm main, string dir)
+		{
+			WhenOpened(f => f.GetType().Name == "DialogForm", f =>
+			{
+				var dialog = Get<FolderBrowserDialog>(main, "folderImportBrowserDialog");
+				dialog.SelectedPath = dir;
+				Get<Button>(dialog, "okButton").PerformClick();
+			});
+			Answer("No");	// "analyze the imported songs now?"
+			((ToolStripItem)Item(main, "toolBar_FolderImport")).PerformClick();
+		}
+
+		static DragEventArgs Drop(string[] files, Point screen)
+		{
+			return new DragEventArgs(new DataObject(DataFormats.FileDrop, files), 0, screen.X, screen.Y, DragDropEffects.Copy, DragDropEffects.Copy);
+		}
+
+		[Fact]
+		public void UpdateLibrary_SaysWhenNoFolderIsWatched_ThenAddsNewFilesOfTheWatchFolders_AlsoAtStart()
+		{
+			string watched = Path.Combine(_home, "watched");
+			Directory.CreateDirectory(watched);
+			File.Copy(Song("rock/one.mp3"), Path.Combine(watched, "one.mp3"));
+			var said = new List<string>();
+			try
+			{
+				RunMain(main =>
+				{
+					Answer("OK", said);
+					((ToolStripMenuItem)Item(main, "mainMenu_ToolMenu_UpdateLibrary")).PerformClick();
+					Assert.Empty(Files());
+
+					Get<Music.Database.IMasterDatabase2>(main, "_dbMaster").WriteWatchFolders(new[] { watched });
+					Answer("No");
+					((ToolStripItem)Item(main, "toolBar_LibraryUpdate")).PerformClick();
+					Assert.Equal(new[] { "one.mp3" }, Files());
+					Settings["EnableStartupFolderWatching"] = true;
+				});
+				Assert.Contains((string)Internal("Zalnodor.Properties.Resources", "String_WatchedFolderIsNotSet"), said.Single());
+
+				Directory.CreateDirectory(Path.Combine(watched, "sub"));
+				File.Copy(Song("rock/sub/two.flac"), Path.Combine(watched, "sub", "two.flac"));
+				Answer("No");
+				RunMain(main => Assert.Contains("Rock Two", GridTitles(main)));
+				Assert.Equal(new[] { "one.mp3", "two.flac" }, Files());
+			}
+			finally
+			{
+				Settings["EnableStartupFolderWatching"] = false;
+			}
+		}
+
+		[Fact]
+		public void FirstRunPrompt_SavesTheChosenTypes_AndScansTheFolders()
+		{
+			FieldInfo scanPath = typeof(ConfirmStartupFileImportForm).GetField("ScanPath", BindingFlags.Static | BindingFlags.NonPublic);
+			object saved = scanPath.GetValue(null);
+			// The folder the prompt scans (My Music / My Documents on Windows) is the song folder here.
+			scanPath.SetValue(null, new List<ConfirmStartupFileImportForm.ScanPathInfo> {
+				new ConfirmStartupFileImportForm.ScanPathInfo(Songs, "Songs", ConfirmStartupFileImportForm.FileTypeMask.Music | ConfirmStartupFileImportForm.FileTypeMask.Video) });
+			bool wav = true;
+			try
+			{
+				RunMain(main =>
+				{
+					wav = Get<UserSettingAccesser>(main, "_userSettingAccesser").LoadFileSettingInfo().EnableWAV;
+					Assert.Equal(3, GridTitles(main).Count);
+				}, prompt =>
+				{
+					Get<CheckBox>(prompt, "checkBoxFileTypeWAV").Checked = false;
+					Answer("No");
+					Get<Button>(prompt, "buttonYes").PerformClick();
+				});
+			}
+			finally
+			{
+				scanPath.SetValue(null, saved);
+			}
+			Assert.False(wav);
+			Assert.Equal(new[] { "one.mp3", "three.m4a", "two.flac" }, Files());
+		}
+
+		[Fact]
+		public void CleanUp_RemovesSongsWhoseFilesAreGone()
+		{
+			string dir = Path.Combine(_home, "songs");
+			Directory.CreateDirectory(dir);
+			foreach (string s in new[] { "rock/one.mp3", "rock/sub/two.flac" }) File.Copy(Song(s), Path.Combine(dir, Path.GetFileName(s)));
+			List<string> grid = null;
+			RunMain(main =>
+			{
+				ImportFolder(main, dir);
+				Assert.Equal(2, Files().Count);
+				File.Delete(Path.Combine(dir, "two.flac"));
+
+				bool progress = false;
+				WhenOpened(f => f is ProgressForm, f => progress = true);
+				Answer("Yes");
+				((ToolStripMenuItem)Item(main, "mainMenu_FileMenu_CleanupDatabase")).PerformClick();
+				Assert.True(progress, "the progress dialog was shown");
+				grid = GridTitles(main);
+			});
+
+			Assert.Equal(new[] { "one.mp3" }, Files());
+			Assert.Equal(new[] { "Rock One" }, grid);
+		}
+
+		[Fact]
+		public void Delete_MoreThanTenSelectedSongs_AfterTheConfirmation_WithTheWaitDialog()
+		{
+			string dir = Path.Combine(_home, "songs");
+			Directory.CreateDirectory(dir);
+			for (int i = 0; i < 12; i++) File.Copy(Song("rock/one.mp3"), Path.Combine(dir, "c" + i + ".mp3"));
+			int left = -1;
+			bool waited = false;
+			RunMain(main =>
+			{
+				ImportFolder(main, dir);
+				Assert.Equal(12, Files().Count);
+
+				IxdavoDataGridView grid = Grid(main);
+				grid.SelectAll();
+				Assert.Equal(12, grid.SelectedRows.Count);
+				// The wait dialog reads the selected rows' song IDs while it is open.
+				grid.CellValueNeeded += delegate { waited |= Application.OpenForms.OfType<WaitModalForm>().Any(f => f.Visible); };
+				Answer("No");
+				((ToolStripMenuItem)Item(main, "fileListContext_Delete")).PerformClick();
+				Assert.Equal(12, Files().Count);
+
+				Answer("Yes");
+				((ToolStripMenuItem)Item(main, "fileListContext_Delete")).PerformClick();
+				left = grid.RowCount;
+			});
+
+			Assert.True(waited, "the wait dialog was shown");
+			Assert.Empty(Files());
+			Assert.Equal(0, left);
+		}
+	}
+}
