@@ -545,7 +545,7 @@ namespace Zalnodor
 
                 //==================================================
                 //アイコンのシリアライズ
-                deviceSetup.Icon.CreateBitmap().Save(configIconPath, System.Drawing.Imaging.ImageFormat.Png);
+                deviceSetup.Icon.CreateBitmap().Save(Path.GetFullPath(configIconPath), System.Drawing.Imaging.ImageFormat.Png);
 
                 //==================================================
                 //設定ファイルの書き込み
@@ -667,7 +667,7 @@ namespace Zalnodor
         /// <returns>Loaded image.</returns>
         private Image LoadTargetDeviceIcon(string driveLetter)
         {
-            string iconPath = driveLetter + "\\" + TargetDeviceSettingDefines.ManagementFolderName + "\\" + TargetDeviceSettingDefines.IconFileName;
+            string iconPath = Zalnodor.Music.Database.SDRipping.SDRippingUtil.DriveRoot(driveLetter[0]) + "\\" + TargetDeviceSettingDefines.ManagementFolderName + "\\" + TargetDeviceSettingDefines.IconFileName;
             Image realValue = null;
 
             if (File.Exists(iconPath))

@@ -490,7 +490,9 @@ namespace Zalnodor
 				var child_ctrl = (Control)this;
 				// For WM_MOUSEWHEEL, LParam holds the pointer position in screen coordinates, with
 				// x in the low word and y in the high word.
-				var screenPoint = new Point(m.LParam.ToInt32());
+				// Under Mono LParam holds the point in the client coordinates of the window under the
+				// pointer; the pointer's screen position is the same point on either platform.
+				var screenPoint = Environment.OSVersion.Platform == PlatformID.Unix ? Control.MousePosition : new Point(m.LParam.ToInt32());
 				var p = PointToClient(screenPoint);
 				var ctrl = child_ctrl;
 				// Walks down to the deepest enabled, visible child under the pointer. The point is

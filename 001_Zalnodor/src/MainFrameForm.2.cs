@@ -44,10 +44,12 @@ namespace Zalnodor
             // Other mouse buttons leave both the analysis and the saved setting unchanged.
             if (e.Button == MouseButtons.Left)
             {
-                if (_backgroundAnalyzeModule.IsSusspend)
+                // The saved setting, not the thread's state, tells whether analysis is on: the
+                // thread also suspends itself when nothing is left to analyse.
+                if (_userSettingAccesser.LoadBackgroundAnalysisSetting() == BACKGROUNDANALYSIS_SETTING.SUSPEND)
                 {
-                    // The saved setting records the state being switched to, so a suspended module
-                    // saves RESUME.
+                    // The saved setting records the state being switched to, so a switched-off
+                    // setting saves RESUME.
                     _userSettingAccesser.SaveBackgroundAnalysisSetting(BACKGROUNDANALYSIS_SETTING.RESUME);
 
                     // 点击恢复后台分析将会停掉可能会存在的 Lasso 识别.

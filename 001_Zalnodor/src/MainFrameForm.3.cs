@@ -340,7 +340,7 @@ namespace Zalnodor
         {
             // This is the request file's path at the root of the given drive. Its presence decides
             // the flash-update icon during registration.
-            return string.Format("{0}:\\zalnodor.dap\\dbupdaterequest.xml", chDrive);
+            return Zalnodor.Music.Database.SDRipping.SDRippingUtil.DriveRoot(chDrive) + "\\zalnodor.dap\\dbupdaterequest.xml";
         }
         static bool ExistsTocRequest(char chDrive)
         {
@@ -368,7 +368,7 @@ namespace Zalnodor
         }
         static string MakeSdRippingDatabaseFilePath(char chDrive)
         {
-            return string.Format("{0}:\\zalnodor.direct.rec\\memory13\\db\\MemoryAlbumList.jdb2", chDrive);
+            return Zalnodor.Music.Database.SDRipping.SDRippingUtil.DriveRoot(chDrive) + "\\zalnodor.direct.rec\\memory13\\db\\MemoryAlbumList.jdb2";
         }
         static bool ExistsSdRippingDatabase(char chDrive)
         {
@@ -460,12 +460,12 @@ namespace Zalnodor
                                 {
                                     // Only the first character of the real path is used as the
                                     // drive letter for the request-file check.
-                                    if (ExistsTocRequest(realFilePath[0]))
+                                    if (ExistsTocRequest(new DriveInfo(realFilePath).Name[0]))
                                     {
                                         if (nd.IsFlashUpdateNode)
                                             icon = CommonImageResource.FlashUpdateDevice;
                                     }
-                                    else if (ExistsSdRippingDatabase(realFilePath[0]))
+                                    else if (ExistsSdRippingDatabase(new DriveInfo(realFilePath).Name[0]))
                                     {
                                         if (nd.IsSdRippingNode)
                                             icon = this.C_SD_RIPPING_ICON;

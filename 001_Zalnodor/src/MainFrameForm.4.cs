@@ -273,7 +273,7 @@ namespace Zalnodor
                 if (_dbMaster.TargetDevices.TryGetValue(node.TargetID, out targetDevice))
                 {
                     string targetFolder = _managedPathContext.GetRealPath(targetDevice.TargetFolder);
-                    drive = targetFolder.Substring(0, 2);
+                    drive = new DriveInfo(targetFolder).Name.Substring(0, 2);
                 }
             }
             //NewDatabaseシステムエリアより、DatabaseUpdate.tocを読み込む
@@ -405,7 +405,7 @@ namespace Zalnodor
             {
                 // The probe file name is made unique with a GUID so it cannot collide with an
                 // existing file. Any IO exception is treated as write-protected or unwritable.
-                string path = string.Format("{0}:\\zalnodor_writetest_{1}.tmp", chDrive, Guid.NewGuid().ToString());
+                string path = string.Format("{0}\\zalnodor_writetest_{1}.tmp", Zalnodor.Music.Database.SDRipping.SDRippingUtil.DriveRoot(chDrive), Guid.NewGuid().ToString());
                 System.IO.File.WriteAllBytes(path, new byte[0]);
                 if (File.Exists(path))
                 {

@@ -692,7 +692,7 @@ namespace Zalnodor
                 {
                     ret = true;
                     // The first character of the resolved path is taken as the drive letter.
-                    driveLetter = realPath[0];
+                    driveLetter = new DriveInfo(realPath).Name[0];
                 }
             }
             return ret;

@@ -338,6 +338,28 @@ namespace Zalnodor
             this.filelist.DataGridView.Columns["PLAY_STATUS_IMAGE"].DisplayIndex = 0;
             this.filelist.DataGridView.Columns["PLAY_STATUS_IMAGE"].Visible = true;
             this.filelist.DataGridView.Columns["PLAY_STATUS_IMAGE"].Frozen = true;
+
+            // Mono's DisplayIndex setter doesn't move the other columns aside as Windows' does, so columns
+            // of equal index fall in any order. There each column is moved to the end in turn: the play
+            // status, the shown columns by their stored position, then the others.
+            if (Environment.OSVersion.Platform == PlatformID.Unix)
+            {
+                DataGridViewColumnCollection columns = this.filelist.DataGridView.Columns;
+                var order = new List<DataGridViewColumn> { columns["PLAY_STATUS_IMAGE"] };
+                foreach (DisplayItemInfo config in System.Linq.Enumerable.OrderBy(this._userSettingAccesser.Items, c => c.position))
+                {
+                    DataGridViewColumn column = config.columnName.Equals("USER_RATING") ? this.filelist.DataGridView.GetStarImageColumn() : columns[config.columnName];
+                    if (column != null && config.visible && !order.Contains(column)) order.Add(column);
+                }
+                foreach (DataGridViewColumn column in columns)
+                {
+                    if (!order.Contains(column)) order.Add(column);
+                }
+                foreach (DataGridViewColumn column in order)
+                {
+                    column.DisplayIndex = columns.Count;
+                }
+            }
         }
 
         /// <summary>

@@ -315,7 +315,7 @@ namespace Zalnodor
                     // The result file is always written to the same fixed path on the root of the
                     // selected drive letter, for example E:\zalnodor.dap\dbupdateresponse.dap3 for
                     // drive E.
-                    string sFilePath = string.Format(@"{0}:\zalnodor.dap\dbupdateresponse.dap3", chDrive);
+                    string sFilePath = Zalnodor.Music.Database.SDRipping.SDRippingUtil.DriveRoot(chDrive) + @"\zalnodor.dap\dbupdateresponse.dap3";
                     WWNDataBuilder.Write(sFilePath, dictTocInfo, _dbMaster.GetInfoTable(), tocs.SerialNumber,
                         (spl) =>
                         {

@@ -64,6 +64,29 @@ namespace Zalnodor
         private void LibraryTargetTreeView_AfterSelect(object sender, TreeViewEventArgs e)
         {
             IxdavoLibraryTargetTreeNode node = this.libraryTargetTreeView.GetSelectedNode();
+            if (node != null)
+            {
+                // A target's own node shows its target info panel (the sync panel) over the song list.
+                this.panelTargetInfo.Visible = (node.Type == IxdavoLibraryTargetTreeViewNodeType.Target);
+                if (this.panelTargetInfo.Visible)
+                {
+                    this.panelTargetInfo.BringToFront();
+                }
+                // A database update request that the player left on its drive is answered when its node is selected
+                // (a registered player's node has no drive letter: its drive is found from its folder, if attached).
+                ITargetDevice device;
+                if (node.IsFlashUpdateNode && (!string.IsNullOrEmpty(node.DriveLetter)
+                    || (this._dbMaster.TargetDevices.TryGetValue(node.TargetID, out device) && !string.IsNullOrEmpty(this._managedPathContext.GetRealPath(device.TargetFolder)))))
+                {
+                    this.BeginInvoke(new ConfirmFalshUpdateFormDisplayDelegate(this.ConfirmFalshUpdateFormDisplay), node);
+                }
+            }
+            // An unregistered player's node shows its panel, with the Register and Create-database buttons.
+            this.unregist.Visible = (node != null) && (node.Type == IxdavoLibraryTargetTreeViewNodeType.UnresistTarget);
+            if (this.unregist.Visible)
+            {
+                this.unregist.BringToFront();
+            }
             if ((node == null) || (node.Type == IxdavoLibraryTargetTreeViewNodeType.UnresistTarget))
             {
                 return;
@@ -101,6 +124,9 @@ namespace Zalnodor
             this.RefreshViewWithoutTargetView(true);
             this._selectedTargetNode = node;
             this.UpdateCreatePlaylistMenuEnabled();
+            // The sync button and the free space shown follow the selected target.
+            this.UpdateSyncButtonEnabled();
+            this.UpdateTargetFreeSpace();
         }
 
         /// <summary>
@@ -111,6 +137,8 @@ namespace Zalnodor
             this.panelTargetInfo.syncExcuteButton.Click += new EventHandler(this.syncExcuteButton_Click);
             this.panelSDRipping.ButtonCreateDatabase.Click += new EventHandler(this.panelSDRipping_ButtonCreateDatabase_Click);
             this.panelSDRipping.ButtonDeleteDatabase.Click += new EventHandler(this.panelSDRipping_ButtonDeleteDatabase_Click);
+            this.unregist.ButtonRegist.Click += new EventHandler(this.unregist_ButtonRegist_Click);
+            this.unregist.ButtonCreateDatabase.Click += new EventHandler(this.unregist_ButtonCreateDatabase_Click);
 
             // The sync button itself stays usable during a sync, because a second click aborts it.
             this._disableControlForSync.Add(this.panelTargetInfo.textBoxTargetNameValue);
@@ -557,7 +585,7 @@ namespace Zalnodor
         /// </summary>
         private bool isMusicDapExists(char chDrive)
         {
-            return File.Exists(string.Format("{0}:\\zalnodor.dap\\music.dap", chDrive));
+            return File.Exists(Zalnodor.Music.Database.SDRipping.SDRippingUtil.DriveRoot(chDrive) + "\\zalnodor.dap\\music.dap");
         }
 
         #endregion

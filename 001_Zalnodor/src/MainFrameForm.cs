@@ -334,7 +334,7 @@ namespace Zalnodor
                         try
                         {
                             var callback = this._tmRefreshBGAnalyze.Tag as SubDelegate;
-                            if (callback != null) { callback(); }
+                            if (callback != null && !this.IsDisposed) { callback(); }
                         }
                         finally
                         {

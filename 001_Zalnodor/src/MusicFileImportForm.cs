@@ -262,7 +262,7 @@ namespace Zalnodor
 				// In folder mode the total is counted on a pool thread while the import already
 				// runs. Until the callback stores it, _allFileCount stays 0 and every file reports
 				// a percentage of -1, which makes the bar run as a marquee.
-				delg.BeginInvoke(tstr, delegate(IAsyncResult ar)
+				delg.BeginInvoke((string[])tstr.Clone(), delegate(IAsyncResult ar)
 				{
 					_allFileCount = delg.EndInvoke(ar);
 				}, null);

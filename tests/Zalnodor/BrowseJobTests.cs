@@ -17,8 +17,40 @@ namespace Zalnodor.Tests
     /// Browse and search the library (issue 18): MainFrameForm run as Program.Main runs it, on a library of songs
     /// imported through the program's own import.
     /// </summary>
-    public class BrowseJobTests
+    public class BrowseJobTests : IDisposable
     {
+        /// <summary>The program's Properties.Settings.Default (internal to it), shared by every test in the process.</summary>
+        private static readonly System.Configuration.ApplicationSettingsBase Settings = (System.Configuration.ApplicationSettingsBase)typeof(MainFrameForm).Assembly
+            .GetType("Zalnodor.Properties.Settings").GetProperty("Default").GetValue(null, null);
+
+        private readonly Dictionary<string, object> _saved = new Dictionary<string, object>();
+
+        public BrowseJobTests()
+        {
+            // The test home first: the settings file's place is fixed at the process's first use of the settings.
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Home, "data"));
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Home, "config"));
+            Environment.SetEnvironmentVariable("ZALNODOR_DRIVES", Path.Combine(Home, "drives"));
+            ExceptionLog.FilePath = Path.Combine(Home, "solbetor_exception_log.txt");
+            foreach (System.Configuration.SettingsProperty p in Settings.Properties)
+            {
+                _saved[p.Name] = Settings[p.Name];
+            }
+        }
+
+        /// <summary>Puts back the settings the tests found (column layout, search condition), for the tests that follow.</summary>
+        public void Dispose()
+        {
+            foreach (var kv in _saved)
+            {
+                if (!Settings.Properties[kv.Key].IsReadOnly)
+                {
+                    Settings[kv.Key] = kv.Value;
+                }
+            }
+            Settings.Save();
+        }
+
         private static readonly string Home = Path.Combine(Path.GetTempPath(), "zalnodor-browse-" + Guid.NewGuid().ToString("N"));
         private static bool _imported;
 
@@ -97,10 +129,6 @@ namespace Zalnodor.Tests
         private static void RunMain(Action<MainFrameForm> job)
         {
             string songs = MakeSongs();
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Home, "data"));
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Home, "config"));
-            Environment.SetEnvironmentVariable("ZALNODOR_DRIVES", Path.Combine(Home, "drives"));
-            ExceptionLog.FilePath = Path.Combine(Home, "solbetor_exception_log.txt");
 
             MainFrameForm main = null;
             bool started = false;
@@ -157,6 +185,12 @@ namespace Zalnodor.Tests
                 finally
                 {
                     typeof(MainFrameForm).GetMethod("StopWorkerThreads", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(main, null);
+                    // Windows an exception out of the message loop left open are not left for the next test.
+                    foreach (Form form in Application.OpenForms.Cast<Form>().Reverse().ToArray())
+                    {
+                        form.Dispose();
+                    }
+                    main.Dispose();
                 }
             }
             Assert.True(started, "main window shown");
@@ -207,7 +241,7 @@ namespace Zalnodor.Tests
             throw new ArgumentException(text);
         }
 
-        [Fact(Skip = "Unstable in a full run under Mono WinForms (host crash or cross-test state); open")]
+        [Fact]
         public void Search_FiltersAsYouType_ByCondition_ClearsAndSearchesByStars()
         {
             RunMain(main =>
@@ -249,7 +283,7 @@ namespace Zalnodor.Tests
             });
         }
 
-        [Fact(Skip = "Unstable in a full run under Mono WinForms (host crash or cross-test state); open")]
+        [Fact]
         public void ArtistAndAlbumLists_FilterTheGrid_AndTheHeaderSelectsAll()
         {
             RunMain(main =>
@@ -270,9 +304,16 @@ namespace Zalnodor.Tests
             });
         }
 
-        [Fact(Skip = "Unstable in a full run under Mono WinForms (host crash or cross-test state); open")]
-        public void GridColumns_AreChosenFromTheHeaderMenu_Sort_AndTheirWidthsComeBackAfterARestart()
+        /// <summary>The names of the shown columns, left to right.</summary>
+        private static string[] ShownColumns(IxdavoDataGridView grid)
         {
+            return grid.Columns.Cast<DataGridViewColumn>().Where(c => c.Visible).OrderBy(c => c.DisplayIndex).Select(c => c.Name).ToArray();
+        }
+
+        [Fact]
+        public void GridColumns_AreChosenFromTheHeaderMenu_Sort_AndTheirOrderAndWidthsComeBackAfterARestart()
+        {
+            string[] shown = null;
             RunMain(main =>
             {
                 IxdavoDataGridView grid = Grid(main);
@@ -285,6 +326,8 @@ namespace Zalnodor.Tests
                     .SetValue(main, grid.PointToScreen(new Point(album.X + album.Width / 2, album.Y + album.Height / 2)));
                 Field<ToolStripMenuItem>(main, "contextMenuDisplayItem_Year").PerformClick();
                 Assert.True(grid.Columns["YEAR"].Visible);
+                shown = ShownColumns(grid);
+                Assert.Equal("YEAR", shown[Array.IndexOf(shown, "ALBUM_NAME") - 1]);
                 grid.Columns["SONG_NAME"].Width = 151;
 
                 // Sort by title, twice, then by play state (which clears the sort).
@@ -299,17 +342,16 @@ namespace Zalnodor.Tests
             });
 
             // The settings are read again from their file at the next start.
-            Type settings = typeof(MainFrameForm).Assembly.GetType("Zalnodor.Properties.Settings");
-            ((System.Configuration.ApplicationSettingsBase)settings.GetProperty("Default").GetValue(null)).Reload();
+            Settings.Reload();
             RunMain(main =>
             {
                 IxdavoDataGridView grid = Grid(main);
-                Assert.True(grid.Columns["YEAR"].Visible);
+                Assert.Equal(shown, ShownColumns(grid));
                 Assert.Equal(151, grid.Columns["SONG_NAME"].Width);
             });
         }
 
-        [Fact(Skip = "Unstable in a full run under Mono WinForms (host crash or cross-test state); open")]
+        [Fact]
         public void SelectingATreeNode_ShowsItsSongs_AndF5RefreshesTheTree()
         {
             RunMain(main =>

@@ -37,10 +37,24 @@ namespace Zalnodor.Tests
 			Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(_home, "config"));
 			Environment.SetEnvironmentVariable("ZALNODOR_DRIVES", Path.Combine(_home, "drives"));
 			ExceptionLog.FilePath = Path.Combine(_home, "solbetor_exception_log.txt");
+			_types = Settings["AvailableFileType"];
 		}
+
+		/// <summary>The importable file types (a setting held in memory for the whole process), as they were before the test.</summary>
+		readonly object _types;
 
 		public void Dispose()
 		{
+			Settings["AvailableFileType"] = _types;
+			Settings.Save();
+			// A player the test attached is detached while no window is open: the program's drive watcher would
+			// otherwise announce its removal to the next test's window in the middle of that test's job.
+			string player = Path.Combine(_home, "drives", "E:");
+			if (Directory.Exists(player))
+			{
+				Directory.Delete(player, true);
+				System.Threading.Thread.Sleep(1500);
+			}
 			if (Directory.Exists(_home) && Environment.GetEnvironmentVariable("H15_KEEP") == null) Directory.Delete(_home, true);
 		}
 
@@ -175,6 +189,18 @@ namespace Zalnodor.Tests
 			});
 		}
 
+		/// <summary>Notes whether a form of that type was open and visible when the message loops dispatched a message.</summary>
+		sealed class Shown<T> : IMessageFilter where T : Form
+		{
+			public bool Seen;
+
+			public bool PreFilterMessage(ref Message m)
+			{
+				Seen |= Application.OpenForms.OfType<T>().Any(f => f.Visible);
+				return false;
+			}
+		}
+
 		static IEnumerable<Control> All(Control parent)
 		{
 			foreach (Control c in parent.Controls)
@@ -306,6 +332,7 @@ namespace Zalnodor.Tests
 			{
 				TurnOffWav(main);
 				ImportFolder(main, Songs);
+				ImportFolder(main, Songs);	// again: the songs already there are not added twice
 				grid = GridTitles(main);
 			});
 
@@ -314,22 +341,23 @@ namespace Zalnodor.Tests
 		}
 
 		[Fact]
-		public void DropFiles_OnTheSongGrid_AndAFolderOnAllSongs_ImportsThem()
+		public void DropFiles_OnTheSongGrid_AndAFolderOnAllSongs_ImportsThem_NotOnAPlaylistNode()
 		{
 			List<string> grid = null;
 			RunMain(main =>
 			{
-				IxdavoDataGridView list = Grid(main);
 				Answer("No");
-				Call(list, "OnDragDrop", Drop(new[] { Song("rock/one.mp3"), Song("junk/fake.mp3") }, list.PointToScreen(new Point(20, 30))));
+				Assert.Equal(DragDropEffects.Copy, DropOn(Grid(main), new Rectangle(0, 20, 40, 20), Song("rock/one.mp3"), Song("junk/fake.mp3")));
 
 				var tree = Get<IxdavoLibraryTargetTreeView>(main, "libraryTargetTreeView");
 				TreeNode all = tree.FindNode(n => n.Type == IxdavoLibraryTargetTreeViewNodeType.Library).Nodes.Cast<IxdavoLibraryTargetTreeNode>()
 					.Single(n => n.Type == IxdavoLibraryTargetTreeViewNodeType.LibraryAllSongs);
-				Rectangle b = all.Bounds;
 				Answer("No");
-				Call(tree, "OnDragDrop", Drop(new[] { Song("jazz") }, tree.PointToScreen(new Point(b.X + b.Width / 2, b.Y + b.Height / 2))));
+				Assert.Equal(DragDropEffects.Copy, DropOn(tree, all.Bounds, Song("jazz")));
 				grid = GridTitles(main);
+
+				// The program's rule: onto a player's playlist node files from the file manager are refused.
+				Assert.Equal(DragDropEffects.None, DropOn(tree, ShowNewPlaylist(main).Bounds, Song("rock/sub/two.flac")));
 			});
 
 			Assert.Equal(new[] { "five.wav", "one.mp3", "three.m4a" }, Files());
@@ -349,9 +377,49 @@ namespace Zalnodor.Tests
 			((ToolStripItem)Item(main, "toolBar_FolderImport")).PerformClick();
 		}
 
-		static DragEventArgs Drop(string[] files, Point screen)
+		/// <summary>
+		/// Attaches a player as drive E:, registers it by the program's wizard, makes a new playlist on it holding
+		/// the library's songs and shows that playlist.
+		/// </summary>
+		IxdavoLibraryTargetTreeNode ShowNewPlaylist(MainFrameForm main)
 		{
-			return new DragEventArgs(new DataObject(DataFormats.FileDrop, files), 0, screen.X, screen.Y, DragDropEffects.Copy, DragDropEffects.Copy);
+			Directory.CreateDirectory(Path.Combine(_home, "drives", "E:"));
+			Call(main, "RefreshLibraryTargetViewForTargetDevice");
+			var tree = Get<IxdavoLibraryTargetTreeView>(main, "libraryTargetTreeView");
+			IxdavoLibraryTargetTreeNode drive = tree.FindNode(n => n.Type == IxdavoLibraryTargetTreeViewNodeType.UnresistTarget && n.DriveLetter == "E:");
+			WhenOpened(f => f is TargetInitWizardForm, f => Get<Button>(f, "buttonOk").PerformClick());
+			Call(main, "execTargetRegistWidzerd_USB", "E:", drive.TargetID.ToString(), "E:", ConfirmNewTargetOperationMode.ResisterTarget);
+			IxdavoLibraryTargetTreeNode player = tree.FindNode(n => n.Type == IxdavoLibraryTargetTreeViewNodeType.Target);
+			tree.SelectedNode = player.Nodes[0];
+			Pump(500);
+			((ToolStripItem)Item(main, "toolBar_NewPlaylist")).PerformClick();
+			Get<Music.Database.IMasterDatabase2>(main, "_dbMaster").AddPlaylistSongs(player.TargetID, "New playlist", 0, Query("SELECT SONG_ID FROM T_SONG_MASTER").Select(r => (string)r[0]).ToList());
+			IxdavoLibraryTargetTreeNode playlist = tree.GetPlaylistNode(player.TargetID, "New playlist");
+			tree.SelectedNode = null;
+			tree.SelectedNode = playlist;
+			Pump(500);
+			return playlist;
+		}
+
+		/// <summary>Runs the message loop for a while, with the idle time that Mono's DoEvents leaves out.</summary>
+		static void Pump(int ms)
+		{
+			for (DateTime end = DateTime.Now.AddMilliseconds(ms); DateTime.Now < end; System.Threading.Thread.Sleep(20))
+			{
+				Application.DoEvents();
+				typeof(Application).GetMethod("RaiseIdle", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Invoke(null, new object[] { EventArgs.Empty });
+			}
+		}
+
+		/// <summary>Drags files from the file manager over the middle of an area of a control and drops them if it accepts them.</summary>
+		static DragDropEffects DropOn(Control target, Rectangle area, params string[] files)
+		{
+			Point p = target.PointToScreen(new Point(area.X + area.Width / 2, area.Y + area.Height / 2));
+			var e = new DragEventArgs(new DataObject(DataFormats.FileDrop, files), 0, p.X, p.Y, DragDropEffects.Copy, DragDropEffects.None);
+			Call(target, "OnDragEnter", e);
+			Call(target, "OnDragOver", e);
+			if (e.Effect != DragDropEffects.None) Call(target, "OnDragDrop", e);
+			return e.Effect;
 		}
 
 		[Fact]
@@ -432,11 +500,13 @@ namespace Zalnodor.Tests
 				Assert.Equal(2, Files().Count);
 				File.Delete(Path.Combine(dir, "two.flac"));
 
-				bool progress = false;
-				WhenOpened(f => f is ProgressForm, f => progress = true);
+				// The progress dialog may come and go between two timer ticks: it is looked for at each message.
+				var progress = new Shown<ProgressForm>();
+				Application.AddMessageFilter(progress);
 				Answer("Yes");
-				((ToolStripMenuItem)Item(main, "mainMenu_FileMenu_CleanupDatabase")).PerformClick();
-				Assert.True(progress, "the progress dialog was shown");
+				try { ((ToolStripMenuItem)Item(main, "mainMenu_FileMenu_CleanupDatabase")).PerformClick(); }
+				finally { Application.RemoveMessageFilter(progress); }
+				Assert.True(progress.Seen, "the progress dialog was shown");
 				grid = GridTitles(main);
 			});
 
@@ -474,6 +544,39 @@ namespace Zalnodor.Tests
 			Assert.True(waited, "the wait dialog was shown");
 			Assert.Empty(Files());
 			Assert.Equal(0, left);
+		}
+
+		[Fact]
+		public void DeleteFromAPlaylist_ByTheDeleteKeyAndEditMenu_KeepsTheSongsInTheLibrary()
+		{
+			List<string> shown = null;
+			RunMain(main =>
+			{
+				ImportFolder(main, Path.Combine(Songs, "rock"));
+				ShowNewPlaylist(main);
+				IxdavoDataGridView grid = Grid(main);
+				Assert.Equal(2, grid.RowCount);
+
+				grid.ClearSelection();
+				grid.Rows[0].Selected = true;
+				Answer("Yes");
+				Call(grid, "OnKeyDown", new KeyEventArgs(Keys.Delete));
+				Assert.Equal(1, grid.RowCount);
+
+				grid.Rows[0].Selected = true;
+				grid.Focus();
+				Pump(100);
+				var edit = (ToolStripMenuItem)Item(main, "mainMenu_EditMenu");
+				edit.ShowDropDown();
+				Answer("Yes");
+				Item(main, "mainMenu_EditMenu_Delete").PerformClick();
+				edit.HideDropDown();
+				shown = GridTitles(main);
+			});
+
+			Assert.Empty(shown);
+			Assert.Empty(Query("SELECT * FROM T_PLAYLIST_SONG s JOIN T_PLAYLIST p ON p.PLAYLIST_ID=s.PLAYLIST_ID WHERE p.PLAYLIST_NAME='New playlist'"));
+			Assert.Equal(new[] { "one.mp3", "two.flac" }, Files());
 		}
 	}
 }

@@ -30,6 +30,7 @@ namespace Zalnodor.Tests
 		readonly Dictionary<string, object> _saved = new Dictionary<string, object>();
 		readonly List<Exception> _errors = new List<Exception>();
 		readonly List<string> _opened = new List<string>();
+		readonly List<Timer> _waiting = new List<Timer>();
 
 		public OptionsTests()
 		{
@@ -133,7 +134,14 @@ namespace Zalnodor.Tests
 				finally
 				{
 					guard.Stop();
+					guard.Dispose();
 					typeof(MainFrameForm).GetMethod("StopWorkerThreads", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(main, null);
+					// Nothing of this start is left for the next test: unanswered waits, and windows
+					// an exception out of the message loop left open.
+					foreach (Timer t in _waiting) t.Dispose();
+					_waiting.Clear();
+					foreach (Form f in Application.OpenForms.Cast<Form>().Reverse().ToArray()) f.Dispose();
+					main.Dispose();
 				}
 			}
 			if (_errors.Count > 0) throw new AggregateException(_errors);
@@ -155,6 +163,7 @@ namespace Zalnodor.Tests
 		void WhenOpened(Func<Form, bool> pick, Action<Form> answer)
 		{
 			var timer = new Timer { Interval = 50 };
+			_waiting.Add(timer);
 			timer.Tick += delegate
 			{
 				Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && pick(f));
@@ -240,7 +249,7 @@ namespace Zalnodor.Tests
 			return (visible ? 0x01000000u : 0u) | (uint)(position << 16) | 100u;
 		}
 
-		[Fact(Skip = "Fails after the grid's refresh throws from the analysis timer (RefreshFileListView, rowIndex); open")]
+		[Fact]
 		public void Options_DisplayItems_OkStoresTheCheckedColumns_CancelLeavesThem()
 		{
 			Start("ColumArtist", Column(true, 1));
@@ -264,7 +273,7 @@ namespace Zalnodor.Tests
 			Assert.NotEqual(0u, (uint)Stored("ColumBitrate") & 0x01000000u);
 		}
 
-		[Fact(Skip = "Unstable in a full run under Mono WinForms (host crash or cross-test state); open")]
+		[Fact]
 		public void Options_WatchFolders_AddDeleteUpdateNowAndAtStartup_OkWritesTheLibrary_CancelLeavesIt()
 		{
 			string music = Path.Combine(_home, "music"), gone = Path.Combine(_home, "gone");
@@ -314,7 +323,7 @@ namespace Zalnodor.Tests
 			Assert.Equal(2, ReadLibrary(db => db.GetTable("T_SONG_MASTER").Rows.Count));
 		}
 
-		[Fact(Skip = "Unstable in a full run under Mono WinForms (host crash or cross-test state); open")]
+		[Fact]
 		public void Options_TransferRules_OkStoresTheChosenRules_CancelLeavesThem()
 		{
 			Start("Trans_SameName", (int)TrnasSettingSameName.LatestOverwrite);
@@ -338,7 +347,7 @@ namespace Zalnodor.Tests
 			Assert.Equal((int)TrnasSettingNotTrnas.Continue, stored.NotTransferSetting);
 		}
 
-		[Fact(Skip = "Unstable in a full run under Mono WinForms (host crash or cross-test state); open")]
+		[Fact]
 		public void Options_ImportableFileTypes_OkStoresTheCheckedTypes_CancelLeavesThem()
 		{
 			Start("AvailableFileType", (uint)(FileMask.MP3 | FileMask.WMA));
@@ -374,7 +383,7 @@ namespace Zalnodor.Tests
 			return (string)item.GetType().GetProperty("LanguageTag").GetValue(item, null);
 		}
 
-		[Fact(Skip = "Unstable in a full run under Mono WinForms (host crash or cross-test state); open")]
+		[Fact]
 		public void Options_Lookup_OkStoresLanguageAndFields_CancelLeavesThem_DeleteClearsLookupData()
 		{
 			// A library with one looked-up song, made as the program's first start makes it.
@@ -434,7 +443,7 @@ namespace Zalnodor.Tests
 			return File.Exists(OpenedLog) ? File.ReadAllLines(OpenedLog) : new string[0];
 		}
 
-		[Fact(Skip = "Hangs the test host on a clean clone; open")]
+		[Fact]
 		public void Help_MenuAndToolBar_OpenTheHelpFileBesideTheProgramInTheBrowser()
 		{
 			// The build ships the help file beside the program. The handler looks for it beside the running
@@ -450,7 +459,7 @@ namespace Zalnodor.Tests
 				{
 					Get<ToolStripItem>(main, "mainMenu_HelpMenu_Help").PerformClick();
 					Get<ToolStripItem>(main, "toolBar_Help").PerformClick();
-				});
+				}, f => { if (IsMessageBox(f)) Answer(f, "OK"); });
 			}
 			finally
 			{
@@ -460,14 +469,14 @@ namespace Zalnodor.Tests
 			Assert.Equal(new[] { help, help }, Opened(2));
 		}
 
-		[Fact(Skip = "Unstable in a full run under Mono WinForms (host crash or cross-test state); open")]
+		[Fact]
 		public void Help_UpdateInformation_OpensTheUpdateAddressInTheBrowser()
 		{
 			RunMain(main => Get<ToolStripItem>(main, "mainMenu_HelpMenu_UpdateInfomation").PerformClick());
 			Assert.Equal(new[] { "http://www.zalnodor.example/update/" }, Opened(1));
 		}
 
-		[Fact(Skip = "Unstable in a full run under Mono WinForms (host crash or cross-test state); open")]
+		[Fact]
 		public void Help_Version_ShowsTheProductNameAndVersion()
 		{
 			string[] texts = null;
@@ -484,7 +493,7 @@ namespace Zalnodor.Tests
 			Assert.Contains(typeof(MainFrameForm).Assembly.GetName().Version.ToString(), texts[1]);
 		}
 
-		[Fact(Skip = "Unstable in a full run under Mono WinForms (host crash or cross-test state); open")]
+		[Fact]
 		public void QuickTimeNotice_AtStartWhereTheCodeAsksForIt_DontShowAgainIsStored()
 		{
 			// The code asks for QuickTime on Windows 6.0 and older (under Mono: the kernel's version) when it

@@ -196,6 +196,18 @@ namespace Zalnodor.Tests
 
         private static void Pump(int milliseconds) { WaitFor(() => false, milliseconds); }
 
+        /// <summary>
+        /// Runs a test that restarts the program with the settings it saved, then puts back the settings this process had,
+        /// so that later tests start from them.
+        /// </summary>
+        private static void KeepingSettings(Action<System.Configuration.ApplicationSettingsBase> test)
+        {
+            var settings = (System.Configuration.ApplicationSettingsBase)typeof(MainFrameForm).Assembly.GetType("Zalnodor.Properties.Settings").GetProperty("Default").GetValue(null);
+            var values = settings.Properties.Cast<System.Configuration.SettingsProperty>().ToDictionary(p => p.Name, p => settings[p.Name]);
+            try { test(settings); }
+            finally { foreach (var v in values) settings[v.Key] = v.Value; }
+        }
+
         /// <summary>A left click on a control, as the mouse gives it (down, then up).</summary>
         private static void Click(Control control, int x, int y)
         {
@@ -329,25 +341,27 @@ namespace Zalnodor.Tests
         [Fact]
         public void TheVolumeIsKeptAfterARestart()
         {
-            var settings = (System.Configuration.ApplicationSettingsBase)typeof(MainFrameForm).Assembly.GetType("Zalnodor.Properties.Settings").GetProperty("Default").GetValue(null);
-            int start = 0;
-            RunMain(new[] { Song("3.flac") }, "No", main =>
+            KeepingSettings(settings =>
             {
-                start = Panel(main).Volume.NowVolumeValue;
-                Select(Grid(main), 0);
-                PlayMenu(main, "mainMenu_PlayMenu_Play");
-                Assert.Equal(start, Player(main).Volume);
-                PlayMenu(main, "mainMenu_PlayMenu_VolumeDown");
-                PlayMenu(main, "mainMenu_PlayMenu_VolumeDown");
-                PlayMenu(main, "mainMenu_PlayMenu_VolumeDown");
-                PlayMenu(main, "mainMenu_PlayMenu_VolumeUp");
-                Assert.Equal(start - 10, Panel(main).Volume.NowVolumeValue);
-                Assert.Equal(start - 10, Player(main).Volume);
-                PlayMenu(main, "mainMenu_PlayMenu_VolumeMute");
-                Assert.True(Player(main).VolumeMute);
+                int start = 0;
+                RunMain(new[] { Song("3.flac") }, "No", main =>
+                {
+                    start = Panel(main).Volume.NowVolumeValue;
+                    Select(Grid(main), 0);
+                    PlayMenu(main, "mainMenu_PlayMenu_Play");
+                    Assert.Equal(start, Player(main).Volume);
+                    PlayMenu(main, "mainMenu_PlayMenu_VolumeDown");
+                    PlayMenu(main, "mainMenu_PlayMenu_VolumeDown");
+                    PlayMenu(main, "mainMenu_PlayMenu_VolumeDown");
+                    PlayMenu(main, "mainMenu_PlayMenu_VolumeUp");
+                    Assert.Equal(start - 10, Panel(main).Volume.NowVolumeValue);
+                    Assert.Equal(start - 10, Player(main).Volume);
+                    PlayMenu(main, "mainMenu_PlayMenu_VolumeMute");
+                    Assert.True(Player(main).VolumeMute);
+                });
+                settings.Reload();	// as the next start reads them
+                RunMain(null, null, main => Assert.Equal(start - 10, Panel(main).Volume.NowVolumeValue));
             });
-            settings.Reload();	// as the next start reads them
-            RunMain(null, null, main => Assert.Equal(start - 10, Panel(main).Volume.NowVolumeValue));
         }
 
         /// <summary>The climax mark dragged on the time bar is stored for the song; its context menu's Undo removes it.</summary>
@@ -405,6 +419,66 @@ namespace Zalnodor.Tests
                 Get<ToolStripMenuItem>(main, "fileListContext_AnalyzeRequest").PerformClick();
                 Assert.True(WaitFor(() => 5L.Equals(Query(Result)[0][1]), 20000), "not analysed again");
                 Assert.True(WaitFor(() => TimeBar(main).TimeClimax == 5, 3000), "the player's climax mark did not move");
+            });
+        }
+
+        /// <summary>The panel's intro-skip button plays from the analysed climax; the Play menu item turns it back to normal play.</summary>
+        [Fact]
+        public void IntroSkipModePlaysFromTheClimax()
+        {
+            RunMain(new[] { Song("4.flac") }, "No", main =>
+            {
+                MusicPlayer player = Player(main);
+                int position = -1;
+                player.OnCurrentPositionChanged += (s, e) => position = e.CurrentPosition;
+                Assert.True(WaitFor(() => AnalzeStatus.Analyzed.Equals(Cell(Grid(main), 0, "ANALYZE_STATUS_IMAGE")), 20000), "not analysed");
+                Select(Grid(main), 0);
+                Click(Panel(main).ButtonZapPlaybackChange, 5, 5);
+                Assert.True(WaitFor(() => player.PlayState == PlayState.ZapPlaying && position >= 15, 3000), "not playing from the climax, at " + position);
+
+                PlayMenu(main, "mainMenu_PlayMenu_IntroSkipPlay");
+                Assert.False(Panel(main).ButtonZapPlaybackChange.Checked);
+                Assert.Equal(PlayState.Playing, player.PlayState);
+            });
+        }
+
+        /// <summary>"Show playing song" brings back the list that holds the playing song and selects its row.</summary>
+        [Fact]
+        public void ShowPlayingSongSelectsItsRow()
+        {
+            RunMain(new[] { Song("1.flac"), Song("3.flac") }, "No", main =>
+            {
+                IxdavoDataGridView grid = Grid(main);
+                Select(grid, 1);
+                string songId = (string)Cell(grid, 1, "SONG_ID");
+                Click(Panel(main).ButtonPlayPause, 5, 5);
+                var tree = Get<IxdavoLibraryTargetTreeView>(main, "libraryTargetTreeView");
+                tree.SelectedNode = tree.GetLibraryAllVideosNode();
+                Assert.True(WaitFor(() => grid.Rows.Count == 0, 3000), "the videos are not shown");
+
+                Click(Panel(main).ButtonShowSong, 5, 5);
+                Assert.True(WaitFor(() => grid.SelectedRows.Count == 1 && songId.Equals(grid.SelectedRows[0].Cells["SONG_ID"].Value), 3000), "the playing song is not selected");
+            });
+        }
+
+        /// <summary>The analysis setting button switches background analysis off, also when it is idle; a restart keeps it off until switched on again.</summary>
+        [Fact]
+        public void TheAnalysisSettingIsKeptAfterARestart()
+        {
+            const string Analysed = "SELECT * FROM T_SONGATT WHERE ATT_ID=1001 AND ATT_SUB_ID=0 AND INT_VALUE4=2";
+            Func<MainFrameForm, Control> button = main => Get<AppFileListBrowsePanel>(main, "filelist").ButtonBackgroundAnalysisSetting;
+            KeepingSettings(settings =>
+            {
+                RunMain(null, null, main => Click(button(main), 5, 5));
+                settings.Reload();	// as the next start reads them
+                Assert.Equal(0, settings["BackAnalysisSetting"]);
+                RunMain(new[] { Song("4.flac") }, "No", main =>
+                {
+                    Pump(3000);
+                    Assert.Empty(Query(Analysed));
+                    Click(button(main), 5, 5);
+                    Assert.True(WaitFor(() => Query(Analysed).Count == 1, 20000), "not analysed after switching on");
+                });
             });
         }
     }

@@ -34,11 +34,12 @@ namespace Zalnodor.Tests
 		public PlaylistJobTests()
 		{
 			Directory.CreateDirectory(Path.Combine(_home, "drives"));
+			foreach (string name in _env.Keys.ToArray()) _env[name] = Environment.GetEnvironmentVariable(name);
 			Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(_home, "data"));
 			Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(_home, "config"));
 			Environment.SetEnvironmentVariable("ZALNODOR_DRIVES", Path.Combine(_home, "drives"));
 			ExceptionLog.FilePath = Path.Combine(_home, "solbetor_exception_log.txt");
-			_analysis = Settings["BackAnalysisSetting"];
+			_settings = Settings.Properties.Cast<System.Configuration.SettingsProperty>().ToDictionary(p => p.Name, p => Settings[p.Name]);
 			_cwd = Environment.CurrentDirectory;
 		}
 
@@ -46,31 +47,38 @@ namespace Zalnodor.Tests
 		static readonly System.Configuration.ApplicationSettingsBase Settings = (System.Configuration.ApplicationSettingsBase)typeof(MainFrameForm).Assembly
 			.GetType("Zalnodor.Properties.Settings").GetProperty("Default").GetValue(null, null);
 
-		/// <summary>The background analysis setting, which Prepare switches off, as it was before.</summary>
-		readonly object _analysis;
+		/// <summary>
+		/// What a test changes for the whole process, as it was before: the settings (Prepare switches background
+		/// analysis off, the window saves its layout), the environment, the exception log and the current directory.
+		/// </summary>
+		readonly Dictionary<string, object> _settings;
+		readonly Dictionary<string, string> _env = new Dictionary<string, string> { { "XDG_DATA_HOME", null }, { "XDG_CONFIG_HOME", null }, { "ZALNODOR_DRIVES", null } };
+		readonly string _log = ExceptionLog.FilePath;
 		readonly string _cwd;
 
 		public void Dispose()
 		{
-			Settings["BackAnalysisSetting"] = _analysis;
+			foreach (var setting in _settings) Settings[setting.Key] = setting.Value;
 			Settings.Save();
+			foreach (var variable in _env) Environment.SetEnvironmentVariable(variable.Key, variable.Value);
+			ExceptionLog.FilePath = _log;
 			Environment.CurrentDirectory = _cwd;
 			if (Directory.Exists(_home)) Directory.Delete(_home, true);
 		}
 
-		/// <summary>Five songs: a1-a3 (Alpha, MP3), b1 (Beta, MP3, 1999), c1 (Gamma, FLAC).</summary>
+		/// <summary>Five songs: a1-a3 (Alpha, MP3), b1 (Beta, MP3, 1999), c1 (Gamma, FLAC); a2 and a3 last 2 seconds, the others 4.</summary>
 		static string MakeSongs()
 		{
 			string dir = Path.Combine(Path.GetTempPath(), "zal-pl-songs-" + Process.GetCurrentProcess().Id);
 			Directory.CreateDirectory(dir);
 			int hz = 300;
-			foreach (var s in new[] { "a1 Alpha First Morning 1 2001", "a2 Alpha First Noon 2 2001", "a3 Alpha Second Evening 1 2005", "b1 Beta Blue Ocean 1 1999" })
+			foreach (var s in new[] { "a1 Alpha First Morning 1 2001 4", "a2 Alpha First Noon 2 2001 2", "a3 Alpha Second Evening 1 2005 2", "b1 Beta Blue Ocean 1 1999 4" })
 			{
 				string[] t = s.Split(' ');
-				Run(dir, "sox", "-n -r 44100 -c 2 -b 16 tone.wav synth 2 sine " + (hz += 110));
+				Run(dir, "sox", "-n -r 44100 -c 2 -b 16 tone.wav synth " + t[6] + " sine " + (hz += 110));
 				Run(dir, "lame", string.Format("--quiet --add-id3v2 --tt {3} --ta {1} --tl {2} --tn {4} --ty {5} --tg Rock tone.wav {0}.mp3", t));
 			}
-			Run(dir, "sox", "-n -r 44100 -c 2 -b 16 tone.wav synth 2 square 220");
+			Run(dir, "sox", "-n -r 44100 -c 2 -b 16 tone.wav synth 4 square 220");
 			Run(dir, "flac", "-s -f --tag=ARTIST=Gamma --tag=ALBUM=Green --tag=TITLE=Leaf --tag=TRACKNUMBER=1 --tag=DATE=2010 tone.wav -o c1.flac");
 			File.Delete(Path.Combine(dir, "tone.wav"));
 			return dir;
@@ -144,7 +152,7 @@ namespace Zalnodor.Tests
 				finally
 				{
 					Application.ThreadException -= failed;
-					guard.Stop();
+					guard.Dispose();
 					typeof(MainFrameForm).GetMethod("StopWorkerThreads", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(main, null);
 					// The song list's refresh timer outlives the window (the process ends there); it must not tick into the next test.
 					var refresh = Get<Timer>(main, "_tmRefreshBGAnalyze");
@@ -371,14 +379,14 @@ namespace Zalnodor.Tests
 				Menu(main, "mainMenu_FileMenu", "mainMenu_FileMenu_AutoPlaylist");
 				Assert.Equal(new[] { "Morning", "Noon" }, SongsOf("Old Alpha").OrderBy(x => x));
 
-				// Duration, date and rating rules; limited to two songs, the latest years first.
+				// Duration (over 3 seconds: not Noon or Evening), date and rating rules; limited to two songs, the latest years first.
 				WhenOpened(f => f is SmartPlaylistForm, f =>
 				{
 					Get<TextBox>(f, "textBoxPlaylistName").Text = "Latest two";
 					var rows = Get<List<PanelRuleGroup>>(f, "_panelGroupList");
 					rows[0].comboBoxFirstKey.SelectedValue = SmartPlaylistTarget.DURATION;
 					rows[0].comboBoxThirdKey.SelectedValue = SmartPlaylistOperatorType.Bigger;
-					Get<IxdavoDurationTextBox>(rows[0], "textBoxDuration").IntegerNumber = 1;
+					Get<IxdavoDurationTextBox>(rows[0], "textBoxDuration").IntegerNumber = 3;
 					rows[0].buttonAdd.PerformClick();
 					rows[1].comboBoxFirstKey.SelectedValue = SmartPlaylistTarget.CREATED;
 					rows[1].comboBoxThirdKey.SelectedValue = SmartPlaylistOperatorType.Within;
@@ -396,7 +404,7 @@ namespace Zalnodor.Tests
 					Get<Button>(f, "buttonOk").PerformClick();
 				});
 				Click(main, "toolBar_AutoPlaylist");
-				Assert.Equal(new[] { "Leaf", "Evening" }, SongsOf("Latest two"));
+				Assert.Equal(new[] { "Leaf", "Morning" }, SongsOf("Latest two"));
 
 				// Opened again (Properties): the rules are shown; the year rule is deleted and the name changed.
 				Select(main, PlaylistNode(main, "Old Alpha"));
@@ -615,6 +623,7 @@ namespace Zalnodor.Tests
 				Edit(main, artists, "mainMenu_EditMenu_Copy");
 				Select(main, PlaylistNode(main, "New playlist"));
 				Edit(main, Tree(main), "mainMenu_EditMenu_Paste");
+				Clipboard.Clear();	// what was copied must not be pasted in a later test
 			});
 			Assert.Equal(new[] { "Ocean", "Leaf", "Morning", "Noon", "Evening" }, SongsOf("New playlist"));
 			_target = second;

@@ -1,0 +1,377 @@
+using System;
+using System.Collections.Generic;
+using System.Data.SQLite;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Runtime.Serialization;
+using System.Windows.Forms;
+using Xunit;
+using Zalnodor.Controls;
+using Zalnodor.Music.File;
+using Zalnodor.Music.Types;
+using Zalnodor.Utility;
+
+namespace Zalnodor.Tests
+{
+	/// <summary>
+	/// A player's drive (the stand-in folder E: of stubs/PlayerDrive) attached, removed, registered, written
+	/// without registering and removed from the library, each from the program's start as Program.Main makes it
+	/// (MainFrameForm under Xvfb, in an empty home), through the controls the program joins to these jobs. What
+	/// is stored is read back from the drive and from the library database.
+	/// </summary>
+	public class DeviceRegisterTests : IDisposable
+	{
+		readonly string _home = Path.Combine(Path.GetTempPath(), "zal-reg-" + Guid.NewGuid().ToString("N"));
+		readonly List<Exception> _errors = new List<Exception>();
+		readonly Dictionary<Timer, string> _waiting = new Dictionary<Timer, string>();
+
+		public DeviceRegisterTests()
+		{
+			Directory.CreateDirectory(Path.Combine(_home, "drives"));
+			Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(_home, "data"));
+			Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(_home, "config"));
+			Environment.SetEnvironmentVariable("ZALNODOR_DRIVES", Path.Combine(_home, "drives"));
+			ExceptionLog.FilePath = Path.Combine(_home, "solbetor_exception_log.txt");
+		}
+
+		public void Dispose()
+		{
+			if (Directory.Exists(_home)) Directory.Delete(_home, true);
+		}
+
+		string Drive { get { return Path.Combine(_home, "drives", "E:"); } }
+
+		static string DbPath
+		{
+			get { return Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + @"\JVCZALNODOR_Corporation\SOLRITO4\zalnodor.db"; }
+		}
+
+		/// <summary>
+		/// Runs the main window as Program.Main does, answers the first-run prompt with No, runs the job from the
+		/// message loop and closes the window.
+		/// </summary>
+		void RunMain(Action<MainFrameForm> job)
+		{
+			MainFrameForm main = null;
+			int quiet = 0;
+			bool done = false;
+			var guard = new Timer { Interval = 60000 };
+			guard.Tick += delegate
+			{
+				guard.Interval = 2000;
+				if (!_errors.OfType<TimeoutException>().Any()) _errors.Add(new TimeoutException("the main window did not close"));
+				foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f != main && f.Visible).ToArray()) f.Close();
+				if (main != null) main.Close();
+			};
+			using (var timer = new Timer { Interval = 200 })
+			{
+				timer.Tick += delegate
+				{
+					var others = Application.OpenForms.Cast<Form>().Where(f => f != main && f.Visible).ToArray();
+					foreach (Form form in others)
+						if (form is ConfirmStartupFileImportForm) form.DialogResult = DialogResult.No;
+					quiet = others.Length == 0 && main != null && main.Visible ? quiet + 1 : 0;
+					if (quiet < 3 || done) return;
+					done = true;
+					timer.Stop();
+					try { job(main); }
+					catch (Exception ex) { _errors.Add(ex); }
+					main.Close();
+				};
+				timer.Start();
+				guard.Start();
+
+				System.Threading.ThreadExceptionEventHandler failed = (sender, e) => _errors.Add(e.Exception);
+				Application.ThreadException += failed;
+				Application.EnableVisualStyles();
+				main = new MainFrameForm();
+				try
+				{
+					Application.Run(main);
+				}
+				finally
+				{
+					Application.ThreadException -= failed;
+					guard.Stop();
+					guard.Dispose();
+					typeof(MainFrameForm).GetMethod("StopWorkerThreads", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(main, null);
+					var refresh = Get<Timer>(main, "_tmRefreshBGAnalyze");
+					if (refresh != null) refresh.Dispose();
+				}
+			}
+			foreach (var w in _waiting)
+			{
+				w.Key.Dispose();
+				_errors.Add(new Exception("not opened: " + w.Value));
+			}
+			_waiting.Clear();
+			if (_errors.Count > 0) throw new AggregateException(_errors);
+			Assert.True(done, "the main window was shown");
+		}
+
+		/// <summary>Answers the next visible form that the predicate picks, from a timer; a failure is kept and closes it.</summary>
+		void WhenOpened(Func<Form, bool> pick, Action<Form> answer, string what)
+		{
+			var timer = new Timer { Interval = 50 };
+			_waiting.Add(timer, what);
+			timer.Tick += delegate
+			{
+				Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && pick(f));
+				if (form == null) return;
+				_waiting.Remove(timer);
+				timer.Stop();
+				timer.Dispose();
+				try { answer(form); }
+				catch (Exception ex) { _errors.Add(ex); form.Close(); }
+			};
+			timer.Start();
+		}
+
+		/// <summary>Presses the button of that text on the next message box, keeping its text.</summary>
+		void Answer(string button, List<string> texts = null)
+		{
+			WhenOpened(f => f.GetType().Name == "MessageBoxForm", f =>
+			{
+				if (texts != null) texts.Add(Get<string>(f, "msgbox_text"));
+				f.Controls.OfType<Button>().First(b => b.Text == button).PerformClick();
+			}, "a message box");
+		}
+
+		static T Get<T>(object owner, string field)
+		{
+			for (Type t = owner.GetType(); t != null; t = t.BaseType)
+			{
+				FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+				if (f != null) return (T)f.GetValue(owner);
+			}
+			throw new MissingFieldException(owner.GetType().Name, field);
+		}
+
+		static IxdavoLibraryTargetTreeView Tree(MainFrameForm main)
+		{
+			return Get<IxdavoLibraryTargetTreeView>(main, "libraryTargetTreeView");
+		}
+
+		static IxdavoLibraryTargetTreeNode Node(MainFrameForm main, IxdavoLibraryTargetTreeViewNodeType type)
+		{
+			return Tree(main).FindNode(n => n.Type == type);
+		}
+
+		/// <summary>Runs the message loop, with the idle time Mono's DoEvents leaves out, until the condition holds.</summary>
+		static bool PumpUntil(Func<bool> done, int ms = 5000)
+		{
+			var end = DateTime.Now.AddMilliseconds(ms);
+			while (!done() && DateTime.Now < end)
+			{
+				Application.DoEvents();
+				RaiseIdle.Invoke(null, new object[] { EventArgs.Empty });
+				System.Threading.Thread.Sleep(20);
+			}
+			return done();
+		}
+
+		static readonly MethodInfo RaiseIdle = typeof(Application).GetMethod("RaiseIdle", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
+
+		/// <summary>Attaches the drive E: and waits until the window is told of it and shows it as an unregistered player.</summary>
+		IxdavoLibraryTargetTreeNode Attach(MainFrameForm main)
+		{
+			Directory.CreateDirectory(Drive);
+			Assert.True(PumpUntil(() => Node(main, IxdavoLibraryTargetTreeViewNodeType.UnresistTarget) != null), "unregistered player shown");
+			var node = Node(main, IxdavoLibraryTargetTreeViewNodeType.UnresistTarget);
+			Assert.Equal("E:", node.DriveLetter);
+			return node;
+		}
+
+		/// <summary>Selects the unregistered player and presses a button of the panel that shows it.</summary>
+		static void Press(MainFrameForm main, IxdavoLibraryTargetTreeNode node, Func<Zalnodor.AppControls.AppUnregistTargetPanel, Button> button)
+		{
+			Tree(main).SelectedNode = node;
+			var panel = Get<Zalnodor.AppControls.AppUnregistTargetPanel>(main, "unregist");
+			Assert.True(PumpUntil(() => panel.Visible), "the unregistered player's panel shown");
+			button(panel).PerformClick();
+		}
+
+		/// <summary>Registers the attached player from its panel through the registration wizard.</summary>
+		uint Register(MainFrameForm main, string name)
+		{
+			var node = Attach(main);
+			WhenOpened(f => f is TargetInitWizardForm, f =>
+			{
+				Get<TextBox>(f, "textBoxTargetName").Text = name;
+				Get<Button>(f, "buttonOk").PerformClick();
+			}, "the registration wizard");
+			Press(main, node, p => p.ButtonRegist);
+			var target = Tree(main).FindNode(n => n.Type == IxdavoLibraryTargetTreeViewNodeType.Target && n.Text == name);
+			Assert.NotNull(target);
+			return target.TargetID;
+		}
+
+		List<object[]> Query(string sql)
+		{
+			var rows = new List<object[]>();
+			using (var con = new SQLiteConnection("data source=" + DbPath))
+			{
+				con.Open();
+				using (var cmd = new SQLiteCommand(sql, con))
+				using (var r = cmd.ExecuteReader())
+					while (r.Read())
+					{
+						var row = new object[r.FieldCount];
+						r.GetValues(row);
+						rows.Add(row);
+					}
+			}
+			return rows;
+		}
+
+		ITargetDevice ReadSettings()
+		{
+			var formatter = (IFormatter)Activator.CreateInstance(typeof(MainFrameForm).Assembly.GetType("Zalnodor.Music.File.ConfigSettingsFormatter"));
+			using (Stream fs = File.OpenRead(Path.Combine(Drive, "zalnodor.dap", "config.settings")))
+				return (ITargetDevice)formatter.Deserialize(fs);
+		}
+
+		[Fact]
+		public void PlayerAttachedWhileRunning_IsShownUnregistered_AndLeavesTheTreeWhenRemoved()
+		{
+			RunMain(main =>
+			{
+				Assert.Null(Node(main, IxdavoLibraryTargetTreeViewNodeType.UnresistTarget));
+				Attach(main);
+				Directory.Delete(Drive);
+				Assert.True(PumpUntil(() => Node(main, IxdavoLibraryTargetTreeViewNodeType.UnresistTarget) == null), "removed player leaves the tree");
+			});
+			Assert.Empty(Query("SELECT * FROM T_TARGET"));
+		}
+
+		[Fact]
+		public void RegisterButton_WritesTheSettingsToTheDrive_AddsThePlayer_AndMakesItsDefaultPlaylists()
+		{
+			uint target = 0;
+			string freeSpace = null;
+			File.WriteAllText(Drive + ".size", (100 << 20).ToString());	// a drive of 100 MB
+			RunMain(main =>
+			{
+				target = Register(main, "Player");
+				var label = Get<ToolStripItem>(main, "statusStrip_Target_Label");
+				PumpUntil(() => label.Text.Contains("MB"), 2000);
+				freeSpace = label.Text;
+			});
+			// The drive's free space, 100 MB less the few KB of the settings, counted in whole MB.
+			Assert.Equal("Free space : 99.0 MB", freeSpace);
+			var settings = ReadSettings();
+			Assert.Equal(target, settings.TargetID);
+			Assert.Equal("Player", settings.TargetName);
+			Assert.Equal("SOLBETOR-VX4", TargetExtendInfo.GetTargetExtendInfo(settings).RegisterdProduct);
+			Assert.True(new FileInfo(Path.Combine(Drive, "zalnodor.dap", "icon.png")).Length > 0, "icon written");
+			Assert.Equal(new object[] { "Player" }, Query("SELECT TARGET_NAME FROM T_TARGET WHERE TARGET_ID=" + target).Single());
+			Assert.Equal(new[] { "Favorite songs", "Latest registered songs", "Latest released songs" },
+				Query("SELECT PLAYLIST_NAME FROM T_PLAYLIST WHERE TARGET_ID=" + target + " ORDER BY 1").Select(r => (string)r[0]));
+		}
+
+		[Fact]
+		public void CreateDatabaseButton_ListsTheSongsOnThePlayerInItsDatabase_WithoutRegisteringIt()
+		{
+			Directory.CreateDirectory(Path.Combine(_home, "tone"));
+			Run(Path.Combine(_home, "tone"), "sox", "-n -r 44100 -c 2 -b 16 tone.wav synth 1 sine 440");
+			Run(Path.Combine(_home, "tone"), "lame", "--quiet --tt Tone --ta Tester --tl Tests tone.wav tone.mp3");
+			RunMain(main =>
+			{
+				var node = Attach(main);
+				Directory.CreateDirectory(Path.Combine(Drive, "Music"));
+				File.Copy(Path.Combine(_home, "tone", "tone.mp3"), Path.Combine(Drive, "Music", "tone.mp3"));
+				Press(main, node, p => p.ButtonCreateDatabase);
+				Assert.Null(Node(main, IxdavoLibraryTargetTreeViewNodeType.UnresistTarget));
+			});
+			string dap = System.Text.Encoding.Unicode.GetString(File.ReadAllBytes(Path.Combine(Drive, "zalnodor.dap", "music.dap")));
+			Assert.Contains("Tone", dap);
+			Assert.Contains("tone.mp3", dap);
+			Assert.False(File.Exists(Path.Combine(Drive, "zalnodor.dap", "config.settings")));
+			Assert.Empty(Query("SELECT * FROM T_TARGET"));
+		}
+
+		[Fact]
+		public void RemovingAPlayerFromTheLibrary_DeletesItsRowItsPlaylistsAndItsSettings()
+		{
+			uint target = 0;
+			var texts = new List<string>();
+			RunMain(main =>
+			{
+				target = Register(main, "Player");
+				Tree(main).Focus();
+				Tree(main).SelectedNode = Tree(main).GetTargetNode(target);
+				Assert.True(PumpUntil(() => Tree(main).GetSelectedNode() == Tree(main).GetTargetNode(target), 1000), "player selected");
+				Answer("Yes", texts);
+				Get<ToolStripItem>(main, "libraryTargetContextMenu_Delete").PerformClick();
+				Assert.Null(Tree(main).GetTargetNode(target));
+			});
+			Assert.Single(texts);
+			Assert.Empty(Query("SELECT * FROM T_TARGET"));
+			Assert.Empty(Query("SELECT * FROM T_PLAYLIST WHERE TARGET_ID=" + target));
+			Assert.False(File.Exists(Path.Combine(Drive, "zalnodor.dap", "config.settings")));
+		}
+
+		[DllImport("libc")]
+		static extern int symlink(string target, string link);
+		[DllImport("libc")]
+		static extern int unlink(string path);
+
+		[Fact]
+		public void WriteProtectedPlayer_IsRefusedWithAMessage_BeforeTheWizard()
+		{
+			var texts = new List<string>();
+			try
+			{
+				RunMain(main =>
+				{
+					// A folder no one may create files in, root included.
+					Assert.Equal(0, symlink("/sys/kernel", Drive));
+					Assert.True(PumpUntil(() => Node(main, IxdavoLibraryTargetTreeViewNodeType.UnresistTarget) != null), "unregistered player shown");
+					Answer("OK", texts);
+					Press(main, Node(main, IxdavoLibraryTargetTreeViewNodeType.UnresistTarget), p => p.ButtonRegist);
+					Assert.Empty(Application.OpenForms.OfType<TargetInitWizardForm>());
+					Assert.NotNull(Node(main, IxdavoLibraryTargetTreeViewNodeType.UnresistTarget));
+				});
+			}
+			finally
+			{
+				unlink(Drive);
+			}
+			Assert.Contains("zalnodor_writetest_", Assert.Single(texts));
+			Assert.Empty(Query("SELECT * FROM T_TARGET"));
+		}
+
+		[Fact]
+		public void PlayerOfAnotherProduct_IsShownUnregistered()
+		{
+			// The settings another product left on the drive, as its registration writes them.
+			Directory.CreateDirectory(Path.Combine(Drive, "zalnodor.dap"));
+			var ctx = ManagedPathContext.Create();
+			ctx.Refresh();
+			var dev = StandardTargetDevice.CreateUSBDevice("Other", ctx.GetManagedPathForRemovableTarget(new DriveInfo("E").RootDirectory.FullName),
+				1024, PictureContents.FromImage(new System.Drawing.Bitmap(16, 16)), FileMask.All);
+			TargetExtendInfo.SetTargetExtendInfo(dev, new TargetExtendInfo { RegisterdProduct = "SOLBETOR3", ModelType = "12XYZ" });
+			var formatter = (IFormatter)Activator.CreateInstance(typeof(MainFrameForm).Assembly.GetType("Zalnodor.Music.File.ConfigSettingsFormatter"));
+			using (Stream fs = File.Create(Path.Combine(Drive, "zalnodor.dap", "config.settings")))
+				formatter.Serialize(fs, dev);
+			RunMain(main =>
+			{
+				var node = Node(main, IxdavoLibraryTargetTreeViewNodeType.UnresistTarget);
+				Assert.NotNull(node);
+				Assert.NotEqual(dev.TargetID, node.TargetID);
+				Assert.Null(Node(main, IxdavoLibraryTargetTreeViewNodeType.Target));
+			});
+			Assert.Empty(Query("SELECT * FROM T_TARGET"));
+		}
+
+		static void Run(string dir, string file, string args)
+		{
+			var p = Process.Start(new ProcessStartInfo(file, args) { WorkingDirectory = dir, UseShellExecute = false });
+			p.WaitForExit();
+			Assert.Equal(0, p.ExitCode);
+		}
+	}
+}
