@@ -175,11 +175,41 @@ namespace Zalnodor.Tests
 
 		static readonly MethodInfo RaiseIdle = typeof(Application).GetMethod("RaiseIdle", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
 
+		/// <summary>
+		/// The drives the stand-in's drive watcher (stubs/PlayerDrive/DeviceChange.cs) saw at its last look; it looks once a
+		/// second and tells the windows only of drives that came or went since.
+		/// </summary>
+		static readonly FieldInfo SeenDrives = typeof(MainFrameForm).Assembly.GetType("Zalnodor.DeviceChange").GetField("_units", BindingFlags.Static | BindingFlags.NonPublic);
+
+		static bool DriveSeen()
+		{
+			return ((uint)SeenDrives.GetValue(null) & 1u << ('E' - 'A')) != 0;
+		}
+
+		/// <summary>
+		/// Waits until the drive watcher has seen no drive E:. The E: of the test before, deleted less than a second before
+		/// this test attaches its own, is otherwise never seen to go, and this one never seen to come.
+		/// </summary>
+		static void UntilNoDriveSeen()
+		{
+			Assert.True(PumpUntil(() => !DriveSeen()), "the drive watcher has seen the earlier drive E: go");
+		}
+
+		/// <summary>
+		/// Waits until the drive watcher has seen the drive E: come and the window shows it as an unregistered player (the
+		/// window may show it sooner, on news of the earlier drive's going; its removal is seen only once its coming was).
+		/// </summary>
+		static void UntilDriveShown(MainFrameForm main)
+		{
+			Assert.True(PumpUntil(() => DriveSeen() && Node(main, IxdavoLibraryTargetTreeViewNodeType.UnresistTarget) != null, 10000), "unregistered player shown");
+		}
+
 		/// <summary>Attaches the drive E: and waits until the window is told of it and shows it as an unregistered player.</summary>
 		IxdavoLibraryTargetTreeNode Attach(MainFrameForm main)
 		{
+			UntilNoDriveSeen();
 			Directory.CreateDirectory(Drive);
-			Assert.True(PumpUntil(() => Node(main, IxdavoLibraryTargetTreeViewNodeType.UnresistTarget) != null), "unregistered player shown");
+			UntilDriveShown(main);
 			var node = Node(main, IxdavoLibraryTargetTreeViewNodeType.UnresistTarget);
 			Assert.Equal("E:", node.DriveLetter);
 			return node;
@@ -328,8 +358,9 @@ namespace Zalnodor.Tests
 				RunMain(main =>
 				{
 					// A folder no one may create files in, root included.
+					UntilNoDriveSeen();
 					Assert.Equal(0, symlink("/sys/kernel", Drive));
-					Assert.True(PumpUntil(() => Node(main, IxdavoLibraryTargetTreeViewNodeType.UnresistTarget) != null), "unregistered player shown");
+					UntilDriveShown(main);
 					Answer("OK", texts);
 					Press(main, Node(main, IxdavoLibraryTargetTreeViewNodeType.UnresistTarget), p => p.ButtonRegist);
 					Assert.Empty(Application.OpenForms.OfType<TargetInitWizardForm>());

@@ -35,6 +35,9 @@ namespace Zalnodor.Tests
 			Directory.CreateDirectory(_home);
 			Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(_home, "data"));
 			Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(_home, "config"));
+			// Mono's file dialog falls back to the desktop folder, and asks about it when it is missing.
+			Directory.CreateDirectory(Path.Combine(_home, "config"));
+			File.WriteAllText(Path.Combine(_home, "config", "user-dirs.dirs"), "XDG_DESKTOP_DIR=\"" + _home + "\"\n");
 			Environment.SetEnvironmentVariable("ZALNODOR_DRIVES", Path.Combine(_home, "drives"));
 			ExceptionLog.FilePath = Path.Combine(_home, "solbetor_exception_log.txt");
 			_types = Settings["AvailableFileType"];

@@ -37,6 +37,10 @@ namespace Zalnodor.Tests
 			foreach (string name in _env.Keys.ToArray()) _env[name] = Environment.GetEnvironmentVariable(name);
 			Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(_home, "data"));
 			Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(_home, "config"));
+			// The desktop (where Mono's file dialog opens when it has no last folder, or only one that is gone) in
+			// the home: a machine without ~/Desktop would greet each dialog with a "does not exist" message box.
+			Directory.CreateDirectory(Path.Combine(_home, "config"));
+			File.WriteAllText(Path.Combine(_home, "config", "user-dirs.dirs"), "XDG_DESKTOP_DIR=\"" + _home + "\"\n");
 			Environment.SetEnvironmentVariable("ZALNODOR_DRIVES", Path.Combine(_home, "drives"));
 			ExceptionLog.FilePath = Path.Combine(_home, "solbetor_exception_log.txt");
 			_settings = Settings.Properties.Cast<System.Configuration.SettingsProperty>().ToDictionary(p => p.Name, p => Settings[p.Name]);
@@ -109,15 +113,18 @@ namespace Zalnodor.Tests
 		void RunMain(Action<MainFrameForm> job)
 		{
 			MainFrameForm main = null;
-			int quiet = 0;
+			int quiet = 0, closed = 0;
 			bool done = false;
 			var guard = new Timer { Interval = 60000 };
 			guard.Tick += delegate
 			{
 				guard.Interval = 2000;
 				if (!_errors.OfType<TimeoutException>().Any()) _errors.Add(new TimeoutException("the main window did not close"));
-				foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f != main && f.Visible).ToArray()) f.Close();
-				if (main != null) main.Close();
+				var open = Application.OpenForms.Cast<Form>().Where(f => f != main && f.Visible).ToArray();
+				foreach (Form f in open) f.Close();
+				// The main window only once no dialog's loop is left, which would take the loop's end in its place.
+				if (main == null || open.Length > 0) return;
+				if (main.IsDisposed) Application.ExitThread(); else main.Close();
 			};
 			using (var timer = new Timer { Interval = 200 })
 			{
@@ -127,9 +134,11 @@ namespace Zalnodor.Tests
 					foreach (Form form in others)
 						if (form is ConfirmStartupFileImportForm) form.DialogResult = DialogResult.No;
 					quiet = others.Length == 0 && main != null && main.Visible ? quiet + 1 : 0;
+					// A loop of the program's own (Application.DoEvents) that ran the job takes the quit message of the
+					// closed window with it: asked again (each second) until the window's loop ends.
+					if (done && main.IsDisposed && ++closed % 5 == 0) Application.ExitThread();
 					if (quiet < 3 || done) return;
 					done = true;
-					timer.Stop();
 					try
 					{
 						Prepare(main);

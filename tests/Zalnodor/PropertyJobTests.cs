@@ -93,15 +93,18 @@ namespace Zalnodor.Tests
 		void RunMain(Action<MainFrameForm> job)
 		{
 			MainFrameForm main = null;
-			int quiet = 0;
+			int quiet = 0, closed = 0;
 			bool done = false;
 			var guard = new Timer { Interval = 90000 };
 			guard.Tick += delegate
 			{
-				guard.Stop();
-				_errors.Add(new TimeoutException("the main window did not close"));
-				foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f != main && f.Modal).ToArray()) f.Close();
-				if (main != null) main.Close();
+				guard.Interval = 2000;
+				if (!_errors.OfType<TimeoutException>().Any()) _errors.Add(new TimeoutException("the main window did not close"));
+				var open = Application.OpenForms.Cast<Form>().Where(f => f != main && f.Visible).ToArray();
+				foreach (Form f in open) f.Close();
+				// The main window only once no dialog's loop is left, which would take the loop's end in its place.
+				if (main == null || open.Length > 0) return;
+				if (main.IsDisposed) Application.ExitThread(); else main.Close();
 			};
 			using (var timer = new Timer { Interval = 200 })
 			{
@@ -111,9 +114,11 @@ namespace Zalnodor.Tests
 					foreach (Form form in others)
 						if (form is ConfirmStartupFileImportForm) form.DialogResult = DialogResult.No;
 					quiet = others.Length == 0 && main != null && main.Visible ? quiet + 1 : 0;
+					// A loop of the program's own (Application.DoEvents) that ran the job takes the quit message of the
+					// closed window with it: asked again (each second) until the window's loop ends.
+					if (done && main.IsDisposed && ++closed % 5 == 0) Application.ExitThread();
 					if (quiet < 3 || done) return;
 					done = true;
-					timer.Stop();
 					try
 					{
 						Answer("No");	// "analyze the imported songs now?"
@@ -379,7 +384,10 @@ namespace Zalnodor.Tests
 				GridMenu(main, "fileListContext_Property");
 			});
 			Assert.True(amazonHidden, "the Amazon items are hidden");
-			string[] opened = File.ReadAllLines(Path.Combine(_home, "opened.txt"));
+			// The program doesn't wait for the browser: its three starts are given a while to record what they got.
+			string record = Path.Combine(_home, "opened.txt");
+			for (DateTime end = DateTime.Now.AddSeconds(10); DateTime.Now < end && (!File.Exists(record) || File.ReadAllLines(record).Length < 3); ) System.Threading.Thread.Sleep(100);
+			string[] opened = File.ReadAllLines(record);
 			Assert.Equal(new[] { "Alpha", "Beta", "Gamma%20%26%20Co" }.Select(a => "http://ja.wikipedia.org/wiki/Special:Search?search=" + a), opened);
 		}
 

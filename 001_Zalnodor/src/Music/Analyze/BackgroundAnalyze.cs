@@ -407,6 +407,7 @@ namespace Zalnodor.Music.Analyze
                                     {
                                         try
                                         {
+                                            using (_dbMaster.Lock())    // the database's own order: its lock, then the transaction's
                                             using (IDbTransaction trans = _dbMaster.BeginTrans())
                                             {
                                                 // The attribute values are written in the order
@@ -435,6 +436,7 @@ namespace Zalnodor.Music.Analyze
                                     {
                                         try
                                         {
+                                            using (_dbMaster.Lock())    // the database's own order: its lock, then the transaction's
                                             using (IDbTransaction trans = _dbMaster.BeginTrans())
                                             {
                                                 // 解析状態反映
