@@ -372,9 +372,7 @@ namespace Zalnodor
         }
         static bool ExistsSdRippingDatabase(char chDrive)
         {
-            // This always returns false, so the SD-ripping icon branch in the registration wizard
-            // is never taken.
-            return false;
+            return File.Exists(MakeSdRippingDatabaseFilePath(chDrive));
         }
 
         /// <summary>

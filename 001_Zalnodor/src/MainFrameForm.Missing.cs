@@ -64,6 +64,7 @@ namespace Zalnodor
         private void LibraryTargetTreeView_AfterSelect(object sender, TreeViewEventArgs e)
         {
             IxdavoLibraryTargetTreeNode node = this.libraryTargetTreeView.GetSelectedNode();
+            bool sdRipping = false;
             if (node != null)
             {
                 // A target's own node shows its target info panel (the sync panel) over the song list.
@@ -72,17 +73,31 @@ namespace Zalnodor
                 {
                     this.panelTargetInfo.BringToFront();
                 }
-                // A database update request that the player left on its drive is answered when its node is selected
-                // (a registered player's node has no drive letter: its drive is found from its folder, if attached).
+                // A registered player's node has no drive letter: its drive is found from its folder, if attached.
                 ITargetDevice device;
-                if (node.IsFlashUpdateNode && (!string.IsNullOrEmpty(node.DriveLetter)
-                    || (this._dbMaster.TargetDevices.TryGetValue(node.TargetID, out device) && !string.IsNullOrEmpty(this._managedPathContext.GetRealPath(device.TargetFolder)))))
+                string drive = node.DriveLetter;
+                if (string.IsNullOrEmpty(drive) && this._dbMaster.TargetDevices.TryGetValue(node.TargetID, out device)
+                    && !string.IsNullOrEmpty(this._managedPathContext.GetRealPath(device.TargetFolder)))
+                {
+                    drive = new DriveInfo(this._managedPathContext.GetRealPath(device.TargetFolder)).Name;
+                }
+                // A card of songs ripped on an SD player (its update request left pending) shows the SD-ripping panel;
+                // any other database update request that a player left on its drive is answered when its node is selected.
+                sdRipping = node.IsSdRippingNode && !string.IsNullOrEmpty(drive);
+                if (sdRipping)
+                {
+                    this.panelSDRipping.TargetDrive = drive[0];
+                    this.panelSDRipping.ButtonDeleteDatabase.Enabled = this.isMusicDapExists(drive[0]);
+                    this.panelSDRipping.BringToFront();
+                }
+                else if (node.IsFlashUpdateNode && !string.IsNullOrEmpty(drive))
                 {
                     this.BeginInvoke(new ConfirmFalshUpdateFormDisplayDelegate(this.ConfirmFalshUpdateFormDisplay), node);
                 }
             }
+            this.panelSDRipping.Visible = sdRipping;
             // An unregistered player's node shows its panel, with the Register and Create-database buttons.
-            this.unregist.Visible = (node != null) && (node.Type == IxdavoLibraryTargetTreeViewNodeType.UnresistTarget);
+            this.unregist.Visible = (node != null) && (node.Type == IxdavoLibraryTargetTreeViewNodeType.UnresistTarget) && !sdRipping;
             if (this.unregist.Visible)
             {
                 this.unregist.BringToFront();

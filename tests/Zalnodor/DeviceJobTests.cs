@@ -585,14 +585,30 @@ namespace Zalnodor.Tests
 				{
 					Settings["SerialCertificateSite"] = site.ToString();
 					Settings["SerialCertificateDone"] = 0;
-					// A card with the songs the player ripped and the database made for them.
+					// A card with the songs the player ripped, the database made for them, and the player's update request.
 					Directory.CreateDirectory(SystemDir);
 					File.WriteAllBytes(Path.Combine(SystemDir, "music.dap"), new byte[100]);
 					File.WriteAllText(Path.Combine(SystemDir, "sdrippinginfo.xml"), "<SDRippingInfo/>");
-					// No code of the program shows this panel or sets its drive (ExistsSdRippingDatabase always answers no):
-					// its buttons are clicked as they would be on the card's panel.
+					string ripped = Path.Combine(Drive, "zalnodor.direct.rec", "memory13", "db");
+					Directory.CreateDirectory(ripped);
+					File.WriteAllText(Path.Combine(ripped, "MemoryAlbumList.jdb2"), "jdb2");
+					File.WriteAllText(Path.Combine(SystemDir, "dbupdaterequest.xml"), "<DbUpdateRequest><DatabaseInfo><DatabaseKind>WWN</DatabaseKind>" +
+						"<Serial>0123</Serial></DatabaseInfo><TOCRequest><TOC>1 150 20000</TOC></TOCRequest></DbUpdateRequest>");
+
+					// Its request left pending, the player's node shows the SD-ripping panel for its drive.
+					WhenOpened(f => f is ConfirmFlushUpdateForm, f =>
+					{
+						Get<RadioButton>(f, "radioButtonPending").Checked = true;
+						Get<Button>(f, "buttonYes").PerformClick();
+					}, "the update request");
+					Select(main, Tree(main).GetTargetNode(_target).Nodes[0]);
+					Select(main, Tree(main).GetTargetNode(_target));
+					PumpUntil(() => _waiting.Count == 0);
+					Select(main, Tree(main).GetTargetNode(_target).Nodes[0]);
+					Select(main, Tree(main).GetTargetNode(_target));
 					var panel = Get<Zalnodor.AppControls.AppSDRippingTargetPanel>(main, "panelSDRipping");
-					panel.TargetDrive = 'E';
+					Assert.True(panel.Visible && panel.ButtonDeleteDatabase.Enabled);
+					Assert.Equal('E', panel.TargetDrive);
 
 					AnswerLicenceCheck();
 					Click(panel.ButtonCreateDatabase);
