@@ -22,40 +22,14 @@ namespace Zalnodor.Tests
 	/// under Xvfb, in an empty home) with songs made with sox, lame and ffmpeg, on a player's drive (the stand-in folder
 	/// E:) registered through the program's own registration; the drive and the library database are read back.
 	/// </summary>
-	public class DeviceJobTests : IDisposable
+	public class DeviceJobTests : MainWindowJobs
 	{
 		static readonly string Songs = MakeSongs();
 
-		readonly string _home = Path.Combine(Path.GetTempPath(), "zal-dev-" + Guid.NewGuid().ToString("N"));
-		readonly List<Exception> _errors = new List<Exception>();
-		readonly Dictionary<Timer, string> _waiting = new Dictionary<Timer, string>();
-		readonly List<string> _messages = new List<string>();
-		readonly Dictionary<string, object> _settings = new Dictionary<string, object>();
-		readonly string _cwd;
 		uint _target;
 
-		/// <summary>The program's Properties.Settings.Default (internal to it).</summary>
-		static readonly System.Configuration.ApplicationSettingsBase Settings = (System.Configuration.ApplicationSettingsBase)typeof(MainFrameForm).Assembly
-			.GetType("Zalnodor.Properties.Settings").GetProperty("Default").GetValue(null, null);
-
-		public DeviceJobTests()
+		public DeviceJobTests() : base("dev")
 		{
-			Directory.CreateDirectory(Path.Combine(_home, "drives"));
-			Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(_home, "data"));
-			Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(_home, "config"));
-			Environment.SetEnvironmentVariable("ZALNODOR_DRIVES", Path.Combine(_home, "drives"));
-			ExceptionLog.FilePath = Path.Combine(_home, "solbetor_exception_log.txt");
-			foreach (string name in new[] { "BackAnalysisSetting", "Trans_SameName", "Trans_NotTrans", "SerialCertificateSite", "SerialCertificateDone" })
-				_settings[name] = Settings[name];
-			_cwd = Environment.CurrentDirectory;
-		}
-
-		public void Dispose()
-		{
-			foreach (var s in _settings) Settings[s.Key] = s.Value;
-			Settings.Save();
-			Environment.CurrentDirectory = _cwd;
-			if (Directory.Exists(_home)) Directory.Delete(_home, true);
 		}
 
 		/// <summary>a1, a2, b1: 2 s MP3 songs; v1: a 1 s AVI video.</summary>
@@ -75,91 +49,12 @@ namespace Zalnodor.Tests
 			return dir;
 		}
 
-		static void Run(string dir, string file, string args)
-		{
-			var p = Process.Start(new ProcessStartInfo(file, args) { WorkingDirectory = dir, UseShellExecute = false });
-			p.WaitForExit();
-			Assert.Equal(0, p.ExitCode);
-		}
-
-		static string DbPath
-		{
-			get { return Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + @"\JVCZALNODOR_Corporation\SOLRITO4\zalnodor.db"; }
-		}
-
 		string Drive { get { return Path.Combine(_home, "drives", "E:"); } }
 		string SystemDir { get { return Path.Combine(Drive, "zalnodor.dap"); } }
 		string MyMusic { get { return Path.Combine(Drive, "MyMusic"); } }
 
-		/// <summary>
-		/// Runs the main window as Program.Main does, answers the first-run prompt with No, imports the songs and the
-		/// video (as File › import runs it) and registers the player's drive E: through its registration wizard; then
-		/// runs the job from the message loop and closes the window.
-		/// </summary>
-		void RunMain(Action<MainFrameForm> job)
-		{
-			MainFrameForm main = null;
-			int quiet = 0;
-			bool done = false;
-			var guard = new Timer { Interval = 90000 };
-			guard.Tick += delegate
-			{
-				guard.Interval = 2000;
-				if (!_errors.OfType<TimeoutException>().Any()) _errors.Add(new TimeoutException("the main window did not close"));
-				foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f != main && f.Visible).ToArray()) f.Close();
-				if (main != null) { typeof(MainFrameForm).GetField("_synchronousProcessing", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(main, false); main.Close(); }
-			};
-			using (var timer = new Timer { Interval = 200 })
-			{
-				timer.Tick += delegate
-				{
-					var others = Application.OpenForms.Cast<Form>().Where(f => f != main && f.Visible).ToArray();
-					foreach (Form form in others)
-						if (form is ConfirmStartupFileImportForm) form.DialogResult = DialogResult.No;
-					quiet = others.Length == 0 && main != null && main.Visible ? quiet + 1 : 0;
-					if (quiet < 3 || done) return;
-					done = true;
-					timer.Stop();
-					try
-					{
-						Prepare(main);
-						job(main);
-					}
-					catch (Exception ex) { _errors.Add(ex); }
-					main.Close();
-				};
-				timer.Start();
-				guard.Start();
-
-				System.Threading.ThreadExceptionEventHandler failed = (sender, e) => _errors.Add(e.Exception);
-				Application.ThreadException += failed;
-				Application.EnableVisualStyles();
-				main = new MainFrameForm();
-				try
-				{
-					Application.Run(main);
-				}
-				finally
-				{
-					Application.ThreadException -= failed;
-					guard.Dispose();
-					typeof(MainFrameForm).GetMethod("StopWorkerThreads", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(main, null);
-					// The song list's refresh timer outlives the window (the process ends there); it must not tick into the next test.
-					var refresh = Get<Timer>(main, "_tmRefreshBGAnalyze");
-					if (refresh != null) refresh.Dispose();
-				}
-			}
-			foreach (var w in _waiting)
-			{
-				w.Key.Dispose();
-				_errors.Add(new Exception("not opened: " + w.Value));
-			}
-			_waiting.Clear();
-			if (_errors.Count > 0) throw new AggregateException(_errors);
-			Assert.True(done, "the main window was shown");
-		}
-
-		void Prepare(MainFrameForm main)
+		/// <summary>Imports the songs and the video (as File › import runs it) and registers the player's drive E: through its registration wizard.</summary>
+		protected override void Prepare(MainFrameForm main)
 		{
 			// Background analysis switched off by its button (it would change the songs at random moments).
 			var analysis = Get<Zalnodor.AppControls.AppFileListBrowsePanel>(main, "filelist").ButtonBackgroundAnalysisSetting;
@@ -205,65 +100,6 @@ namespace Zalnodor.Tests
 			return Tree(main).FindNode(n => n.Type == IxdavoLibraryTargetTreeViewNodeType.Target && n.Text == name).TargetID;
 		}
 
-		/// <summary>Answers the next visible form that the predicate picks, from a timer; a failure is kept and closes it.</summary>
-		void WhenOpened(Func<Form, bool> pick, Action<Form> answer, string what = "a dialog")
-		{
-			var timer = new Timer { Interval = 50 };
-			_waiting.Add(timer, what);
-			timer.Tick += delegate
-			{
-				Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && pick(f));
-				if (form == null) return;
-				_waiting.Remove(timer);
-				timer.Stop();
-				timer.Dispose();
-				if (form.GetType().Name == "MessageBoxForm") _messages.Add(Get<string>(form, "msgbox_text"));
-				try { answer(form); }
-				catch (Exception ex) { _errors.Add(ex); form.Close(); }
-			};
-			timer.Start();
-		}
-
-		/// <summary>Presses the button of that text on the next message box.</summary>
-		void Answer(string button)
-		{
-			WhenOpened(f => f.GetType().Name == "MessageBoxForm", f =>
-			{
-				Button b = f.Controls.OfType<Button>().FirstOrDefault(x => x.Text == button);
-				if (b == null) throw new Exception("no " + button + " in the message box: " + Get<string>(f, "msgbox_text"));
-				b.PerformClick();
-			}, "a message box: " + button);
-		}
-
-		static T Get<T>(object owner, string field)
-		{
-			for (Type t = owner.GetType(); t != null; t = t.BaseType)
-			{
-				FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-				if (f != null) return (T)f.GetValue(owner);
-			}
-			throw new MissingFieldException(owner.GetType().Name, field);
-		}
-
-		static object Call(object owner, string method, params object[] args)
-		{
-			MethodInfo m = owner.GetType().GetMethods(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
-				.Single(x => x.Name == method && x.GetParameters().Length == args.Length);
-			try { return m.Invoke(owner, args); }
-			catch (TargetInvocationException ex) { throw ex.InnerException; }
-		}
-
-		static string Text(string resource)
-		{
-			return (string)typeof(MainFrameForm).Assembly.GetType("Zalnodor.Properties.Resources")
-				.GetProperty(resource, BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).GetValue(null, null);
-		}
-
-		static IxdavoLibraryTargetTreeView Tree(MainFrameForm main)
-		{
-			return Get<IxdavoLibraryTargetTreeView>(main, "libraryTargetTreeView");
-		}
-
 		static SyncPanel Panel(MainFrameForm main)
 		{
 			return Get<SyncPanel>(main, "panelTargetInfo");
@@ -292,24 +128,6 @@ namespace Zalnodor.Tests
 			Click(button);
 		}
 
-		/// <summary>Raises a control's Click, as a click on it does.</summary>
-		static void Click(Control control)
-		{
-			typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { EventArgs.Empty });
-		}
-
-		/// <summary>Runs the message loop for a while, with the idle time that Mono's DoEvents leaves out.</summary>
-		static void Pump(int ms)
-		{
-			var end = DateTime.Now.AddMilliseconds(ms);
-			while (DateTime.Now < end)
-			{
-				Application.DoEvents();
-				RaiseIdle.Invoke(null, new object[] { EventArgs.Empty });
-				System.Threading.Thread.Sleep(20);
-			}
-		}
-
 		/// <summary>Runs the message loop until the condition holds (at most 30 s).</summary>
 		static void PumpUntil(Func<bool> condition)
 		{
@@ -320,8 +138,6 @@ namespace Zalnodor.Tests
 				Pump(100);
 			}
 		}
-
-		static readonly MethodInfo RaiseIdle = typeof(Application).GetMethod("RaiseIdle", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
 
 		/// <summary>Rows of a query on the library database the program left.</summary>
 		List<object[]> Query(string sql)

@@ -22,138 +22,13 @@ namespace Zalnodor.Tests
 	/// (MainFrameForm under Xvfb, in an empty home), through the controls the program joins to these jobs. What
 	/// is stored is read back from the drive and from the library database.
 	/// </summary>
-	public class DeviceRegisterTests : IDisposable
+	public class DeviceRegisterTests : MainWindowJobs
 	{
-		readonly string _home = Path.Combine(Path.GetTempPath(), "zal-reg-" + Guid.NewGuid().ToString("N"));
-		readonly List<Exception> _errors = new List<Exception>();
-		readonly Dictionary<Timer, string> _waiting = new Dictionary<Timer, string>();
-
-		public DeviceRegisterTests()
+		public DeviceRegisterTests() : base("reg")
 		{
-			Directory.CreateDirectory(Path.Combine(_home, "drives"));
-			Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(_home, "data"));
-			Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(_home, "config"));
-			Environment.SetEnvironmentVariable("ZALNODOR_DRIVES", Path.Combine(_home, "drives"));
-			ExceptionLog.FilePath = Path.Combine(_home, "solbetor_exception_log.txt");
-		}
-
-		public void Dispose()
-		{
-			if (Directory.Exists(_home)) Directory.Delete(_home, true);
 		}
 
 		string Drive { get { return Path.Combine(_home, "drives", "E:"); } }
-
-		static string DbPath
-		{
-			get { return Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + @"\JVCZALNODOR_Corporation\SOLRITO4\zalnodor.db"; }
-		}
-
-		/// <summary>
-		/// Runs the main window as Program.Main does, answers the first-run prompt with No, runs the job from the
-		/// message loop and closes the window.
-		/// </summary>
-		void RunMain(Action<MainFrameForm> job)
-		{
-			MainFrameForm main = null;
-			int quiet = 0;
-			bool done = false;
-			var guard = new Timer { Interval = 60000 };
-			guard.Tick += delegate
-			{
-				guard.Interval = 2000;
-				if (!_errors.OfType<TimeoutException>().Any()) _errors.Add(new TimeoutException("the main window did not close"));
-				foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f != main && f.Visible).ToArray()) f.Close();
-				if (main != null) main.Close();
-			};
-			using (var timer = new Timer { Interval = 200 })
-			{
-				timer.Tick += delegate
-				{
-					var others = Application.OpenForms.Cast<Form>().Where(f => f != main && f.Visible).ToArray();
-					foreach (Form form in others)
-						if (form is ConfirmStartupFileImportForm) form.DialogResult = DialogResult.No;
-					quiet = others.Length == 0 && main != null && main.Visible ? quiet + 1 : 0;
-					if (quiet < 3 || done) return;
-					done = true;
-					timer.Stop();
-					try { job(main); }
-					catch (Exception ex) { _errors.Add(ex); }
-					main.Close();
-				};
-				timer.Start();
-				guard.Start();
-
-				System.Threading.ThreadExceptionEventHandler failed = (sender, e) => _errors.Add(e.Exception);
-				Application.ThreadException += failed;
-				Application.EnableVisualStyles();
-				main = new MainFrameForm();
-				try
-				{
-					Application.Run(main);
-				}
-				finally
-				{
-					Application.ThreadException -= failed;
-					guard.Stop();
-					guard.Dispose();
-					typeof(MainFrameForm).GetMethod("StopWorkerThreads", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(main, null);
-					var refresh = Get<Timer>(main, "_tmRefreshBGAnalyze");
-					if (refresh != null) refresh.Dispose();
-				}
-			}
-			foreach (var w in _waiting)
-			{
-				w.Key.Dispose();
-				_errors.Add(new Exception("not opened: " + w.Value));
-			}
-			_waiting.Clear();
-			if (_errors.Count > 0) throw new AggregateException(_errors);
-			Assert.True(done, "the main window was shown");
-		}
-
-		/// <summary>Answers the next visible form that the predicate picks, from a timer; a failure is kept and closes it.</summary>
-		void WhenOpened(Func<Form, bool> pick, Action<Form> answer, string what)
-		{
-			var timer = new Timer { Interval = 50 };
-			_waiting.Add(timer, what);
-			timer.Tick += delegate
-			{
-				Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && pick(f));
-				if (form == null) return;
-				_waiting.Remove(timer);
-				timer.Stop();
-				timer.Dispose();
-				try { answer(form); }
-				catch (Exception ex) { _errors.Add(ex); form.Close(); }
-			};
-			timer.Start();
-		}
-
-		/// <summary>Presses the button of that text on the next message box, keeping its text.</summary>
-		void Answer(string button, List<string> texts = null)
-		{
-			WhenOpened(f => f.GetType().Name == "MessageBoxForm", f =>
-			{
-				if (texts != null) texts.Add(Get<string>(f, "msgbox_text"));
-				f.Controls.OfType<Button>().First(b => b.Text == button).PerformClick();
-			}, "a message box");
-		}
-
-		static T Get<T>(object owner, string field)
-		{
-			for (Type t = owner.GetType(); t != null; t = t.BaseType)
-			{
-				FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-				if (f != null) return (T)f.GetValue(owner);
-			}
-			throw new MissingFieldException(owner.GetType().Name, field);
-		}
-
-		static IxdavoLibraryTargetTreeView Tree(MainFrameForm main)
-		{
-			return Get<IxdavoLibraryTargetTreeView>(main, "libraryTargetTreeView");
-		}
 
 		static IxdavoLibraryTargetTreeNode Node(MainFrameForm main, IxdavoLibraryTargetTreeViewNodeType type)
 		{
@@ -327,18 +202,17 @@ namespace Zalnodor.Tests
 		public void RemovingAPlayerFromTheLibrary_DeletesItsRowItsPlaylistsAndItsSettings()
 		{
 			uint target = 0;
-			var texts = new List<string>();
 			RunMain(main =>
 			{
 				target = Register(main, "Player");
 				Tree(main).Focus();
 				Tree(main).SelectedNode = Tree(main).GetTargetNode(target);
 				Assert.True(PumpUntil(() => Tree(main).GetSelectedNode() == Tree(main).GetTargetNode(target), 1000), "player selected");
-				Answer("Yes", texts);
+				Answer("Yes");
 				Get<ToolStripItem>(main, "libraryTargetContextMenu_Delete").PerformClick();
 				Assert.Null(Tree(main).GetTargetNode(target));
 			});
-			Assert.Single(texts);
+			Assert.Single(_messages);
 			Assert.Empty(Query("SELECT * FROM T_TARGET"));
 			Assert.Empty(Query("SELECT * FROM T_PLAYLIST WHERE TARGET_ID=" + target));
 			Assert.False(File.Exists(Path.Combine(Drive, "zalnodor.dap", "config.settings")));
@@ -352,7 +226,6 @@ namespace Zalnodor.Tests
 		[Fact]
 		public void WriteProtectedPlayer_IsRefusedWithAMessage_BeforeTheWizard()
 		{
-			var texts = new List<string>();
 			try
 			{
 				RunMain(main =>
@@ -361,7 +234,7 @@ namespace Zalnodor.Tests
 					UntilNoDriveSeen();
 					Assert.Equal(0, symlink("/sys/kernel", Drive));
 					UntilDriveShown(main);
-					Answer("OK", texts);
+					Answer("OK");
 					Press(main, Node(main, IxdavoLibraryTargetTreeViewNodeType.UnresistTarget), p => p.ButtonRegist);
 					Assert.Empty(Application.OpenForms.OfType<TargetInitWizardForm>());
 					Assert.NotNull(Node(main, IxdavoLibraryTargetTreeViewNodeType.UnresistTarget));
@@ -371,7 +244,7 @@ namespace Zalnodor.Tests
 			{
 				unlink(Drive);
 			}
-			Assert.Contains("zalnodor_writetest_", Assert.Single(texts));
+			Assert.Contains("zalnodor_writetest_", Assert.Single(_messages));
 			Assert.Empty(Query("SELECT * FROM T_TARGET"));
 		}
 
@@ -396,13 +269,6 @@ namespace Zalnodor.Tests
 				Assert.Null(Node(main, IxdavoLibraryTargetTreeViewNodeType.Target));
 			});
 			Assert.Empty(Query("SELECT * FROM T_TARGET"));
-		}
-
-		static void Run(string dir, string file, string args)
-		{
-			var p = Process.Start(new ProcessStartInfo(file, args) { WorkingDirectory = dir, UseShellExecute = false });
-			p.WaitForExit();
-			Assert.Equal(0, p.ExitCode);
 		}
 	}
 }

@@ -22,52 +22,14 @@ namespace Zalnodor.Tests
 	/// of songs made with sox, lame and flac and a player's drive (the stand-in folder E:) registered through
 	/// the program's own registration. What is stored is read back from the library database.
 	/// </summary>
-	public class PlaylistJobTests : IDisposable
+	public class PlaylistJobTests : MainWindowJobs
 	{
 		static readonly string Songs = MakeSongs();
 
-		readonly string _home = Path.Combine(Path.GetTempPath(), "zal-pl-" + Guid.NewGuid().ToString("N"));
-		readonly List<Exception> _errors = new List<Exception>();
-		readonly Dictionary<Timer, string> _waiting = new Dictionary<Timer, string>();
 		uint _target;
 
-		public PlaylistJobTests()
+		public PlaylistJobTests() : base("pl")
 		{
-			Directory.CreateDirectory(Path.Combine(_home, "drives"));
-			foreach (string name in _env.Keys.ToArray()) _env[name] = Environment.GetEnvironmentVariable(name);
-			Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(_home, "data"));
-			Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(_home, "config"));
-			// The desktop (where Mono's file dialog opens when it has no last folder, or only one that is gone) in
-			// the home: a machine without ~/Desktop would greet each dialog with a "does not exist" message box.
-			Directory.CreateDirectory(Path.Combine(_home, "config"));
-			File.WriteAllText(Path.Combine(_home, "config", "user-dirs.dirs"), "XDG_DESKTOP_DIR=\"" + _home + "\"\n");
-			Environment.SetEnvironmentVariable("ZALNODOR_DRIVES", Path.Combine(_home, "drives"));
-			ExceptionLog.FilePath = Path.Combine(_home, "solbetor_exception_log.txt");
-			_settings = Settings.Properties.Cast<System.Configuration.SettingsProperty>().ToDictionary(p => p.Name, p => Settings[p.Name]);
-			_cwd = Environment.CurrentDirectory;
-		}
-
-		/// <summary>The program's Properties.Settings.Default (internal to it).</summary>
-		static readonly System.Configuration.ApplicationSettingsBase Settings = (System.Configuration.ApplicationSettingsBase)typeof(MainFrameForm).Assembly
-			.GetType("Zalnodor.Properties.Settings").GetProperty("Default").GetValue(null, null);
-
-		/// <summary>
-		/// What a test changes for the whole process, as it was before: the settings (Prepare switches background
-		/// analysis off, the window saves its layout), the environment, the exception log and the current directory.
-		/// </summary>
-		readonly Dictionary<string, object> _settings;
-		readonly Dictionary<string, string> _env = new Dictionary<string, string> { { "XDG_DATA_HOME", null }, { "XDG_CONFIG_HOME", null }, { "ZALNODOR_DRIVES", null } };
-		readonly string _log = ExceptionLog.FilePath;
-		readonly string _cwd;
-
-		public void Dispose()
-		{
-			foreach (var setting in _settings) Settings[setting.Key] = setting.Value;
-			Settings.Save();
-			foreach (var variable in _env) Environment.SetEnvironmentVariable(variable.Key, variable.Value);
-			ExceptionLog.FilePath = _log;
-			Environment.CurrentDirectory = _cwd;
-			if (Directory.Exists(_home)) Directory.Delete(_home, true);
 		}
 
 		/// <summary>Five songs: a1-a3 (Alpha, MP3), b1 (Beta, MP3, 1999), c1 (Gamma, FLAC); a2 and a3 last 2 seconds, the others 4.</summary>
@@ -88,97 +50,13 @@ namespace Zalnodor.Tests
 			return dir;
 		}
 
-		static void Run(string dir, string file, string args)
-		{
-			var p = Process.Start(new ProcessStartInfo(file, args) { WorkingDirectory = dir, UseShellExecute = false });
-			p.WaitForExit();
-			Assert.Equal(0, p.ExitCode);
-		}
-
 		static string Song(string name)
 		{
 			return Path.Combine(Songs, name);
 		}
 
-		static string DbPath
-		{
-			get { return Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + @"\JVCZALNODOR_Corporation\SOLRITO4\zalnodor.db"; }
-		}
-
-		/// <summary>
-		/// Runs the main window as Program.Main does, answers the first-run prompt with No, imports the songs
-		/// (File › import, as FileImportExecute runs it) and registers the player's drive E: through its
-		/// registration wizard; then runs the job from the message loop and closes the window.
-		/// </summary>
-		void RunMain(Action<MainFrameForm> job)
-		{
-			MainFrameForm main = null;
-			int quiet = 0, closed = 0;
-			bool done = false;
-			var guard = new Timer { Interval = 60000 };
-			guard.Tick += delegate
-			{
-				guard.Interval = 2000;
-				if (!_errors.OfType<TimeoutException>().Any()) _errors.Add(new TimeoutException("the main window did not close"));
-				var open = Application.OpenForms.Cast<Form>().Where(f => f != main && f.Visible).ToArray();
-				foreach (Form f in open) f.Close();
-				// The main window only once no dialog's loop is left, which would take the loop's end in its place.
-				if (main == null || open.Length > 0) return;
-				if (main.IsDisposed) Application.ExitThread(); else main.Close();
-			};
-			using (var timer = new Timer { Interval = 200 })
-			{
-				timer.Tick += delegate
-				{
-					var others = Application.OpenForms.Cast<Form>().Where(f => f != main && f.Visible).ToArray();
-					foreach (Form form in others)
-						if (form is ConfirmStartupFileImportForm) form.DialogResult = DialogResult.No;
-					quiet = others.Length == 0 && main != null && main.Visible ? quiet + 1 : 0;
-					// A loop of the program's own (Application.DoEvents) that ran the job takes the quit message of the
-					// closed window with it: asked again (each second) until the window's loop ends.
-					if (done && main.IsDisposed && ++closed % 5 == 0) Application.ExitThread();
-					if (quiet < 3 || done) return;
-					done = true;
-					try
-					{
-						Prepare(main);
-						job(main);
-					}
-					catch (Exception ex) { _errors.Add(ex); }
-					main.Close();
-				};
-				timer.Start();
-				guard.Start();
-
-				System.Threading.ThreadExceptionEventHandler failed = (sender, e) => _errors.Add(e.Exception);
-				Application.ThreadException += failed;
-				Application.EnableVisualStyles();
-				main = new MainFrameForm();
-				try
-				{
-					Application.Run(main);
-				}
-				finally
-				{
-					Application.ThreadException -= failed;
-					guard.Dispose();
-					typeof(MainFrameForm).GetMethod("StopWorkerThreads", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(main, null);
-					// The song list's refresh timer outlives the window (the process ends there); it must not tick into the next test.
-					var refresh = Get<Timer>(main, "_tmRefreshBGAnalyze");
-					if (refresh != null) refresh.Dispose();
-				}
-			}
-			foreach (var w in _waiting)
-			{
-				w.Key.Dispose();
-				_errors.Add(new Exception("not opened: " + w.Value));
-			}
-			_waiting.Clear();
-			if (_errors.Count > 0) throw new AggregateException(_errors);
-			Assert.True(done, "the main window was shown");
-		}
-
-		void Prepare(MainFrameForm main)
+		/// <summary>Imports the songs (File › import, as FileImportExecute runs it) and registers the player's drive E: through its registration wizard.</summary>
+		protected override void Prepare(MainFrameForm main)
 		{
 			// Background analysis switched off by its button (these jobs don't need it, and it would change the songs
 			// at random moments).
@@ -205,53 +83,6 @@ namespace Zalnodor.Tests
 			}, "the registration wizard");
 			Call(main, "execTargetRegistWidzerd_USB", letter, drive.TargetID.ToString(), letter, ConfirmNewTargetOperationMode.ResisterTarget);
 			return Tree(main).FindNode(n => n.Type == IxdavoLibraryTargetTreeViewNodeType.Target && n.Text == name).TargetID;
-		}
-
-		/// <summary>Answers the next visible form that the predicate picks, from a timer; a failure is kept and closes it.</summary>
-		void WhenOpened(Func<Form, bool> pick, Action<Form> answer, string what = "a dialog")
-		{
-			var timer = new Timer { Interval = 50 };
-			_waiting.Add(timer, what);
-			timer.Tick += delegate
-			{
-				Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && pick(f));
-				if (form == null) return;
-				_waiting.Remove(timer);
-				timer.Stop();
-				timer.Dispose();
-				try { answer(form); }
-				catch (Exception ex) { _errors.Add(ex); form.Close(); }
-			};
-			timer.Start();
-		}
-
-		/// <summary>Presses the button of that text on the next message box.</summary>
-		void Answer(string button)
-		{
-			WhenOpened(f => f.GetType().Name == "MessageBoxForm", f => f.Controls.OfType<Button>().First(b => b.Text == button).PerformClick(), "a message box");
-		}
-
-		static T Get<T>(object owner, string field)
-		{
-			for (Type t = owner.GetType(); t != null; t = t.BaseType)
-			{
-				FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-				if (f != null) return (T)f.GetValue(owner);
-			}
-			throw new MissingFieldException(owner.GetType().Name, field);
-		}
-
-		static object Call(object owner, string method, params object[] args)
-		{
-			MethodInfo m = owner.GetType().GetMethods(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
-				.Single(x => x.Name == method && x.GetParameters().Length == args.Length);
-			try { return m.Invoke(owner, args); }
-			catch (TargetInvocationException ex) { throw ex.InnerException; }
-		}
-
-		static IxdavoLibraryTargetTreeView Tree(MainFrameForm main)
-		{
-			return Get<IxdavoLibraryTargetTreeView>(main, "libraryTargetTreeView");
 		}
 
 		/// <summary>Rows of a query on the library database the program left.</summary>
@@ -289,20 +120,6 @@ namespace Zalnodor.Tests
 			Tree(main).SelectedNode = node;
 			Pump(500);
 		}
-
-		/// <summary>Runs the message loop for a while, with the idle time that Mono's DoEvents leaves out.</summary>
-		static void Pump(int ms)
-		{
-			var end = DateTime.Now.AddMilliseconds(ms);
-			while (DateTime.Now < end)
-			{
-				Application.DoEvents();
-				RaiseIdle.Invoke(null, new object[] { EventArgs.Empty });
-				System.Threading.Thread.Sleep(20);
-			}
-		}
-
-		static readonly MethodInfo RaiseIdle = typeof(Application).GetMethod("RaiseIdle", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
 
 		static void Click(MainFrameForm main, string item)
 		{

@@ -25,32 +25,24 @@ namespace Zalnodor.Tests
 	/// imported, through the menus and forms the main window opens; what is stored is read back from the
 	/// library database, what the browser is handed from the browser stand-in's record.
 	/// </summary>
-	public class PropertyJobTests : IDisposable
+	public class PropertyJobTests : MainWindowJobs
 	{
 		static readonly string Songs = MakeSongs();
 
-		readonly string _home = Path.Combine(Path.GetTempPath(), "zal-prop-" + Guid.NewGuid().ToString("N"));
-		readonly List<Exception> _errors = new List<Exception>();
 		readonly List<string> _opened = new List<string>();
-		readonly List<string> _messages = new List<string>();
 
-		public PropertyJobTests()
+		public PropertyJobTests() : base("prop")
 		{
-			Directory.CreateDirectory(_home);
-			Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(_home, "data"));
-			Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(_home, "config"));
-			Environment.SetEnvironmentVariable("ZALNODOR_DRIVES", Path.Combine(_home, "drives"));
 			Environment.SetEnvironmentVariable("ZALNODOR_OPENED", Path.Combine(_home, "opened.txt"));
 			// The browser stand-in (stubs/Browser/xdg-open) first on PATH, as in the README's start command.
 			string browser = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(PropertyJobTests).Assembly.Location), "../../../../stubs/Browser"));
 			string path = Environment.GetEnvironmentVariable("PATH");
 			if (Directory.Exists(browser) && !path.StartsWith(browser + ":")) Environment.SetEnvironmentVariable("PATH", browser + ":" + path);
-			ExceptionLog.FilePath = Path.Combine(_home, "solbetor_exception_log.txt");
 		}
 
-		public void Dispose()
+		protected override void Opened(Form form)
 		{
-			if (Directory.Exists(_home)) Directory.Delete(_home, true);
+			_opened.Add(form.GetType().Name);
 		}
 
 		/// <summary>Three 20 s MP3 songs (a1, a2: Alpha / First, 2001; b1: Beta / Blue, 1999), a PNG and a "JPEG" that is text.</summary>
@@ -73,123 +65,12 @@ namespace Zalnodor.Tests
 			return dir;
 		}
 
-		static void Run(string dir, string file, string args)
+		/// <summary>Imports the songs (File › import, as FileImportExecute runs it, not analysing them).</summary>
+		protected override void Prepare(MainFrameForm main)
 		{
-			var p = Process.Start(new ProcessStartInfo(file, args) { WorkingDirectory = dir, UseShellExecute = false });
-			p.WaitForExit();
-			Assert.Equal(0, p.ExitCode);
-		}
-
-		static string DbPath
-		{
-			get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "JVCZALNODOR_Corporation", "SOLRITO4", "zalnodor.db"); }
-		}
-
-		/// <summary>
-		/// Runs the main window as Program.Main does, answers the first-run prompt with No, imports the songs
-		/// (File › import, as FileImportExecute runs it, not analysing them); then runs the job from the message
-		/// loop and closes the window.
-		/// </summary>
-		void RunMain(Action<MainFrameForm> job)
-		{
-			MainFrameForm main = null;
-			int quiet = 0, closed = 0;
-			bool done = false;
-			var guard = new Timer { Interval = 90000 };
-			guard.Tick += delegate
-			{
-				guard.Interval = 2000;
-				if (!_errors.OfType<TimeoutException>().Any()) _errors.Add(new TimeoutException("the main window did not close"));
-				var open = Application.OpenForms.Cast<Form>().Where(f => f != main && f.Visible).ToArray();
-				foreach (Form f in open) f.Close();
-				// The main window only once no dialog's loop is left, which would take the loop's end in its place.
-				if (main == null || open.Length > 0) return;
-				if (main.IsDisposed) Application.ExitThread(); else main.Close();
-			};
-			using (var timer = new Timer { Interval = 200 })
-			{
-				timer.Tick += delegate
-				{
-					var others = Application.OpenForms.Cast<Form>().Where(f => f != main && f.Visible).ToArray();
-					foreach (Form form in others)
-						if (form is ConfirmStartupFileImportForm) form.DialogResult = DialogResult.No;
-					quiet = others.Length == 0 && main != null && main.Visible ? quiet + 1 : 0;
-					// A loop of the program's own (Application.DoEvents) that ran the job takes the quit message of the
-					// closed window with it: asked again (each second) until the window's loop ends.
-					if (done && main.IsDisposed && ++closed % 5 == 0) Application.ExitThread();
-					if (quiet < 3 || done) return;
-					done = true;
-					try
-					{
-						Answer("No");	// "analyze the imported songs now?"
-						Call(main, "FileImportExecute", new[] { "a1.mp3", "a2.mp3", "b1.mp3" }.Select(n => Path.Combine(Songs, n)).ToArray(), false, 0u, "");
-						Assert.Equal(3, Grid(main).Rows.Count);
-						job(main);
-					}
-					catch (Exception ex) { _errors.Add(ex); }
-					main.Close();
-				};
-				timer.Start();
-				guard.Start();
-
-				Application.EnableVisualStyles();
-				main = new MainFrameForm();
-				try
-				{
-					Application.Run(main);
-				}
-				finally
-				{
-					guard.Stop();
-					typeof(MainFrameForm).GetMethod("StopWorkerThreads", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(main, null);
-				}
-			}
-			if (_errors.Count > 0) throw new AggregateException(_errors);
-			Assert.True(done, "the main window was shown");
-		}
-
-		/// <summary>Answers the next visible form that the predicate picks, from a timer; a failure is kept and closes it.</summary>
-		void WhenOpened(Func<Form, bool> pick, Action<Form> answer)
-		{
-			var timer = new Timer { Interval = 50 };
-			timer.Tick += delegate
-			{
-				Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && pick(f));
-				if (form == null) return;
-				timer.Stop();
-				timer.Dispose();
-				_opened.Add(form.GetType().Name);
-				if (form.GetType().Name == "MessageBoxForm") _messages.Add(Get<string>(form, "msgbox_text"));
-				try { answer(form); }
-				catch (Exception ex) { _errors.Add(ex); form.Close(); }
-			};
-			timer.Start();
-		}
-
-		/// <summary>Presses the button of that text on the next message box.</summary>
-		void Answer(string button)
-		{
-			WhenOpened(f => f.GetType().Name == "MessageBoxForm", f => f.Controls.OfType<Button>().First(b => b.Text == button).PerformClick());
-		}
-
-		static T Get<T>(object owner, string field)
-		{
-			for (Type t = owner.GetType(); t != null; t = t.BaseType)
-			{
-				FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-				if (f != null) return (T)f.GetValue(owner);
-			}
-			throw new MissingFieldException(owner.GetType().Name, field);
-		}
-
-		static object Call(object owner, string method, params object[] args)
-		{
-			MethodInfo m = null;
-			for (Type t = owner.GetType(); m == null && t != null; t = t.BaseType)
-				m = t.GetMethods(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly)
-					.SingleOrDefault(x => x.Name == method && x.GetParameters().Length == args.Length);
-			try { return m.Invoke(owner, args); }
-			catch (TargetInvocationException ex) { throw ex.InnerException; }
+			Answer("No");	// "analyze the imported songs now?"
+			Call(main, "FileImportExecute", new[] { "a1.mp3", "a2.mp3", "b1.mp3" }.Select(n => Path.Combine(Songs, n)).ToArray(), false, 0u, "");
+			Assert.Equal(3, Grid(main).Rows.Count);
 		}
 
 		static IxdavoDataGridView Grid(MainFrameForm main)
@@ -246,12 +127,6 @@ namespace Zalnodor.Tests
 					}
 			}
 			return rows;
-		}
-
-		static string Text(string resource)
-		{
-			return (string)typeof(MainFrameForm).Assembly.GetType("Zalnodor.Properties.Resources")
-				.GetProperty(resource, BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).GetValue(null);
 		}
 
 		static long PictureCount(string pictId)
