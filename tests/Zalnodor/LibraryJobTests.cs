@@ -21,35 +21,20 @@ namespace Zalnodor.Tests
 	/// lame, flac, ffmpeg and sox. The dialogs are answered from a timer; the library database and the song
 	/// grid are read back.
 	/// </summary>
-	public class LibraryJobTests : IDisposable
+	public class LibraryJobTests : MainWindowJobs
 	{
 		/// <summary>rock/one.mp3 (with rock/Folder.jpg), rock/sub/two.flac, jazz/three.m4a, jazz/five.wav, junk/fake.mp3 (text).</summary>
 		static readonly string Songs = MakeSongs();
 
-		readonly string _home = Path.Combine(Path.GetTempPath(), "zal-lib-" + Guid.NewGuid().ToString("N"));
-		readonly List<Exception> _errors = new List<Exception>();
-		readonly List<Timer> _timers = new List<Timer>();
+		/// <summary>How the test answers the first-run prompt (No if null).</summary>
+		Action<ConfirmStartupFileImportForm> _firstRun;
 
-		public LibraryJobTests()
+		public LibraryJobTests() : base("lib")
 		{
-			Directory.CreateDirectory(_home);
-			Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(_home, "data"));
-			Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(_home, "config"));
-			// Mono's file dialog falls back to the desktop folder, and asks about it when it is missing.
-			Directory.CreateDirectory(Path.Combine(_home, "config"));
-			File.WriteAllText(Path.Combine(_home, "config", "user-dirs.dirs"), "XDG_DESKTOP_DIR=\"" + _home + "\"\n");
-			Environment.SetEnvironmentVariable("ZALNODOR_DRIVES", Path.Combine(_home, "drives"));
-			ExceptionLog.FilePath = Path.Combine(_home, "solbetor_exception_log.txt");
-			_types = Settings["AvailableFileType"];
 		}
 
-		/// <summary>The importable file types (a setting held in memory for the whole process), as they were before the test.</summary>
-		readonly object _types;
-
-		public void Dispose()
+		public override void Dispose()
 		{
-			Settings["AvailableFileType"] = _types;
-			Settings.Save();
 			// A player the test attached is detached while no window is open: the program's drive watcher would
 			// otherwise announce its removal to the next test's window in the middle of that test's job.
 			string player = Path.Combine(_home, "drives", "E:");
@@ -58,7 +43,7 @@ namespace Zalnodor.Tests
 				Directory.Delete(player, true);
 				System.Threading.Thread.Sleep(1500);
 			}
-			if (Directory.Exists(_home) && Environment.GetEnvironmentVariable("H15_KEEP") == null) Directory.Delete(_home, true);
+			base.Dispose();
 		}
 
 		static string MakeSongs()
@@ -74,122 +59,22 @@ namespace Zalnodor.Tests
 			return dir;
 		}
 
-		static void Run(string dir, string file, string args)
-		{
-			var p = Process.Start(new ProcessStartInfo(file, args) { WorkingDirectory = dir, UseShellExecute = false });
-			p.WaitForExit();
-			Assert.Equal(0, p.ExitCode);
-		}
-
 		static string Song(string name)
 		{
 			return Path.Combine(Songs, name);
 		}
 
-		static string DbPath
+		/// <summary>Runs the main window (MainWindowJobs.RunMain); the first-run prompt is answered by firstRun (No if null).</summary>
+		void RunMain(Action<MainFrameForm> job, Action<ConfirmStartupFileImportForm> firstRun)
 		{
-			get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "JVCZALNODOR_Corporation", "SOLRITO4", "zalnodor.db"); }
+			_firstRun = firstRun;
+			RunMain(job);
 		}
 
-		/// <summary>
-		/// Runs the main window as Program.Main does; the first-run prompt is answered by firstRun (No if null);
-		/// once the window is idle the job runs from the message loop, then the window closes.
-		/// </summary>
-		void RunMain(Action<MainFrameForm> job, Action<ConfirmStartupFileImportForm> firstRun = null)
+		protected override void FirstRun(ConfirmStartupFileImportForm prompt)
 		{
-			MainFrameForm main = null;
-			Form quit = null;
-			int quiet = 0;
-			bool done = false, prompted = false;
-			var guard = new Timer { Interval = 90000 };
-			guard.Tick += delegate
-			{
-				guard.Stop();
-				_errors.Add(new TimeoutException("the main window did not close"));
-				foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f != main && f.Modal).ToArray()) f.Close();
-				if (main != null) main.Close();
-			};
-			using (var timer = new Timer { Interval = 200 })
-			{
-				timer.Tick += delegate
-				{
-					var others = Application.OpenForms.Cast<Form>().Where(f => f != main && f.Visible).ToArray();
-					foreach (var form in others.OfType<ConfirmStartupFileImportForm>())
-					{
-						if (prompted) continue;
-						prompted = true;
-						if (firstRun == null) form.DialogResult = DialogResult.No;
-						else firstRun(form);
-					}
-					quiet = others.Length == 0 && main != null && main.Visible ? quiet + 1 : 0;
-					if (quiet < 3 || done) return;
-					done = true;
-					timer.Stop();
-					try { job(main); }
-					catch (Exception ex) { _errors.Add(ex); }
-					main.Close();
-					// Mono posts the loop's quit message to the main window, which may be gone by then, and
-					// the message can get lost: post it to a window of this thread until the loop ends.
-					quit = new Form();
-					var again = new Timer { Interval = 100 };
-					_timers.Add(again);
-					again.Tick += delegate { Zalnodor.Win32.Win32API.PostMessage(quit.Handle, 0x12 /* WM_QUIT */, 0, 0); };
-					again.Start();
-				};
-				timer.Start();
-				guard.Start();
-
-				System.Threading.ThreadExceptionEventHandler failed = (s, e) => _errors.Add(e.Exception);
-				Application.ThreadException += failed;
-				Application.EnableVisualStyles();
-				main = new MainFrameForm();
-				try
-				{
-					Application.Run(main);
-				}
-				finally
-				{
-					Application.ThreadException -= failed;
-					if (quit != null) quit.Dispose();
-					// This window's refresh timer would otherwise tick in the next test's message loop.
-					var refresh = Get<Timer>(main, "_tmRefreshBGAnalyze");
-					if (refresh != null) refresh.Dispose();
-					if (!main.IsDisposed) main.Dispose();
-					foreach (Timer t in _timers) t.Dispose();
-					_timers.Clear();
-					guard.Stop();
-					typeof(MainFrameForm).GetMethod("StopWorkerThreads", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(main, null);
-				}
-			}
-			if (_errors.Count > 0) throw new AggregateException(_errors);
-			Assert.True(done, "the main window was shown");
-		}
-
-		/// <summary>Answers the next visible form that the predicate picks, from a timer; a failure is kept and closes it.</summary>
-		void WhenOpened(Func<Form, bool> pick, Action<Form> answer)
-		{
-			var timer = new Timer { Interval = 50 };
-			_timers.Add(timer);
-			timer.Tick += delegate
-			{
-				Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && pick(f));
-				if (form == null) return;
-				timer.Stop();
-				timer.Dispose();
-				try { answer(form); }
-				catch (Exception ex) { _errors.Add(ex); form.Close(); }
-			};
-			timer.Start();
-		}
-
-		/// <summary>Presses the button of that text on the next message box and keeps the box's text in said.</summary>
-		void Answer(string button, List<string> said = null)
-		{
-			WhenOpened(f => f.GetType().Name == "MessageBoxForm", f =>
-			{
-				if (said != null) said.Add(Get<string>(f, "msgbox_text"));
-				All(f).OfType<Button>().First(b => b.Text == button).PerformClick();
-			});
+			if (_firstRun == null) base.FirstRun(prompt);
+			else _firstRun(prompt);
 		}
 
 		/// <summary>Notes whether a form of that type was open and visible when the message loops dispatched a message.</summary>
@@ -202,44 +87,6 @@ namespace Zalnodor.Tests
 				Seen |= Application.OpenForms.OfType<T>().Any(f => f.Visible);
 				return false;
 			}
-		}
-
-		static IEnumerable<Control> All(Control parent)
-		{
-			foreach (Control c in parent.Controls)
-			{
-				yield return c;
-				foreach (Control child in All(c)) yield return child;
-			}
-		}
-
-		static T Get<T>(object owner, string field)
-		{
-			for (Type t = owner.GetType(); t != null; t = t.BaseType)
-			{
-				FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-				if (f != null) return (T)f.GetValue(owner);
-			}
-			throw new MissingFieldException(owner.GetType().Name, field);
-		}
-
-		static object Call(object owner, string method, params object[] args)
-		{
-			MethodInfo m = owner.GetType().GetMethods(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
-				.Single(x => x.Name == method && x.GetParameters().Length == args.Length);
-			try { return m.Invoke(owner, args); }
-			catch (TargetInvocationException ex) { throw ex.InnerException; }
-		}
-
-		/// <summary>A static property of an internal class of the program (its settings and resources).</summary>
-		static object Internal(string type, string property)
-		{
-			return typeof(MainFrameForm).Assembly.GetType(type).GetProperty(property, BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).GetValue(null, null);
-		}
-
-		static System.Configuration.ApplicationSettingsBase Settings
-		{
-			get { return (System.Configuration.ApplicationSettingsBase)Internal("Zalnodor.Properties.Settings", "Default"); }
 		}
 
 		static ToolStripItem Item(MainFrameForm main, string name)
@@ -404,16 +251,6 @@ namespace Zalnodor.Tests
 			return playlist;
 		}
 
-		/// <summary>Runs the message loop for a while, with the idle time that Mono's DoEvents leaves out.</summary>
-		static void Pump(int ms)
-		{
-			for (DateTime end = DateTime.Now.AddMilliseconds(ms); DateTime.Now < end; System.Threading.Thread.Sleep(20))
-			{
-				Application.DoEvents();
-				typeof(Application).GetMethod("RaiseIdle", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Invoke(null, new object[] { EventArgs.Empty });
-			}
-		}
-
 		/// <summary>Drags files from the file manager over the middle of an area of a control and drops them if it accepts them.</summary>
 		static DragDropEffects DropOn(Control target, Rectangle area, params string[] files)
 		{
@@ -431,12 +268,11 @@ namespace Zalnodor.Tests
 			string watched = Path.Combine(_home, "watched");
 			Directory.CreateDirectory(watched);
 			File.Copy(Song("rock/one.mp3"), Path.Combine(watched, "one.mp3"));
-			var said = new List<string>();
 			try
 			{
 				RunMain(main =>
 				{
-					Answer("OK", said);
+					Answer("OK");
 					((ToolStripMenuItem)Item(main, "mainMenu_ToolMenu_UpdateLibrary")).PerformClick();
 					Assert.Empty(Files());
 
@@ -446,7 +282,7 @@ namespace Zalnodor.Tests
 					Assert.Equal(new[] { "one.mp3" }, Files());
 					Settings["EnableStartupFolderWatching"] = true;
 				});
-				Assert.Contains((string)Internal("Zalnodor.Properties.Resources", "String_WatchedFolderIsNotSet"), said.Single());
+				Assert.Contains(Text("String_WatchedFolderIsNotSet"), _messages.First());
 
 				Directory.CreateDirectory(Path.Combine(watched, "sub"));
 				File.Copy(Song("rock/sub/two.flac"), Path.Combine(watched, "sub", "two.flac"));

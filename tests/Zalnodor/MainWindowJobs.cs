@@ -53,7 +53,7 @@ namespace Zalnodor.Tests
 			_settings = Settings.Properties.Cast<System.Configuration.SettingsProperty>().ToDictionary(p => p.Name, p => Settings[p.Name]);
 		}
 
-		public void Dispose()
+		public virtual void Dispose()
 		{
 			foreach (var setting in _settings) Settings[setting.Key] = setting.Value;
 			Settings.Save();
@@ -68,8 +68,14 @@ namespace Zalnodor.Tests
 		{
 		}
 
+		/// <summary>Answers the first-run prompt (the folder scan offered at the first start): No.</summary>
+		protected virtual void FirstRun(ConfirmStartupFileImportForm prompt)
+		{
+			prompt.DialogResult = DialogResult.No;
+		}
+
 		/// <summary>
-		/// Runs the main window as Program.Main does, answers the first-run prompt with No, runs Prepare and the job from
+		/// Runs the main window as Program.Main does, answers the first-run prompt (FirstRun), runs Prepare and the job from
 		/// the message loop and closes the window; fails with what went wrong in the loop and the dialogs not seen.
 		/// </summary>
 		protected void RunMain(Action<MainFrameForm> job)
@@ -77,6 +83,7 @@ namespace Zalnodor.Tests
 			MainFrameForm main = null;
 			int quiet = 0, closed = 0;
 			bool done = false;
+			var prompted = new HashSet<Form>();
 			var guard = new Timer { Interval = 90000 };
 			guard.Tick += delegate
 			{
@@ -95,12 +102,12 @@ namespace Zalnodor.Tests
 				{
 					var others = Application.OpenForms.Cast<Form>().Where(f => f != main && f.Visible).ToArray();
 					foreach (Form form in others)
-						if (form is ConfirmStartupFileImportForm) form.DialogResult = DialogResult.No;
+						if (form is ConfirmStartupFileImportForm && prompted.Add(form)) FirstRun((ConfirmStartupFileImportForm)form);
 					quiet = others.Length == 0 && main != null && main.Visible ? quiet + 1 : 0;
 					// A loop of the program's own (Application.DoEvents) that ran the job takes the quit message of the
 					// closed window with it: asked again (each second) until the window's loop ends.
 					if (done && main.IsDisposed && ++closed % 5 == 0) Application.ExitThread();
-					if (quiet < 3 || done) return;
+					if (quiet < 5 || done) return;
 					done = true;
 					try
 					{

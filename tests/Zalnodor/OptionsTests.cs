@@ -20,48 +20,20 @@ namespace Zalnodor.Tests
 	/// makes it (MainFrameForm under Xvfb, in an empty home), through the main window's menus and tool bar.
 	/// What is stored is read back from the saved settings (Settings.Reload) and the library database.
 	/// </summary>
-	public class OptionsTests : IDisposable
+	public class OptionsTests : MainWindowJobs
 	{
-		/// <summary>The program's Properties.Settings.Default (internal to it).</summary>
-		static readonly ApplicationSettingsBase Settings = (ApplicationSettingsBase)typeof(MainFrameForm).Assembly
-			.GetType("Zalnodor.Properties.Settings").GetProperty("Default").GetValue(null, null);
-
-		readonly string _home = Path.Combine(Path.GetTempPath(), "zal-opt-" + Guid.NewGuid().ToString("N"));
-		readonly Dictionary<string, object> _saved = new Dictionary<string, object>();
-		readonly List<Exception> _errors = new List<Exception>();
 		readonly List<string> _opened = new List<string>();
-		readonly List<Timer> _waiting = new List<Timer>();
 
-		public OptionsTests()
+		public OptionsTests() : base("opt")
 		{
-			Directory.CreateDirectory(_home);
-			Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(_home, "data"));
-			Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(_home, "config"));
-			Environment.SetEnvironmentVariable("ZALNODOR_DRIVES", Path.Combine(_home, "drives"));
 			Environment.SetEnvironmentVariable("ZALNODOR_OPENED", OpenedLog);
 			// The browser stand-in (stubs/Browser/xdg-open) first on PATH, as in the README's start command.
 			string browser = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(OptionsTests).Assembly.Location), "../../../../stubs/Browser"));
 			string path = Environment.GetEnvironmentVariable("PATH");
 			if (!path.StartsWith(browser + ":")) Environment.SetEnvironmentVariable("PATH", browser + ":" + path);
-			ExceptionLog.FilePath = Path.Combine(_home, "solbetor_exception_log.txt");
-			foreach (SettingsProperty p in Settings.Properties)
-				_saved[p.Name] = Settings[p.Name];
-		}
-
-		public void Dispose()
-		{
-			foreach (var kv in _saved)
-				if (!Settings.Properties[kv.Key].IsReadOnly) Settings[kv.Key] = kv.Value;
-			Settings.Save();
-			if (Directory.Exists(_home)) Directory.Delete(_home, true);
 		}
 
 		string OpenedLog { get { return Path.Combine(_home, "opened.txt"); } }
-
-		static string DbPath
-		{
-			get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "JVCZALNODOR_Corporation", "SOLRITO4", "zalnodor.db"); }
-		}
 
 		/// <summary>Saves the settings a test starts from, so that the program's start reads them.</summary>
 		static void Start(string name, object value)
@@ -78,74 +50,26 @@ namespace Zalnodor.Tests
 		}
 
 		/// <summary>
-		/// Runs the main window as Program.Main does, answers the first-run import prompt with No (and any
-		/// form as answer does), and once the window has been up and quiet for a second runs the job from its
-		/// message loop, then closes it. Every form that opens on the way is named in _opened.
+		/// Runs the main window (MainWindowJobs.RunMain). Every form that opens on the way is named in _opened and
+		/// answered by answer, from a timer of its own: the window's timer runs the job and doesn't tick meanwhile.
 		/// </summary>
 		void RunMain(Action<MainFrameForm> job, Action<Form> answer = null)
 		{
-			MainFrameForm main = null;
-			int quiet = 0;
-			bool done = false;
 			var seen = new HashSet<Form>();
-			var guard = new Timer { Interval = 60000 };
-			guard.Tick += delegate
-			{
-				guard.Stop();
-				_errors.Add(new TimeoutException("the main window did not close; open: " + string.Join(", ",
-					Application.OpenForms.Cast<Form>().Select(f => f.GetType().Name + " '" + f.Text + "'"))));
-				foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f != main && f.Modal).ToArray()) f.Close();
-				if (main != null) main.Close();
-			};
 			using (var watch = new Timer { Interval = 100 })
-			using (var timer = new Timer { Interval = 200 })
 			{
 				watch.Tick += delegate
 				{
-					foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f != main && f.Visible).ToArray())
+					foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => !(f is MainFrameForm) && f.Visible).ToArray())
 					{
 						if (!seen.Add(form)) continue;
 						_opened.Add(form.GetType().Name);
-						if (form is ConfirmStartupFileImportForm) form.DialogResult = DialogResult.No;
-						else if (answer != null) answer(form);
+						if (!(form is ConfirmStartupFileImportForm) && answer != null) answer(form);
 					}
 				};
-				timer.Tick += delegate
-				{
-					bool others = Application.OpenForms.Cast<Form>().Any(f => f != main && f.Visible);
-					quiet = !others && main != null && main.Visible ? quiet + 1 : 0;
-					if (quiet < 5 || done) return;
-					done = true;
-					timer.Stop();
-					try { job(main); }
-					catch (Exception ex) { _errors.Add(ex); }
-					main.Close();
-				};
 				watch.Start();
-				timer.Start();
-				guard.Start();
-
-				Application.EnableVisualStyles();
-				main = new MainFrameForm();
-				try
-				{
-					Application.Run(main);
-				}
-				finally
-				{
-					guard.Stop();
-					guard.Dispose();
-					typeof(MainFrameForm).GetMethod("StopWorkerThreads", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(main, null);
-					// Nothing of this start is left for the next test: unanswered waits, and windows
-					// an exception out of the message loop left open.
-					foreach (Timer t in _waiting) t.Dispose();
-					_waiting.Clear();
-					foreach (Form f in Application.OpenForms.Cast<Form>().Reverse().ToArray()) f.Dispose();
-					main.Dispose();
-				}
+				base.RunMain(job);
 			}
-			if (_errors.Count > 0) throw new AggregateException(_errors);
-			Assert.True(done, "the main window was shown");
 		}
 
 		/// <summary>Answers a message box with the button of that text (Mono's MessageBoxForm).</summary>
@@ -157,33 +81,6 @@ namespace Zalnodor.Tests
 		static bool IsMessageBox(Form form)
 		{
 			return form.GetType().Name == "MessageBoxForm";
-		}
-
-		/// <summary>Answers the next visible form that the predicate picks, from a timer; a failure is kept and closes it.</summary>
-		void WhenOpened(Func<Form, bool> pick, Action<Form> answer)
-		{
-			var timer = new Timer { Interval = 50 };
-			_waiting.Add(timer);
-			timer.Tick += delegate
-			{
-				Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && pick(f));
-				if (form == null) return;
-				timer.Stop();
-				timer.Dispose();
-				try { answer(form); }
-				catch (Exception ex) { _errors.Add(ex); form.Close(); }
-			};
-			timer.Start();
-		}
-
-		static T Get<T>(object owner, string field)
-		{
-			for (Type t = owner.GetType(); t != null; t = t.BaseType)
-			{
-				FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-				if (f != null) return (T)f.GetValue(owner);
-			}
-			throw new MissingFieldException(owner.GetType().Name, field);
 		}
 
 		static void Click(Form form, string button)

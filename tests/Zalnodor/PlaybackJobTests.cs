@@ -20,25 +20,16 @@ namespace Zalnodor.Tests
     /// Playback and analysis from the main window (issue 19): MainFrameForm run as Program.Main runs it, in an
     /// empty home, on songs made with sox, flac and lame and imported through the program's own import.
     /// </summary>
-    public class PlaybackJobTests : IDisposable
+    public class PlaybackJobTests : MainWindowJobs
     {
         private static readonly string Songs = MakeSongs();
 
-        private readonly string _home = Path.Combine(Path.GetTempPath(), "zal-play-" + Guid.NewGuid().ToString("N"));
-        private readonly List<Exception> _errors = new List<Exception>();
+        /// <summary>The songs the next start imports, and the answer to its "analyze?" question.</summary>
+        private string[] _songs;
+        private string _analyze;
 
-        public PlaybackJobTests()
+        public PlaybackJobTests() : base("play")
         {
-            Directory.CreateDirectory(_home);
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(_home, "data"));
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(_home, "config"));
-            Environment.SetEnvironmentVariable("ZALNODOR_DRIVES", Path.Combine(_home, "drives"));
-            ExceptionLog.FilePath = Path.Combine(_home, "solbetor_exception_log.txt");
-        }
-
-        public void Dispose()
-        {
-            if (Directory.Exists(_home)) Directory.Delete(_home, true);
         }
 
         /// <summary>
@@ -65,120 +56,34 @@ namespace Zalnodor.Tests
             return dir;
         }
 
-        private static void Run(string dir, string file, string args)
-        {
-            Process p = Process.Start(new ProcessStartInfo(file, args) { WorkingDirectory = dir, UseShellExecute = false });
-            p.WaitForExit();
-            Assert.Equal(0, p.ExitCode);
-        }
-
-        private static string DbPath
-        {
-            get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "JVCZALNODOR_Corporation", "SOLRITO4", "zalnodor.db"); }
-        }
-
         /// <summary>
-        /// Runs the main window as Program.Main does; with songs given, answers the first-run prompt with No and
-        /// imports them by a drop on the song grid, answering "analyze?" with analyze.
-        /// Then runs the job from the message loop and closes the window.
+        /// Runs the main window (MainWindowJobs.RunMain); with songs given, imports them by a drop on the song grid,
+        /// answering "analyze?" with analyze. A new process starts with no song in the player panel (static state).
         /// </summary>
         private void RunMain(string[] songs, string analyze, Action<MainFrameForm> job)
         {
-            MainFrameForm main = null;
-            int quiet = 0;
-            bool done = false;
-            var guard = new System.Windows.Forms.Timer { Interval = 120000 };
-            guard.Tick += delegate
+            _songs = songs;
+            _analyze = analyze;
+            typeof(MainFrameForm).Assembly.GetType("Zalnodor.PlayerPanelInfo").GetProperty("SongID").SetValue(null, null);
+            try
             {
-                guard.Stop();
-                _errors.Add(new TimeoutException("the main window did not close"));
-                foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f != main && f.Modal).ToArray()) f.Close();
-                if (main != null) main.Close();
-            };
-            using (var timer = new System.Windows.Forms.Timer { Interval = 200 })
+                RunMain(job);
+            }
+            finally
             {
-                timer.Tick += delegate
-                {
-                    var others = Application.OpenForms.Cast<Form>().Where(f => f != main && f.Visible).ToArray();
-                    foreach (Form form in others)
-                        if (form is ConfirmStartupFileImportForm) form.DialogResult = DialogResult.No;
-                    quiet = others.Length == 0 && main != null && main.Visible ? quiet + 1 : 0;
-                    if (quiet < 3 || done) return;
-                    done = true;
-                    timer.Stop();
-                    try
-                    {
-                        if (songs != null)
-                        {
-                            Answer(analyze);
-                            // dropped from the file manager onto the song grid
-                            var drop = new DataObject(DataFormats.FileDrop, songs);
-                            Call(Grid(main), "OnDragDrop", new DragEventArgs(drop, 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy));
-                        }
-                        job(main);
-                    }
-                    catch (Exception ex) { _errors.Add(ex); }
-                    main.Close();
-                };
-                timer.Start();
-                guard.Start();
-
-                // a new process starts with no song in the player panel (static state, left by earlier tests)
                 typeof(MainFrameForm).Assembly.GetType("Zalnodor.PlayerPanelInfo").GetProperty("SongID").SetValue(null, null);
-                Application.EnableVisualStyles();
-                main = new MainFrameForm();
-                try
-                {
-                    Application.Run(main);
-                }
-                finally
-                {
-                    guard.Stop();
-                    typeof(MainFrameForm).GetMethod("StopWorkerThreads", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(main, null);
-                    // the process would end here: the window's refresh timer must not tick into the next test's message loop
-                    var refresh = Get<System.Windows.Forms.Timer>(main, "_tmRefreshBGAnalyze");
-                    if (refresh != null) refresh.Stop();
-                    typeof(MainFrameForm).Assembly.GetType("Zalnodor.PlayerPanelInfo").GetProperty("SongID").SetValue(null, null);
-                }
             }
-            if (_errors.Count > 0) throw new AggregateException(_errors);
-            Assert.True(done, "the main window was shown");
         }
 
-        /// <summary>Presses the button of that text on the next message box.</summary>
-        private void Answer(string button)
+        protected override void Prepare(MainFrameForm main)
         {
-            var timer = new System.Windows.Forms.Timer { Interval = 50 };
-            timer.Tick += delegate
+            if (_songs != null)
             {
-                Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.GetType().Name == "MessageBoxForm");
-                if (form == null) return;
-                timer.Stop();
-                timer.Dispose();
-                try { form.Controls.OfType<Button>().First(b => b.Text == button).PerformClick(); }
-                catch (Exception ex) { _errors.Add(ex); form.Close(); }
-            };
-            timer.Start();
-        }
-
-        private static T Get<T>(object owner, string field)
-        {
-            for (Type t = owner.GetType(); t != null; t = t.BaseType)
-            {
-                FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-                if (f != null) return (T)f.GetValue(owner);
+                Answer(_analyze);
+                // dropped from the file manager onto the song grid
+                var drop = new DataObject(DataFormats.FileDrop, _songs);
+                Call(Grid(main), "OnDragDrop", new DragEventArgs(drop, 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy));
             }
-            throw new MissingFieldException(owner.GetType().Name, field);
-        }
-
-        private static object Call(object owner, string method, params object[] args)
-        {
-            MethodInfo m = null;
-            for (Type t = owner.GetType(); m == null && t != null; t = t.BaseType)
-                m = t.GetMethods(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly)
-                    .SingleOrDefault(x => x.Name == method && x.GetParameters().Length == args.Length);
-            try { return m.Invoke(owner, args); }
-            catch (TargetInvocationException ex) { throw ex.InnerException; }
         }
 
         /// <summary>Pumps the message loop until the condition holds or the time is up.</summary>
@@ -192,20 +97,6 @@ namespace Zalnodor.Tests
                 Thread.Sleep(10);
             }
             return true;
-        }
-
-        private static void Pump(int milliseconds) { WaitFor(() => false, milliseconds); }
-
-        /// <summary>
-        /// Runs a test that restarts the program with the settings it saved, then puts back the settings this process had,
-        /// so that later tests start from them.
-        /// </summary>
-        private static void KeepingSettings(Action<System.Configuration.ApplicationSettingsBase> test)
-        {
-            var settings = (System.Configuration.ApplicationSettingsBase)typeof(MainFrameForm).Assembly.GetType("Zalnodor.Properties.Settings").GetProperty("Default").GetValue(null);
-            var values = settings.Properties.Cast<System.Configuration.SettingsProperty>().ToDictionary(p => p.Name, p => settings[p.Name]);
-            try { test(settings); }
-            finally { foreach (var v in values) settings[v.Key] = v.Value; }
         }
 
         /// <summary>A left click on a control, as the mouse gives it (down, then up).</summary>
@@ -341,27 +232,24 @@ namespace Zalnodor.Tests
         [Fact]
         public void TheVolumeIsKeptAfterARestart()
         {
-            KeepingSettings(settings =>
+            int start = 0;
+            RunMain(new[] { Song("3.flac") }, "No", main =>
             {
-                int start = 0;
-                RunMain(new[] { Song("3.flac") }, "No", main =>
-                {
-                    start = Panel(main).Volume.NowVolumeValue;
-                    Select(Grid(main), 0);
-                    PlayMenu(main, "mainMenu_PlayMenu_Play");
-                    Assert.Equal(start, Player(main).Volume);
-                    PlayMenu(main, "mainMenu_PlayMenu_VolumeDown");
-                    PlayMenu(main, "mainMenu_PlayMenu_VolumeDown");
-                    PlayMenu(main, "mainMenu_PlayMenu_VolumeDown");
-                    PlayMenu(main, "mainMenu_PlayMenu_VolumeUp");
-                    Assert.Equal(start - 10, Panel(main).Volume.NowVolumeValue);
-                    Assert.Equal(start - 10, Player(main).Volume);
-                    PlayMenu(main, "mainMenu_PlayMenu_VolumeMute");
-                    Assert.True(Player(main).VolumeMute);
-                });
-                settings.Reload();	// as the next start reads them
-                RunMain(null, null, main => Assert.Equal(start - 10, Panel(main).Volume.NowVolumeValue));
+                start = Panel(main).Volume.NowVolumeValue;
+                Select(Grid(main), 0);
+                PlayMenu(main, "mainMenu_PlayMenu_Play");
+                Assert.Equal(start, Player(main).Volume);
+                PlayMenu(main, "mainMenu_PlayMenu_VolumeDown");
+                PlayMenu(main, "mainMenu_PlayMenu_VolumeDown");
+                PlayMenu(main, "mainMenu_PlayMenu_VolumeDown");
+                PlayMenu(main, "mainMenu_PlayMenu_VolumeUp");
+                Assert.Equal(start - 10, Panel(main).Volume.NowVolumeValue);
+                Assert.Equal(start - 10, Player(main).Volume);
+                PlayMenu(main, "mainMenu_PlayMenu_VolumeMute");
+                Assert.True(Player(main).VolumeMute);
             });
+            Settings.Reload();	// as the next start reads them
+            RunMain(null, null, main => Assert.Equal(start - 10, Panel(main).Volume.NowVolumeValue));
         }
 
         /// <summary>The climax mark dragged on the time bar is stored for the song; its context menu's Undo removes it.</summary>
@@ -467,18 +355,15 @@ namespace Zalnodor.Tests
         {
             const string Analysed = "SELECT * FROM T_SONGATT WHERE ATT_ID=1001 AND ATT_SUB_ID=0 AND INT_VALUE4=2";
             Func<MainFrameForm, Control> button = main => Get<AppFileListBrowsePanel>(main, "filelist").ButtonBackgroundAnalysisSetting;
-            KeepingSettings(settings =>
+            RunMain(null, null, main => Click(button(main), 5, 5));
+            Settings.Reload();	// as the next start reads them
+            Assert.Equal(0, Settings["BackAnalysisSetting"]);
+            RunMain(new[] { Song("4.flac") }, "No", main =>
             {
-                RunMain(null, null, main => Click(button(main), 5, 5));
-                settings.Reload();	// as the next start reads them
-                Assert.Equal(0, settings["BackAnalysisSetting"]);
-                RunMain(new[] { Song("4.flac") }, "No", main =>
-                {
-                    Pump(3000);
-                    Assert.Empty(Query(Analysed));
-                    Click(button(main), 5, 5);
-                    Assert.True(WaitFor(() => Query(Analysed).Count == 1, 20000), "not analysed after switching on");
-                });
+                Pump(3000);
+                Assert.Empty(Query(Analysed));
+                Click(button(main), 5, 5);
+                Assert.True(WaitFor(() => Query(Analysed).Count == 1, 20000), "not analysed after switching on");
             });
         }
     }
