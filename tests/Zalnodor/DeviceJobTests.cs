@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Data.SQLite;
 using System.Diagnostics;
 using System.Drawing;
 using System.IO;
@@ -56,10 +55,7 @@ namespace Zalnodor.Tests
 		/// <summary>Imports the songs and the video (as File › import runs it) and registers the player's drive E: through its registration wizard.</summary>
 		protected override void Prepare(MainFrameForm main)
 		{
-			// Background analysis switched off by its button (it would change the songs at random moments).
-			var analysis = Get<Zalnodor.AppControls.AppFileListBrowsePanel>(main, "filelist").ButtonBackgroundAnalysisSetting;
-			if (!Get<Zalnodor.Music.Analyze.BackgroundAnalyze>(main, "_backgroundAnalyzeModule").IsSusspend)
-				typeof(Control).GetMethod("OnMouseUp", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(analysis, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0) });
+			AnalysisOff(main);
 			Answer("No");	// "analyze the imported songs now?"
 			Call(main, "FileImportExecute", Directory.GetFiles(Songs), false, 0u, "");
 			_target = Register(main, "E:", "Player", "11JJN");
@@ -137,28 +133,6 @@ namespace Zalnodor.Tests
 				if (DateTime.Now > end) throw new TimeoutException();
 				Pump(100);
 			}
-		}
-
-		/// <summary>Rows of a query on the library database the program left.</summary>
-		List<object[]> Query(string sql)
-		{
-			var rows = new List<object[]>();
-			using (var con = new SQLiteConnection("data source=" + DbPath))
-			{
-				con.Open();
-				using (var cmd = new SQLiteCommand(sql, con))
-				{
-					cmd.Parameters.AddWithValue("@t", (long)_target);
-					using (var r = cmd.ExecuteReader())
-						while (r.Read())
-						{
-							var row = new object[r.FieldCount];
-							r.GetValues(row);
-							rows.Add(row);
-						}
-				}
-			}
-			return rows;
 		}
 
 		/// <summary>Names of the songs the library database marks as synchronized.</summary>
@@ -328,22 +302,6 @@ namespace Zalnodor.Tests
 			return new Uri(config.SelectSingleNode("//setting[@name='SerialCertificateSite']/value").InnerText);
 		}
 
-		/// <summary>Answers the licence check with a model and serial, then its refusal, then cancels it.</summary>
-		void AnswerLicenceCheck()
-		{
-			WhenOpened(f => f is SerialCheckForm, f =>
-			{
-				f.Controls["txtModel"].Text = "SOLBETOR-VX4";
-				f.Controls["txtSerial"].Text = "1234-5678-9012";
-				WhenOpened(b => b.GetType().Name == "MessageBoxForm", b =>
-				{
-					b.Controls.OfType<Button>().First().PerformClick();
-					((Button)f.Controls["buttonCancel"]).PerformClick();
-				}, "the refusal");
-				((Button)f.Controls["buttonOk"]).PerformClick();
-			}, "the licence check");
-		}
-
 		[Fact]
 		public void FlashUpdate_PendingKeepsTheRequest_UpdateStopsAtTheLicenceCheck_DeleteRemovesIt()
 		{
@@ -386,7 +344,7 @@ namespace Zalnodor.Tests
 			Assert.Equal(1, requests);
 			Assert.Equal(new[] { Text("String_Message_SerialCertification_NG") }, _messages.Skip(1));
 			Assert.NotEqual(11, Convert.ToInt32(Settings["SerialCertificateDone"]) % 13);
-			Assert.Single(Query("SELECT TARGET_ID FROM T_TARGET WHERE TARGET_ID=@t"));
+			Assert.Single(Query("SELECT TARGET_ID FROM T_TARGET WHERE TARGET_ID=@p0", (long)_target));
 		}
 
 		[Fact]

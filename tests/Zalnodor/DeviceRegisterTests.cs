@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Data.SQLite;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -112,24 +111,6 @@ namespace Zalnodor.Tests
 			var target = Tree(main).FindNode(n => n.Type == IxdavoLibraryTargetTreeViewNodeType.Target && n.Text == name);
 			Assert.NotNull(target);
 			return target.TargetID;
-		}
-
-		List<object[]> Query(string sql)
-		{
-			var rows = new List<object[]>();
-			using (var con = new SQLiteConnection("data source=" + DbPath))
-			{
-				con.Open();
-				using (var cmd = new SQLiteCommand(sql, con))
-				using (var r = cmd.ExecuteReader())
-					while (r.Read())
-					{
-						var row = new object[r.FieldCount];
-						r.GetValues(row);
-						rows.Add(row);
-					}
-			}
-			return rows;
 		}
 
 		ITargetDevice ReadSettings()

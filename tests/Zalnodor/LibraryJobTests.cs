@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Data.SQLite;
 using System.Diagnostics;
 using System.Drawing;
 using System.IO;
@@ -114,25 +113,6 @@ namespace Zalnodor.Tests
 			UserSettingEnableFileType types = settings.LoadFileSettingInfo();
 			types.EnableWAV = false;
 			settings.SaveFileSettingInfo(types);
-		}
-
-		/// <summary>Rows of a query on the library database the program left.</summary>
-		static List<object[]> Query(string sql)
-		{
-			var rows = new List<object[]>();
-			using (var con = new SQLiteConnection("data source=" + DbPath))
-			{
-				con.Open();
-				using (var cmd = new SQLiteCommand(sql, con))
-				using (var r = cmd.ExecuteReader())
-					while (r.Read())
-					{
-						var row = new object[r.FieldCount];
-						r.GetValues(row);
-						rows.Add(row);
-					}
-			}
-			return rows;
 		}
 
 		static List<string> Files()

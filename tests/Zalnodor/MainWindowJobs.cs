@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data.SQLite;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -241,6 +242,52 @@ namespace Zalnodor.Tests
 		protected static string DbPath
 		{
 			get { return Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + @"\JVCZALNODOR_Corporation\SOLRITO4\zalnodor.db"; }
+		}
+
+		/// <summary>Rows of a query on the library database the program left; the values are its parameters @p0, @p1, ...</summary>
+		protected static List<object[]> Query(string sql, params object[] values)
+		{
+			var rows = new List<object[]>();
+			using (var con = new SQLiteConnection("data source=" + DbPath))
+			{
+				con.Open();
+				using (var cmd = new SQLiteCommand(sql, con))
+				{
+					for (int i = 0; i < values.Length; i++) cmd.Parameters.AddWithValue("@p" + i, values[i]);
+					using (var r = cmd.ExecuteReader())
+						while (r.Read())
+						{
+							var row = new object[r.FieldCount];
+							r.GetValues(row);
+							rows.Add(row);
+						}
+				}
+			}
+			return rows;
+		}
+
+		/// <summary>Switches background analysis off by its button (it would change the songs at random moments).</summary>
+		protected static void AnalysisOff(MainFrameForm main)
+		{
+			var analysis = Get<Zalnodor.AppControls.AppFileListBrowsePanel>(main, "filelist").ButtonBackgroundAnalysisSetting;
+			if (!Get<Zalnodor.Music.Analyze.BackgroundAnalyze>(main, "_backgroundAnalyzeModule").IsSusspend)
+				typeof(Control).GetMethod("OnMouseUp", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(analysis, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0) });
+		}
+
+		/// <summary>Answers the licence check with a model and serial, then its refusal, then cancels it.</summary>
+		protected void AnswerLicenceCheck()
+		{
+			WhenOpened(f => f is SerialCheckForm, f =>
+			{
+				f.Controls["txtModel"].Text = "SOLBETOR-VX4";
+				f.Controls["txtSerial"].Text = "1234-5678-9012";
+				WhenOpened(b => b.GetType().Name == "MessageBoxForm", b =>
+				{
+					b.Controls.OfType<Button>().First().PerformClick();
+					((Button)f.Controls["buttonCancel"]).PerformClick();
+				}, "the refusal");
+				((Button)f.Controls["buttonOk"]).PerformClick();
+			}, "the licence check");
 		}
 
 		/// <summary>Runs a tool that makes the test songs, in that folder.</summary>

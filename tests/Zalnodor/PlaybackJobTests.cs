@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Data.SQLite;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -114,28 +113,6 @@ namespace Zalnodor.Tests
         private static string Playing(MainFrameForm main)
         {
             return (string)typeof(MainFrameForm).Assembly.GetType("Zalnodor.PlayerPanelInfo").GetProperty("FilePath").GetValue(null);
-        }
-
-        /// <summary>Rows of a query on the library database the program left.</summary>
-        private static List<object[]> Query(string sql, params object[] values)
-        {
-            var rows = new List<object[]>();
-            using (var con = new SQLiteConnection("data source=" + DbPath))
-            {
-                con.Open();
-                using (var cmd = new SQLiteCommand(sql, con))
-                {
-                    for (int i = 0; i < values.Length; i++) cmd.Parameters.AddWithValue("@p" + i, values[i]);
-                    using (var r = cmd.ExecuteReader())
-                        while (r.Read())
-                        {
-                            var row = new object[r.FieldCount];
-                            r.GetValues(row);
-                            rows.Add(row);
-                        }
-                }
-            }
-            return rows;
         }
 
         private static IxdavoPlayTimeBar TimeBar(MainFrameForm main) { return Get<AppPlayerViewPanel>(main, "playerView").TimeBar; }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Data.SQLite;
 using System.Diagnostics;
 using System.Drawing;
 using System.IO;
@@ -58,11 +57,7 @@ namespace Zalnodor.Tests
 		/// <summary>Imports the songs (File › import, as FileImportExecute runs it) and registers the player's drive E: through its registration wizard.</summary>
 		protected override void Prepare(MainFrameForm main)
 		{
-			// Background analysis switched off by its button (these jobs don't need it, and it would change the songs
-			// at random moments).
-			var analysis = Get<Zalnodor.AppControls.AppFileListBrowsePanel>(main, "filelist").ButtonBackgroundAnalysisSetting;
-			if (!Get<Zalnodor.Music.Analyze.BackgroundAnalyze>(main, "_backgroundAnalyzeModule").IsSusspend)
-				typeof(Control).GetMethod("OnMouseUp", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(analysis, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0) });
+			AnalysisOff(main);	// these jobs don't need it
 			Answer("No");	// "analyze the imported songs now?"
 			Call(main, "FileImportExecute", Directory.GetFiles(Songs), false, 0u, "");
 			_target = Register(main, "E:", "Player");
@@ -85,31 +80,9 @@ namespace Zalnodor.Tests
 			return Tree(main).FindNode(n => n.Type == IxdavoLibraryTargetTreeViewNodeType.Target && n.Text == name).TargetID;
 		}
 
-		/// <summary>Rows of a query on the library database the program left.</summary>
-		List<object[]> Query(string sql)
-		{
-			var rows = new List<object[]>();
-			using (var con = new SQLiteConnection("data source=" + DbPath))
-			{
-				con.Open();
-				using (var cmd = new SQLiteCommand(sql, con))
-				{
-					cmd.Parameters.AddWithValue("@t", (long)_target);
-					using (var r = cmd.ExecuteReader())
-						while (r.Read())
-						{
-							var row = new object[r.FieldCount];
-							r.GetValues(row);
-							rows.Add(row);
-						}
-				}
-			}
-			return rows;
-		}
-
 		List<string> Playlists()
 		{
-			return Query("SELECT PLAYLIST_NAME FROM T_PLAYLIST WHERE TARGET_ID=@t ORDER BY PLAYLIST_NAME").Select(r => (string)r[0]).ToList();
+			return Query("SELECT PLAYLIST_NAME FROM T_PLAYLIST WHERE TARGET_ID=@p0 ORDER BY PLAYLIST_NAME", (long)_target).Select(r => (string)r[0]).ToList();
 		}
 
 		/// <summary>Selects a node of the library tree and lets its delayed selection event run.</summary>
@@ -137,7 +110,7 @@ namespace Zalnodor.Tests
 		List<string> SongsOf(string playlist)
 		{
 			return Query("SELECT m.SONG_NAME FROM T_PLAYLIST_SONG s JOIN T_PLAYLIST p ON p.PLAYLIST_ID=s.PLAYLIST_ID AND p.TARGET_ID=s.TARGET_ID " +
-				"JOIN T_SONG_MASTER m ON m.SONG_ID=s.SONG_ID WHERE p.TARGET_ID=@t AND p.PLAYLIST_NAME='" + playlist.Replace("'", "''") + "' ORDER BY s.PLAYLIST_NO")
+				"JOIN T_SONG_MASTER m ON m.SONG_ID=s.SONG_ID WHERE p.TARGET_ID=@p0 AND p.PLAYLIST_NAME=@p1 ORDER BY s.PLAYLIST_NO", (long)_target, playlist)
 				.Select(r => (string)r[0]).ToList();
 		}
 
@@ -177,7 +150,7 @@ namespace Zalnodor.Tests
 			Assert.Contains("New playlist(3)", names);
 			Assert.DoesNotContain("New playlist(4)", names);
 			Assert.Equal(new[] { "New video playlist", "New video playlist(1)" },
-				Query("SELECT p.PLAYLIST_NAME FROM T_PLAYLIST p JOIN T_PLAYLISTATT a ON a.PLAYLIST_ID=p.PLAYLIST_ID WHERE p.TARGET_ID=@t AND a.ATT_ID=2102 ORDER BY 1").Select(r => (string)r[0]));
+				Query("SELECT p.PLAYLIST_NAME FROM T_PLAYLIST p JOIN T_PLAYLISTATT a ON a.PLAYLIST_ID=p.PLAYLIST_ID WHERE p.TARGET_ID=@p0 AND a.ATT_ID=2102 ORDER BY 1", (long)_target).Select(r => (string)r[0]));
 			Assert.NotNull(limitMessage);
 		}
 

@@ -282,17 +282,7 @@ namespace Zalnodor.Tests
 					settings["SerialCertificateSite"] = site.ToString();
 					settings["SerialCertificateDone"] = 0;
 					Select(main, 0, 1);
-					WhenOpened(f => f is SerialCheckForm, f =>
-					{
-						f.Controls["txtModel"].Text = "SOLBETOR-VX4";
-						f.Controls["txtSerial"].Text = "1234-5678-9012";
-						WhenOpened(b => b.GetType().Name == "MessageBoxForm", b =>
-						{
-							b.Controls.OfType<Button>().First().PerformClick();
-							((Button)f.Controls["buttonCancel"]).PerformClick();
-						});
-						((Button)f.Controls["buttonOk"]).PerformClick();
-					});
+					AnswerLicenceCheck();
 					GridMenu(main, "fileListContext_LookupSong");
 				});
 				requests = server.RequestCount;
