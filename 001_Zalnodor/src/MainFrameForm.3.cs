@@ -456,8 +456,8 @@ namespace Zalnodor
                                 IxdavoLibraryTargetTreeNode nd = this.libraryTargetTreeView.FindNode(node => (node.Type == IxdavoLibraryTargetTreeViewNodeType.UnresistTarget) && (node.DriveLetter == sDriveLetter));
                                 if (nd != null)
                                 {
-                                    // Only the first character of the real path is used as the
-                                    // drive letter for the request-file check.
+                                    // The letter of the real path's drive is used for the
+                                    // request-file check.
                                     if (ExistsTocRequest(new DriveInfo(realFilePath).Name[0]))
                                     {
                                         if (nd.IsFlashUpdateNode)

@@ -263,8 +263,8 @@ namespace Zalnodor
             {
                 return false;
             }
-            // A node without a drive letter takes the first two characters of its target folder's
-            // real path, for example "E:". If the target is not found, drive stays empty and
+            // A node without a drive letter takes the drive of its target folder's real path, for
+            // example "E:". If the target is not found, drive stays empty and
             // drive[0] below throws.
             string drive = node.DriveLetter;
             if (string.IsNullOrEmpty(node.DriveLetter))

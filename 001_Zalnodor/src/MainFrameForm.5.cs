@@ -691,7 +691,7 @@ namespace Zalnodor
                 else
                 {
                     ret = true;
-                    // The first character of the resolved path is taken as the drive letter.
+                    // The letter of the resolved path's drive is taken as the drive letter.
                     driveLetter = new DriveInfo(realPath).Name[0];
                 }
             }

@@ -76,10 +76,10 @@ namespace Zalnodor
                 // A registered player's node has no drive letter: its drive is found from its folder, if attached.
                 ITargetDevice device;
                 string drive = node.DriveLetter;
-                if (string.IsNullOrEmpty(drive) && this._dbMaster.TargetDevices.TryGetValue(node.TargetID, out device)
-                    && !string.IsNullOrEmpty(this._managedPathContext.GetRealPath(device.TargetFolder)))
+                if (string.IsNullOrEmpty(drive) && this._dbMaster.TargetDevices.TryGetValue(node.TargetID, out device))
                 {
-                    drive = new DriveInfo(this._managedPathContext.GetRealPath(device.TargetFolder)).Name;
+                    string realPath = this._managedPathContext.GetRealPath(device.TargetFolder);
+                    drive = string.IsNullOrEmpty(realPath) ? null : new DriveInfo(realPath).Name;
                 }
                 // A card of songs ripped on an SD player (its update request left pending) shows the SD-ripping panel;
                 // any other database update request that a player left on its drive is answered when its node is selected.
