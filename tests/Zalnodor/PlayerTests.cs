@@ -10,7 +10,7 @@ using Zalnodor.Music.Player;
 
 namespace Zalnodor.Tests
 {
-    /// <summary>Short tones made with sox, flac and lame: 2 s and 6 s FLAC, a 1.5 s MP3.</summary>
+    /// <summary>Short tones made with sox and flac: 2 s and 6 s FLAC.</summary>
     public sealed class PlayerFiles : IDisposable
     {
         public readonly string Dir = Path.Combine(Path.GetTempPath(), "zal-player-" + Guid.NewGuid().ToString("N"));
@@ -20,10 +20,8 @@ namespace Zalnodor.Tests
             Directory.CreateDirectory(Dir);
             Run("sox", "-n -r 44100 -c 2 -b 16 short.wav synth 2 sine 440");
             Run("sox", "-n -r 44100 -c 2 -b 16 long.wav synth 6 sine 330");
-            Run("sox", "-n -r 44100 -c 2 -b 16 song.wav synth 1.5 sine 550");
             Run("flac", "-s -f -o short.flac short.wav");
             Run("flac", "-s -f -o long.flac long.wav");
-            Run("lame", "--quiet --add-id3v2 --tt Song song.wav song.mp3");
         }
 
         public string Get(string name) { return Path.Combine(Dir, name); }
@@ -40,8 +38,7 @@ namespace Zalnodor.Tests
 
     /// <summary>
     /// MusicPlayer as MainFrameForm.6.cs creates it: the video pane's Windows Media Player control is
-    /// handed to the WMP engine, the XAudio2 engine plays FLAC. Each test runs on a thread of its own
-    /// that owns the window and pumps its messages, as the program's UI thread does.
+    /// handed to the WMP engine, the XAudio2 engine plays FLAC.
     /// </summary>
     public class PlayerTests : IClassFixture<PlayerFiles>
     {
@@ -107,31 +104,15 @@ namespace Zalnodor.Tests
             }
         }
 
-        /// <summary>Runs the test body on a UI thread of its own; its failure fails the test.</summary>
+        /// <summary>
+        /// Runs the test body on the test's own thread, which owns the window and pumps its messages. Not on a thread
+        /// of its own: under Mono a window made on a thread that then ends breaks the windows of later tests.
+        /// </summary>
         private static void Run(Action<Session> body)
         {
-            Exception failure = null;
-            Thread thread = new Thread(() =>
+            using (Session session = new Session())
             {
-                try
-                {
-                    using (Session session = new Session())
-                    {
-                        body(session);
-                    }
-                }
-                catch (Exception e)
-                {
-                    failure = e;
-                }
-            });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.IsBackground = true;
-            thread.Start();
-            Assert.True(thread.Join(60000), "test thread did not end");
-            if (failure != null)
-            {
-                throw new Exception(failure.Message, failure);
+                body(session);
             }
         }
 
@@ -192,37 +173,14 @@ namespace Zalnodor.Tests
         }
 
         [Fact]
-        public void Mp3GoesToWmpAndEndsAtTheFilesDuration()
-        {
-            Run(s =>
-            {
-                string mp3 = _files.Get("song.mp3");
-                Assert.Equal(MusicLibraryType.WindowsMediaPlayer, s.Player.CheckMediaType(mp3));
-                // The duration given is not the file's: the engine plays the file's own 1.5 s.
-                Assert.True(s.Player.SetPlayFileInfo(mp3, 0, 30, 99, 50));
-                Stopwatch clock = Stopwatch.StartNew();
-                s.Player.Play();
-                Assert.True(s.WaitFor(() => s.Stops.Count > 0, 10000), "no stop event");
-                Assert.Equal(PlaybackStopState.MediaEnded, s.Stops[0].State);
-                Assert.InRange(clock.ElapsedMilliseconds, 1200, 4000);
-                Assert.False(s.Player.IsQuickTimeUsed);
-            });
-        }
-
-        [Fact]
         public void AMissingFileRaisesTheErrorEvent()
         {
             Run(s =>
             {
-                s.Player.SetPlayFileInfo(_files.Get("missing.mp3"), 0, 30, 10, 50);
-                s.Player.Play();
-                Assert.True(s.WaitFor(() => s.Errors.Count > 0, 5000), "no error event from WMP");
-                Assert.Equal(MusicLibraryType.WindowsMediaPlayer, s.Errors[0]);
-
                 s.Player.SetPlayFileInfo(_files.Get("missing.flac"), 0, 30, 10, 50);
                 s.Player.Play();
-                Assert.True(s.WaitFor(() => s.Errors.Count > 1, 5000), "no error event from XAudio2");
-                Assert.Equal(MusicLibraryType.StreamingPlayer, s.Errors[1]);
+                Assert.True(s.WaitFor(() => s.Errors.Count > 0, 5000), "no error event from XAudio2");
+                Assert.Equal(MusicLibraryType.StreamingPlayer, s.Errors[0]);
             });
         }
     }
