@@ -15,12 +15,16 @@ namespace Zalnodor.Utility.MediaFoundation
 		private readonly Process _decoder;
 		private readonly IMFByteStream _sink;
 		private readonly Thread _thread;
+		private readonly int _rate, _bits, _channels;
 
 		/// <summary>Starts decoding url to PCM (rate Hz, bits 8/16/24/32, channels) into sink.</summary>
 		/// <exception cref="IOException">The decoder can't be started.</exception>
 		public MFWavSinkSession(string url, int rate, int bits, int channels, IMFByteStream sink)
 		{
 			string format = (bits == 8) ? "u8" : string.Format("s{0}le", bits);
+			// The library's paths have backslashes, which MONO_IOMAP maps for the program's own file access but
+			// not for another process: ffmpeg is given the path of this machine.
+			url = url.Replace('\\', Path.DirectorySeparatorChar);
 			ProcessStartInfo info = new ProcessStartInfo("ffmpeg", string.Format(
 				"-v error -nostdin -i \"{0}\" -vn -map 0:a:0 -f {1} -acodec pcm_{1} -ar {2} -ac {3} -",
 				url.Replace("\"", "\\\""), format, rate, channels));
@@ -29,6 +33,9 @@ namespace Zalnodor.Utility.MediaFoundation
 			info.RedirectStandardError = true;
 			info.CreateNoWindow = true;
 			_sink = sink;
+			_rate = rate;
+			_bits = bits;
+			_channels = channels;
 			try
 			{
 				_decoder = Process.Start(info);
@@ -53,12 +60,14 @@ namespace Zalnodor.Utility.MediaFoundation
 				Stream pcm = _decoder.StandardOutput.BaseStream;
 				byte[] buffer = new byte[65536];
 				int n;
+				long size = 0;
 				while ((n = pcm.Read(buffer, 0, buffer.Length)) > 0)
 				{
 					_sink.Write(buffer, (uint)n);
+					size += n;
 				}
 				_sink.Seek(MF.BYTESTREAM_SEEK_ORIGIN.msoBegin, 0, 0);
-				_sink.Write(new byte[WAV_HEADER_SIZE], WAV_HEADER_SIZE);
+				_sink.Write(header(size), WAV_HEADER_SIZE);
 			}
 			catch (Exception)
 			{
@@ -74,6 +83,26 @@ namespace Zalnodor.Utility.MediaFoundation
 				{
 				}
 			}
+		}
+
+		/// <summary>The 44-byte header of a PCM WAV file of the session's format holding size bytes of data.</summary>
+		private byte[] header(long size)
+		{
+			MemoryStream header = new MemoryStream(WAV_HEADER_SIZE);
+			BinaryWriter w = new BinaryWriter(header);
+			w.Write("RIFF".ToCharArray());
+			w.Write((uint)(36 + size));
+			w.Write("WAVEfmt ".ToCharArray());
+			w.Write(16);
+			w.Write((short)1);
+			w.Write((short)_channels);
+			w.Write(_rate);
+			w.Write(_rate * _channels * _bits / 8);
+			w.Write((short)(_channels * _bits / 8));
+			w.Write((short)_bits);
+			w.Write("data".ToCharArray());
+			w.Write((uint)size);
+			return header.ToArray();
 		}
 
 		/// <summary>Stops the session: the decoder ends and the sink is closed.</summary>

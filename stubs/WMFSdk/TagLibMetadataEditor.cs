@@ -32,9 +32,8 @@ namespace Yeti.WMFSdk
 		{
 			_file = TagLib.File.Create(pwszFilename);
 			TagLib.Properties p = _file.Properties;
-			add("Duration", WMT_ATTR_DATATYPE.WMT_TYPE_QWORD, (ulong)p.Duration.Ticks);
-			add("Bitrate", WMT_ATTR_DATATYPE.WMT_TYPE_DWORD, (uint)p.AudioBitrate * 1000u);
-			add("Is_Protected", WMT_ATTR_DATATYPE.WMT_TYPE_BOOL, false);
+			long ticks = p.Duration.Ticks;
+			uint bitrate = (uint)p.AudioBitrate * 1000u;
 			bool vbr = false;
 			foreach (TagLib.ICodec codec in p.Codecs)
 			{
@@ -42,8 +41,24 @@ namespace Yeti.WMFSdk
 				{
 					TagLib.Mpeg.AudioHeader h = (TagLib.Mpeg.AudioHeader)codec;
 					vbr |= h.XingHeader.Present || h.VBRIHeader.Present;
+					// A CBR file of LAME or ffmpeg begins with an "Info" frame, which TagLib# does not read (only
+					// "Xing"): it times the file by that frame's bit rate, often lower than the audio's. The frame
+					// and byte counts of the Info frame give the real length and bit rate.
+					_file.Mode = TagLib.File.AccessMode.Read;
+					_file.Seek(_file.InvariantStartPosition + TagLib.Mpeg.XingHeader.XingHeaderOffset(h.Version, h.ChannelMode));
+					TagLib.ByteVector info = _file.ReadBlock(16);
+					_file.Mode = TagLib.File.AccessMode.Closed;
+					if (info.StartsWith("Info") && (info.Mid(4, 4).ToUInt() & 3) == 3)
+					{
+						double seconds = info.Mid(8, 4).ToUInt() * (h.Version == TagLib.Mpeg.Version.Version1 ? 1152.0 : 576.0) / h.AudioSampleRate;
+						ticks = (long)(seconds * TimeSpan.TicksPerSecond);
+						bitrate = (uint)Math.Round((info.Mid(12, 4).ToUInt() - h.AudioFrameLength) * 8 / seconds / 1000) * 1000u;
+					}
 				}
 			}
+			add("Duration", WMT_ATTR_DATATYPE.WMT_TYPE_QWORD, (ulong)ticks);
+			add("Bitrate", WMT_ATTR_DATATYPE.WMT_TYPE_DWORD, bitrate);
+			add("Is_Protected", WMT_ATTR_DATATYPE.WMT_TYPE_BOOL, false);
 			add("IsVBR", WMT_ATTR_DATATYPE.WMT_TYPE_BOOL, vbr);
 			foreach (string name in TextNames)
 			{

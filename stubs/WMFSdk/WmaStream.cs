@@ -1,8 +1,8 @@
 // Stand-in for Yeti.WMFSdk.WmaStream (a Stream of PCM decoded by the Windows Media Format SDK
 // reader). Format comes from the file's headers through TagLib#; the PCM comes from
 // SounDecoder (mp3 through mpg123, wav, flac). No decoder for WMA is at hand here, so reading a
-// .wma throws; a format other than the file's own is refused with a COMException, as the SDK
-// reader refuses an output format it does not offer.
+// .wma throws. PCM of another rate, bits or channels, which the SDK reader converts to, comes from
+// the Media Foundation stand-in's ffmpeg decode (MFPCMStream).
 using System;
 using System.IO;
 using WaveLib;
@@ -14,6 +14,7 @@ namespace Yeti.WMFSdk
 		private readonly string m_FileName;
 		private Stream m_Source;
 		private SounDecoder.SoundDecoder m_Decoder;
+		private WaveFormat m_Convert;
 		private long m_Position;
 
 		public WmaStream(string fileName) : this(fileName, null)
@@ -30,21 +31,23 @@ namespace Yeti.WMFSdk
 			}
 			if (outputFormat != null && (outputFormat.nSamplesPerSec != Format.nSamplesPerSec
 				|| outputFormat.wBitsPerSample != Format.wBitsPerSample || outputFormat.nChannels != Format.nChannels))
-				throw new System.Runtime.InteropServices.COMException("Format conversion is not available.", unchecked((int)0x80070057));
+				Format = m_Convert = outputFormat;
 		}
 
 		public WaveFormat Format { get; private set; }
 
 		public override int Read(byte[] buffer, int offset, int count)
 		{
-			if (m_Decoder == null)
+			if (m_Source == null && m_Convert != null)
+				m_Source = new Zalnodor.Music.File.MediaFoundation.MFPCMStream(m_FileName, m_Convert.nSamplesPerSec, m_Convert.wBitsPerSample, m_Convert.nChannels);
+			if (m_Decoder == null && m_Convert == null)
 			{
 				m_Source = File.OpenRead(m_FileName);
 				m_Decoder = Path.GetExtension(m_FileName).ToLowerInvariant() == ".mp3"
 					? new SounDecoder.MpegAudioDecoder(m_Source) : SounDecoder.SoundDecoder.Identify(m_Source);
 				m_Decoder.Open();
 			}
-			int read = m_Decoder.Read(buffer, offset, count);
+			int read = m_Convert != null ? m_Source.Read(buffer, offset, count) : m_Decoder.Read(buffer, offset, count);
 			m_Position += read;
 			return read;
 		}

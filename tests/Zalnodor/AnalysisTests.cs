@@ -11,6 +11,7 @@ using Xunit;
 using Zalnodor.Lasso;
 using Zalnodor.Music.Analyze;
 using Zalnodor.Music.Database;
+using Zalnodor.Music.File;
 using Zalnodor.Music.Types;
 using Zalnodor.Utility;
 using ZalnodorStubs;
@@ -58,6 +59,16 @@ namespace Zalnodor.Tests
 		}
 		static readonly int[] Climax = { 20, 5 };
 
+		// A song made from a WAV file by ffmpeg, beside it
+		static string Encode(string wav, string name, string args)
+		{
+			string path = Path.Combine(Path.GetDirectoryName(wav), name);
+			var p = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("ffmpeg", "-v error -y -i \"" + wav + "\" " + args + " \"" + path + "\"") { UseShellExecute = false });
+			p.WaitForExit();
+			Assert.Equal(0, p.ExitCode);
+			return path;
+		}
+
 		[Fact]
 		public void SongAnalyze_GivesCategoryAndClimaxFromTheSound()
 		{
@@ -75,6 +86,58 @@ namespace Zalnodor.Tests
 				Assert.NotEqual(results[0].CategoryID, results[1].CategoryID);
 			}
 			finally { Directory.Delete(dir, true); }
+		}
+
+		[Fact]
+		public void SongAnalyze_TakesAnMp3Of22kHz()
+		{
+			string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "zal-ana-" + Guid.NewGuid().ToString("N"))).FullName;
+			try
+			{
+				string mp3 = Encode(Songs(dir)[0], "tone.mp3", "-ar 22050");
+				var result = new SongAnalyze.AnalyzedData();
+				Assert.True(new SongAnalyze().AnalyzeOnePath(false, mp3, 0, 40000, 22050, 2, "", ref result, null));
+				Assert.InRange(result.CategoryID, 1, 13);
+				Assert.Equal(Climax[0], result.ZapPos);
+			}
+			finally { Directory.Delete(dir, true); }
+		}
+
+		[Fact]
+		public void BackgroundAnalyze_TakesAnImportedM4AByItsPathInTheLibrary()
+		{
+			string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "zal-ana-" + Guid.NewGuid().ToString("N"))).FullName;
+			string dbPath = Path.Combine(dir, "zalnodor.db");
+			DatabaseUpdater.CreateDatabase(dbPath);
+			var db = DatabaseObjectBuilder.CreateMasterDBObject2();
+			db.OpenDatabase(dbPath);
+			var form = new Form();
+			try
+			{
+				// as the import stores a song it does not analyse (MusicFileImportForm)
+				ISongInfo s = SongFinder.GetSongFile(Encode(Songs(dir)[0], "tone.m4a", "-c:a aac")).readSongInfo();
+				string id = db.AddSong_NoEvent(0, s, (o, x) => true);
+				db.SetSongAtt(id, SongAttribute.Category_ID, (int)TrackCategoryData.CategoryClassical, new[] { 0, 0, 0, 0 }, null);
+				var handle = form.Handle;
+				var analyzer = new BackgroundAnalyze(form, db);
+				bool finished = false;
+				analyzer.OnAnalizeFinishedFilesNotify += (sender, e) => finished = true;
+				analyzer.Start(true);
+				for (DateTime end = DateTime.Now.AddSeconds(60); !finished && DateTime.Now < end; Thread.Sleep(10)) Application.DoEvents();
+				analyzer.Stop();
+
+				ISongAttribute att = db.FindSongByID(0, id).SONGATT.Cast<ISongAttribute>().Single(a => a.ATT_ID == 1001 && a.ATT_SUB_ID == 0);
+				Assert.InRange(att.INT_VALUE[0], 1, 13);
+				Assert.Equal(Climax[0], att.INT_VALUE[2]);
+				Assert.Equal(2, att.INT_VALUE[3]);	// analysed
+			}
+			finally
+			{
+				form.Dispose();
+				db.CloseDatabase();
+				((IDisposable)db).Dispose();
+				Directory.Delete(dir, true);
+			}
 		}
 
 		[Fact]

@@ -40,6 +40,8 @@ namespace Zalnodor.Tests
 			Run("ffmpeg", "-v error -y -i tone.wav -i cover.png -map 0 -map 1 -c:a aac -c:v copy -disposition:v attached_pic " + Meta + " song.m4a");
 			Run("ffmpeg", "-v error -y -i tone.wav " + Meta + " song.wav");
 			Run("ffmpeg", "-v error -y -f lavfi -i testsrc=size=32x32:rate=10 -i tone.wav -t 1.5 -c:v mpeg4 -c:a pcm_s16le " + Meta + " song.avi");
+			// a CBR mp3 of 32 kb/s, 6 s, whose first frame (ffmpeg's "Info" frame) has a higher bit rate
+			Run("ffmpeg", "-v error -y -f lavfi -i sine=d=6:sample_rate=22050 -b:a 32k cbr.mp3");
 		}
 
 		public string Path(string name) { return System.IO.Path.Combine(Dir, name); }
@@ -124,6 +126,16 @@ namespace Zalnodor.Tests
 			Assert.Equal(name, info.FILE_NAME);
 			Assert.Equal(Path.GetExtension(name).Substring(1), info.FILE_EXT);
 			Assert.InRange(file.getFineDuration(), 1.4, 1.65);
+		}
+
+		[Fact]
+		public void CbrMp3HasItsRealDurationAndBitRate()
+		{
+			ISongFile file = GetSongFile(media.Path("cbr.mp3"));
+			ISongInfo info = file.readSongInfo();
+			Assert.Equal(6, info.DURATION);
+			Assert.Equal(32000, info.BIT_RATE);
+			Assert.InRange(file.getFineDuration(), 6.0, 6.1);
 		}
 
 		[Fact]
