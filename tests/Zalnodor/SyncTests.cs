@@ -159,6 +159,31 @@ namespace Zalnodor.Tests
 			Assert.False(File.Exists(Path.Combine(SystemDir, "music.dap")));
 		}
 
+		[Fact]
+		public void SongOfAGenreWithoutItsOwnPictureSyncs()
+		{
+			_db.UpdateSongs(0, _songs.GetRange(0, 1), UpdateSongsMask.GENRE_NAME, new SongInfo { GENRE_NAME = "Ambient" });
+			Assert.True(Sync());
+			Assert.True(new FileInfo(Path.Combine(SystemDir, "music.dap")).Length > 0);
+		}
+
+		[Fact]
+		public void MusicDapHoldsShortFoldersFromTheDrivesRoot()
+		{
+			Assert.True(Sync());
+			using (var r = new BinaryReader(File.OpenRead(Path.Combine(SystemDir, "music.dap"))))
+			{
+				// The table of contents at 64: the songs' records, their titles, their short folder names.
+				r.BaseStream.Position = 64;
+				uint songs = r.ReadUInt32(), titles = r.ReadUInt32(), shortFolders = r.ReadUInt32();
+				// The first song's short folder: a DAPSTR (length, code size, offset) at 28 in its record.
+				r.BaseStream.Position = songs + 28;
+				int length = r.ReadUInt16() * r.ReadUInt16();
+				r.BaseStream.Position = shortFolders + r.ReadUInt32();
+				Assert.Equal("/MYMUSIC/", System.Text.Encoding.ASCII.GetString(r.ReadBytes(length)).TrimEnd('\0'));
+			}
+		}
+
 		static string[] Names(string dir)
 		{
 			if (!Directory.Exists(dir)) return new string[0];

@@ -55,6 +55,11 @@ namespace Zalnodor.Utility
 				// form.
 				String parName = getShortPathName(parentDirName);
 
+				// A path ending in a separator names the folder its parent names: no part is added.
+				if (Path.GetFileName(longName) == String.Empty) {
+					return parName + Path.DirectorySeparatorChar;
+				}
+
 				Win32API.WIN32_FIND_DATA wfd;
 				sHandle = Win32API.FindFirstFile(longName, out wfd);
 				if (sHandle == Win32API.INVALID_HANDLE_VALUE) {
