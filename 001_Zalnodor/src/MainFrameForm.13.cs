@@ -675,7 +675,7 @@ namespace Zalnodor
                 try
                 {
                     // Image.FromFile keeps the file open for as long as the returned Image exists.
-                    realValue = Image.FromFile(iconPath);
+                    realValue = Image.FromFile(Path.GetFullPath(iconPath));
                 }
                 catch (Exception ex)
                 {

@@ -72,6 +72,7 @@ namespace Zalnodor
                 if (this.panelTargetInfo.Visible)
                 {
                     this.panelTargetInfo.BringToFront();
+                    this.ShowTargetInfo(node.TargetID);
                 }
                 // A registered player's node has no drive letter: its drive is found from its folder, if attached.
                 ITargetDevice device;
@@ -150,6 +151,8 @@ namespace Zalnodor
         private void InitilizeTargetInforPanel()
         {
             this.panelTargetInfo.syncExcuteButton.Click += new EventHandler(this.syncExcuteButton_Click);
+            this.panelTargetInfo.buttonUpdateTargetInfo.Click += new EventHandler(this.panelTargetInfo_buttonUpdateTargetInfo_Click);
+            this.panelTargetInfo.buttonChangeIcon.Click += new EventHandler(this.panelTargetInfo_buttonChangeIcon_Click);
             this.panelSDRipping.ButtonCreateDatabase.Click += new EventHandler(this.panelSDRipping_ButtonCreateDatabase_Click);
             this.panelSDRipping.ButtonDeleteDatabase.Click += new EventHandler(this.panelSDRipping_ButtonDeleteDatabase_Click);
             this.unregist.ButtonRegist.Click += new EventHandler(this.unregist_ButtonRegist_Click);
@@ -160,6 +163,118 @@ namespace Zalnodor
             this._disableControlForSync.Add(this.panelTargetInfo.textBoxTargetFolderPathValue);
             this._disableControlForSync.Add(this.panelTargetInfo.buttonChangeIcon);
             this._disableControlForSync.Add(this.panelTargetInfo.buttonUpdateTargetInfo);
+        }
+
+        /// <summary>
+        /// 登録済みターゲットの名前、機種、メディア容量、フォルダとアイコンをターゲット情報パネルに出す
+        /// </summary>
+        private void ShowTargetInfo(uint targetId)
+        {
+            ITargetDevice device;
+            if (!this._dbMaster.TargetDevices.TryGetValue(targetId, out device))
+            {
+                return;
+            }
+            string modelName = TargetExtendInfo.GetTargetExtendInfo(device).ModelName;
+            string realPath = this._managedPathContext.GetRealPath(device.TargetFolder);
+            // The icon is the drive's icon.png while the drive is attached, else the one the database keeps.
+            Image icon = null;
+            if (!string.IsNullOrEmpty(realPath))
+            {
+                realPath = Path.GetFullPath(realPath);
+                icon = this.LoadTargetDeviceIcon(new DriveInfo(realPath).Name);
+            }
+            this.panelTargetInfo.textBoxTargetNameValue.Text = device.TargetName;
+            this.panelTargetInfo.labelTargetModelNameValue.Text = string.IsNullOrEmpty(modelName) ? Resources.String_ModelName_NotSpecified : modelName;
+            this.panelTargetInfo.labelTargetMediaSizeValue.Text = MemorySizeUtility.ToDisplayString((long)device.TargetSize << 20);
+            this.panelTargetInfo.textBoxTargetFolderPathValue.Text = realPath;
+            using (Image shown = this.panelTargetInfo.pictureBoxTargetIcon.Image)
+            {
+                this.panelTargetInfo.pictureBoxTargetIcon.Image = icon ?? device.Icon.CreateBitmap();
+            }
+        }
+
+        /// <summary>
+        /// 更新: 確認のうえ、編集した名前をターゲットの名前として保存する（空の名前は登録ウィザードと同じく「名前なし」）
+        /// </summary>
+        private void panelTargetInfo_buttonUpdateTargetInfo_Click(object sender, EventArgs e)
+        {
+            ITargetDevice device;
+            if (!this._dbMaster.TargetDevices.TryGetValue(this._selectedTargetNode.TargetID, out device)
+                || !MsgBoxUtility.Confirm(Resources.String_Message_ConfirmUpdateTargetInfo))
+            {
+                return;
+            }
+            string name = this.panelTargetInfo.textBoxTargetNameValue.Text.Trim();
+            device.TargetName = name.Length == 0 ? Resources.String_NoTargetName : name;
+            this.StoreTargetInfo(device);
+            this.libraryTargetTreeView.ChangeTargetInfo(device.TargetID, device.TargetName, null, this._selectedTargetNode.UserData);
+        }
+
+        /// <summary>
+        /// アイコンの変更: 選んだアイコンファイルをターゲットのアイコンとして保存する（登録ウィザードと同じ読み方）
+        /// </summary>
+        private void panelTargetInfo_buttonChangeIcon_Click(object sender, EventArgs e)
+        {
+            ITargetDevice device;
+            if (!this._dbMaster.TargetDevices.TryGetValue(this._selectedTargetNode.TargetID, out device))
+            {
+                return;
+            }
+            using (OpenFileDialog dialog = new OpenFileDialog())
+            {
+                dialog.Filter = Resources.String_TargetIconFilter;
+                if (dialog.ShowDialog(this) != DialogResult.OK)
+                {
+                    return;
+                }
+                try
+                {
+                    using (Icon icon = new Icon(dialog.FileName, 32, 32))
+                    {
+                        device.Icon = PictureContents.FromImage(icon.ToBitmap());
+                    }
+                }
+                catch (Exception)
+                {
+                    MsgBoxUtility.ErrorAlert(string.Format(Resources.String_MsgBox_NotSupportedFile, dialog.FileName));
+                    return;
+                }
+            }
+            this.StoreTargetInfo(device);
+            this.libraryTargetTreeView.ChangeTargetInfo(device.TargetID, null, device.Icon.CreateBitmap(), this._selectedTargetNode.UserData);
+        }
+
+        /// <summary>
+        /// ターゲットの情報を、登録と同じくデータベースの行と、ドライブがあればその zalnodor.dap の icon.png と config.settings に保存し、パネルに出し直す
+        /// （WriteTargetDeviceConfigSetting と違い、ドライブのデータベースは消さない）
+        /// </summary>
+        private void StoreTargetInfo(ITargetDevice device)
+        {
+            this._dbMaster.UpdateDevice(device);
+            string realPath = this._managedPathContext.GetRealPath(device.TargetFolder);
+            if (!string.IsNullOrEmpty(realPath))
+            {
+                string managementFolderPath = realPath + "\\" + TargetDeviceSettingDefines.ManagementFolderName;
+                try
+                {
+                    // The panel's icon, read by Image.FromFile, holds icon.png open until it is disposed.
+                    using (Image shown = this.panelTargetInfo.pictureBoxTargetIcon.Image)
+                    {
+                        this.panelTargetInfo.pictureBoxTargetIcon.Image = null;
+                    }
+                    device.Icon.CreateBitmap().Save(Path.GetFullPath(managementFolderPath + "\\" + TargetDeviceSettingDefines.IconFileName), System.Drawing.Imaging.ImageFormat.Png);
+                    using (Stream fs = File.Create(managementFolderPath + "\\" + TargetDeviceSettingDefines.ConfigSettingFileName))
+                    {
+                        new ConfigSettingsFormatter().Serialize(fs, device);
+                    }
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show(ex.Message, ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                }
+            }
+            this.ShowTargetInfo(device.TargetID);
         }
 
         /// <summary>

@@ -294,6 +294,29 @@ namespace Zalnodor.Tests
 			Assert.Equal(new[] { "Morning", "Noon", "Ocean" }, SyncedSongs());
 		}
 
+		[Fact]
+		public void SyncPanel_ShowsTheSelectedPlayer_AndItsUpdateButtonRenamesIt()
+		{
+			string[] shown = null;
+			File.WriteAllText(Drive + ".size", (100 << 20).ToString());	// a 100 MB player
+			RunMain(main =>
+			{
+				Select(main, Tree(main).GetTargetNode(_target));
+				shown = new[] { "textBoxTargetNameValue", "labelTargetModelNameValue", "labelTargetMediaSizeValue", "textBoxTargetFolderPathValue" }
+					.Select(c => Get<Control>(Panel(main), c).Text).ToArray();
+				Get<TextBox>(Panel(main), "textBoxTargetNameValue").Text = " Car ";
+				Answer("Yes");	// "update the target information?"
+				Click(Get<Button>(Panel(main), "buttonUpdateTargetInfo"));
+				Assert.Equal("Car", Tree(main).GetTargetNode(_target).Text);
+			});
+			Assert.Equal(new[] { "Player", "11JJN", "100.0 MB", Drive + "/" }, shown);
+			Assert.Equal(Text("String_Message_ConfirmUpdateTargetInfo"), _messages.Last());
+			Assert.Equal(new object[] { "Car" }, Query("SELECT TARGET_NAME FROM T_TARGET WHERE TARGET_ID=@p0", (int)_target).Single());
+			var formatter = (System.Runtime.Serialization.IFormatter)Activator.CreateInstance(typeof(MainFrameForm).Assembly.GetType("Zalnodor.Music.File.ConfigSettingsFormatter"));
+			using (Stream fs = File.OpenRead(Path.Combine(SystemDir, "config.settings")))
+				Assert.Equal("Car", ((ITargetDevice)formatter.Deserialize(fs)).TargetName);
+		}
+
 		/// <summary>The site of the licence check as the program's config (MusicEditorVx4.exe.config) gives it: the refusing stand-in.</summary>
 		static Uri LicenceSite()
 		{
