@@ -14,10 +14,10 @@ namespace Zalnodor.Music.Types
         /// </summary>
         public const int Category_ID = 1001;
         /// <summary>
-        /// The same analysis row seen as the zap (highlight) state; written all zero for a new song,
-        /// which queues it for background analysis.
+        /// The lookup row (AMG, 1004) the import writes for a new song: all zero, not looked up yet,
+        /// which the background lookup then takes.
         /// </summary>
-        public const int Zap_Index = 1001;
+        public const int Zap_Index = 1004;
 
         private IList<int> _intValue = new List<int>();
         private IList<string> _strValue = new List<string>();

@@ -1,10 +1,10 @@
 namespace Zalnodor.Music.Types
 {
     /// <summary>
-    /// ATT_SUB_ID of the zap attribute (SongAttribute.Zap_Index); ZAP_OFF is the analysis row.
+    /// ATT_SUB_ID under SongAttribute.Zap_Index; ZAP_OFF is the lookup status row (1004-1).
     /// </summary>
     public enum TrackZapStatus
     {
-        ZAP_OFF = 0,
+        ZAP_OFF = 1,
     }
 }
