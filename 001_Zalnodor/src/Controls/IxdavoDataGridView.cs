@@ -1089,7 +1089,9 @@ namespace Zalnodor.Controls
             if (e.Button == MouseButtons.Left && e.ColumnIndex >= 0 && this.Columns[e.ColumnIndex].Name == COL_STAR)
             {
                 int starWidth = (_startImage != null) ? Math.Max(1, _startImage.Width) : 16;
-                SetRating(e.RowIndex, Math.Min(STAR_COUNT, e.X / starWidth + 1));
+                // 星の画像は列の中央に描かれる
+                int starLeft = (this.Columns[e.ColumnIndex].Width - starWidth * STAR_COUNT) / 2;
+                SetRating(e.RowIndex, Math.Min(STAR_COUNT, Math.Max(0, e.X - starLeft) / starWidth + 1));
             }
         }
 
