@@ -434,6 +434,12 @@ namespace Zalnodor
                 DataView view        = filelist.DataGridView.DataSource as DataView;
                 DataTable table      = filelist.DataGridView.DataSource as DataTable;
                 DataRow[] dataTables = null;
+                // A table shows the rows of its DefaultView (the snapshot's filter and search), totalled as a view's.
+                if (null != table && null == view)
+                {
+                    view = table.DefaultView;
+                    table = null;
+                }
                 if (null != table)
                 {
                     dataTables = table.Select();
