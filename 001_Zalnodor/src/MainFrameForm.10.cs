@@ -386,6 +386,8 @@ namespace Zalnodor
                 // seeded here so that a restore followed by an immediate save keeps the same
                 // normal rectangle.
                 this._lastSize = this.Size;
+                // The saved position, not the designer's CenterScreen (which Mono applies after Load).
+                this.StartPosition = FormStartPosition.Manual;
                 this.Location = new Point(userSettingWinPosData.rcNormalPosition.left, userSettingWinPosData.rcNormalPosition.top);
                 this._lastLocation = this.Location;
 
