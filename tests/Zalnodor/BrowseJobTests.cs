@@ -138,9 +138,9 @@ namespace Zalnodor.Tests
                 IxdavoDataGridView grid = Grid(main);
                 int star = grid.GetStarImageColumn().Index;
                 MethodInfo click = typeof(IxdavoDataGridView).GetMethod("OnCellMouseClick", BindingFlags.Instance | BindingFlags.NonPublic);
-                int third = grid.StartImage.Width * 2 + 1;
+                int first = grid[star, 1].ContentBounds.X + grid.StartImage.Width / 2, third = first + grid.StartImage.Width * 2;  // the middle of the stars the cell draws
                 click.Invoke(grid, new object[] { new DataGridViewCellMouseEventArgs(star, 1, third, 5, new MouseEventArgs(MouseButtons.Left, 1, third, 5, 0)) });
-                click.Invoke(grid, new object[] { new DataGridViewCellMouseEventArgs(star, 2, 1, 5, new MouseEventArgs(MouseButtons.Left, 1, 1, 5, 0)) });
+                click.Invoke(grid, new object[] { new DataGridViewCellMouseEventArgs(star, 2, first, 5, new MouseEventArgs(MouseButtons.Left, 1, first, 5, 0)) });
                 Get<ToolStripMenuItem>(main, "searchBar_Condition_Favorite").PerformClick();
                 Assert.True(search.SearchFavoriteButton.Visible);
                 search.SearchFavoriteButton.SelectedStars = 3;
@@ -171,6 +171,33 @@ namespace Zalnodor.Tests
                 Call(main, "headerStrip_Click", panel.ArtistHeader, EventArgs.Empty);
                 Assert.Equal(12, Grid(main).RowCount);
             });
+        }
+
+        [Fact]
+        public void StatusBar_TotalsTheSongsShown_ByArtistAndSearch()
+        {
+            RunMain(main =>
+            {
+                AppFileListBrowsePanel panel = Get<AppFileListBrowsePanel>(main, "filelist");
+                Select(panel.ArtistListBox, "Beta Sisters");
+                Get<AppSearchPanel>(main, "searchPanel").SearchText.Text = "Song 7";
+                Pump(600);
+                Assert.Equal(new[] { "Song 7" }, GridColumn(main, "SONG_NAME"));
+                object[] song = Query("SELECT FILE_SIZE, DURATION FROM T_SONG_MASTER WHERE SONG_NAME='Song 7'").Single();
+                Assert.EndsWith(" / " + MemorySizeUtility.ToDisplayString(Convert.ToInt64(song[0])) + " / " + StringFunctions.FormatLocalizedTime(0, Convert.ToInt32(song[1])), panel.StatusLabel.Text);
+            });
+        }
+
+        [Fact]
+        public void SavedWindowPosition_ComesBackAtTheStart()
+        {
+            // as the last window closed left them
+            Settings["WinPos_Left"] = 40;
+            Settings["WinPos_Top"] = 30;
+            Settings["WinPos_Right"] = 40 + 700;
+            Settings["WinPos_Bottom"] = 30 + 500;
+            Settings.Save();
+            RunMain(main => Assert.Equal(new Rectangle(40, 30, 700, 500), main.Bounds));
         }
 
         /// <summary>The names of the shown columns, left to right.</summary>

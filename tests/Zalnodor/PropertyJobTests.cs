@@ -216,6 +216,21 @@ namespace Zalnodor.Tests
 		}
 
 		[Fact]
+		public void StarRating_ClickedInTheFavoriteColumn_SetsTheStarClickedOn()
+		{
+			RunMain(main =>
+			{
+				IxdavoDataGridView grid = Grid(main);
+				int star = grid.GetStarImageColumn().Index;
+				// a quarter into the 4th of the five stars the cell draws
+				Rectangle stars = grid[star, 0].ContentBounds;
+				int x = stars.X + stars.Width * 3 / 5 + stars.Width / 20;
+				Call(grid, "OnCellMouseClick", new DataGridViewCellMouseEventArgs(star, 0, x, 5, new MouseEventArgs(MouseButtons.Left, 1, x, 5, 0)));
+			});
+			Assert.Equal(new object[] { 4L }, Library("USER_RATING")["a1"]);
+		}
+
+		[Fact]
 		public void AlbumArt_DroppedOnThePlayerPane_IsStoredForTheSongInThePane()
 		{
 			RunMain(main =>
@@ -291,6 +306,22 @@ namespace Zalnodor.Tests
 			Assert.Equal(Text("String_Message_SerialCertification_NG"), _messages.Last());
 			Assert.Equal(1, requests);
 			Assert.NotEqual(11, (int)settings["SerialCertificateDone"] % 13);
+		}
+
+		[Fact]
+		public void BackgroundLookup_OfTheImportedSongs_StopsAtTheLicenceCheck()
+		{
+			RunMain(main =>
+			{
+				// the licence server of the program's config (MusicEditorVx4.exe.config), not started: the check fails
+				Settings["SerialCertificateSite"] = "http://127.0.0.1:18731/";
+				Control lookup = Get<AppFileListBrowsePanel>(main, "filelist").ButtonLassoBackAnalysis;
+				Assert.True(lookup.Enabled, "the imported songs are not looked up yet");
+				AnswerLicenceCheck();
+				Call(lookup, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0));
+				Assert.True(Get<Zalnodor.Lasso.BackgroundFingerPrintAnalyzer>(main, "backgroundFP").IsStopped);
+			});
+			Assert.Equal(new[] { "SerialCheckForm", "MessageBoxForm" }, _opened.Skip(1));	// after the analysis question
 		}
 	}
 }
