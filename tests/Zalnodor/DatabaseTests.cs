@@ -148,7 +148,7 @@ namespace Zalnodor.Tests
 			db = Open();
 			Assert.Null(db.FindSongByID(0, songs[1].SONG_ID));
 			Assert.Equal(new[] { songs[0].SONG_ID, songs[2].SONG_ID }, db.ReadPlaylistSong(1, "All"));
-			Assert.Empty(db.GetSongAttTable().Select("SONG_ID='" + songs[1].SONG_ID + "'"));
+			Assert.Empty(db.GetSongAttTable().Select().Where(r => Equals(r["SONG_ID"], songs[1].SONG_ID)));
 			Close(db);
 		}
 

@@ -6,7 +6,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
-using System.Xml;
 using Xunit;
 using Zalnodor.Controls;
 using Zalnodor.Music.Database;
@@ -157,7 +156,7 @@ namespace Zalnodor.Tests
 		static string SongId(MainFrameForm main, string title)
 		{
 			var table = ((MasterDBObject3)(object)Db(main))._T_SONG_MASTER.Table;
-			var rows = table.Select("TARGET_ID=0 AND SONG_NAME='" + title + "'");
+			var rows = table.Select("TARGET_ID=0").Where(r => Equals(r["SONG_NAME"], title)).ToArray();
 			if (rows.Length != 1) throw new Exception(title + " not in " + string.Join(", ", table.Select("TARGET_ID=0").Select(r => r["SONG_NAME"] + "/" + r["FILE_NAME"])));
 			return (string)rows[0]["SONG_ID"];
 		}
@@ -317,27 +316,17 @@ namespace Zalnodor.Tests
 				Assert.Equal("Car", ((ITargetDevice)formatter.Deserialize(fs)).TargetName);
 		}
 
-		/// <summary>The site of the licence check as the program's config (MusicEditorVx4.exe.config) gives it: the refusing stand-in.</summary>
-		static Uri LicenceSite()
-		{
-			var config = new XmlDocument();
-			config.Load(typeof(MainFrameForm).Assembly.Location + ".config");
-			return new Uri(config.SelectSingleNode("//setting[@name='SerialCertificateSite']/value").InnerText);
-		}
-
 		[Fact]
 		public void FlashUpdate_PendingKeepsTheRequest_UpdateStopsAtTheLicenceCheck_DeleteRemovesIt()
 		{
 			string request = Path.Combine(SystemDir, "dbupdaterequest.xml"), input = Path.Combine(SystemDir, "dbupdaterequest.dap3");
-			var site = LicenceSite();
 			int requests;
 			var asked = new List<bool>();
-			using (var server = new ZalnodorStubs.SerialPatternServer(site.GetLeftPart(UriPartial.Authority) + "/"))
+			using (var server = new ZalnodorStubs.SerialPatternServer(LicenceSite.GetLeftPart(UriPartial.Authority) + "/"))
 			{
 				RunMain(main =>
 				{
-					Settings["SerialCertificateSite"] = site.ToString();
-					Settings["SerialCertificateDone"] = 0;
+					CheckLicenceAtSite();
 					// The player asks for its disc database to be brought up to date.
 					File.WriteAllText(request, "<DbUpdateRequest><DatabaseInfo><DatabaseKind>WWN</DatabaseKind><Serial>0123</Serial>" +
 						"<InputFile type=\"dap3\" delete=\"yes\">dbupdaterequest.dap3</InputFile></DatabaseInfo>" +
@@ -373,15 +362,13 @@ namespace Zalnodor.Tests
 		[Fact]
 		public void SdRipping_CreateStopsAtTheLicenceCheck_DeleteRemovesTheDatabase()
 		{
-			var site = LicenceSite();
 			int requests;
 			bool deleteEnabled = true;
-			using (var server = new ZalnodorStubs.SerialPatternServer(site.GetLeftPart(UriPartial.Authority) + "/"))
+			using (var server = new ZalnodorStubs.SerialPatternServer(LicenceSite.GetLeftPart(UriPartial.Authority) + "/"))
 			{
 				RunMain(main =>
 				{
-					Settings["SerialCertificateSite"] = site.ToString();
-					Settings["SerialCertificateDone"] = 0;
+					CheckLicenceAtSite();
 					// A card with the songs the player ripped, the database made for them, and the player's update request.
 					Directory.CreateDirectory(SystemDir);
 					File.WriteAllBytes(Path.Combine(SystemDir, "music.dap"), new byte[100]);

@@ -153,9 +153,9 @@ namespace Zalnodor.Tests
 			Assert.Equal("Player", settings.TargetName);
 			Assert.Equal("SOLBETOR-VX4", TargetExtendInfo.GetTargetExtendInfo(settings).RegisterdProduct);
 			Assert.True(new FileInfo(Path.Combine(Drive, "zalnodor.dap", "icon.png")).Length > 0, "icon written");
-			Assert.Equal(new object[] { "Player" }, Query("SELECT TARGET_NAME FROM T_TARGET WHERE TARGET_ID=" + target).Single());
+			Assert.Equal(new object[] { "Player" }, Query("SELECT TARGET_NAME FROM T_TARGET WHERE TARGET_ID=@p0", (long)target).Single());
 			Assert.Equal(new[] { "Favorite songs", "Latest registered songs", "Latest released songs" },
-				Query("SELECT PLAYLIST_NAME FROM T_PLAYLIST WHERE TARGET_ID=" + target + " ORDER BY 1").Select(r => (string)r[0]));
+				Query("SELECT PLAYLIST_NAME FROM T_PLAYLIST WHERE TARGET_ID=@p0 ORDER BY 1", (long)target).Select(r => (string)r[0]));
 		}
 
 		[Fact]
@@ -195,7 +195,7 @@ namespace Zalnodor.Tests
 			});
 			Assert.Single(_messages);
 			Assert.Empty(Query("SELECT * FROM T_TARGET"));
-			Assert.Empty(Query("SELECT * FROM T_PLAYLIST WHERE TARGET_ID=" + target));
+			Assert.Empty(Query("SELECT * FROM T_PLAYLIST WHERE TARGET_ID=@p0", (long)target));
 			Assert.False(File.Exists(Path.Combine(Drive, "zalnodor.dap", "config.settings")));
 		}
 

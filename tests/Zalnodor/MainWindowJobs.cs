@@ -274,6 +274,23 @@ namespace Zalnodor.Tests
 				typeof(Control).GetMethod("OnMouseUp", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(analysis, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0) });
 		}
 
+		/// <summary>The licence check's site as the program's config (MusicEditorVx4.exe.config) gives it: this machine.</summary>
+		protected static readonly Uri LicenceSite = ReadLicenceSite();
+
+		static Uri ReadLicenceSite()
+		{
+			var config = new System.Xml.XmlDocument();
+			config.Load(typeof(MainFrameForm).Assembly.Location + ".config");
+			return new Uri(config.SelectSingleNode("//setting[@name='SerialCertificateSite']/value").InnerText);
+		}
+
+		/// <summary>Points the running program's licence check at LicenceSite, not yet passed (once its start has read its settings).</summary>
+		protected static void CheckLicenceAtSite()
+		{
+			Settings["SerialCertificateSite"] = LicenceSite.ToString();
+			Settings["SerialCertificateDone"] = 0;
+		}
+
 		/// <summary>Answers the licence check with a model and serial, then its refusal, then cancels it.</summary>
 		protected void AnswerLicenceCheck()
 		{

@@ -527,8 +527,8 @@ namespace Zalnodor.Tests
 		/// <summary>Widths of the slide show pictures stored for an album (target 0) or a playlist, in their order.</summary>
 		List<long> Slides(uint target, string name)
 		{
-			return Query("SELECT p.PICT_WIDTH FROM T_PICT_LIST l JOIN T_PICT p ON p.PICT_ID=l.PICT_ID WHERE l.TARGET_ID=" + target +
-				" AND l.PICT_LIST_ID='" + name + "' ORDER BY l.PICT_SEQ").Select(r => (long)r[0]).ToList();
+			return Query("SELECT p.PICT_WIDTH FROM T_PICT_LIST l JOIN T_PICT p ON p.PICT_ID=l.PICT_ID WHERE l.TARGET_ID=@p0" +
+				" AND l.PICT_LIST_ID=@p1 ORDER BY l.PICT_SEQ", (long)target, name).Select(r => (long)r[0]).ToList();
 		}
 
 		/// <summary>Opens the slide show dialog from a context menu item (after its menu's Opening) and drives it.</summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.Configuration;
 using System.Data.SQLite;
 using System.Diagnostics;
 using System.Drawing;
@@ -10,7 +9,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
-using System.Xml;
 using Xunit;
 using Zalnodor.AppControls;
 using Zalnodor.Controls;
@@ -284,18 +282,12 @@ namespace Zalnodor.Tests
 		[Fact]
 		public void LookupSong_StopsAtTheLicenceCheck_WhichRefuses()
 		{
-			var settings = (ApplicationSettingsBase)typeof(MainFrameForm).Assembly.GetType("Zalnodor.Properties.Settings").GetProperty("Default").GetValue(null);
-			var config = new XmlDocument();
-			config.Load(typeof(MainFrameForm).Assembly.Location + ".config");
-			var site = new Uri(config.SelectSingleNode("//setting[@name='SerialCertificateSite']/value").InnerText);
 			int requests = 0;
-			using (var server = new SerialPatternServer(site.GetLeftPart(UriPartial.Authority) + "/"))
+			using (var server = new SerialPatternServer(LicenceSite.GetLeftPart(UriPartial.Authority) + "/"))
 			{
 				RunMain(main =>
 				{
-					// the settings as the program's config (MusicEditorVx4.exe.config) gives them, after the start read its own
-					settings["SerialCertificateSite"] = site.ToString();
-					settings["SerialCertificateDone"] = 0;
+					CheckLicenceAtSite();
 					Select(main, 0, 1);
 					AnswerLicenceCheck();
 					GridMenu(main, "fileListContext_LookupSong");
@@ -305,7 +297,7 @@ namespace Zalnodor.Tests
 			Assert.Equal(new[] { "SerialCheckForm", "MessageBoxForm" }, _opened.Skip(1));	// after the analysis question; no LookupSongsForm
 			Assert.Equal(Text("String_Message_SerialCertification_NG"), _messages.Last());
 			Assert.Equal(1, requests);
-			Assert.NotEqual(11, (int)settings["SerialCertificateDone"] % 13);
+			Assert.NotEqual(11, (int)Settings["SerialCertificateDone"] % 13);
 		}
 
 		[Fact]
@@ -313,8 +305,8 @@ namespace Zalnodor.Tests
 		{
 			RunMain(main =>
 			{
-				// the licence server of the program's config (MusicEditorVx4.exe.config), not started: the check fails
-				Settings["SerialCertificateSite"] = "http://127.0.0.1:18731/";
+				// the licence server of the program's config, not started: the check fails
+				CheckLicenceAtSite();
 				Control lookup = Get<AppFileListBrowsePanel>(main, "filelist").ButtonLassoBackAnalysis;
 				Assert.True(lookup.Enabled, "the imported songs are not looked up yet");
 				AnswerLicenceCheck();

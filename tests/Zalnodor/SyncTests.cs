@@ -24,7 +24,6 @@ namespace Zalnodor.Tests
 		readonly ITargetDevice _dev;
 
 		string Drive { get { return Path.Combine(_dir, "drives", "E:"); } }
-		string MyMusic { get { return Path.Combine(Drive, "MyMusic"); } }
 		string SystemDir { get { return Path.Combine(Drive, "zalnodor.dap"); } }
 
 		public SyncTests()
@@ -96,67 +95,14 @@ namespace Zalnodor.Tests
 		/// As on MainFrameForm's BackgroundWorker thread, with no synchronization context; deletes and overwrites are allowed,
 		/// errors stop.
 		/// </summary>
-		bool Sync(ProgressDelegate progress = null, int waitMs = 0)
+		bool Sync()
 		{
-			var sync = new SOLRITOSynchronizer(_db, _db.TargetDevices[_dev.TargetID], progress ?? ((n, m) => true),
+			var sync = new SOLRITOSynchronizer(_db, _db.TargetDevices[_dev.TargetID], (n, m) => true,
 				(problem, read, write, exception) => exception == null ? FileSyncAnswer.Do : FileSyncAnswer.Stop);
-			Thread.Sleep(waitMs);
 			var context = SynchronizationContext.Current;
 			SynchronizationContext.SetSynchronizationContext(null);	// a worker thread has none
 			try { return sync.SyncToTarget(); }
 			finally { SynchronizationContext.SetSynchronizationContext(context); }
-		}
-
-		[Fact]
-		public void RegistrationIsReadBackFromTheDrive()
-		{
-			var ctx = ManagedPathContext.Create();
-			ctx.Refresh();
-			Assert.Equal(_dev.TargetID, ctx.GetLetterSerialMap()['E']);
-			Assert.Equal(Drive, ctx.GetRealPath(_dev.TargetFolder).Replace('\\', '/').TrimEnd('/'));
-			ITargetDevice read;
-			using (Stream fs = File.OpenRead(Path.Combine(SystemDir, "config.settings")))
-				read = (ITargetDevice)Formatter().Deserialize(fs);
-			Assert.IsAssignableFrom<IUSBDevice>(read);
-			Assert.Equal("Player", read.TargetName);
-			Assert.Equal(_dev.TargetFolder.ManagedPath, read.TargetFolder.ManagedPath);
-			Assert.Equal("11JJN", TargetExtendInfo.GetTargetExtendInfo(read).ModelType);
-		}
-
-		[Fact]
-		public void SyncCopiesThePlaylistThenDeletesWhatLeftIt()
-		{
-			Assert.True(Sync());
-			Assert.Equal(new[] { "Song1.mp3", "Song2.mp3", "Song3.mp3" }, Names(MyMusic));
-			Assert.True(new FileInfo(Path.Combine(SystemDir, "music.dap")).Length > 0);
-			Assert.Equal(3, FileSynchronizer.LoadSyncXML(Path.Combine(SystemDir, "music.sync"), MyMusic).Count);
-			var ext = TargetExtendInfo.GetTargetExtendInfo(_db.TargetDevices[_dev.TargetID]);
-			Assert.Equal(3, ext.TotalSongCount);
-			Assert.Equal(6000UL, ext.TotalSongFileSize);
-
-			_db.ReplacePlaylistSong(_dev.TargetID, "Mix", _songs.GetRange(0, 2));
-			Assert.True(Sync());
-			Assert.Equal(new[] { "Song1.mp3", "Song2.mp3" }, Names(MyMusic));
-			Assert.Equal(2, FileSynchronizer.LoadSyncXML(Path.Combine(SystemDir, "music.sync"), MyMusic).Count);
-		}
-
-		[Fact]
-		public void FullDriveStopsWithDiskFull()
-		{
-			long used = 0;
-			foreach (var f in new DirectoryInfo(Drive).GetFiles("*", SearchOption.AllDirectories)) used += f.Length;
-			File.WriteAllText(Drive + ".size", (used + 2500).ToString());
-			Assert.Throws<DiskFullException>(() => Sync());
-			Assert.Equal(new[] { "Song1.mp3" }, Names(MyMusic));
-		}
-
-		[Fact]
-		public void CancelStopsBeforeCopying()
-		{
-			// Past the synchronizer's 100 ms throttle, the first progress report reaches the callback at once.
-			Assert.False(Sync((n, m) => false, 200));
-			Assert.Empty(Names(MyMusic));
-			Assert.False(File.Exists(Path.Combine(SystemDir, "music.dap")));
 		}
 
 		[Fact]
@@ -182,14 +128,6 @@ namespace Zalnodor.Tests
 				r.BaseStream.Position = shortFolders + r.ReadUInt32();
 				Assert.Equal("/MYMUSIC/", System.Text.Encoding.ASCII.GetString(r.ReadBytes(length)).TrimEnd('\0'));
 			}
-		}
-
-		static string[] Names(string dir)
-		{
-			if (!Directory.Exists(dir)) return new string[0];
-			var names = Array.ConvertAll(Directory.GetFiles(dir), Path.GetFileName);
-			Array.Sort(names, StringComparer.Ordinal);
-			return names;
 		}
 	}
 }

@@ -141,8 +141,7 @@ namespace Zalnodor.Music.Database.DAP.WWN {
 			head.Signature = 0x3344574B;
 			head.Version = 0x01010000;
 			// Each version part is cast to UInt16. An undefined Build or Revision (-1) is
-			// therefore written as 65535. A host with no entry assembly (a test runner's
-			// AppDomain) gets this assembly's version instead.
+			// therefore written as 65535.
 			Version version = Assembly.GetEntryAssembly().GetName().Version;
 			head.ApplicationVersion1 = new UInt16[] {
 				(UInt16) version.Major,
