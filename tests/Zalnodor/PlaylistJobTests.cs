@@ -350,17 +350,29 @@ namespace Zalnodor.Tests
 				Drop(main, PlaylistNode(main, "New playlist(1)"), NodeDrag(main, Tree(main).GetLibraryAllSongsNode()));
 				Assert.Equal(5, SongsOf("New playlist(1)").Count);
 
-				// Reorder: "Leaf" dragged above "Morning" in the shown playlist.
+				// Reorder: "Leaf" dragged by the mouse above "Morning" in the shown playlist. Mono's drag goes over the
+				// grid, then is let go (Esc); its drop reaches the grid after DoDragDrop has returned, as it can under Mono.
 				Select(main, PlaylistNode(main, "New playlist"));
 				var grid = Get<Zalnodor.AppControls.AppFileListBrowsePanel>(main, "filelist").DataGridView;
-				var data = GridDrag(main, "Leaf");
-				Rectangle r = grid.GetRowDisplayRectangle(0, false);
+				GridDrag(main, "Leaf");
+				Rectangle r = grid.GetRowDisplayRectangle(0, false), leaf = grid.GetRowDisplayRectangle(2, false);
 				Point p = grid.PointToScreen(new Point(r.X + 20, r.Y + 2));
-				var e = new DragEventArgs(data, 0, p.X, p.Y, DragDropEffects.Copy | DragDropEffects.Move, DragDropEffects.None);
-				typeof(IxdavoDataGridView).GetField("_isDraggingFromThis", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(grid, true);
-				foreach (string step in new[] { "OnDragEnter", "OnDragOver", "OnDragDrop" })
-					typeof(Control).GetMethod(step, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(grid, new object[] { e });
-				typeof(IxdavoDataGridView).GetField("_isDraggingFromThis", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(grid, false);
+				Cursor.Position = p;
+				DragEventArgs over = null;
+				grid.DragOver += (sender, e) => over = e;
+				int ticks = 0;
+				var moves = new Timer { Interval = 100 };
+				moves.Tick += delegate
+				{
+					bool moving = over == null && ++ticks < 50;	// WM_MOUSEMOVE (left button down), then WM_KEYDOWN Esc
+					Win32.Win32API.PostMessage(grid.Handle, moving ? 0x0200 : 0x0100, moving ? 1 : 27, p.X | p.Y << 16);
+				};
+				moves.Start();
+				Call(grid, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 60, leaf.Y + 5, 0));
+				Call(grid, "OnMouseMove", new MouseEventArgs(MouseButtons.Left, 0, 60, leaf.Y - 30, 0));
+				moves.Dispose();
+				Assert.NotNull(over);
+				Call(grid, "OnDragDrop", new DragEventArgs(over.Data, 0, p.X, p.Y, over.AllowedEffect, DragDropEffects.Move));
 				Assert.Equal(new[] { "Leaf", "Morning", "Ocean", "Evening" }, SongsOf("New playlist"));
 
 				// A playlist dragged onto another player's songs is copied there.

@@ -50,6 +50,7 @@ namespace Zalnodor.Controls
         private const string COL_TRACK_LOOKUP_STATUS = "AMG_TRACK_STATUS_IMAGE";
         private const string COL_STAR = "FAVARIT_STAR_IMAGE";
         private const int STAR_COUNT = 5;
+        private const int WM_CONTEXTMENU = 0x007B;
 
         /// <summary>
         /// アイコン列とその値・ソートに使うデータ列
@@ -109,6 +110,7 @@ namespace Zalnodor.Controls
         private Rectangle _dragBox = Rectangle.Empty;
         private MouseEventArgs _deferredMouseDown = null;
         private bool _isDraggingFromThis = false;
+        private DataObject _dragData = null;
         private int _dropRowIndex = -1;
         #endregion
 
@@ -1131,7 +1133,31 @@ namespace Zalnodor.Controls
                     return;
                 }
             }
+            // 選択済みの行の右クリックは、.NET と同じく CellMouseDown だけを起こして複数行の選択のままメニューを出す
+            // （Mono の DataGridView は押した行だけを選択し直す）
+            if (e.Button == MouseButtons.Right && hit.Type == DataGridViewHitTestType.Cell && hit.RowIndex >= 0
+                && this.Rows[hit.RowIndex].Selected)
+            {
+                Rectangle rc = this.GetCellDisplayRectangle(hit.ColumnIndex, hit.RowIndex, false);
+                OnCellMouseDown(new DataGridViewCellMouseEventArgs(hit.ColumnIndex, hit.RowIndex, e.X - rc.X, e.Y - rc.Y, e));
+                return;
+            }
             base.OnMouseDown(e);
+        }
+
+        protected override void WndProc(ref Message m)
+        {
+            // 列ヘッダの右クリックでは表示項目のメニューだけを出す（Mono は列ヘッダで CellMouseDown を起こさないので、
+            // 曲のメニューを取り消す MainFrameForm の処理が動かない）
+            if (m.Msg == WM_CONTEXTMENU)
+            {
+                Point pt = this.PointToClient(new Point((short)m.LParam.ToInt32(), m.LParam.ToInt32() >> 16));
+                if (this.HitTest(pt.X, pt.Y).Type == DataGridViewHitTestType.ColumnHeader)
+                {
+                    return;
+                }
+            }
+            base.WndProc(ref m);
         }
 
         protected override void OnMouseMove(MouseEventArgs e)
@@ -1174,6 +1200,7 @@ namespace Zalnodor.Controls
             data.SetData(DragDropDataFormats.IsVideo,
                 _displayMode == DISPLAY_MODE.LIBRARY_ALLVIDEOS || _displayMode == DISPLAY_MODE.TARGET_ALLVIDEOS);
             _isDraggingFromThis = true;
+            _dragData = data;
             try
             {
                 this.DoDragDrop(data, DragDropEffects.Copy | DragDropEffects.Move);
@@ -1217,7 +1244,8 @@ namespace Zalnodor.Controls
         /// </summary>
         public bool IsAcceptedDragDropForPlaylistNumberChange(DragEventArgs e)
         {
-            if (!_isDraggingFromThis || e == null || e.Data == null || !e.Data.GetDataPresent(DragDropDataFormats.SongID))
+            // この一覧が渡したデータのドロップか（Mono では DoDragDrop が戻った後にドロップが届くことがある）
+            if (e == null || e.Data == null || e.Data != _dragData || !e.Data.GetDataPresent(DragDropDataFormats.SongID))
             {
                 return false;
             }
