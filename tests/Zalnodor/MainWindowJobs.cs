@@ -85,6 +85,10 @@ namespace Zalnodor.Tests
 			int quiet = 0, closed = 0;
 			bool done = false;
 			var prompted = new HashSet<Form>();
+			// Application.Run(main) as a context of its own: Mono posts the loop's quit to the context's main window,
+			// so once that window is gone, a quit taken by another loop is asked again with no main window in it.
+			var context = new ApplicationContext();
+			Action quit = () => { context.MainForm = null; Application.ExitThread(); };
 			var guard = new Timer { Interval = 90000 };
 			guard.Tick += delegate
 			{
@@ -95,7 +99,7 @@ namespace Zalnodor.Tests
 				// The main window only once no dialog's loop is left, which would take the loop's end in its place.
 				if (main == null || open.Length > 0) return;
 				typeof(MainFrameForm).GetField("_synchronousProcessing", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(main, false);
-				if (main.IsDisposed) Application.ExitThread(); else main.Close();
+				if (main.IsDisposed) quit(); else main.Close();
 			};
 			using (var timer = new Timer { Interval = 200 })
 			{
@@ -107,7 +111,7 @@ namespace Zalnodor.Tests
 					quiet = others.Length == 0 && main != null && main.Visible ? quiet + 1 : 0;
 					// A loop of the program's own (Application.DoEvents) that ran the job takes the quit message of the
 					// closed window with it: asked again (each second) until the window's loop ends.
-					if (done && main.IsDisposed && ++closed % 5 == 0) Application.ExitThread();
+					if (done && main.IsDisposed && ++closed % 5 == 0) quit();
 					if (quiet < 5 || done) return;
 					done = true;
 					try
@@ -127,7 +131,8 @@ namespace Zalnodor.Tests
 				main = new MainFrameForm();
 				try
 				{
-					Application.Run(main);
+					context.MainForm = main;
+					Application.Run(context);
 				}
 				finally
 				{
