@@ -125,16 +125,7 @@ namespace Zalnodor
             this._songSelectParams.TargetDevice = node.TargetID;
             this._songSelectParams.PlaylistName = playlistName;
 
-            this._allowTextChanedEvent = false;
-            try
-            {
-                this.searchPanel.SearchText.Text = string.Empty;
-                this.searchPanel.SearchFavoriteButton.SelectedStars = 0;
-            }
-            finally
-            {
-                this._allowTextChanedEvent = true;
-            }
+            this.ClearSearchBar();
             this._songFilterParams.Clear();
             ((ISongSnapshotSelector)this._dbMaster).SelectSnapshot(this._songSnapshot, this._songSelectParams, this._songFilterParams);
             this.RefreshViewWithoutTargetView(true);
@@ -221,26 +212,12 @@ namespace Zalnodor
             {
                 return;
             }
-            using (OpenFileDialog dialog = new OpenFileDialog())
+            Bitmap icon = TargetInitWizardForm.ChooseIcon(this);
+            if (icon == null)
             {
-                dialog.Filter = Resources.String_TargetIconFilter;
-                if (dialog.ShowDialog(this) != DialogResult.OK)
-                {
-                    return;
-                }
-                try
-                {
-                    using (Icon icon = new Icon(dialog.FileName, 32, 32))
-                    {
-                        device.Icon = PictureContents.FromImage(icon.ToBitmap());
-                    }
-                }
-                catch (Exception)
-                {
-                    MsgBoxUtility.ErrorAlert(string.Format(Resources.String_MsgBox_NotSupportedFile, dialog.FileName));
-                    return;
-                }
+                return;
             }
+            device.Icon = PictureContents.FromImage(icon);
             this.StoreTargetInfo(device);
             this.libraryTargetTreeView.ChangeTargetInfo(device.TargetID, null, device.Icon.CreateBitmap(), this._selectedTargetNode.UserData);
         }
@@ -821,9 +798,9 @@ namespace Zalnodor
         }
 
         /// <summary>
-        /// 検索文字列と星を消して、全曲の表示に戻す
+        /// 検索文字列と星を、検索の更新を起こさずに消す
         /// </summary>
-        private void SearchBar_DeleteButton_Click_EventHandler(object sender, EventArgs e)
+        private void ClearSearchBar()
         {
             this._allowTextChanedEvent = false;
             try
@@ -835,6 +812,14 @@ namespace Zalnodor
             {
                 this._allowTextChanedEvent = true;
             }
+        }
+
+        /// <summary>
+        /// 検索文字列と星を消して、全曲の表示に戻す
+        /// </summary>
+        private void SearchBar_DeleteButton_Click_EventHandler(object sender, EventArgs e)
+        {
+            this.ClearSearchBar();
             this.UpdateSearchBySearchText(null, this._inputSearchType, this._inputSearchType == SearchType.Rating);
         }
 

@@ -61,23 +61,36 @@ namespace Zalnodor
 
         private void buttonChangeIcon_Click(object sender, EventArgs e)
         {
+            Bitmap icon = ChooseIcon(this);
+            if (icon != null)
+            {
+                this.pictureBoxIcon.Image = icon;
+            }
+        }
+
+        /// <summary>
+        /// ユーザーが選んだアイコンファイルを 32x32 の画像として読む（取り消しや読めないファイルでは null。読めない時はその旨を出す）
+        /// </summary>
+        internal static Bitmap ChooseIcon(IWin32Window owner)
+        {
             using (OpenFileDialog dialog = new OpenFileDialog())
             {
                 dialog.Filter = Resources.String_TargetIconFilter;
-                if (dialog.ShowDialog(this) != DialogResult.OK)
+                if (dialog.ShowDialog(owner) != DialogResult.OK)
                 {
-                    return;
+                    return null;
                 }
                 try
                 {
                     using (Icon icon = new Icon(dialog.FileName, 32, 32))
                     {
-                        this.pictureBoxIcon.Image = icon.ToBitmap();
+                        return icon.ToBitmap();
                     }
                 }
                 catch (Exception)
                 {
                     MsgBoxUtility.ErrorAlert(string.Format(Resources.String_MsgBox_NotSupportedFile, dialog.FileName));
+                    return null;
                 }
             }
         }

@@ -92,28 +92,43 @@ namespace Zalnodor.Tests
 			finally { Directory.Delete(dir, true); }
 		}
 
-		[Fact]
-		public void BackgroundAnalyze_TakesAnImportedM4AByItsPathInTheLibrary()
+		/// <summary>A new library database in that folder, opened as the program opens it.</summary>
+		static IMasterDatabase2 OpenLibrary(string dir)
 		{
-			string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "zal-ana-" + Guid.NewGuid().ToString("N"))).FullName;
 			string dbPath = Path.Combine(dir, "zalnodor.db");
 			DatabaseUpdater.CreateDatabase(dbPath);
 			var db = DatabaseObjectBuilder.CreateMasterDBObject2();
 			db.OpenDatabase(dbPath);
-			var form = new Form();
+			return db;
+		}
+
+		/// <summary>Runs the background analysis of the library, as the main window starts it, until that many songs are analysed (a minute at most).</summary>
+		static void AnalyzeInBackground(IMasterDatabase2 db, int songs)
+		{
+			using (var form = new Form())
+			{
+				var handle = form.Handle;
+				var analyzer = new BackgroundAnalyze(form, db);
+				int finished = 0;
+				analyzer.OnAnalizeFinishedFilesNotify += (sender, e) => { if (e.Result == BackAnalyisResult.Successed) finished++; };
+				analyzer.Start(true);
+				for (DateTime end = DateTime.Now.AddSeconds(60); finished < songs && DateTime.Now < end; Thread.Sleep(10)) Application.DoEvents();
+				analyzer.Stop();
+			}
+		}
+
+		[Fact]
+		public void BackgroundAnalyze_TakesAnImportedM4AByItsPathInTheLibrary()
+		{
+			string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "zal-ana-" + Guid.NewGuid().ToString("N"))).FullName;
+			IMasterDatabase2 db = OpenLibrary(dir);
 			try
 			{
 				// as the import stores a song it does not analyse (MusicFileImportForm)
 				ISongInfo s = SongFinder.GetSongFile(Encode(Songs(dir)[0], "tone.m4a", "-c:a aac")).readSongInfo();
 				string id = db.AddSong_NoEvent(0, s, (o, x) => true);
 				db.SetSongAtt(id, SongAttribute.Category_ID, (int)TrackCategoryData.CategoryClassical, new[] { 0, 0, 0, 0 }, null);
-				var handle = form.Handle;
-				var analyzer = new BackgroundAnalyze(form, db);
-				bool finished = false;
-				analyzer.OnAnalizeFinishedFilesNotify += (sender, e) => finished = true;
-				analyzer.Start(true);
-				for (DateTime end = DateTime.Now.AddSeconds(60); !finished && DateTime.Now < end; Thread.Sleep(10)) Application.DoEvents();
-				analyzer.Stop();
+				AnalyzeInBackground(db, 1);
 
 				ISongAttribute att = db.FindSongByID(0, id).SONGATT.Cast<ISongAttribute>().Single(a => a.ATT_ID == 1001 && a.ATT_SUB_ID == 0);
 				Assert.InRange(att.INT_VALUE[0], 1, 13);
@@ -122,7 +137,6 @@ namespace Zalnodor.Tests
 			}
 			finally
 			{
-				form.Dispose();
 				db.CloseDatabase();
 				((IDisposable)db).Dispose();
 				Directory.Delete(dir, true);
@@ -133,11 +147,7 @@ namespace Zalnodor.Tests
 		public void BackgroundAnalyze_StoresResultsForTheSongsOfALibrary()
 		{
 			string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "zal-ana-" + Guid.NewGuid().ToString("N"))).FullName;
-			string dbPath = Path.Combine(dir, "zalnodor.db");
-			DatabaseUpdater.CreateDatabase(dbPath);
-			var db = DatabaseObjectBuilder.CreateMasterDBObject2();
-			db.OpenDatabase(dbPath);
-			var form = new Form();
+			IMasterDatabase2 db = OpenLibrary(dir);
 			string cwd = Environment.CurrentDirectory;
 			// The library keeps the songs by name in the working folder: it turns '/' into '\', which Mono
 			// resolves only with MONO_IOMAP=all.
@@ -157,13 +167,7 @@ namespace Zalnodor.Tests
 					s.SONGATT.Add(pending);
 					ids[n] = db.AddSong_NoEvent(0, s, (o, x) => true);
 				}
-				var handle = form.Handle;
-				var analyzer = new BackgroundAnalyze(form, db);
-				int finished = 0;
-				analyzer.OnAnalizeFinishedFilesNotify += (sender, e) => { if (e.Result == BackAnalyisResult.Successed) finished++; };
-				analyzer.Start(true);
-				for (DateTime end = DateTime.Now.AddSeconds(60); finished < 2 && DateTime.Now < end; Thread.Sleep(10)) Application.DoEvents();
-				analyzer.Stop();
+				AnalyzeInBackground(db, 2);
 
 				var categories = new int[2];
 				for (int n = 0; n < 2; n++)
@@ -179,7 +183,6 @@ namespace Zalnodor.Tests
 			finally
 			{
 				Environment.CurrentDirectory = cwd;
-				form.Dispose();
 				db.CloseDatabase();
 				((IDisposable)db).Dispose();
 				Directory.Delete(dir, true);
