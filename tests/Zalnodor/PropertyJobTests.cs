@@ -220,12 +220,34 @@ namespace Zalnodor.Tests
 			{
 				IxdavoDataGridView grid = Grid(main);
 				int star = grid.GetStarImageColumn().Index;
-				// a quarter into the 4th of the five stars the cell draws
-				Rectangle stars = grid[star, 0].ContentBounds;
-				int x = stars.X + stars.Width * 3 / 5 + stars.Width / 20;
-				Call(grid, "OnCellMouseClick", new DataGridViewCellMouseEventArgs(star, 0, x, 5, new MouseEventArgs(MouseButtons.Left, 1, x, 5, 0)));
+				Rectangle cell = grid.GetCellDisplayRectangle(star, 0, false);
+				Func<Bitmap> shot = () =>
+				{
+					grid.ClearSelection();
+					Pump(200);
+					var bitmap = new Bitmap(cell.Width, cell.Height);
+					using (Graphics g = Graphics.FromImage(bitmap)) g.CopyFromScreen(grid.PointToScreen(cell.Location), Point.Empty, bitmap.Size);
+					return bitmap;
+				};
+				// the five stars as the cell draws them: what changes in the cell when its song gets five
+				Bitmap none = shot();
+				Select(main, 0);
+				GridMenu(main, "fileListContext_Favarite_5");
+				Bitmap five = shot();
+				var drawn = Enumerable.Range(0, cell.Width).Where(x => Enumerable.Range(0, cell.Height).Any(y => none.GetPixel(x, y).ToArgb() != five.GetPixel(x, y).ToArgb())).ToList();
+				int left = drawn.First(), width = (drawn.Last() + 1 - left) / 5;
+				// just inside the right edge of the 1st star, and just inside the left edge of the 5th
+				int[] xs = { left + width - 2, left + 4 * width + 1 };
+				for (int row = 0; row < 2; row++)
+				{
+					Point p = new Point(cell.X + xs[row], grid.GetCellDisplayRectangle(star, row, false).Y + cell.Height / 2);
+					foreach (int msg in new[] { 0x0201, 0x0202 })	// WM_LBUTTONDOWN, WM_LBUTTONUP
+						Call(grid, "WndProc", Message.Create(grid.Handle, msg, (IntPtr)(msg == 0x0201 ? 1 : 0), (IntPtr)(p.X | p.Y << 16)));
+				}
 			});
-			Assert.Equal(new object[] { 4L }, Library("USER_RATING")["a1"]);
+			var songs = Library("USER_RATING");
+			Assert.Equal(new object[] { 1L }, songs["a1"]);
+			Assert.Equal(new object[] { 5L }, songs["a2"]);
 		}
 
 		[Fact]

@@ -50,6 +50,8 @@ namespace Zalnodor.Controls
         private const string COL_TRACK_LOOKUP_STATUS = "AMG_TRACK_STATUS_IMAGE";
         private const string COL_STAR = "FAVARIT_STAR_IMAGE";
         private const int STAR_COUNT = 5;
+        // 星1つの大きさ：5つ並べても最小幅 90 px の列に縮められずに収まる
+        private const int STAR_SIZE = 16;
         private const int WM_CONTEXTMENU = 0x007B;
 
         /// <summary>
@@ -561,7 +563,7 @@ namespace Zalnodor.Controls
             }
             if (_starImages[rating] == null)
             {
-                Size starSize = (_startImage != null) ? _startImage.Size : new Size(16, 16);
+                Size starSize = new Size(STAR_SIZE, STAR_SIZE);
                 Bitmap bitmap = new Bitmap(starSize.Width * STAR_COUNT, starSize.Height);
                 using (Graphics g = Graphics.FromImage(bitmap))
                 {
@@ -1090,7 +1092,7 @@ namespace Zalnodor.Controls
             }
             if (e.Button == MouseButtons.Left && e.ColumnIndex >= 0 && this.Columns[e.ColumnIndex].Name == COL_STAR)
             {
-                int starWidth = (_startImage != null) ? Math.Max(1, _startImage.Width) : 16;
+                int starWidth = STAR_SIZE;
                 // 星の画像は列の中央に描かれる
                 int starLeft = (this.Columns[e.ColumnIndex].Width - starWidth * STAR_COUNT) / 2;
                 SetRating(e.RowIndex, Math.Min(STAR_COUNT, Math.Max(0, e.X - starLeft) / starWidth + 1));
