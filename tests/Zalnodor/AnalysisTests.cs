@@ -117,15 +117,17 @@ namespace Zalnodor.Tests
 			}
 		}
 
-		[Fact]
-		public void BackgroundAnalyze_TakesAnImportedM4AByItsPathInTheLibrary()
+		[Theory]
+		[InlineData("tone.m4a", "-c:a aac")]
+		[InlineData("tone48.wav", "-ar 48000 -c:a pcm_s24le")]	// 48 kHz 24-bit, converted by RateChangeStream
+		public void BackgroundAnalyze_TakesAnImportedSongByItsPathInTheLibrary(string name, string args)
 		{
 			string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "zal-ana-" + Guid.NewGuid().ToString("N"))).FullName;
 			IMasterDatabase2 db = OpenLibrary(dir);
 			try
 			{
 				// as the import stores a song it does not analyse (MusicFileImportForm)
-				ISongInfo s = SongFinder.GetSongFile(Encode(Songs(dir)[0], "tone.m4a", "-c:a aac")).readSongInfo();
+				ISongInfo s = SongFinder.GetSongFile(Encode(Songs(dir)[0], name, args)).readSongInfo();
 				string id = db.AddSong_NoEvent(0, s, (o, x) => true);
 				db.SetSongAtt(id, SongAttribute.Category_ID, (int)TrackCategoryData.CategoryClassical, new[] { 0, 0, 0, 0 }, null);
 				AnalyzeInBackground(db, 1);

@@ -224,14 +224,24 @@ namespace Zalnodor.Music.File
 		}
 
 		/// <summary>
-		/// No conversion: the PCM only when the file already has the asked format, else null.
+		/// The PCM in the asked format: the data chunk as it is, or converted by RateChangeStream;
+		/// null for a pair of formats RateChangeStream does not take.
 		/// </summary>
 		public BinaryReader getPCMReaderEx(int outputSampleRate, int outputSampleBit, int outputSampleCh)
 		{
 			Layout layout = readLayout();
-			if (layout.rate != outputSampleRate || layout.bits != outputSampleBit || layout.channels != outputSampleCh)
-				return null;
-			return getPCMReader();
+			BinaryReader pcm = getPCMReader();
+			if (layout.rate == outputSampleRate && layout.bits == outputSampleBit && layout.channels == outputSampleCh)
+				return pcm;
+			try
+			{
+				return new BinaryReader(new RateChangeStream(pcm.BaseStream, layout.rate, layout.bits, layout.channels,
+					outputSampleRate, outputSampleBit, outputSampleCh));
+			}
+			catch (ApplicationException)
+			{
+				return null;	// RateChangeStream has closed the file
+			}
 		}
 
 		public double getFineDuration()
