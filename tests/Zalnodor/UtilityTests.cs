@@ -49,6 +49,26 @@ namespace Zalnodor.Tests
 			}
 		}
 
+		class Window : System.Windows.Forms.Form
+		{
+			public void Progress(object sender, System.ComponentModel.ProgressChangedEventArgs e) { }
+		}
+
+		[Fact]
+		public void STABackgroundWorker_ReportsNothingToAWindowThatIsGone()
+		{
+			var window = new Window();
+			IntPtr handle = window.Handle;
+			var worker = new STABackgroundWorker();
+			worker.ProgressChanged += window.Progress;
+			window.Dispose();
+			Exception error = null;
+			var thread = new Thread(() => { try { worker.ReportProgress(50); } catch (Exception ex) { error = ex; } });
+			thread.Start();
+			thread.Join();
+			Assert.Null(error);
+		}
+
 		[Fact]
 		public void ThreadSharedQueue_BlocksWhenFullAndHandsItemsOverInOrder()
 		{

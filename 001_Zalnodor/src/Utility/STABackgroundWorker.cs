@@ -103,11 +103,20 @@ namespace Zalnodor.Utility
 				// The handler is posted only when its target is an ISynchronizeInvoke that needs
 				// marshaling. Any other target, or a call made from the target's own thread, gets
 				// no completion call.
-				if (obj != null && obj.InvokeRequired)
+				if (InvokeRequired(obj))
 				{
 					obj.BeginInvoke(_RunWorkerCompleted, new object[] { this, new RunWorkerCompletedEventArgs(doWorkEventArgs.Result, er, CancellationPending) });
 				}
 			}
+		}
+		/// <summary>
+		/// Whether a call goes to the target's thread. Mono answers InvokeRequired with true for a control
+		/// whose window is gone, where .NET answers false and the call is dropped.
+		/// </summary>
+		private static bool InvokeRequired(ISynchronizeInvoke obj)
+		{
+			System.Windows.Forms.Control control = obj as System.Windows.Forms.Control;
+			return obj != null && obj.InvokeRequired && (control == null || control.IsHandleCreated);
 		}
 		public void ReportProgress(int percentProgress)
 		{
@@ -120,7 +129,7 @@ namespace Zalnodor.Utility
 				ISynchronizeInvoke obj = _ProgressChanged.Target as ISynchronizeInvoke;
 				// As with completion, progress reaches only a handler whose target is an
 				// ISynchronizeInvoke, and only when the call is made off that target's thread.
-				if (obj != null && obj.InvokeRequired)
+				if (InvokeRequired(obj))
 				{
 					obj.BeginInvoke(_ProgressChanged, new object[] { this, new ProgressChangedEventArgs(percentProgress, userState) });
 				}
