@@ -102,18 +102,28 @@ namespace Zalnodor.Tests
 			return db;
 		}
 
-		/// <summary>Runs the background analysis of the library, as the main window starts it, until that many songs are analysed (a minute at most).</summary>
+		/// <summary>The window the analysis reports to, which keeps the thread the end of a run is reported on.</summary>
+		class Window : Form
+		{
+			public Thread CompletedOn;
+			public void Completed(object sender, EventArgs e) { CompletedOn = Thread.CurrentThread; }
+		}
+
+		/// <summary>Runs the background analysis of the library, as the main window starts it, until that many songs are analysed
+		/// and the end of the run is reported (a minute at most); the end comes on the window's thread, where its handler draws.</summary>
 		static void AnalyzeInBackground(IMasterDatabase2 db, int songs)
 		{
-			using (var form = new Form())
+			using (var form = new Window())
 			{
 				var handle = form.Handle;
 				var analyzer = new BackgroundAnalyze(form, db);
 				int finished = 0;
 				analyzer.OnAnalizeFinishedFilesNotify += (sender, e) => { if (e.Result == BackAnalyisResult.Successed) finished++; };
+				analyzer.OnAnalyzeCompleted += form.Completed;
 				analyzer.Start(true);
-				for (DateTime end = DateTime.Now.AddSeconds(60); finished < songs && DateTime.Now < end; Thread.Sleep(10)) Application.DoEvents();
+				for (DateTime end = DateTime.Now.AddSeconds(60); (finished < songs || form.CompletedOn == null) && DateTime.Now < end; Thread.Sleep(10)) Application.DoEvents();
 				analyzer.Stop();
+				Assert.Same(Thread.CurrentThread, form.CompletedOn);
 			}
 		}
 

@@ -740,8 +740,9 @@ namespace Zalnodor.Music.Analyze
             if (OnAnalyzeCompleted != null)
             {
                 // The handler is marshalled only when the last subscribed target is a control;
-                // otherwise it runs on the analysis thread.
-                ISynchronizeInvoke target = OnAnalyzeCompleted.Target as ISynchronizeInvoke;
+                // otherwise it runs on the analysis thread. (Mono gives a combined delegate no Target.)
+                Delegate[] handlers = OnAnalyzeCompleted.GetInvocationList();
+                ISynchronizeInvoke target = handlers[handlers.Length - 1].Target as ISynchronizeInvoke;
                 if (target != null && target.InvokeRequired)
                 {
                     target.BeginInvoke(OnAnalyzeCompleted, new object[] { this, EventArgs.Empty });
