@@ -333,14 +333,6 @@ namespace Zalnodor.Tests
 			Assert.Equal(new[] { "Rock One" }, grid);
 		}
 
-		/// <summary>A right click at that point of a control, as its window receives one (button down, button up).</summary>
-		static void RightClick(Control control, Point p)
-		{
-			foreach (int msg in new[] { 0x0204, 0x0205 })	// WM_RBUTTONDOWN, WM_RBUTTONUP
-				Call(control, "WndProc", Message.Create(control.Handle, msg, (IntPtr)(msg == 0x0204 ? 2 : 0), (IntPtr)(p.X | p.Y << 16)));
-			Pump(200);
-		}
-
 		[Fact]
 		public void RightClick_OnASelectedRow_KeepsTheSelection_ForTheSongMenu()
 		{
@@ -351,7 +343,7 @@ namespace Zalnodor.Tests
 				IxdavoDataGridView grid = Grid(main);
 				grid.SelectAll();
 				Rectangle cell = grid.GetCellDisplayRectangle(grid.Columns["SONG_NAME"].Index, 1, false);
-				RightClick(grid, new Point(cell.X + 5, cell.Y + 5));
+				MouseClick(grid, new Point(cell.X + 5, cell.Y + 5), MouseButtons.Right);
 				var menu = Get<ContextMenuStrip>(main, "fileListContext");
 				Assert.True(menu.Visible, "the song menu opened");
 				menu.Close();
@@ -371,7 +363,7 @@ namespace Zalnodor.Tests
 				IxdavoDataGridView grid = Grid(main);
 				grid.Rows[0].Selected = true;
 				Rectangle header = grid.GetCellDisplayRectangle(grid.Columns["SONG_NAME"].Index, -1, false);
-				RightClick(grid, new Point(header.X + 5, header.Y + 5));
+				MouseClick(grid, new Point(header.X + 5, header.Y + 5), MouseButtons.Right);
 				var columns = grid.DisplayItemContextMenu;
 				var songs = Get<ContextMenuStrip>(main, "fileListContext");
 				columnMenu = columns.Visible;

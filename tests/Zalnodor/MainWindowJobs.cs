@@ -229,6 +229,16 @@ namespace Zalnodor.Tests
 			typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { EventArgs.Empty });
 		}
 
+		/// <summary>A click of that mouse button (left or right) at that point of a control, as its window receives one
+		/// (button down, button up).</summary>
+		protected static void MouseClick(Control control, System.Drawing.Point p, MouseButtons button)
+		{
+			int down = button == MouseButtons.Right ? 0x0204 : 0x0201;	// WM_RBUTTONDOWN or WM_LBUTTONDOWN; the button up is next
+			foreach (int msg in new[] { down, down + 1 })
+				Call(control, "WndProc", Message.Create(control.Handle, msg, (IntPtr)(msg == down ? (button == MouseButtons.Right ? 2 : 1) : 0), (IntPtr)(p.X | p.Y << 16)));
+			Pump(200);
+		}
+
 		/// <summary>Runs the message loop for a while, with the idle time that Mono's DoEvents leaves out.</summary>
 		protected static void Pump(int ms)
 		{

@@ -239,11 +239,7 @@ namespace Zalnodor.Tests
 				// just inside the right edge of the 1st star, and just inside the left edge of the 5th
 				int[] xs = { left + width - 2, left + 4 * width + 1 };
 				for (int row = 0; row < 2; row++)
-				{
-					Point p = new Point(cell.X + xs[row], grid.GetCellDisplayRectangle(star, row, false).Y + cell.Height / 2);
-					foreach (int msg in new[] { 0x0201, 0x0202 })	// WM_LBUTTONDOWN, WM_LBUTTONUP
-						Call(grid, "WndProc", Message.Create(grid.Handle, msg, (IntPtr)(msg == 0x0201 ? 1 : 0), (IntPtr)(p.X | p.Y << 16)));
-				}
+					MouseClick(grid, new Point(cell.X + xs[row], grid.GetCellDisplayRectangle(star, row, false).Y + cell.Height / 2), MouseButtons.Left);
 			});
 			var songs = Library("USER_RATING");
 			Assert.Equal(new object[] { 1L }, songs["a1"]);
