@@ -205,11 +205,17 @@ namespace Zalnodor.Music.File
 		/// </summary>
 		public BinaryReader getPCMReader()
 		{
+			Layout layout;
+			return getPCMReader(out layout);
+		}
+
+		private BinaryReader getPCMReader(out Layout layout)
+		{
 			checkExists();
 			FileStream stream = new FileStream(mFilePath, FileMode.Open, FileAccess.Read, FileShare.Read);
 			try
 			{
-				Layout layout = readLayout(stream);
+				layout = readLayout(stream);
 				LimitedStream pcm = new LimitedStream(stream);
 				pcm.posStart = layout.dataPos;
 				pcm.posEnd = layout.dataPos + layout.dataLen;
@@ -229,8 +235,8 @@ namespace Zalnodor.Music.File
 		/// </summary>
 		public BinaryReader getPCMReaderEx(int outputSampleRate, int outputSampleBit, int outputSampleCh)
 		{
-			Layout layout = readLayout();
-			BinaryReader pcm = getPCMReader();
+			Layout layout;
+			BinaryReader pcm = getPCMReader(out layout);
 			if (layout.rate == outputSampleRate && layout.bits == outputSampleBit && layout.channels == outputSampleCh)
 				return pcm;
 			try
