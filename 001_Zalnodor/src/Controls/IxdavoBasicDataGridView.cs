@@ -41,7 +41,7 @@ namespace Zalnodor.Controls
 
 			//ソート方向を表すイメージ下
 			_sortImageAscending = CommonImageResource.icon_sort_ascending;
-			_sortImageDescending = CommonImageResource.icon_sort_ascending;
+			_sortImageDescending = CommonImageResource.icon_sort_descending;
 
 		}
 
