@@ -62,6 +62,7 @@ namespace Zalnodor.Controls
         private Image _imagePlus = null;
         private Image _imageMinus = null;
         private IxdavoImgaeList _iconImageList = null;
+        private Image _blankIconImage = null;
         /// <summary>
         /// True between BeginUpdateTreeView and EndUpdateTreeView; while set, AfterSelect is not
         /// raised.
@@ -854,7 +855,11 @@ namespace Zalnodor.Controls
 
             if(iconImage == null)
             {
-                iconImage = new Bitmap(16,16);
+                if(_blankIconImage == null)
+                {
+                    _blankIconImage = new Bitmap(16,16);
+                }
+                iconImage = _blankIconImage;
             }
 
             return iconImage;
@@ -922,6 +927,11 @@ namespace Zalnodor.Controls
             if (disposing && (this.components != null))
             {
                 this.components.Dispose();
+            }
+            if (disposing && _blankIconImage != null)
+            {
+                _blankIconImage.Dispose();
+                _blankIconImage = null;
             }
             base.Dispose(disposing);
         }
