@@ -167,11 +167,15 @@ namespace Zalnodor.Controls
 			}
 			set
 			{
+				bool wasCollapsed = _collapsed;
 				_collapsed = value;
 				if (value)
 				{
 					//Collapse
-					_orgHeight = this.Height;
+					if (!wasCollapsed)
+					{
+						_orgHeight = this.Height;
+					}
 					// The current height is stored before collapsing so that expanding can restore
 					// it.
 					this.Height = 15;
@@ -179,7 +183,10 @@ namespace Zalnodor.Controls
 				else
 				{
 					//Extend
-					this.Height = _orgHeight;
+					if (wasCollapsed)
+					{
+						this.Height = _orgHeight;
+					}
 				}
 
 				// redraw control
