@@ -78,6 +78,7 @@ namespace Zalnodor.Controls
 				if (value != null)
 				{
 					this._imageTable = value;
+					base.Items.Clear();
 					Image[] imageTable = this._imageTable;
 					for (int i = 0; i < imageTable.Length; i++)
 					{
@@ -146,7 +147,7 @@ namespace Zalnodor.Controls
 		}
 		private void ixdavoIconSelector_DrawItemForeground(DrawItemEventArgs ev)
 		{
-			ev.Graphics.DrawImage(this._imageTable[ev.Index], new Rectangle(ev.Bounds.Left + this._margin, this._margin, this._imageWidth, this._imageHeight));
+			ev.Graphics.DrawImage(this._imageTable[ev.Index], new Rectangle(ev.Bounds.Left + this._margin, ev.Bounds.Top + this._margin, this._imageWidth, this._imageHeight));
 		}
 		private void IxdavoIconSelector_SelectedIndexChanged(object sender, System.EventArgs e)
 		{
