@@ -198,8 +198,7 @@ namespace Zalnodor.Controls
                 IxdavoLibraryTargetTreeNode newNode = new IxdavoLibraryTargetTreeNode(
                     IxdavoLibraryTargetTreeViewNodeType.Playlist, playlistName, targetId, iconIndex);
                 // Playlists go under child 0 of the target, and video playlists under child 1. A
-                // target without that child throws here, which is possible because AddNewTarget
-                // creates only child 0.
+                // target without that child throws here.
                 index = target.Nodes[0].Nodes.Add(newNode);
             }
             return index;
@@ -560,13 +559,14 @@ namespace Zalnodor.Controls
             IxdavoLibraryTargetTreeNode node = GetTargetNode(targetId);
             if (node != null)
             {
-                int numNode = node.Nodes.Count;
+                TreeNode songsNode = node.Nodes[0];
+                int numNode = songsNode.Nodes.Count;
                 IxdavoLibraryTargetTreeNode playlistNode;
                 for (int i = 0; i < numNode; ++i)
                 {
-                    playlistNode = (IxdavoLibraryTargetTreeNode)node.Nodes[i];
-                    // Only direct children of the target are checked. Playlists added by
-                    // AddPlaylist sit one level lower, under the all songs node.
+                    playlistNode = (IxdavoLibraryTargetTreeNode)songsNode.Nodes[i];
+                    // Playlists added by AddPlaylist sit under the target's all songs node, so
+                    // its children are checked.
                     if (playlistNode.Type == IxdavoLibraryTargetTreeViewNodeType.Playlist)
                     {
                         resList.Add(playlistNode.Text);
@@ -881,11 +881,13 @@ namespace Zalnodor.Controls
         {
             IxdavoLibraryTargetTreeNode targetNode = new IxdavoLibraryTargetTreeNode(
                 IxdavoLibraryTargetTreeViewNodeType.Target, targetName, driveLetter, targetId, userData, iconImage);
-            // A target gets only an all songs child here. ClearNodes rebuilds both the songs and
-            // videos children, so it differs from this method.
+            // A target gets an all songs child at index 0 and an all videos child at index 1,
+            // the same children that ClearNodes rebuilds.
             int index = this.Nodes.Add(targetNode);
             IxdavoLibraryTargetTreeNode allSongsNode = CreateAllSongsNode(targetId);
             targetNode.Nodes.Add(allSongsNode);
+            IxdavoLibraryTargetTreeNode allVideosNode = CreateAllVideosNode(targetId);
+            targetNode.Nodes.Add(allVideosNode);
             if (forceSelected)
             {
                 SelectedNode = targetNode;
