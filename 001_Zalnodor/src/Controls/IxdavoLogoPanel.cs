@@ -174,9 +174,8 @@ namespace Zalnodor.Controls
                 System.Drawing.Imaging.ImageAttributes ia = new System.Drawing.Imaging.ImageAttributes();
                 ia.SetColorMatrix(cm);
 
-                // The source rectangle is taken at the destination size, so when the logo was
-                // scaled down only the top-left part of the image is drawn.
-                g.DrawImage(drawImage, drawRect, 0, 0, drawRect.Width, drawRect.Height,
+                // The source rectangle is the whole image, so a scaled logo is drawn in full.
+                g.DrawImage(drawImage, drawRect, 0, 0, drawImage.Width, drawImage.Height,
                     GraphicsUnit.Pixel, ia);
             }
         }
@@ -240,10 +239,10 @@ namespace Zalnodor.Controls
                     // Square or tall logos are fitted to the area height and centred horizontally.
                     var scaleWidth = drawImage.Width / scaleHeight;//拡大率を考慮した横幅算出
 
-                    // Y is 0, not drawArea.Top, so a scaled logo does not follow the scroll
+                    // Y is drawArea.Top, so a scaled logo follows the scroll
                     // offset.
                     drawRect = new Rectangle((int)(logoDrawAreaCenterX - (scaleWidth / 2)),//中央に表示
-                                             (int)0,//常に上からの表示
+                                             (int)drawArea.Top,//常に上からの表示
                                              (int)scaleWidth,
                                              (int)drawArea.Height);
                 
@@ -313,7 +312,13 @@ namespace Zalnodor.Controls
         private void TimerCallbackMethod(object state)
         {
             // BeginInvoke throws if the handle is not yet created or has been destroyed.
-            this.BeginInvoke(new UpdateRequestDelegate(UpdateRequest));
+            try
+            {
+                this.BeginInvoke(new UpdateRequestDelegate(UpdateRequest));
+            }
+            catch (InvalidOperationException)
+            {
+            }
         }
 
         private void TransitionTimerStart(int intervalTime)
