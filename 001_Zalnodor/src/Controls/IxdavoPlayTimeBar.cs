@@ -775,7 +775,7 @@ namespace Zalnodor.Controls
                     //スケールダウンがマイナスのものは、1秒位置をずらしても設定時間範囲にならない場合
                     //ただし、これだと文の長さによってはマウス移動幅を大きく取らないと再生時間の設定ができないので、
                     //2倍の値で設定。が、マウス移動幅をあげると、文が短い場合は最大再生時間まで到達しない可能性が出てくる
-                    toSecondPosision = this.TimeChangingClimaxPalyback
+                    toSecondPosision = GetNowDisplayingClimaxPlaybackTime(_drawClimaxTimeRect.Width)
                                             + (int)((float)newCursorPos / 2);
                 }
 
