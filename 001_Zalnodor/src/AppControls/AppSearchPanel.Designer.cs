@@ -74,7 +74,6 @@ namespace Zalnodor.AppControls
             // 
             resources.ApplyResources(this.ixdavoRoundBoarderPanel1, "ixdavoRoundBoarderPanel1");
             this.ixdavoRoundBoarderPanel1.BackColor = System.Drawing.Color.White;
-            this.ixdavoRoundBoarderPanel1.BorderStyle = Zalnodor.Controls.IxdavoRoundBoarderPanel.BorderRoundStyle.None;
             this.ixdavoRoundBoarderPanel1.Controls.Add(this.SelectItemList);
             this.ixdavoRoundBoarderPanel1.Controls.Add(this.SearchFavoriteButton);
             this.ixdavoRoundBoarderPanel1.Controls.Add(this.SearchText);

@@ -17,7 +17,7 @@ namespace Zalnodor.Controls
         /// <summary>
         /// ŠOˆÍ‚èÛŒ`Ž®
         /// </summary>
-        private BorderRoundStyle _BoarderStyle;
+        private BorderRoundStyle _BoarderStyle = BorderRoundStyle.RoundRect;
 
         /// <summary>
         /// ŠOˆÍ‚èF
@@ -190,9 +190,12 @@ namespace Zalnodor.Controls
                 RectPanel.Inflate(-1, -1);
 
                 // ‰~ŠpŽl‹ïŒ`‚Ì˜g•`‰æ
-                Point[] points = getBevelPath(RectPanel, 2);
+                Point[] points = getBevelPath(RectPanel, this.BorderStyle == BorderRoundStyle.RoundRect ? 2 : 0);
                 e.Graphics.FillPolygon(backBrush, points);
-                e.Graphics.DrawPolygon(penBore, points);
+                if (this.BorderStyle != BorderRoundStyle.None)
+                {
+                    e.Graphics.DrawPolygon(penBore, points);
+                }
             }
             finally
             {
