@@ -580,7 +580,7 @@ namespace Zalnodor.Controls
                     int spacingWidth = mouseX - this._voluemRect.X;
                     // The float division is truncated toward zero. With a bar from 7 to 117 and a
                     // range of 100, step is 1.1; a click at x=62 gives 55 / 1.1 = 50.
-                    this._volumeNowValue = (int)(spacingWidth / _volumeStepWidth);
+                    this._volumeNowValue = _volumeMinValue + (int)(spacingWidth / _volumeStepWidth);
                 }
                 else
                 {
@@ -603,7 +603,7 @@ namespace Zalnodor.Controls
                     mouseX >= this._voluemRect.X)
                 {
                     int spacingWidth = mouseX - this._voluemRect.X;
-                    this._volumeNowValue = (int)(spacingWidth / _volumeStepWidth);
+                    this._volumeNowValue = _volumeMinValue + (int)(spacingWidth / _volumeStepWidth);
                 }
                 else
                 {
@@ -630,7 +630,7 @@ namespace Zalnodor.Controls
         {
             Point result = new Point
                 (
-                (int)(this._voluemRect.X + NowVolumeValue * _volumeStepWidth - (_volumeKnobSize.Width >> 1)),
+                (int)(this._voluemRect.X + (NowVolumeValue - MinVolumeValue) * _volumeStepWidth - (_volumeKnobSize.Width >> 1)),
                 this._marginY
                );
 
