@@ -93,6 +93,7 @@ namespace Zalnodor.DeviceManager
         public void StopWatcher()
         {
             timerWatcher.Stop();
+            _holdCounter = _counter = 0;
             if (_fileSystemWatcher.Path != null && _fileSystemWatcher.Path != string.Empty)
             {
                 _fileSystemWatcher.EnableRaisingEvents = false;
