@@ -93,7 +93,7 @@ namespace Zalnodor
             };
 
             // ダイアログ表示完了→非同期開始
-            _form.Shown += delegate
+            EventHandler shownHandler = delegate
             {
                 _timer.Interval = C_TICKINTERVAL;
                 _timer.Start();
@@ -131,9 +131,10 @@ namespace Zalnodor
 
                 }, null);
             };
+            _form.Shown += shownHandler;
 
             // 進捗タイマー
-            _timer.Tick += delegate
+            EventHandler tickHandler = delegate
             {
                 using (_progressLock.ReadLock())
                 {
@@ -152,8 +153,9 @@ namespace Zalnodor
                             Math.Min(_form.fileImportProgressBar.Maximum, _percentage));
                 }
             };
+            _timer.Tick += tickHandler;
 
-            _form.FormClosing += delegate(object s, FormClosingEventArgs e)
+            FormClosingEventHandler closingHandler = delegate(object s, FormClosingEventArgs e)
             {
                 using (_progressLock.WriteLock())
                 {
@@ -177,14 +179,26 @@ namespace Zalnodor
                     e.Cancel = true;
                 }
             };
+            _form.FormClosing += closingHandler;
 
             // 中断ボタンのクリックイベント→クローズを実行する
-            _form.cancelButton.Click += delegate
+            EventHandler clickHandler = delegate
             {
                 _form.Close();
             };
+            _form.cancelButton.Click += clickHandler;
 
-            _form.ShowDialog();
+            try
+            {
+                _form.ShowDialog();
+            }
+            finally
+            {
+                _form.Shown -= shownHandler;
+                _timer.Tick -= tickHandler;
+                _form.FormClosing -= closingHandler;
+                _form.cancelButton.Click -= clickHandler;
+            }
 
             // Returns true when the action finished and false when it was cancelled, the reverse
             // of the documented meaning.
