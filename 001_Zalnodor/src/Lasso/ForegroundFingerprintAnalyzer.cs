@@ -281,7 +281,8 @@ namespace Zalnodor.Lasso
         /// </summary>
         public void StartComposetRequest()
         {
-            this.NextComposerRequest();
+            bool hadRequests = this.requestQueueComposer.Count > 0;
+            if (!this.NextComposerRequest() && hadRequests) AllComposerCompletedEvent();
         }
         
 
@@ -822,15 +823,15 @@ namespace Zalnodor.Lasso
 
         private bool NextComposerRequest()
         {
-            if (this.requestQueueComposer.Count > 0)
+            while (this.requestQueueComposer.Count > 0)
             {
-                // One composer ID is dequeued per call. Further IDs are pulled one at a time as
-                // each composer result is reported.
+                // Composer IDs are dequeued until one lookup is queued. Further IDs are pulled one
+                // at a time as each composer result is reported.
                 string amgID = this.requestQueueComposer.Dequeue();
 
                 if (this.ExecuteComposerRequest(amgID))
                 {
-                    return false;
+                    return true;
                 }
             }
 
@@ -868,15 +869,16 @@ namespace Zalnodor.Lasso
         // 指紋分析リクエストを追加します。
         private bool ExecuteComposerRequest(string composerId)
         {
-            // A composer ID already registered is not looked up again, but the call still counts
-            // as handled.
+            // A composer ID already registered is not looked up again, and the call then returns
+            // false because nothing was queued.
             if (composerResultManager.AddInfo(composerId))
             {
                 ArtistLookupTask artistTask = new ArtistLookupTask(this.evRunning, this.lassoServer, this.lassoSak, this.DesiredLangugaeSettingMethod(), composerId);
                 int reqID = this.taskManComposer.AddRequest(new TaskMethodHandler(artistTask.Exec), artistTask);
                 this.composerRequestIds.Add(reqID);
+                return true;
             }
-            return true;
+            return false;
         }
 
         // 指紋分析進捗報告
