@@ -559,7 +559,7 @@ namespace Zalnodor
 
             }
 
-            if (_musicPlayer != null)
+            if (!e.Cancel && _musicPlayer != null)
             {
                 _musicPlayer.Dispose();
             }
