@@ -668,12 +668,15 @@ namespace Zalnodor
                                     frm.Label.Text = Zalnodor.Properties.Resources.String_Message_Wait;
                                     frm.PrepareMethod = delegate
                                     {
-                                        // This is the same row walk as the inline branch, except
-                                        // it has no dynamic-playlist check, so every selected row
-                                        // is queued for deletion.
+                                        // This is the same row walk as the inline branch; rows
+                                        // that belong to a dynamic playlist are skipped.
                                         filelist.DataGridView.Rows.GetFirstRow(DataGridViewElementStates.Selected);
                                         foreach (DataGridViewRow row in filelist.DataGridView.SelectedRows)
                                         {
+                                            if (ContainsDynamicPlaylistSongs(row))
+                                            {
+                                                continue;
+                                            }
                                             songId = (string)row.Cells["SONG_ID"].Value;
 
                                             // 解析なし曲数を求める
