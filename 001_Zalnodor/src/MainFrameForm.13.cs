@@ -840,7 +840,7 @@ namespace Zalnodor
         {
             // When no AvailableAreaSize is stored, the whole capacity (MB shifted to bytes) is
             // taken as free.
-            ulong freeArea = (target.TargetSize << 20);
+            ulong freeArea = ((ulong)target.TargetSize << 20);
 
             if ((target.ExtendProperty != null) && (target.ExtendProperty != string.Empty))
             {
@@ -978,7 +978,7 @@ namespace Zalnodor
             if (targetDevice == null) { throw new ArgumentNullException("targetDevice"); }
 
             ulong nAvailableFreeArea = 0;
-            ulong targetSizeInByte = (targetDevice.TargetSize << 20);
+            ulong targetSizeInByte = ((ulong)targetDevice.TargetSize << 20);
 
             IManagedFilePath pathMgd = targetDevice.TargetFolder;
             string realPath = _managedPathContext.GetRealPath(pathMgd);
