@@ -522,7 +522,7 @@ namespace Zalnodor
 							// Sends the message on to the control under the pointer, with the same
 							// WParam and LParam, so that control scrolls and the focused one does
 							// not.
-							Win32API.SendMessage(m2.HWnd, m2.Msg, (int)m2.WParam, (int)m2.LParam);
+							Win32API.SendMessage(m2.HWnd, m2.Msg, unchecked((int)m2.WParam.ToInt64()), (int)m2.LParam);
 							return true;
 					}
 					return true;

@@ -1045,7 +1045,7 @@ namespace Zalnodor
                         redirectMsg.HWnd = prev.Handle;
                         redirectMsg.WParam = m.WParam;
                         redirectMsg.LParam = m.LParam;
-                        Win32API.SendMessage(redirectMsg.HWnd, redirectMsg.Msg, redirectMsg.WParam.ToInt32(), redirectMsg.LParam.ToInt32());
+                        Win32API.SendMessage(redirectMsg.HWnd, redirectMsg.Msg, unchecked((int)redirectMsg.WParam.ToInt64()), redirectMsg.LParam.ToInt32());
                         return true;
                     }
                     else
