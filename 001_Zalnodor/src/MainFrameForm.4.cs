@@ -442,9 +442,9 @@ namespace Zalnodor
         }
         private void updateLookupData(IList<BackgroundFingerPrintAnalyzer.TableUpdateData> list)
         {
-            // Fingerprint analysis is paused while these results are written, and resumed only
-            // from the Complete branch of the task state handler below. A Failed task does not
-            // call Resume here.
+            // Fingerprint analysis is paused while these results are written, and resumed from
+            // the Complete branch of the task state handler below. A Failed task also calls
+            // Resume there.
             this.backgroundFP.Suspend();
             List<string> songIDs = new List<string>();
             List<string> artists = new List<string>();
@@ -734,6 +734,7 @@ namespace Zalnodor
                             {
                                 ExceptionLog.Write(args.OccuredException, "Background Lookup Database Update");
                             }
+                            backgroundFP.Resume();
                             break;
                         }
                     case TaskState.Complete:
