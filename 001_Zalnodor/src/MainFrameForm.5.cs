@@ -457,7 +457,7 @@ namespace Zalnodor
                 };
                 fgProblem = (FileSyncProblem probrem, string readFile, string writeFile, Exception exception) =>
                 {
-                    if (exception != null)
+                    if (exception == null)
                     {
                         return FileSyncAnswer.Do;
                     }
@@ -584,7 +584,7 @@ namespace Zalnodor
                 };
                 fgProblem = (FileSyncProblem probrem, string readFile, string writeFile, Exception exception) =>
                 {
-                    if (exception != null)
+                    if (exception == null)
                     {
                         return FileSyncAnswer.Do;
                     }
