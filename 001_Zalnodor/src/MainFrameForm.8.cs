@@ -773,7 +773,7 @@ namespace Zalnodor
             else if( column.Name == "SYNCHRONIZED" )
             {
                 // A null or empty sync time shows the "not synchronized" label instead of a date.
-                if (string.IsNullOrEmpty( (string)e.Value ) )
+                if (string.IsNullOrEmpty( e.Value as string ) )
                     e.Value = Properties.Resources.String_Status_NotSynchronizedSong;
                 else
                     e.Value = GetLocalizedTime( (string)e.Value );
