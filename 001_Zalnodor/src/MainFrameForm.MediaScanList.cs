@@ -277,6 +277,10 @@ namespace Zalnodor
                     {
                         // 分析
                         backgroundFP.Exec(lstTocAlbum, dictAlbumTrackCount, WWNDataBuilder.ReplaceText);
+                        if (failAlbums == null)
+                        {
+                            failAlbums = backgroundFP.FailAlbums;
+                        }
 
                         frmProgress.Close();
                     }
