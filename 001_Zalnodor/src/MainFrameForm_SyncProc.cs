@@ -193,6 +193,7 @@ namespace Zalnodor
             // The completed state is written only when the sync returned true. The device is read
             // again from the database so the stored values start from the saved record.
             if (true.Equals(e.Result))
+            try
             {
                 ITargetDevice device2 = _dbMaster.TargetDevices[_songSelectParams.TargetDevice];
                 TargetExtendInfo tea2 = TargetExtendInfo.GetTargetExtendInfo(device2);
@@ -201,6 +202,11 @@ namespace Zalnodor
                 string devicePath2 = _managedPathContext.GetRealPath(device2.TargetFolder);
                 _dbMaster.UpdateDevice(device2);
                 WriteOnlyTargetDeviceConfigSetting(devicePath2, device2);
+            }
+            catch (Exception ex2)
+            {
+                ExceptionLog.Write(ex2, "Sync");
+                e.Result = false;
             }
         } // DoWork()
 
