@@ -444,11 +444,6 @@ namespace Zalnodor.Music.Analyze
                                                 trans.Commit();
                                                 _trace.Trace("解析エラー");
                                             }
-                                            // This sends a Successed notice, then the line after
-                                            // the catch sends Failed for the same song, so
-                                            // listeners get two notices when the error mark is
-                                            // saved.
-                                            AnalizFinishedFileNotifyEvent(BackAnalyisResult.Successed, fileInfo.songID, fileInfo.songName, analyzedData.CategoryID, analyzedData.ZapPos, fileInfo.targetID, fileInfo.masterSongID, fileInfo.re_analyze);
                                         }
                                         catch (Exception e)
                                         {
