@@ -29,10 +29,15 @@ namespace Zalnodor.Music.Database
         {
             _oLock = oLock;
             _conn = conn;
-            // If the open or the begin fails, the error is swallowed and _trans stays null. Commit
-            // then does nothing, and Rollback or Dispose only closes the connection.
+            // An open connection belongs to an outer transaction (callers nest BeginTrans), so
+            // this one adds none. If the open or the begin fails, the connection is closed and
+            // the error is passed on; the caller releases the lock.
             lock (_conn)
             {
+                if (_conn.State == ConnectionState.Open)
+                {
+                    return;
+                }
                 try
                 {
                     _conn.Open();
@@ -46,10 +51,17 @@ namespace Zalnodor.Music.Database
                     catch ( Exception e )
                     {
                         _trans = null;
+                        throw;
                     }
                 }
                 catch (Exception e)
                 {
+                    if (bOpen)
+                    {
+                        _conn.Close();
+                        bOpen = false;
+                    }
+                    throw;
                 }
             }
         }
