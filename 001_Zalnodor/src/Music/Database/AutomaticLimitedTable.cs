@@ -128,18 +128,21 @@ namespace Zalnodor.Music.Database {
 
 			/// <summary>
 			/// For example, with 50 view rows and LimitCount 20 the table is trimmed or filled to
-			/// 20. A duplicate-key row that cannot be added keeps the row count short, and this
-			/// loop then never ends.
+			/// 20. A duplicate-key row that cannot be added is skipped, and the loop stops once the
+			/// view has no more rows.
 			/// </summary>
 			public void Reset(DataTable outputTable, DataView inputView) {
 				int inputViewRows = (null != inputView) ? inputView.Count : 0;
 				int smallest = Math.Min(Math.Min(inputViewRows, LimitCount), 9999);
 				int oldCount = outputTable.Rows.Count;
+				int vpos = oldCount;
 				while (smallest != outputTable.Rows.Count) {
 					if (smallest < outputTable.Rows.Count)
 						outputTable.Rows.RemoveAt(outputTable.Rows.Count - 1);
+					else if (vpos < inputViewRows)
+						insViewToTable(outputTable, inputView, vpos++);
 					else
-						insViewToTable(outputTable, inputView, outputTable.Rows.Count);
+						break;
 				}
 			}
 			public void Cleanup(DataTable outputTable, DataView inputView) {
@@ -170,8 +173,8 @@ namespace Zalnodor.Music.Database {
 			public void RemoveAt(int pos, DataTable outputTable, DataView inputView) {
 				int smallest = Math.Min(Math.Min(inputView.Count, LimitCount), 9999);
 				outputTable.Rows.RemoveAt(pos);
-				while (outputTable.Rows.Count < smallest)
-					insViewToTable(outputTable, inputView, outputTable.Rows.Count);
+				for (int vpos = outputTable.Rows.Count; outputTable.Rows.Count < smallest && vpos < inputView.Count; vpos++)
+					insViewToTable(outputTable, inputView, vpos);
 			}
 
 			public void ReplaceAt(DataRow newRow, int pos, DataTable outputTable, DataView inputView) {
@@ -259,7 +262,7 @@ namespace Zalnodor.Music.Database {
 			}
 			/// <summary>
 			/// Removes rows from the end until the sum is within the limit; once the table is empty
-			/// the limit is reset to 0.
+			/// the sum is reset to 0.
 			/// </summary>
 			private void removeOver(DataTable outputTable) {
 				while (_limitValue < _summary && 0 < outputTable.Rows.Count) {
@@ -273,7 +276,7 @@ namespace Zalnodor.Music.Database {
 					_summary -= limitValue;
 				}
 				if (outputTable.Rows.Count < 1) {
-					_limitValue = 0;
+					_summary = 0;
 				}
 			}
 
