@@ -99,7 +99,7 @@ namespace Zalnodor.Music.Database.DataTables {
                    new IntColumn("_0", ColumnKindType.PrimaryKey |
                                        ColumnKindType.Work, 0),
                    new IntColumn("_1", ColumnKindType.AllowNull |
-                                       ColumnKindType.Work, 0),
+                                       ColumnKindType.Work, 1),
                    new IntColumn("_2", ColumnKindType.AllowNull |
                                        ColumnKindType.Work, 2),
                    new IntColumn("_1001", ColumnKindType.AllowNull |
