@@ -36,8 +36,8 @@ namespace Zalnodor.Music.Database {
 
         protected List<EasyColumn> _autoValueColumns = new List<EasyColumn>();
 
-        public EasyTable() : base() { }
-        public EasyTable(string name) : base(name) { }
+        public EasyTable() : base() { TableNewRow += EasyTable_TableNewRow; }
+        public EasyTable(string name) : base(name) { TableNewRow += EasyTable_TableNewRow; }
 
         public IDictionary<Type, string> TypeNameMap {
             get { return _typeNameMap; }
@@ -243,7 +243,7 @@ namespace Zalnodor.Music.Database {
                 if (ecol == null || (ecol.ColumnKind & ColumnKindType.Work) != ColumnKindType.Work) {
                     // Names are not bracketed here, so a column or table name needing quotes
                     // breaks the create statement.
-                    var typeName = _TypeNameMap[column.DataType];
+                    var typeName = _typeNameMap[column.DataType];
                     calumns.Add(string.Format("{0} {1}", column.ColumnName, typeName));
                 }
             }
