@@ -629,7 +629,7 @@ namespace Zalnodor.Music.Database
                         dev.TargetID = (uint)(int)rowTgt["TARGET_ID"];
                         dev.TargetKind = (TargetKind)(uint)(int)rowTgt["TARGET_KIND"];
                         dev.TargetFolder = new ManagedFilePath((String)rowTgt["TARGET_FOLDER"]);
-                        if (rowTgt["ICON_IMAGE"] != null)
+                        if (rowTgt["ICON_IMAGE"] != null && !(rowTgt["ICON_IMAGE"] is DBNull))
                             dev.Icon = new PictureContents((byte[])rowTgt["ICON_IMAGE"]);
                         else
                             dev.Icon = null;
@@ -1130,7 +1130,7 @@ namespace Zalnodor.Music.Database
                 if (kind == PlaylistContentsKind.Video) {
                     // A video playlist is marked by attribute 2102-1 with five zero ints and five
                     // empty strings; GetPlaylistContentsKind reads only whether that row exists.
-                    SetPlaylistAtt(targetID, newID, 2102, 1, new int[5], new string[]{"","","","",""});
+                    SetPlaylistAtt(targetID, (String)row["PLAYLIST_ID"], 2102, 1, new int[5], new string[]{"","","","",""});
                 }
 
                 trans.Commit();
@@ -2455,6 +2455,7 @@ namespace Zalnodor.Music.Database
                 {
                     System.Diagnostics.Trace.WriteLine(e.Message);
                     System.Diagnostics.Trace.WriteLine(e.StackTrace);
+                    throw;
                 }
                 finally
                 {
