@@ -488,6 +488,7 @@ namespace Zalnodor.Music.Database
             var syncArt = Path.Combine(SDRippingUtil.DriveRoot(_targetDrive) + "\\zalnodor.dap", "art");
             var syncArtXML = Path.Combine(SDRippingUtil.DriveRoot(_targetDrive) + "\\zalnodor.dap", "art.sync");
             var copiedArtFiles = FileSynchronizer.LoadSyncXML(syncArtXML, syncArt);
+            var bSyncSaved = true;
             try
             {
                 // mb画像を先にシンク
@@ -637,6 +638,7 @@ namespace Zalnodor.Music.Database
                 catch (DiskFullException ex)
                 {
                     syncArtCountSizeSum = new FileSynchronizer.CountAndSize(ex.Count, ex.Size);
+                    bSyncSaved = false;
                 }
 
                 try
@@ -655,10 +657,11 @@ namespace Zalnodor.Music.Database
                 catch (DiskFullException ex)
                 {
                     syncMBArtCountSizeSum = new FileSynchronizer.CountAndSize(ex.Count, ex.Size);
+                    bSyncSaved = false;
                 }
             }
 
-            return true;
+            return bSyncSaved;
         }
         static private long getFileSize(string filePath)
         {
@@ -741,6 +744,7 @@ namespace Zalnodor.Music.Database
                         catch (Exception ex)
                         {
                             ExceptionLog.Write(ex, "SynArtCopy");
+                            throw;
                         }
                     }
                 }
