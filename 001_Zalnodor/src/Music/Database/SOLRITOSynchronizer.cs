@@ -284,14 +284,21 @@ namespace Zalnodor.Music.Database
 
             if (bDeleteOnly == false)
             {
-                // sync 曲リストの作成 と サイズの総和計算
-                totalSongSize = listupSong(dictSongs, _unsupportedSongs, dictPicts);
+                try
+                {
+                    // sync 曲リストの作成 と サイズの総和計算
+                    totalSongSize = listupSong(dictSongs, _unsupportedSongs, dictPicts);
 
-                // slideshow の image の uniqueID をリストアップする
-                listupPlaylistSlidShow(dictPicts);
+                    // slideshow の image の uniqueID をリストアップする
+                    listupPlaylistSlidShow(dictPicts);
 
-                // dap super set 作成に使用するリストの作成
-                totalVideoSize = listupVideo(dictVideo, _unsupportedSongs, dictPicts);
+                    // dap super set 作成に使用するリストの作成
+                    totalVideoSize = listupVideo(dictVideo, _unsupportedSongs, dictPicts);
+                }
+                catch (ErrorStopException)
+                {
+                    return false;
+                }
 
                 // 画像サイズの総和計算
                 foreach (SyncPictureContents p in dictPicts.Values)
@@ -1076,8 +1083,6 @@ namespace Zalnodor.Music.Database
            IUnSusuportedSongs unsupported, IDictionary<string, SyncPictureContents> dictPicts)
         {
             long total = 0;
-
-            unsupported.Clear();
 
             dictSongs.Clear();
             IAvailableChecker checker = AvailableMap.Default[_devExt.ModelType];
