@@ -66,6 +66,10 @@ namespace Zalnodor.Music.Database {
 				if (_conn == value)
 					return;
 				_conn = value;
+				if (null != _adapter) {
+					_adapter.Dispose();
+					_adapter = null;
+				}
 			}
 		}
 		public string TableName {
