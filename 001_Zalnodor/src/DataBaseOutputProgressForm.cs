@@ -116,6 +116,10 @@ namespace Zalnodor
                     }
                     continue;
                 }
+                if (info == null)
+                {
+                    continue;
+                }
 
                 string shortPath = FileUtil.ToShortPathName(current).ToUpper();
                 DAPSongTrack track = new DAPSongTrack();

@@ -330,6 +330,10 @@ namespace Zalnodor.Music.File
 			// Decodes at the file's own rate, bit depth and channel count, so no conversion is
 			// requested.
 			ISongInfo info = readSongInfo() ;
+			if (info == null)
+			{
+				return null;
+			}
 			return getPCMReaderEx(info.SAMPLE_RATE,info.SAMPLE_BIT,info.SAMPLE_CH);
 		}
 

@@ -139,6 +139,10 @@ namespace Zalnodor.Music.Player.XAudio2
 				_reader = _fileInfoData.data.getPCMReader();
 
 				ISongInfo info = _fileInfoData.data.readSongInfo();
+				if (info == null)
+				{
+					throw new MusicFileException(_fileInfoData.data.filePath, MusicFileException.ErrorType.UnsupportedFormat);
+				}
 				
 				preparationInfo.type = PPREPARATION_TYPE.PREPARATION_TYPE_FILE_CHANGE;
 				preparationInfo.channel = (uint)info.SAMPLE_CH;
