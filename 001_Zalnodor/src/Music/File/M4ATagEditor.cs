@@ -512,6 +512,7 @@ namespace Zalnodor.Music.File
             BoxPosition co64 = this.findBoxPosition(new Regex(@"^/moov/trak/mdia/minf/stbl/co64$"));
 
 			long mdatMove = 0;
+			bool freeMoved = false;
 			Byte[] newMetas = null;
 			using (MemoryStream stream = new MemoryStream())
 			{
@@ -687,13 +688,9 @@ namespace Zalnodor.Music.File
 					if (0 < freeRemain)
 					{
 						var freePlus = Math.Min(freeRemain, remain);
-						free.box_position += (UInt64)freePlus;
+						free.box_position += (UInt64)remain;
 						free.box_size -= (UInt64)freePlus;
-
-						this.fileStream.Position = (long)free.box_position;
-						StreamAccessor.writeInt(this.fileStream, (UInt32)free.box_size);
-						StreamAccessor.writeString(this.fileStream, "free", StreamAccessor.EncLatin1);	// type
-						this.fileStream.Flush();
+						freeMoved = true;
 						mdatMove -= freePlus;
 					}
 				}
@@ -792,6 +789,14 @@ namespace Zalnodor.Music.File
 					}
 					this.fileStream.Flush();
 				}
+			}
+
+			if (freeMoved)
+			{
+				this.fileStream.Position = (long)free.box_position;
+				StreamAccessor.writeInt(this.fileStream, (UInt32)free.box_size);
+				StreamAccessor.writeString(this.fileStream, "free", StreamAccessor.EncLatin1);	// type
+				this.fileStream.Flush();
 			}
 
 			if (udta == null)
