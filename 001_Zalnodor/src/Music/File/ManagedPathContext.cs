@@ -302,7 +302,7 @@ namespace Zalnodor.Music.File
 			if(realPath == "") new FileNotFoundException("実ファイル名がnullか空文字です。");
 			realPath = Path.GetFullPath(realPath);
 			int nTarget = (System.IO.File.Exists(realPath) ? 1 : (Directory.Exists(realPath) ? 2 : 0));
-			if(nTarget == 0) new FileNotFoundException("実ファイル名はフォルダでもファイルでもありません。");
+			if(nTarget == 0) throw new FileNotFoundException("実ファイル名はフォルダでもファイルでもありません。");
 
 			int pos = realPath.IndexOf(':');
 			int posDrive = 1;
