@@ -47,6 +47,7 @@ namespace Zalnodor.Music.File
 		AsyncOperation _asyncOp;
 		readonly object _instanceLock;
 		EventWaitHandle _hWaitInvoke = new EventWaitHandle( false, EventResetMode.AutoReset );
+		ManualResetEvent _hReady = new ManualResetEvent( false );
 
 		/// <summary> Gets and sets the current time value of the QuickTime movie. </summary>
 		/// <value>
@@ -170,6 +171,7 @@ namespace Zalnodor.Music.File
 					// Created on this thread after Application.Run's context is in place, so posts
 					// from other threads are marshalled onto this message loop.
 					me._asyncOp = AsyncOperationManager.CreateOperation( null );
+					me._hReady.Set();
 					try {
 						Application.Run( me._appCtx );
 						bLoop = false;
@@ -201,25 +203,28 @@ namespace Zalnodor.Music.File
 			object oRC = null;
 			// The callback runs on the player thread; any exception it raises is carried back and
 			// rethrown on the calling thread after the wait.
-			_asyncOp.Post( new SendOrPostCallback( o =>
-			{
-				try {
-					oRC = _qt.invokeObjectMethod_core( d, prms );
-				}
-				catch ( Exception e ) {
-					eRC = e;
-				}
-				finally {
-					_hWaitInvoke.Set();
-				}
-			} ),
-			null );
-			// Blocks until the posted call finishes. Calling this from the player thread itself
-			// would wait forever, since the callback cannot run while the loop is blocked.
-			_hWaitInvoke.WaitOne();
-			if ( eRC != null )
-				throw eRC;
-			return oRC;
+			lock ( _instanceLock ) {
+				_hReady.WaitOne();
+				_asyncOp.Post( new SendOrPostCallback( o =>
+				{
+					try {
+						oRC = _qt.invokeObjectMethod_core( d, prms );
+					}
+					catch ( Exception e ) {
+						eRC = e;
+					}
+					finally {
+						_hWaitInvoke.Set();
+					}
+				} ),
+				null );
+				// Blocks until the posted call finishes. Calling this from the player thread itself
+				// would wait forever, since the callback cannot run while the loop is blocked.
+				_hWaitInvoke.WaitOne();
+				if ( eRC != null )
+					throw eRC;
+				return oRC;
+			}
 		}
 
 		/// <summary> Gets or sets the URL of the movie. </summary>
