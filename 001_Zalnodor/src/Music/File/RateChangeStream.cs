@@ -257,7 +257,7 @@ namespace Zalnodor.Music.File
 		/// </summary>
 		public override long Length
 		{
-			get { return _baseStream.Length; }
+			get { return (_baseStream.Length / _inBuf.Length + 1) * _outBuf.Length; }
 		}
 
 		/// <summary>
@@ -462,9 +462,9 @@ namespace Zalnodor.Music.File
 			switch (origin)
 			{
 				case SeekOrigin.Begin:
+					offset -= this.Position;
 					break;
 				case SeekOrigin.Current:
-					offset -= this.Position;
 					break;
 				case SeekOrigin.End:
 					throw new System.NotSupportedException("SeekOrigin.End was not supported.");
