@@ -255,7 +255,7 @@ namespace Zalnodor.Music.File
                 // The extension is checked before building so unsupported files are skipped
                 // without opening them.
                 if (isSongFile(filePath) || isVideoFile(filePath)) {
-                    ISongFile songFile = _getSongFile(filePath);
+                    ISongFile songFile = GetSongFile(filePath);
                     if (songFile != null)
                         yield return songFile; // append
                 }
