@@ -332,6 +332,7 @@ namespace Zalnodor.Music.Player
 		public void Play()
 		{
 			axWindowsMediaPlayer.Ctlcontrols.play();
+			_updateTimer.Start();
 			PlayStateChangedEvent(CrossfadePreviewPlayState.Playing, CrossfadePreviewStopType.Empty);
 		}
 		/// <summary>
@@ -340,6 +341,7 @@ namespace Zalnodor.Music.Player
 		public void ResumePlay()
 		{
 			axWindowsMediaPlayer.Ctlcontrols.play();
+			_updateTimer.Start();
 			PlayStateChangedEvent(CrossfadePreviewPlayState.Playing, CrossfadePreviewStopType.Empty);
 		}
 
