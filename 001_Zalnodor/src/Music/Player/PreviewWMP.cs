@@ -194,10 +194,14 @@ namespace Zalnodor.Music.Player
 				// adjustment starts past 7.
 				if ((axWindowsMediaPlayer.Ctlcontrols.currentPosition > _fadeInEndTime + MarginTime))
 				{
+					// The automatic cut is reported once, as an end of media.
+					_mediaEndded = true;
 					Stop();
-					// Stop() only calls the control; the MediaEnd notification sent here reports
-					// the automatic cut as an end of media.
-					PlayStateChangedEvent(CrossfadePreviewPlayState.Stop, CrossfadePreviewStopType.MediaEnd);
+					if (_mediaEndded)
+					{
+						_mediaEndded = false;
+						PlayStateChangedEvent(CrossfadePreviewPlayState.Stop, CrossfadePreviewStopType.MediaEnd);
+					}
 				}
 			}
 			else

@@ -192,8 +192,13 @@ namespace Zalnodor.Music.Player
             // 終了チェック
             if (IsZapPlayEndTime(now))
             {
+                _mediaEndded = true;
                 Stop();
-                StopMusicPlaybackEvent(PlaybackStopState.MediaEnded, null);
+                if (_mediaEndded)
+                {
+                    _mediaEndded = false;
+                    StopMusicPlaybackEvent(PlaybackStopState.MediaEnded, null);
+                }
             }
         }
         /// <summary>
@@ -394,9 +399,9 @@ namespace Zalnodor.Music.Player
                 }
                 // Times are converted from seconds to milliseconds for the fade. A negative
                 // zapTime cast to uint would wrap to a huge value.
-                _playingTime = (uint)(zapTime*1000);
-                initializeVolumeFade((uint)zapTime * 1000, 
-                    (uint)zapPlaybackTime * 1000, _playingTime,_originalVolume);
+                _playingTime = (uint)(_zapTime*1000);
+                initializeVolumeFade((uint)_zapTime * 1000, 
+                    (uint)_zapPlaybackTime * 1000, _playingTime,_originalVolume);
                 axWindowsMediaPlayer.Ctlcontrols.currentPosition = _zapTime;
                 CurrentPositionChangedEvent(_zapTime);
                 axWindowsMediaPlayer.Ctlcontrols.play();
