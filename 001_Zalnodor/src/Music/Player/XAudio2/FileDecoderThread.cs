@@ -213,10 +213,10 @@ namespace Zalnodor.Music.Player.XAudio2
 
 		private UInt32 translateMsecToByte(UInt32 msec, PREPARATION_INFO info)
 		{
-			// Byte offset = msec × rate × bytes per sample × channels / 1000. For example, 1500 ms
+			// Byte offset = whole frames (msec × rate / 1000) × bytes per sample × channels. For example, 1500 ms
 			// at 44100 Hz, 16-bit stereo gives 264600. The product is computed in 64 bits before
 			// narrowing to uint.
-			return (uint)(((UInt64)msec) * info.samplingRate * (info.bitsPerSample / 8) * info.channel / 1000);
+			return (uint)(((UInt64)msec) * info.samplingRate / 1000 * (info.bitsPerSample / 8) * info.channel);
 		}
 
 		private bool actionFileDecodeEvent()
