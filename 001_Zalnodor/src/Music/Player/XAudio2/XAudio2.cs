@@ -327,6 +327,7 @@ namespace Zalnodor.Music.Player.XAudio2
         public bool LogTiming;
     }
 
+    [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
     public struct XAUDIO2_DEVICE_DETAILS
     {
         /// <summary>
