@@ -311,8 +311,8 @@ namespace Zalnodor.Music.Player.XAudio2
 			//「該当箇所再生」→「通常再生」の際の状態復帰処理
 			if (_isSabiPlaying)
 			{
-				_xaudio2.setVolume(_volumeData.data);
 				_volumeControl.resetFade();
+				_xaudio2.setVolume(_volumeControl.getVolume(_playingContext.PlayingTime, _volumeData.data));
 				_isSabiPlaying = false;
 			}
 			return doPlay(PLAY_STATUS.PLAY);
