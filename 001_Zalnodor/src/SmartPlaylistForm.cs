@@ -468,6 +468,7 @@ namespace Zalnodor
                 // 1–10.
                 panelConditions.Top += _moveSize;
                 _firstDisplayIndex--;
+                vScrollBar.Value = _firstDisplayIndex;
             }
 
             UpdateShowPanelRuleGroup();
