@@ -130,11 +130,9 @@ namespace Zalnodor
                 int[] refIdx = {i}; //ループの中でローカル変数をクロージャーに受け渡すため
                 item.CheckedChanged += (s, e) =>
                                         {
-                                            // Flips rather than copies item.Checked. The two stay
-                                            // matched only because each item starts from
-                                            // _checkStates[i] and every change raises exactly one
-                                            // CheckedChanged.
-                                            _checkStates[refIdx[0]] ^= true;
+                                            // Copies item.Checked so the flag always matches the
+                                            // tick shown in the list.
+                                            _checkStates[refIdx[0]] = ((ToolStripMenuItem)s).Checked;
                                             Invalidate();
                                         };
                 c.Items.Add(item);
@@ -315,6 +313,10 @@ namespace Zalnodor
             _pop.MinimumSize = new Size(Width, 18);
             _pop.Width = Width;
             _pop.Height = _DropDownHeight;
+            for (int i = 0; i < _checkStates.Length; i++)
+            {
+                ((ToolStripMenuItem)_pop.Items[i]).Checked = _checkStates[i];
+            }
             foreach (var item in _pop.Items)
             {
                 ((ToolStripItem)item).Width = _pop.Width;
