@@ -28,13 +28,13 @@ namespace Zalnodor.Utility {
 		void BindToObject(
 			IntPtr pidl,
 			IntPtr pbc,
-			Guid riid,
+			[MarshalAs(UnmanagedType.LPStruct)] Guid riid,
 			out IShellFolder ppvOut);
 
 		void BindToStorage(
 			IntPtr pidl,
 			IntPtr pbc,
-			Guid riid,
+			[MarshalAs(UnmanagedType.LPStruct)] Guid riid,
 			out IntPtr ppvObj);
 
 		/// <summary>
@@ -49,7 +49,7 @@ namespace Zalnodor.Utility {
 
 		void CreateViewObject(
 			IntPtr hwndOwner,
-			Guid riid,
+			[MarshalAs(UnmanagedType.LPStruct)] Guid riid,
 			out IntPtr ppvOut);
 
 		void GetAttributesOf(
@@ -61,7 +61,7 @@ namespace Zalnodor.Utility {
 			IntPtr hwndOwner,
 			uint cidl,
 			IntPtr apidl,
-			Guid riid,
+			[MarshalAs(UnmanagedType.LPStruct)] Guid riid,
 			IntPtr rgfReserved,
 			IntPtr ppvOut);
 
