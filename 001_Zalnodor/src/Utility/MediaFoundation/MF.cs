@@ -231,7 +231,7 @@ namespace Zalnodor.Utility.MediaFoundation
 			DOUBLE = 0x05,
 			GUID = 0x48,
 			STRING = 0x1f,
-			BLOB = 0x1001,
+			BLOB = 0x1011,
 			IUNKNOWN = 0x0d,
 		}
 
