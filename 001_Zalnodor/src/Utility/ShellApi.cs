@@ -53,25 +53,33 @@ namespace Zalnodor.Utility {
 		}
 
 		/// <summary>
-		/// Explicit layout puts every payload field at offset 4 as a union after uType.
+		/// Sequential layout places the payload union after uType at the native alignment.
 		/// </summary>
-		[StructLayout(LayoutKind.Explicit)]
+		[StructLayout(LayoutKind.Sequential)]
 		public struct STRRET
 		{
-			[FieldOffset(0)]
+			[StructLayout(LayoutKind.Explicit, Size = MAX_PATH)]
+			private struct STRRETUnion
+			{
+				[FieldOffset(0)]
+				public IntPtr pOleStr;
+				[FieldOffset(0)]
+				public IntPtr pStr;
+				[FieldOffset(0)]
+				public uint uOffset;
+				[FieldOffset(0)]
+				public IntPtr cStr;
+			}
+
 			public uint uType;
-			[FieldOffset(4)]
-			public IntPtr pOleStr;
-			[FieldOffset(4)]
-			public IntPtr pStr;
-			[FieldOffset(4)]
-			public uint uOffset;
+			private STRRETUnion data;
+			public IntPtr pOleStr { get { return data.pOleStr; } set { data.pOleStr = value; } }
+			public IntPtr pStr { get { return data.pStr; } set { data.pStr = value; } }
+			public uint uOffset { get { return data.uOffset; } set { data.uOffset = value; } }
 			/// <summary>
-			/// Only pointer-sized on 32-bit processes; the true native union is larger than these
-			/// fields.
+			/// The first pointer-sized bytes of the inline MAX_PATH character buffer.
 			/// </summary>
-			[FieldOffset(4)]
-			public IntPtr cStr;
+			public IntPtr cStr { get { return data.cStr; } set { data.cStr = value; } }
 		}
 	}
 }
