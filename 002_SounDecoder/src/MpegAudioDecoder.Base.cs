@@ -119,36 +119,42 @@ namespace SounDecoder
             }
             // Pinned so the native library can write straight into the managed array.
             GCHandle dataHandle = GCHandle.Alloc(data, GCHandleType.Pinned);
-            lock(DecoderLock)
+            try
             {
-                IntPtr mpg123 = Mpg123Handle;
-                int address = offset;
-                int remainSize = length;
-                // The native read works in bytes but UnsafeAddrOfPinnedArrayElement takes an
-                // element index, so the byte offset is divided by element size.
-                int elementSize = Marshal.SizeOf(data.GetType().GetElementType());
-                do
+                lock(DecoderLock)
                 {
-                    int decodedBytes;
-                    Helper.Errors result = Helper.Read(mpg123, Marshal.UnsafeAddrOfPinnedArrayElement(data, address / elementSize), remainSize, out decodedBytes);
-                    if((result != Helper.Errors.OK) && (result != Helper.Errors.Done))
+                    IntPtr mpg123 = Mpg123Handle;
+                    int address = offset;
+                    int remainSize = length;
+                    // The native read works in bytes but UnsafeAddrOfPinnedArrayElement takes an
+                    // element index, so the byte offset is divided by element size.
+                    int elementSize = Marshal.SizeOf(data.GetType().GetElementType());
+                    do
                     {
-                        throw new InvalidOperationException();
+                        int decodedBytes;
+                        Helper.Errors result = Helper.Read(mpg123, Marshal.UnsafeAddrOfPinnedArrayElement(data, address / elementSize), remainSize, out decodedBytes);
+                        if((result != Helper.Errors.OK) && (result != Helper.Errors.Done))
+                        {
+                            throw new InvalidOperationException();
+                        }
+                        // Zero bytes with OK or Done means the data ended early; the loop stops and
+                        // reports only what was decoded.
+                        if(decodedBytes == 0)
+                        {
+                            break;
+                        }
+                        remainSize -= decodedBytes;
+                        address += decodedBytes;
                     }
-                    // Zero bytes with OK or Done means the data ended early; the loop stops and
-                    // reports only what was decoded.
-                    if(decodedBytes == 0)
-                    {
-                        break;
-                    }
-                    remainSize -= decodedBytes;
-                    address += decodedBytes;
+                    while(remainSize > 0);
+                    // Subtracting what was left unfilled turns length into the bytes actually written.
+                    length -= remainSize;
                 }
-                while(remainSize > 0);
-                // Subtracting what was left unfilled turns length into the bytes actually written.
-                length -= remainSize;
             }
-            dataHandle.Free();
+            finally
+            {
+                dataHandle.Free();
+            }
             position += length / blockAlign;
             return length;
         }
