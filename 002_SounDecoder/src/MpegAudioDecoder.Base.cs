@@ -99,6 +99,10 @@ namespace SounDecoder
             {
                 throw new ArgumentOutOfRangeException();
             }
+            if((long)offset + length > data.LongLength * Marshal.SizeOf(data.GetType().GetElementType()))
+            {
+                throw new ArgumentException();
+            }
             short blockAlign = Format.BlockAlign;
             // Offset and length are in bytes and must cover whole frames, so a frame is never
             // split across calls.

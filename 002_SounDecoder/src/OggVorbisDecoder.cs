@@ -221,6 +221,8 @@ namespace SounDecoder
                 throw new ArgumentNullException();
             if (offset < 0 || length < 0)
                 throw new ArgumentOutOfRangeException();
+            if ((long)offset + length > data.LongLength * Marshal.SizeOf(data.GetType().GetElementType()))
+                throw new ArgumentException();
 
             // Every read must cover whole blocks of all channels. With 2 channels at 16 bits,
             // BlockAlign is 4, so offset and length must be multiples of 4.
