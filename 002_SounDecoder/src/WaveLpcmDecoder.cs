@@ -85,7 +85,7 @@ namespace SounDecoder
         reader.ReadInt32(  );
         reader.ReadInt16(  );
         format.BitsPerSample = reader.ReadInt16(  );
-        source.Position += fmtChunkLength - 16;
+        source.Position += fmtChunkLength - 16 + ( fmtChunkLength & 1 );
 
         Format = format;
 
@@ -94,7 +94,7 @@ namespace SounDecoder
           while ( encoding.GetString( reader.ReadBytes( 4 ) ) != "data" )
           {
             fmtChunkLength = reader.ReadUInt32(  );
-            source.Position += fmtChunkLength;
+            source.Position += fmtChunkLength + ( fmtChunkLength & 1 );
           }
         }
         catch ( EndOfStreamException )
