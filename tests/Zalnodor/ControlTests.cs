@@ -253,6 +253,29 @@ namespace Zalnodor.Tests
         }
 
         [Fact]
+        public void PlayTimeBar_PlaybackLengthHandleFollowsTheCursorOnALongTrack()
+        {
+            // under one pixel per second a drag adds half a second per pixel to the length at press time
+            IxdavoPlayTimeBar bar = new IxdavoPlayTimeBar { Width = 400, TimeEnd = 1000, AllowClimaxChange = true, MinimumIntroSkipPlaybackTime = 5, MaximumIntroSkipPlaybackTime = 60 };
+            bar.TimeBarLeftImage = Img("playbar_left");        // as AppPlayerViewPanel sets it up
+            bar.TimeBarMidImage = Img("playbar_middle");
+            bar.TimeBarRightImage = Img("playbar_right");
+            bar.TimeClimax = 100;
+            bar.TimeClimaxPalyback = 15;
+            using (Form form = ShowForm(bar))
+            {
+                bar.Refresh();
+                Rectangle r = (Rectangle)typeof(IxdavoPlayTimeBar).GetField("_drawClimaxTimeRect", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(bar);
+                int y = r.Y + r.Height / 2;
+                Invoke(bar, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, r.Right, y, 0));
+                Invoke(bar, "OnMouseMove", new MouseEventArgs(MouseButtons.Left, 0, r.Right + 10, y, 0));
+                Invoke(bar, "OnMouseMove", new MouseEventArgs(MouseButtons.Left, 0, r.Right + 20, y, 0));
+                Invoke(bar, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, r.Right + 20, y, 0));
+                Assert.Equal(25, bar.TimeClimaxPalyback);
+            }
+        }
+
+        [Fact]
         public void NumericAndDurationTextBoxes_TakeAndRefuseInput()
         {
             // as SmartPlaylistForm and PanelRuleGroup set them up

@@ -132,6 +132,30 @@ namespace Zalnodor.Tests
 			Close(db);
 		}
 
+		/// <summary>A stored device of a program class whose ICON_IMAGE is NULL is still loaded, with no icon.</summary>
+		[Fact]
+		public void DeviceWithoutIconIsLoaded()
+		{
+			var db = Open();
+			db.AddDevice(new StandardUSBDevice { TargetID = 7, TargetFolder = new ManagedFilePath("/media/player/"), Icon = new PictureContents(Png()), TargetName = "Player" });
+			Close(db);
+			using (var conn = DatabaseObjectBuilder.GetProviderFactory().CreateConnection())
+			{
+				conn.ConnectionString = "data source=" + DbPath;
+				conn.Open();
+				using (var cmd = conn.CreateCommand())
+				{
+					cmd.CommandText = "update T_TARGET set ICON_IMAGE=NULL";
+					Assert.Equal(1, cmd.ExecuteNonQuery());
+				}
+			}
+
+			db = Open();
+			Assert.Equal("Player", db.TargetDevices[7].TargetName);
+			Assert.Null(db.TargetDevices[7].Icon);
+			Close(db);
+		}
+
 		[Fact]
 		public void DeleteSongsRemovesTheirPlaylistEntries()
 		{
