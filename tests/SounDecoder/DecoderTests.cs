@@ -68,6 +68,28 @@ namespace Zalnodor.Tests.SounDecoderTests
 			}
 		}
 
+		[Fact]
+		public void WaveSkipsThePadByteAfterAnOddSizedChunk()
+		{
+			// tone.wav with a 5-byte LIST chunk and its pad byte before the data chunk
+			byte[] plain = File.ReadAllBytes(tone.Path("tone.wav"));
+			int data = System.Text.Encoding.ASCII.GetString(plain).IndexOf("data");
+			var wav = new MemoryStream();
+			wav.Write(plain, 0, data);
+			wav.Write(System.Text.Encoding.ASCII.GetBytes("LIST"), 0, 4);
+			wav.Write(BitConverter.GetBytes(5), 0, 4);
+			wav.Write(new byte[6], 0, 6);
+			wav.Write(plain, data, plain.Length - data);
+			byte[] bytes = wav.ToArray();
+			BitConverter.GetBytes(bytes.Length - 8).CopyTo(bytes, 4);
+			using (var decoder = SoundDecoder.Identify(new MemoryStream(bytes)))
+			{
+				decoder.Open();
+				Assert.Equal(ToneFiles.Frames, decoder.Length);
+				Assert.Equal(tone.Pcm, (short[])decoder.ReadEntireData(typeof(short)));
+			}
+		}
+
 		[Theory]
 		[InlineData("tone.mp3", typeof(MpegAudioDecoder))]
 		[InlineData("tone.ogg", typeof(OggVorbisDecoder))]

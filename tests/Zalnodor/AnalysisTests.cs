@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
@@ -92,6 +93,28 @@ namespace Zalnodor.Tests
 			finally { Directory.Delete(dir, true); }
 		}
 
+		[Fact]
+		public void PcmReaderAt44kHz_SeeksFromWhereItIsAndEndsAtItsLength()
+		{
+			string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "zal-ana-" + Guid.NewGuid().ToString("N"))).FullName;
+			try
+			{
+				// 48 kHz read at 44.1 kHz through RateChangeStream, skipping as the fingerprint task does
+				string wav = Encode(Songs(dir)[0], "tone48.wav", "-ar 48000");
+				using (BinaryReader r = SongFinder.GetSongFile(wav).getPCMReaderEx(44100, 16, 2))
+				{
+					Stream s = r.BaseStream;
+					Assert.Equal(1000, s.Read(new byte[1000], 0, 1000));
+					Assert.Equal(3000, s.Seek(2000, SeekOrigin.Current));
+					Assert.Equal(5000, s.Seek(5000, SeekOrigin.Begin));
+					long end = 5000;
+					for (int n; (n = s.Read(new byte[4096], 0, 4096)) > 0; ) end += n;
+					Assert.Equal(s.Length, end);
+				}
+			}
+			finally { Directory.Delete(dir, true); }
+		}
+
 		/// <summary>A new library database in that folder, opened as the program opens it.</summary>
 		static IMasterDatabase2 OpenLibrary(string dir)
 		{
@@ -110,20 +133,22 @@ namespace Zalnodor.Tests
 		}
 
 		/// <summary>Runs the background analysis of the library, as the main window starts it, until that many songs are analysed
-		/// and the end of the run is reported (a minute at most); the end comes on the window's thread, where its handler draws.</summary>
-		static void AnalyzeInBackground(IMasterDatabase2 db, int songs)
+		/// and the end of the run is reported (a minute at most); the end comes on the window's thread, where its handler draws.
+		/// Gives the results of the finished songs, in the order they were reported.</summary>
+		static List<BackAnalyisResult> AnalyzeInBackground(IMasterDatabase2 db, int songs)
 		{
 			using (var form = new Window())
 			{
 				var handle = form.Handle;
 				var analyzer = new BackgroundAnalyze(form, db);
-				int finished = 0;
-				analyzer.OnAnalizeFinishedFilesNotify += (sender, e) => { if (e.Result == BackAnalyisResult.Successed) finished++; };
+				var results = new List<BackAnalyisResult>();
+				analyzer.OnAnalizeFinishedFilesNotify += (sender, e) => results.Add(e.Result);
 				analyzer.OnAnalyzeCompleted += form.Completed;
 				analyzer.Start(true);
-				for (DateTime end = DateTime.Now.AddSeconds(60); (finished < songs || form.CompletedOn == null) && DateTime.Now < end; Thread.Sleep(10)) Application.DoEvents();
+				for (DateTime end = DateTime.Now.AddSeconds(60); (results.Count(x => x == BackAnalyisResult.Successed) < songs || form.CompletedOn == null) && DateTime.Now < end; Thread.Sleep(10)) Application.DoEvents();
 				analyzer.Stop();
 				Assert.Same(Thread.CurrentThread, form.CompletedOn);
+				return results;
 			}
 		}
 
@@ -146,6 +171,28 @@ namespace Zalnodor.Tests
 				Assert.InRange(att.INT_VALUE[0], 1, 13);
 				Assert.Equal(Climax[0], att.INT_VALUE[2]);
 				Assert.Equal(2, att.INT_VALUE[3]);	// analysed
+			}
+			finally
+			{
+				db.CloseDatabase();
+				((IDisposable)db).Dispose();
+				Directory.Delete(dir, true);
+			}
+		}
+
+		[Fact]
+		public void BackgroundAnalyze_ReportsASongItCannotReadOnlyAsFailed()
+		{
+			string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "zal-ana-" + Guid.NewGuid().ToString("N"))).FullName;
+			IMasterDatabase2 db = OpenLibrary(dir);
+			try
+			{
+				// imported as in the case above, then deleted before the analysis
+				string song = Songs(dir)[0];
+				string id = db.AddSong_NoEvent(0, SongFinder.GetSongFile(song).readSongInfo(), (o, x) => true);
+				db.SetSongAtt(id, SongAttribute.Category_ID, (int)TrackCategoryData.CategoryClassical, new[] { 0, 0, 0, 0 }, null);
+				File.Delete(song);
+				Assert.Equal(BackAnalyisResult.Failed, Assert.Single(AnalyzeInBackground(db, 0)));
 			}
 			finally
 			{
