@@ -10,7 +10,7 @@ using Zalnodor.Music.Player;
 
 namespace Zalnodor.Tests
 {
-    /// <summary>Short tones made with sox and flac: 2 s and 6 s FLAC.</summary>
+    /// <summary>Short tones made with sox, flac and lame: 2 s and 6 s FLAC, 6 s mp3.</summary>
     public sealed class PlayerFiles : IDisposable
     {
         public readonly string Dir = Path.Combine(Path.GetTempPath(), "zal-player-" + Guid.NewGuid().ToString("N"));
@@ -22,6 +22,7 @@ namespace Zalnodor.Tests
             Run("sox", "-n -r 44100 -c 2 -b 16 long.wav synth 6 sine 330");
             Run("flac", "-s -f -o short.flac short.wav");
             Run("flac", "-s -f -o long.flac long.wav");
+            Run("lame", "--quiet long.wav long.mp3");
         }
 
         public string Get(string name) { return Path.Combine(Dir, name); }
@@ -169,6 +170,22 @@ namespace Zalnodor.Tests
                 Assert.True(s.WaitFor(() => s.Position >= 2, 10000), "not at the climax");
                 Assert.True(s.WaitFor(() => s.Stops.Count > 0, 10000), "zap play did not end");
                 Assert.Equal(PlaybackStopState.MediaEnded, s.Stops[0].State);
+            });
+        }
+
+        [Fact]
+        public void ZapPlayOfAnMp3EndsWithOneMediaEnded()
+        {
+            Run(s =>
+            {
+                // The WMP engine plays mp3 and cuts the window itself.
+                string mp3 = _files.Get("long.mp3");
+                Assert.Equal(MusicLibraryType.WindowsMediaPlayer, s.Player.CheckMediaType(mp3));
+                Assert.True(s.Player.SetPlayFileInfo(mp3, 2, 2, 6, 50));
+                s.Player.ZapPlay(2, 2);
+                Assert.True(s.WaitFor(() => s.Stops.Count > 0, 10000), "zap play did not end");
+                s.Pump(500);
+                Assert.Equal(PlaybackStopState.MediaEnded, Assert.Single(s.Stops).State);
             });
         }
 

@@ -22,6 +22,7 @@ namespace Zalnodor.Tests
 		readonly List<string> _songs = new List<string>();
 		readonly IMasterDatabase2 _db;
 		readonly ITargetDevice _dev;
+		SOLRITOSynchronizer _sync;
 
 		string Drive { get { return Path.Combine(_dir, "drives", "E:"); } }
 		string SystemDir { get { return Path.Combine(Drive, "zalnodor.dap"); } }
@@ -97,11 +98,11 @@ namespace Zalnodor.Tests
 		/// </summary>
 		bool Sync()
 		{
-			var sync = new SOLRITOSynchronizer(_db, _db.TargetDevices[_dev.TargetID], (n, m) => true,
+			_sync = new SOLRITOSynchronizer(_db, _db.TargetDevices[_dev.TargetID], (n, m) => true,
 				(problem, read, write, exception) => exception == null ? FileSyncAnswer.Do : FileSyncAnswer.Stop);
 			var context = SynchronizationContext.Current;
 			SynchronizationContext.SetSynchronizationContext(null);	// a worker thread has none
-			try { return sync.SyncToTarget(); }
+			try { return _sync.SyncToTarget(); }
 			finally { SynchronizationContext.SetSynchronizationContext(context); }
 		}
 
@@ -111,6 +112,15 @@ namespace Zalnodor.Tests
 			_db.UpdateSongs(0, _songs.GetRange(0, 1), UpdateSongsMask.GENRE_NAME, new SongInfo { GENRE_NAME = "Ambient" });
 			Assert.True(Sync());
 			Assert.True(new FileInfo(Path.Combine(SystemDir, "music.dap")).Length > 0);
+		}
+
+		[Fact]
+		public void SongThePlayerCannotTakeIsReportedUnsupported()
+		{
+			// Listed as mp3, but the checker goes by the file name, which the player does not take.
+			_db.UpdateSongs(0, _songs.GetRange(0, 1), UpdateSongsMask.FILE_NAME, new SongInfo { FILE_NAME = "Song1.xyz" });
+			Assert.True(Sync());
+			Assert.True(_sync.UnsupportedSongs.ContainsKey(_songs[0]));
 		}
 
 		[Fact]
