@@ -38,7 +38,7 @@ namespace Zalnodor.Tests
     }
 
     /// <summary>
-    /// MusicPlayer as MainFrameForm.6.cs creates it: the video pane's Windows Media Player control is
+    /// MusicPlayer as MainFrameForm.PlayerPanel.cs creates it: the video pane's Windows Media Player control is
     /// handed to the WMP engine, the XAudio2 engine plays FLAC.
     /// </summary>
     public class PlayerTests : IClassFixture<PlayerFiles>
