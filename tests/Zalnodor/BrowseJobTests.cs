@@ -14,7 +14,7 @@ using Zalnodor.Utility;
 namespace Zalnodor.Tests
 {
     /// <summary>
-    /// Browse and search the library (issue 18): MainFrameForm run as Program.Main runs it, on a library of songs
+    /// Browse and search the library: MainFrameForm run as Program.Main runs it, on a library of songs
     /// imported through the program's own import.
     /// </summary>
     public class BrowseJobTests : MainWindowJobs

@@ -69,29 +69,6 @@ namespace Zalnodor.Tests
 		readonly MediaFiles media;
 		public MediaFileTests(MediaFiles media) { this.media = media; }
 
-		/// <summary>
-		/// SongFinder.GetSongFile once Music/File/SongFinder.cs compiles (it waits for the QuickTime
-		/// and Media Foundation parts of the player issue); until then the class that SongFinder
-		/// builds for the extension.
-		/// </summary>
-		static ISongFile GetSongFile(string path)
-		{
-			var asm = typeof(ISongFile).Assembly;
-			Type finder = asm.GetType("Zalnodor.Music.File.SongFinder");
-			if (finder != null)
-				return (ISongFile)finder.GetMethod("GetSongFile").Invoke(null, new object[] { path });
-			string type;
-			switch (Path.GetExtension(path))
-			{
-				case ".mp3": case ".wma": case ".wmv": type = "WMFSongFile"; break;
-				case ".wav": type = "WaveSongFile"; break;
-				case ".flac": type = "NativeFlacSongFile"; break;
-				case ".avi": type = "AVISongFile"; break;
-				default: type = "M4ASongFile"; break;
-			}
-			return (ISongFile)Activator.CreateInstance(asm.GetType("Zalnodor.Music.File." + type, true), path);
-		}
-
 		static void AssertTags(ISongInfo info, bool withPicture)
 		{
 			Assert.Equal("TheTitle", info.SONG_NAME);
@@ -116,7 +93,7 @@ namespace Zalnodor.Tests
 		[InlineData("song.avi", 16, false)]
 		public void ReaderGivesTagsDurationAndPicture(string name, int bits, bool withPicture)
 		{
-			ISongFile file = GetSongFile(media.Path(name));
+			ISongFile file = SongFinder.GetSongFile(media.Path(name));
 			Assert.NotNull(file);
 			ISongInfo info = file.readSongInfo();
 			AssertTags(info, withPicture);
@@ -131,7 +108,7 @@ namespace Zalnodor.Tests
 		[Fact]
 		public void CbrMp3HasItsRealDurationAndBitRate()
 		{
-			ISongFile file = GetSongFile(media.Path("cbr.mp3"));
+			ISongFile file = SongFinder.GetSongFile(media.Path("cbr.mp3"));
 			ISongInfo info = file.readSongInfo();
 			Assert.Equal(6, info.DURATION);
 			Assert.Equal(32000, info.BIT_RATE);
@@ -168,16 +145,16 @@ namespace Zalnodor.Tests
 		public void PropertyEditIsReadBackFromTheFile(string name)
 		{
 			string path = media.Copy(name);
-			ISongInfo info = GetSongFile(path).readSongInfo();
+			ISongInfo info = SongFinder.GetSongFile(path).readSongInfo();
 			info.SONG_NAME = "New Title";
 			info.ARTIST_NAME = "New Artist";
 			info.ALBUM_NAME = "New Album";
 			info.GENRE_NAME = "Rock";
 			info.ALBUM_TRACK = 12;
 			info.YEAR = "2024";
-			GetSongFile(path).writeSongInfo(info);
+			SongFinder.GetSongFile(path).writeSongInfo(info);
 
-			ISongInfo back = GetSongFile(path).readSongInfo();
+			ISongInfo back = SongFinder.GetSongFile(path).readSongInfo();
 			Assert.Equal("New Title", back.SONG_NAME);
 			Assert.Equal("New Artist", back.ARTIST_NAME);
 			Assert.Equal("New Album", back.ALBUM_NAME);
@@ -192,7 +169,7 @@ namespace Zalnodor.Tests
 		[InlineData("plain.mp3")]
 		public void FileWithoutTagsIsNamedAfterFileAndFolders(string name)
 		{
-			ISongInfo info = GetSongFile(media.Path(name)).readSongInfo();
+			ISongInfo info = SongFinder.GetSongFile(media.Path(name)).readSongInfo();
 			Assert.Equal(Path.GetFileNameWithoutExtension(name), info.SONG_NAME);
 			Assert.Equal("Some Album", info.ALBUM_NAME);
 			Assert.Equal("Some Artist", info.ARTIST_NAME);
@@ -212,7 +189,7 @@ namespace Zalnodor.Tests
 			string path = media.Copy(name);
 			using (var stream = new FileStream(path, FileMode.Open))
 				stream.SetLength(40);
-			Assert.Throws<MusicFileException>(() => GetSongFile(path).readSongInfo());
+			Assert.Throws<MusicFileException>(() => SongFinder.GetSongFile(path).readSongInfo());
 		}
 
 		[Fact]
@@ -221,7 +198,7 @@ namespace Zalnodor.Tests
 			string path = media.Copy("song.flac");
 			using (var stream = new FileStream(path, FileMode.Open))
 				stream.SetLength(stream.Length / 2);
-			Assert.Equal("TheTitle", GetSongFile(path).readSongInfo().SONG_NAME);
+			Assert.Equal("TheTitle", SongFinder.GetSongFile(path).readSongInfo().SONG_NAME);
 		}
 
 		/// <summary>

@@ -16,7 +16,7 @@ using Zalnodor.Utility;
 namespace Zalnodor.Tests
 {
     /// <summary>
-    /// Playback and analysis from the main window (issue 19): MainFrameForm run as Program.Main runs it, in an
+    /// Playback and analysis from the main window: MainFrameForm run as Program.Main runs it, in an
     /// empty home, on songs made with sox, flac and lame and imported through the program's own import.
     /// </summary>
     public class PlaybackJobTests : MainWindowJobs

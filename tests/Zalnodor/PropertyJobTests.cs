@@ -18,7 +18,7 @@ using ZalnodorStubs;
 namespace Zalnodor.Tests
 {
 	/// <summary>
-	/// Song properties, star rating, album art, web search and song lookup (issue 17), each run from the
+	/// Song properties, star rating, album art, web search and song lookup, each run from the
 	/// program's start as Program.Main makes it (MainFrameForm under Xvfb, in an empty home) on songs it
 	/// imported, through the menus and forms the main window opens; what is stored is read back from the
 	/// library database, what the browser is handed from the browser stand-in's record.
