@@ -99,7 +99,8 @@ namespace SounDecoder
             {
                 throw new ArgumentOutOfRangeException();
             }
-            if((long)offset + length > data.LongLength * Marshal.SizeOf(data.GetType().GetElementType()))
+            int elementSize = Marshal.SizeOf(data.GetType().GetElementType());
+            if((long)offset + length > data.LongLength * elementSize)
             {
                 throw new ArgumentException();
             }
@@ -132,7 +133,6 @@ namespace SounDecoder
                     int remainSize = length;
                     // The native read works in bytes but UnsafeAddrOfPinnedArrayElement takes an
                     // element index, so the byte offset is divided by element size.
-                    int elementSize = Marshal.SizeOf(data.GetType().GetElementType());
                     do
                     {
                         int decodedBytes;
