@@ -794,6 +794,7 @@ namespace Zalnodor
             bool isOkTargetSpace = this.TargetTotalSizeChecBoforeSynchronousProcessing(targetId);
             if (!isOkTargetSpace)
             {
+                this.SyncRunWorkerCompleted(false, syncButton);
                 return;
             }
             this.UpdateExtInfoBeforeSynchronization();
@@ -805,6 +806,7 @@ namespace Zalnodor
 
             if (!this.CheckTargetFolder(args.TargetId))
             {
+                this.SyncRunWorkerCompleted(false, syncButton);
                 return;
             }
             // Set only after the space and folder checks pass, so a second click from here on

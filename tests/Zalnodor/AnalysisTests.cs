@@ -94,13 +94,19 @@ namespace Zalnodor.Tests
 		}
 
 		[Fact]
-		public void PcmReaderAt44kHz_SeeksFromWhereItIsAndEndsAtItsLength()
+		public void PcmReaderAt44kHz_SeeksFromWhereItIsAndFromItsEnd_AndEndsAtItsLength()
 		{
 			string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "zal-ana-" + Guid.NewGuid().ToString("N"))).FullName;
 			try
 			{
+				// 44.1 kHz: the data chunk itself, which the reader's range starts after the header
+				using (BinaryReader r = SongFinder.GetSongFile(Songs(dir)[0]).getPCMReaderEx(44100, 16, 2))
+				{
+					r.BaseStream.Seek(-4, SeekOrigin.End);
+					Assert.Equal(4, r.BaseStream.Read(new byte[8], 0, 8));
+				}
 				// 48 kHz read at 44.1 kHz through RateChangeStream, skipping as the fingerprint task does
-				string wav = Encode(Songs(dir)[0], "tone48.wav", "-ar 48000");
+				string wav = Encode(Path.Combine(dir, "tone.wav"), "tone48.wav", "-ar 48000");
 				using (BinaryReader r = SongFinder.GetSongFile(wav).getPCMReaderEx(44100, 16, 2))
 				{
 					Stream s = r.BaseStream;

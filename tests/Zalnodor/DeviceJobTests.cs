@@ -294,6 +294,21 @@ namespace Zalnodor.Tests
 		}
 
 		[Fact]
+		public void UnpluggedPlayer_IsRefusedWithAMessage_AndTheSyncButtonIsUsableAgain()
+		{
+			RunMain(main =>
+			{
+				Select(main, Tree(main).GetTargetNode(_target));
+				Directory.Delete(Drive, true);
+				Answer("OK");	// "the folder is not there"
+				ClickSync(main, _target);
+				PumpUntil(() => _waiting.Count == 0);
+				Assert.True(Get<Control>(Panel(main), "syncExcuteButton").Enabled, "the sync button is usable again");
+			});
+			Assert.Equal(new[] { Text("String_NoExistFolderPathForCDImage") }, _messages.Skip(1));
+		}
+
+		[Fact]
 		public void SyncPanel_ShowsTheSelectedPlayer_AndItsUpdateButtonRenamesIt()
 		{
 			string[] shown = null;

@@ -96,10 +96,10 @@ namespace Zalnodor.Tests
 		/// As on MainFrameForm's BackgroundWorker thread, with no synchronization context; deletes and overwrites are allowed,
 		/// errors stop.
 		/// </summary>
-		bool Sync()
+		bool Sync(FileSyncCallback answer = null)
 		{
 			_sync = new SOLRITOSynchronizer(_db, _db.TargetDevices[_dev.TargetID], (n, m) => true,
-				(problem, read, write, exception) => exception == null ? FileSyncAnswer.Do : FileSyncAnswer.Stop);
+				answer ?? ((problem, read, write, exception) => exception == null ? FileSyncAnswer.Do : FileSyncAnswer.Stop));
 			var context = SynchronizationContext.Current;
 			SynchronizationContext.SetSynchronizationContext(null);	// a worker thread has none
 			try { return _sync.SyncToTarget(); }
@@ -138,6 +138,17 @@ namespace Zalnodor.Tests
 				r.BaseStream.Position = shortFolders + r.ReadUInt32();
 				Assert.Equal("/MYMUSIC/", System.Text.Encoding.ASCII.GetString(r.ReadBytes(length)).TrimEnd('\0'));
 			}
+		}
+
+		[Fact]
+		public void PictureSyncStopsBeforeAFileOfTheUsersAtItsPath_WhenTheAnswerIsStop()
+		{
+			string mine = Path.Combine(SystemDir, "mbart", "mood_s", "00", "00.png");
+			Directory.CreateDirectory(Path.GetDirectoryName(mine));
+			File.WriteAllText(mine, "mine");
+			Assert.Throws<ErrorStopException>(() => Sync((problem, read, write, exception) =>
+				problem == FileSyncProblem.Delete ? FileSyncAnswer.Stop : FileSyncAnswer.Do));
+			Assert.Equal("mine", File.ReadAllText(mine));
 		}
 	}
 }

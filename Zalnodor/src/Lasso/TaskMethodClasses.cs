@@ -401,9 +401,8 @@ namespace Zalnodor.Lasso
 			Track[] tracks = new Track[] { new Track(this.trackID) };				//Track検索用
 			AlbumTracksRequest	req = new AlbumTracksRequest(tracks);
 			req.Language	=	this.culture;
-			XmlResponse	res = engine.LookupXml(req, this.maxResponses);
-			
 			req.Mask = AlbumMasks.FullAlbum;
+			XmlResponse	res = engine.LookupXml(req, this.maxResponses);
 			
 			// XmlDocument に変換して結果とする
 			XmlDocument doc = new XmlDocument();

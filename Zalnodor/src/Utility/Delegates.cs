@@ -83,10 +83,9 @@ namespace Zalnodor.Utility
     internal interface ICDBurn
     {
         /// <summary>
-        /// cch is the buffer size in characters; a managed string passed as an Out buffer receives
-        /// nothing back, so StringBuilder is the usual type for such a parameter.
+        /// cch is the buffer size in characters; the drive letter comes back in pszDrive.
         /// </summary>
-        void GetRecorderDriveLetter([MarshalAs(UnmanagedType.LPWStr), Out]string pszDrive, [In]UInt32 cch);
+        void GetRecorderDriveLetter([MarshalAs(UnmanagedType.LPWStr), Out]System.Text.StringBuilder pszDrive, [In]UInt32 cch);
 
         void Burn([In]IntPtr hwnd);
 

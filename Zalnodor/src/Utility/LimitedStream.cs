@@ -46,15 +46,15 @@ namespace Zalnodor.Utility
 			this.posEnd = posEnd;
 		}
 		/// <summary>
-		/// Begin and End offsets are moved into the limited range; Current is passed through
-		/// unchanged.
+		/// Begin and End offsets are moved into the limited range and taken from the start of the
+		/// base stream; Current is passed through unchanged.
 		/// </summary>
 		public override long Seek(long offset, SeekOrigin origin)
 		{
 			switch (origin)
 			{
 			case SeekOrigin.Begin:	offset += posStart; break;
-			case SeekOrigin.End:	offset += posEnd;	break;
+			case SeekOrigin.End:	offset += posEnd;	origin = SeekOrigin.Begin;	break;
 			}
 			return base.Seek(offset, origin);
 		}

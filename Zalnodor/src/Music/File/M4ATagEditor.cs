@@ -119,6 +119,12 @@ namespace Zalnodor.Music.File
 			catch (InvalidDataException ex)
 			{
 				Utility.ExceptionLog.Write("Warning: {0}({1})", ex.Message, fileName);
+				// An editor opened for update must not write back a structure it read only in part.
+				if (update)
+				{
+					this.fileStream.Dispose();
+					throw;
+				}
 			}
 		}
 

@@ -163,19 +163,19 @@ namespace Zalnodor.Music.File
                 }
                 break;
             case 2:
-                // The offset is subtracted from Length, so a positive offset moves back from the
-                // end.
-                if (_stream.Length < offset)
+                // The offset is added to Length, as with fseek, so a negative offset moves back
+                // from the end.
+                if (_stream.Length + offset < 0)
                 {
                     _stream.Position = 0L;
                 }
-                else if (_stream.Length - offset > _stream.Length)
+                else if (_stream.Length + offset > _stream.Length)
                 {
                     _stream.Position = _stream.Length;
                 }
                 else
                 {
-                    _stream.Position = _stream.Length - offset;
+                    _stream.Position = _stream.Length + offset;
                 }
                 break;
             default:

@@ -521,7 +521,7 @@ namespace Zalnodor.Music.File.Sync {
                                 if (_moveFile(path, bakfile) == FileSyncAnswer.Skip) {
                                     continue;
                                 }
-                                _resolver1[catTgt].Add(bakfile);
+                                _resolver1.Add(catTgt, bakfile);
                                 _fileSyncInfo.Add(bakfile, catTgt);
                             }
                             _fileSyncInfo.Remove(path);
@@ -728,8 +728,8 @@ namespace Zalnodor.Music.File.Sync {
             }
         }
         /// <summary>
-        /// Before deleting an existing file, asks the callback for permission. Any answer other
-        /// than Do is returned without deleting.
+        /// Before deleting an existing file, asks the callback for permission. Stop throws
+        /// ErrorStopException; any other answer than Do is returned without deleting.
         /// </summary>
         private FileSyncAnswer _deleteUserFile(string path) {
             if (!System.IO.File.Exists(path)) {
@@ -737,6 +737,9 @@ namespace Zalnodor.Music.File.Sync {
             }
 
             FileSyncAnswer ans = _problemCallback(FileSyncProblem.Delete, string.Empty, path, null);
+            if (ans == FileSyncAnswer.Stop) {
+                throw new ErrorStopException(null);
+            }
             if (ans != FileSyncAnswer.Do) {
                 return ans;
             }
