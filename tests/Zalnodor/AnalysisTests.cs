@@ -100,13 +100,14 @@ namespace Zalnodor.Tests
 			try
 			{
 				// 44.1 kHz: the data chunk itself, which the reader's range starts after the header
-				using (BinaryReader r = SongFinder.GetSongFile(Songs(dir)[0]).getPCMReaderEx(44100, 16, 2))
+				string tone = Songs(dir)[0];
+				using (BinaryReader r = SongFinder.GetSongFile(tone).getPCMReaderEx(44100, 16, 2))
 				{
 					r.BaseStream.Seek(-4, SeekOrigin.End);
 					Assert.Equal(4, r.BaseStream.Read(new byte[8], 0, 8));
 				}
 				// 48 kHz read at 44.1 kHz through RateChangeStream, skipping as the fingerprint task does
-				string wav = Encode(Path.Combine(dir, "tone.wav"), "tone48.wav", "-ar 48000");
+				string wav = Encode(tone, "tone48.wav", "-ar 48000");
 				using (BinaryReader r = SongFinder.GetSongFile(wav).getPCMReaderEx(44100, 16, 2))
 				{
 					Stream s = r.BaseStream;
