@@ -524,10 +524,13 @@ namespace Zalnodor.Tests
 		}
 
 
-		/// <summary>A plain image of the given width (the width tells the pictures apart in the library).</summary>
+		/// <summary>
+		/// A plain image of the given width (the width tells the pictures apart in the library), in a folder of its own: on the
+		/// desktop, where Mono's file dialog opens, the dialog makes thumbnails of it, and one closed meanwhile hangs.
+		/// </summary>
 		string Image(string name, int width)
 		{
-			string path = Path.Combine(_home, name);
+			string path = Path.Combine(Directory.CreateDirectory(Path.Combine(_home, "pictures")).FullName, name);
 			using (var bmp = new Bitmap(width, 10))
 			{
 				using (var g = Graphics.FromImage(bmp)) g.Clear(Color.FromArgb(width * 5 % 256, 80, 160));
